@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Evvanor.Common.DataComparer
+{
+    public class SequenceNominal : Sequence<int>
+    {
+        /// <summary>
+        /// Creates a new instance of this class
+        /// </summary>
+        /// <param name="timeStamps">List of time stamps</param>
+        /// <param name="values">List of int's</param>
+        public SequenceNominal(List<double> timeStamps, List<int> values, string descriptiveHash) : base(timeStamps, values, descriptiveHash)
+        {
+        }
+
+        
+        /// <summary>
+        /// Returns new instance of this seqence
+        /// </summary>
+        public override Sequence<int> Copy()
+        {
+            var values = Points.Select(p => p.Value).ToList();
+            var timeStamp = Points.Select(p => p.TimeStamp).ToList();
+            return new SequenceNominal(timeStamp, values, DescriptiveHash);
+        }
+
+        /// <summary>
+        /// Compares ordered lists of samples 
+        /// </summary>
+        public override bool AreValuesSimilar(Sequence<int> sequence)
+        {
+            var _helperTruncated = Comparer.CutTail(Points, sequence.Points); 
+            
+            if (_helperTruncated.Count < sequence.Points.Count)
+            {
+                Report.AddLine($"Sequence nominal truncated by last {sequence.Points.Count - _helperTruncated.Count} points");
+            }
+
+            var reference1 = CompareOneToOne(Points, _helperTruncated);
+            Report.AddLine($"Equal reference to checked: {reference1}", reference1);
+            
+            var reference2 = CompareOneToOne(_helperTruncated, Points);
+            Report.AddLine($"Equal checked to reference: {reference2}", reference2); 
+            return reference1 && reference2;
+        }
+        
+        
+        /// <summary>
+        /// Interpolates int values
+        /// </summary>
+        public static int Interpolate(int int1, int int2, double timeFactor)
+        {
+            return timeFactor <= 0.5f ? int1 : int2;
+        }
+        
+        /// <summary>
+        /// One to one comparision of points
+        /// Checs if reference has it's point in rec
+        /// </summary>
+        public bool CompareOneToOne(List<SequencePoint<int>> reference, List<SequencePoint<int>> @checked)
+        {
+            var result = reference.Select((refSample, i) =>
+            {
+                var window = Comparer.GetWindow(@checked, refSample.TimeStamp);
+                var comparasion = window.Any(w => SimilarOneToOne(refSample, w)); 
+                if(!comparasion)
+                    AddWindowReport($"by one by one", comparasion, i, refSample, window, SimilarOneToOne);
+                return comparasion;
+            }).All(equal => equal);
+            return result;
+        }
+
+        /// <summary>
+        /// Compares two samples
+        /// </summary>
+        /// <param name="reference">Reference sample</param>
+        /// <param name="checked">Checked sample</param>
+        /// <returns>True if both are the same</returns>
+        public static bool SimilarOneToOne(SequencePoint<int> reference, SequencePoint<int> @checked)
+        {
+            return reference.Value == @checked.Value;
+        }
+    }
+}

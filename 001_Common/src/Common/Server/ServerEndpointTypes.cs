@@ -1,0 +1,12 @@
+namespace Evvanor.Common.Server
+{
+    public enum ServerEndpointTypes
+    {
+        InternetServer,
+        WindowsService,
+        LocalhostOnlineServer,
+        LocalhostOfflineServer,
+        InternetPatientPanel,
+        LocalPatientPanel
+    }
+}

@@ -1,0 +1,10 @@
+namespace Evvanor.Common.Server
+{
+    public enum ServerOptions
+    {
+        InternetServer,
+        WindowsService,
+        LocalhostOnlineServer,
+        LocalhostOfflineServer,
+    }
+}

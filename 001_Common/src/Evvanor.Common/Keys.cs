@@ -1,0 +1,12 @@
+namespace Evvanor.Common
+{
+    public enum Keys
+    {
+        LogPatientPanel,
+        LogTherapistPanel,
+        OfflinePatientPanelServer,
+        OfflineServer,
+        OnlinePatientPanelServer,
+        OnlineServer,
+    }
+}

@@ -1,0 +1,20 @@
+namespace Evvanor.Common.Services
+{
+    public enum DialogButton
+    {
+        OK,
+        OKCancel,
+        YesNo,
+        YesNoCancel,
+
+        AddDontAddCancel,
+        SkipOverwriteCancel,
+        OkMoreInfo,
+
+        Show,
+        FinishedTaskInfo,
+        FinishedTaskEditWorkoutInfo,
+        YesNoDontAskAgain,
+        SynchronizeCancel,
+    }
+}

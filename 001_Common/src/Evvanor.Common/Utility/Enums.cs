@@ -1,0 +1,52 @@
+namespace Evvanor.Common.Utility
+{
+    public enum SentinelUploadStates
+    {
+        /// <summary>
+        /// There was an error while connecting to the server or while uploading the blob
+        /// </summary>
+        Error = 0,
+
+        /// <summary>
+        /// Used for connectivity verification, the blob was too large for the server to handle
+        /// </summary>
+        DataTooLarge = 1,
+
+        /// <summary>
+        /// The blob was successfully uploaded to the server.
+        /// </summary>
+        Success = 2,
+    }
+
+    public enum TrendTimeRanges
+    {
+        /// <summary>
+        /// Set to 0 for user-defined time ranges.
+        /// </summary>
+        custom = 0,
+
+        /// <summary>
+        /// One month
+        /// </summary>
+        Month1 = 1,
+
+        /// <summary>
+        /// Three months
+        /// </summary>
+        Month3 = 3,
+
+        /// <summary>
+        /// Six months
+        /// </summary>
+        Month6 = 6,
+    }
+
+    public enum Variants
+    {
+        Up = 0,
+
+        Down = 1,
+
+        Both = 2,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Evvanor.Common.DataComparer
+{
+    public interface ITestPlayerComparer
+    {
+        Report Report { get; }
+        bool Compare(ITestPlayerComparerPathProvider pathProvider, TestFiles reportElements);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvanor.VR.Business.Sandbox
+{
+	public interface ISandboxObjectContainer<T>
+	{
+		T GetContent();
+		void SetContent(T newContent);
+		T GetOriginObject();
+	}
+}

@@ -1,0 +1,10 @@
+namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
+{
+    public enum SpeedControlSubtypes
+    {
+        none = 0,
+        automatic,
+        movement,
+        position
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    public interface ILocalUser
+    {
+        bool IsLocalOnly { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    [System.CodeDom.Compiler.GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
+    [DataContract(Name = "LicenceType", Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities.Entities.Trade")]
+    [Flags]
+    public enum LicenceType
+    {
+        [EnumMember]
+        Offline = 0,
+        [EnumMember]
+        Online = 1,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    public enum ReportCategoryGenre
+    {
+        Normal = 0,
+        Specialized = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    public enum WorkoutState
+    {
+        planned = 0,
+        finished = 1,
+        missed = 2
+    }
+}

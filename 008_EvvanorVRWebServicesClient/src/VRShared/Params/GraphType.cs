@@ -1,0 +1,9 @@
+namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
+{
+    public enum GraphType
+    {
+        Sinusoid = 0,
+        Trapezoid = 1,
+        Square = 2,
+    }
+}

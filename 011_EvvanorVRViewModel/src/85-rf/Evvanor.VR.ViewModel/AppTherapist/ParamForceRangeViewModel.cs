@@ -1,0 +1,68 @@
+using Evvanor.VR.Contracts;
+using Evvanor.VR.WebServicesClient.DomainModelSharedLocal.Classes;
+using Evvanor.VR.WebServicesClient.Server;
+using Evvanor.VR.WebServicesClient.SharedLocal.Params;
+using Evvanor.VR.WebServicesClient.SharedSHCH;
+using GalaSoft.MvvmLight.Command;
+
+using Evvanor.Common;
+using Evvanor.VR.Contracts.AppTherapist;
+using Evvanor.Common.Services;
+using Evvanor.Common.Utility;
+using Evvanor.VR.ViewModel.Models;
+using Evvanor.VR.ViewModel.Helpers;
+using Evvanor.VR.WebServicesClient.SharedLocal;
+using static Evvanor.VR.WebServicesClient.SharedLocal.Params.ParamZoneHR;
+
+namespace Evvanor.VR.ViewModel.AppTherapist
+{
+    public class ParamForceRangeViewModel : ParamViewModel, IViewModel
+    {
+        #region Fields
+        private INavigationService navigationService;
+        private IDialogService dialogService;
+        private ITherapistService therapistService;
+        #endregion - Constructor --------------------
+        /// <summary>
+        /// Constructor de binding.
+        /// </summary>
+        public ParamForceRangeViewModel()
+        {
+            var model = new ParamModel()
+            {
+                IsModificationsAllowed = true,
+            };
+            var parameter = new ParamForceRange()
+            {
+                Min = 500,
+                Max = 1500,
+            };
+            ((BaseParam)parameter).Parent = null;
+            model.Parameter = parameter;
+            Model = model;
+        }
+
+        public ParamForceRangeViewModel(INavigationService navigationService, IDialogService dialogService, ITherapistService therapistService)
+        {
+            this.navigationService = navigationService;
+            this.dialogService = dialogService;
+            this.therapistService = therapistService;
+
+            RegisterMe<ParamForceRangeViewModel>(this);
+        }
+        #region Methods
+        void IViewModel.OnNavigatedBack()
+        {
+            base.OnNavigatedBack();
+        }
+        void IViewModel.OnNavigatingOut()
+        {
+            base.OnNavigatingOut();
+        }
+        NavigationKeys IViewModel.Key
+        {
+            get { return Key; }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvanor.VR.ViewModel.Models
+{
+    public class TherapistPasswordCheckerModel
+    {
+        public string EncryptedPassword { get; set; }
+
+        public bool Canceled { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Evvanor.VR.ViewModel.AppTherapist
+{
+    public enum PatientCalendarViewStates { Scheduling, WorkoutSelector }
+}

@@ -1,0 +1,4 @@
+namespace Evvanor.VR.ViewModel.ViewModels
+{
+    internal enum OrderDetailsVisualStates { Edit, Preview, Create}
+}

@@ -1,0 +1,4 @@
+namespace Evvanor.VR.ViewModel.AppTherapist
+{
+    internal enum WorkoutReportVisualStates { LivePreview, Report, ReportNoAnalysis }
+}

@@ -1,0 +1,8 @@
+namespace Evvanor.VR.ViewModel.Helpers.Entities
+{
+    public enum BrochureMessengerInfos
+    {
+        BrochureGenerationVisualStateUpdateRequest,
+        BrochureGenerationNavigatingBack
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evvanor.VR.ViewModel.Models
+{
+    public class SandboxInfoModel
+    {
+        public string AdminLogin { get; set; }
+    }
+}

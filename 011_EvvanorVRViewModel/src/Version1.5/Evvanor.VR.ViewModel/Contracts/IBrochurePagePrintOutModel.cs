@@ -1,0 +1,7 @@
+namespace Evvanor.VR.ViewModel
+{
+    public interface IBrochurePagePrintOutModel
+    {
+        public int PageNumber { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evvanor.VR.ViewModel
+{
+    public interface IDescribablePrintOutModel
+    {
+        public string PrintOutDescription { get; set; }
+    }
+}

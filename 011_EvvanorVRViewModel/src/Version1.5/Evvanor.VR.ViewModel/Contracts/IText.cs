@@ -1,0 +1,7 @@
+namespace Evvanor.VR.ViewModel
+{
+    public interface IText
+    {
+        public string Text { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Evvanor.VR.ViewModel.AppTherapist
+{
+    internal enum TrainingPlanVisualStates { PreviewState, EditAndAssignState, EditAndSaveState, CreateState }
+}

@@ -1,0 +1,4 @@
+namespace Evvanor.VR.ViewModel.Helpers
+{
+    public delegate void ListBoxScrollTo();
+}

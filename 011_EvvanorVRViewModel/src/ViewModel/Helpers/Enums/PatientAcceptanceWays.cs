@@ -1,0 +1,11 @@
+namespace Evvanor.VR.ViewModel.Helpers
+{
+    public enum PatientAcceptanceWays
+    {
+        None,
+        Later,
+        ByPatient,
+        ByTherapist,
+        ByLegalGuardian,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Evvanor.VR.ViewModel.ViewModels
+{
+    public enum ReportType
+    {
+        None,
+        MultiTest,
+    }
+}

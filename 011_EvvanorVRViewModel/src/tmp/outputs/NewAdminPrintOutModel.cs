@@ -1,0 +1,28 @@
+using System;
+using Evvanor.VR.WebServicesClient.Server;
+using Evvanor.VR.ViewModel.Helpers;
+using Evvanor.Common;
+using Evvanor.Common.FontResources;
+using ClosedXML.Excel;
+using Evvanor.VR.WebServicesClient;
+using Evvanor.Common.Services;
+using OxyPlot.Wpf;
+using OxyPlot;
+using Evvanor.VR.ViewModel.PrintOuts.Helpers;
+using Evvanor.Common.Report;
+
+namespace Evvanor.VR.ViewModel
+{
+    public class NewAdminPrintOutModel : UserPasswordPrintOutModel
+    {
+        public NewAdminPrintOutModel(User userToPrint, String subjectInstitution, string ownerInstitutionName, string therapistPassword, string ownerFullName = "") 
+            : base(userToPrint, subjectInstitution, ownerInstitutionName, ownerFullName)
+        {
+            TherapistPassword = therapistPassword;
+        }
+
+        public string TherapistPassword { get; }
+
+        public String TherapistLogin { get { return Therapist.GetDefaultTherapistId(UserToPrint.ID); } }
+    }
+}
