@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Evvanor.VR.Shared.Utility;
 
 namespace Evvanor.VR.ServerServiceLibrary
 {

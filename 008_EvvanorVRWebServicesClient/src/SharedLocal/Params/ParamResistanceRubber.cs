@@ -3,7 +3,6 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     using System.Collections.Generic;
     using System.Xml.Linq;
     using Evvanor.VR.WebServicesClient.Server;
-    using Evvanor.VR.WebServicesClient.Server.VectisForce;
 
     public class ParamResistanceRubber:BaseParam
     {

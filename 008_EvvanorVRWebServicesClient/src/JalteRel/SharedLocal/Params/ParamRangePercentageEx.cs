@@ -5,7 +5,6 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     using System.Linq;
     using System.Xml.Linq;
     using Evvanor.VR.WebServicesClient.Server;
-    using Evvanor.VR.WebServicesClient.Server.VectisForce;
 
     public class ParamRangePercentageEx : BaseParam
     {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 
 using Evvanor.VR.WebServicesClient.Server;
-using Evvanor.VR.WebServicesClient.SharedLocal.Settings;
 using GalaSoft.MvvmLight;
 
 namespace Evvanor.VR.WebServicesClient.SharedLocal.Params

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using Evvanor.Common.Utility;
-using Evvanor.Common.Utility.Exceptions;
 using Evvanor.VR.WebServicesClient.Server;
 
 namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
