@@ -8,5 +8,6 @@ namespace Evvanor.Common
         OfflineServer,
         OnlinePatientPanelServer,
         OnlineServer,
+        secondaryKey,
     }
 }

@@ -8,5 +8,9 @@ namespace Evvanor.Common.Utility
         ResumeWorkout,
         StopWorkout,
         WaitForTaskEnd,
+        Request,
+        Ask_question = AskQuestion,
+        Request_Workout = RequestWorkout,
+        Stop_Workout = StopWorkout,
     }
 }

@@ -6,5 +6,10 @@ namespace Evvanor.Common.Server
         WindowsService,
         LocalhostOnlineServer,
         LocalhostOfflineServer,
+        DiscoverOnly,
+        DiscoverOrInternet,
+        InternetOnly,
+        LocalServer,
+        OnExport,
     }
 }

@@ -16,5 +16,11 @@ namespace Evvanor.Common.Services
         FinishedTaskEditWorkoutInfo,
         YesNoDontAskAgain,
         SynchronizeCancel,
+        Cancel,
+        NoToAllYesCancel,
+        OkReturn,
+        OkReturnModify,
+        ProceedCancel,
+        Ok = OK,
     }
 }

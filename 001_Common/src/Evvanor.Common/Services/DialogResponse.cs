@@ -6,6 +6,16 @@ namespace Evvanor.Common.Services
         No,
         None,
         OK,
-        Yes
+        Yes,
+        Retry,
+        Custom,
+        Modify,
+        Negative,
+        Positive,
+        Proceed,
+        Ok = OK,
+        YES = Yes,
+        NO = No,
+        CANCEL = Cancel,
     }
 }

@@ -39,6 +39,11 @@ namespace Evvanor.Common.Utility
         /// Six months
         /// </summary>
         Month6 = 6,
+        Custom = custom,
+        One = Month1,
+        Three = Month3,
+        Six = Month6,
+        Last6Months = Month6,
     }
 
     public enum Variants
@@ -48,5 +53,21 @@ namespace Evvanor.Common.Utility
         Down = 1,
 
         Both = 2,
+        Unknown,
+        Left,
+        Right,
+        Default,
+        A,
+        BalanceRange,
+        CeilingMirror,
+        DarkVariant,
+        ENG,
+        Ours,
+        PhotoshopPerSite,
+        Reverse,
+        Straight,
+        TEST,
+        Therapeutic,
+        v2,
     }
 }

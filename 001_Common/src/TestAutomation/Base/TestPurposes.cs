@@ -19,6 +19,23 @@ namespace Evvanor.Common.TestAutomation
         Statistics_DeviceIndependent,   // only one or two control modes
         ConfigTask,     // therapist panel
         Visual,         // only visual reference comparison
-        Manual,        // no tests at all
+        Manual,        // no tests at all,
+        ExerciseStart,
+        ExerciseFinish,
+        ExerciseFocusArmStart,
+        ExerciseHandSwapped,
+        ExerciseHandsReturned,
+        ExerciseModeActive,
+        ExerciseModeInactive,
+        ExerciseModeInterupted,
+        ExerciseSetAboveThreshold,
+        ExerciseSetBelowThreshold,
+        ExcercisePlayback,
+        ExcerciseSetFinish,
+        ExcerciseSetStart,
+        ExcerciseVisualizerStart,
+        ExcerciseVisualizerStop,
+        ImagesAndDataWithoutDiff,
+        RestStart,
     }
 }

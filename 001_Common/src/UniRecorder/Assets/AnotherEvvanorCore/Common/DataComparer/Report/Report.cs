@@ -32,7 +32,7 @@ namespace Evvanor.Common.DataComparer
         public void AddFailedLine(string line) => _components.Add(new ReportComponent(line, ReportComponentStatus.Failed ));
 
         public void AddLine(string line) => _components.Add(new ReportComponent(line));
-        public void AddLine(string line, bool isOk) => _components.Add(new ReportComponent(line, isOk ? ReportComponentStatus.Ok : ReportComponentStatus.Failed));
+        public void AddLine(string line, bool isOk) => _components.Add(new ReportComponent(line, isOk ? ReportComponentStatus.OK : ReportComponentStatus.Failed));
         public void AddLine(string line, ReportComponentStatus status) => _components.Add(new ReportComponent(line, status));
 
         public void CancelPreviousFailedStatusesInComponents()

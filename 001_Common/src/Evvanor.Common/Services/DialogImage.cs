@@ -1,0 +1,10 @@
+namespace Evvanor.Common.Services
+{
+    public enum DialogImage
+    {
+        Error,
+        Warning,
+        Alert,
+        Information,
+    }
+}

@@ -1,0 +1,37 @@
+using System.IO;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+
+namespace Evvanor.Common.Utility
+{
+    /// <summary>
+    /// XML serialization of objects to and from strings and XElements.
+    /// </summary>
+    public static class Serialization
+    {
+        public static string SerializeToString<T>(T value)
+        {
+            var serializer = new XmlSerializer(typeof(T));
+            using (var writer = new StringWriter())
+            {
+                serializer.Serialize(writer, value);
+                return writer.ToString();
+            }
+        }
+
+        public static T FromString<T>(string xml)
+        {
+            var serializer = new XmlSerializer(typeof(T));
+            using (var reader = new StringReader(xml))
+            {
+                return (T)serializer.Deserialize(reader);
+            }
+        }
+
+        public static XElement ToXElement<T>(T value)
+        {
+            return XElement.Parse(SerializeToString(value));
+        }
+    }
+}

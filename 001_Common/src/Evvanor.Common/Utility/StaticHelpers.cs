@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Evvanor.Common.Services;
+using Evvanor.VR.Shared;
+
+namespace Evvanor.Common.Utility
+{
+    /// <summary>
+    /// Small helpers shared by all parts: units and their imperial twins, value formatting, files.
+    /// </summary>
+    public static class StaticHelpers
+    {
+        /// <summary>
+        /// Metric units and their imperial complements with the factor from the first to the second.
+        /// </summary>
+        private static readonly Dictionary<string, Tuple<string, double>> imperialUnits = new Dictionary<string, Tuple<string, double>>
+        {
+            { "cm", Tuple.Create("in", 1 / 2.54) },
+            { "cm/s", Tuple.Create("in/s", 1 / 2.54) },
+            { "cm/s²", Tuple.Create("in/s²", 1 / 2.54) },
+            { "cm²", Tuple.Create("in²", 1 / (2.54 * 2.54)) },
+            { "m/s", Tuple.Create("ft/s", 1 / 0.3048) },
+            { "m/s²", Tuple.Create("ft/s²", 1 / 0.3048) },
+            { "km/h", Tuple.Create("mph", 1 / 1.609344) },
+            { "kg", Tuple.Create("lb", 1 / 0.45359237) },
+        };
+
+        public static bool CanUnitBeConverted(string unit)
+        {
+            return unit != null && imperialUnits.ContainsKey(unit);
+        }
+
+        public static string GetComplementaryUnit(string unit)
+        {
+            if (unit == null)
+            {
+                return null;
+            }
+
+            var metric = imperialUnits.FirstOrDefault(u => u.Value.Item1 == unit);
+            if (metric.Key != null)
+            {
+                return metric.Key;
+            }
+
+            return CanUnitBeConverted(unit) ? imperialUnits[unit].Item1 : unit;
+        }
+
+        /// <summary>
+        /// Converts the value from the unit into its complementary unit (metric to imperial or back).
+        /// </summary>
+        public static double ConvertValue(double value, string unit)
+        {
+            return ConvertValue(value, unit, GetComplementaryUnit(unit));
+        }
+
+        public static double ConvertValue(double value, string fromUnit, string toUnit)
+        {
+            if (fromUnit == toUnit)
+            {
+                return value;
+            }
+
+            if (CanUnitBeConverted(fromUnit) && imperialUnits[fromUnit].Item1 == toUnit)
+            {
+                return value * imperialUnits[fromUnit].Item2;
+            }
+
+            if (CanUnitBeConverted(toUnit) && imperialUnits[toUnit].Item1 == fromUnit)
+            {
+                return value / imperialUnits[toUnit].Item2;
+            }
+
+            throw new ArgumentException($"Cannot convert {fromUnit} to {toUnit}");
+        }
+
+        /// <summary>
+        /// Converts a value in a metric unit into the unit system.
+        /// </summary>
+        public static double ConvertValue(double value, string metricalUnit, UnitSystems unitSystem)
+        {
+            return ConvertUnit(metricalUnit, unitSystem) == metricalUnit ? value : ConvertValue(value, metricalUnit);
+        }
+
+        public static string ConvertUnit(string metricalUnit, UnitSystems unitSystem)
+        {
+            return unitSystem == UnitSystems.Imperial && CanUnitBeConverted(metricalUnit) ? GetComplementaryUnit(metricalUnit) : metricalUnit;
+        }
+
+        public static string GetSpaceForUnit(string unit)
+        {
+            return string.IsNullOrEmpty(unit) || unit == "%" || unit == "°" ? "" : " ";
+        }
+
+        /// <summary>
+        /// Formats a value with at most two decimals, fewer for larger values.
+        /// </summary>
+        public static string FormatValue(double value, string format = null)
+        {
+            if (format == null)
+            {
+                var absolute = Math.Abs(value);
+                format = absolute >= 100 ? "0" : absolute >= 10 ? "0.#" : "0.##";
+            }
+
+            return value.ToString(format, CultureInfo.CurrentCulture);
+        }
+
+        public static string ConvertToYesNo(double value)
+        {
+            var dialogService = InstanceFactory.GetInstance<IDialogService>();
+            var id = value != 0 ? "yes" : "no";
+            return dialogService == null ? id : dialogService.GetText(id);
+        }
+
+        /// <summary>
+        /// Builds a name from the text ids held by a Name element of the XML databases: each child element
+        /// (or the element itself when it has none) holds one id, translated by the dialog service.
+        /// </summary>
+        public static string ConvertTagsToName(XElement xName, IDialogService dialogService, string separator)
+        {
+            if (xName == null)
+            {
+                return string.Empty;
+            }
+
+            var ids = xName.HasElements ? xName.Elements().Select(e => e.Value) : new[] { xName.Value };
+            return string.Join(separator, ids.Select(id => dialogService == null ? id : dialogService.GetText(id)));
+        }
+
+        public static IEnumerable<int> CumulativeSum(IEnumerable<int> values)
+        {
+            var sum = 0;
+            foreach (var value in values)
+            {
+                sum += value;
+                yield return sum;
+            }
+        }
+
+        public static void CopyFolder(string sourceFolder, string destinationFolder)
+        {
+            Directory.CreateDirectory(destinationFolder);
+            foreach (var file in Directory.GetFiles(sourceFolder))
+            {
+                File.Copy(file, Path.Combine(destinationFolder, Path.GetFileName(file)), true);
+            }
+
+            foreach (var folder in Directory.GetDirectories(sourceFolder))
+            {
+                CopyFolder(folder, Path.Combine(destinationFolder, Path.GetFileName(folder)));
+            }
+        }
+
+        /// <summary>
+        /// Lets every user of the machine read and write the file (the service and the panels run as different users).
+        /// </summary>
+        public static void GrantAccessToFile(string path)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                var security = File.GetAccessControl(path);
+                security.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(
+                    new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
+                    System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                File.SetAccessControl(path, security);
+            }
+        }
+    }
+}

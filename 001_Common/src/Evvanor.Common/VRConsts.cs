@@ -1,0 +1,10 @@
+namespace Evvanor.Common
+{
+    public static class VRConsts
+    {
+        /// <summary>
+        /// Version of the protocol between the panels and the server; both sides must have the same one.
+        /// </summary>
+        public const int ProtocolVersion = 1;
+    }
+}
