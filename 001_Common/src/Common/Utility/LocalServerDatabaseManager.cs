@@ -318,15 +318,26 @@ namespace Evvanor.Common.Utility
 			lock (locker)
 			{
 				string currentPath = System.IO.Path.GetDirectoryName(SettingsDbManager.DatabasePath);
-				if (File.Exists(currentPath + @"\" + _databaseName))
+				if (File.Exists(Path.Combine(currentPath, _databaseName)))
 				{
 					return;
 				}
 
 				var hardwareId = SentinelUtility.GetHardwareId();
+				XElement decryptedData = GetDecryptedLicenseData();
+				CreateDatabase(decryptedData, hardwareId);
+			}
+		}
+
+		/// <summary>
+		/// Creates the database from the decrypted license data of the Sentinel key with the given hardware id.
+		/// </summary>
+		internal void CreateDatabase(XElement decryptedData, long hardwareId)
+		{
+			lock (locker)
+			{
 				string xSubscription;
 				XElement xAdmin;
-				XElement decryptedData = GetDecryptedLicenseData();
 				if (decryptedData == null)
 					throw new ArgumentNullException();
 
