@@ -1,9 +1,7 @@
 namespace Evvanor.VR.ServerServiceLibrary
 {
-    using Evvanor.Common.Helpers;
     using Evvanor.VR.Entities;
     using Evvanor.VR.Entities.Entities.Trade;
-    using Evvanor.VR.Entities.Entities.UserData;
     using Evvanor.VR.ServerServiceLibrary.Entities;
     using Microsoft.WindowsAzure.Storage.Blob;
     using System;

@@ -170,5 +170,21 @@ namespace Evvanor.Common.Utility
                 File.SetAccessControl(path, security);
             }
         }
+
+        /// <summary>
+        /// A date before any date the system keeps: stands for "never" in the database.
+        /// </summary>
+        public static readonly DateTime VeryOldDate = new DateTime(1900, 1, 1);
+
+        public static T ParseEnum<T>(string value) where T : struct
+        {
+            return (T)Enum.Parse(typeof(T), value, true);
+        }
+
+        public static T ParseEnum<T>(string value, T defaultValue) where T : struct
+        {
+            T result;
+            return value != null && Enum.TryParse(value, true, out result) ? result : defaultValue;
+        }
     }
 }

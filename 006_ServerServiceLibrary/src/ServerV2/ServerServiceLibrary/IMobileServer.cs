@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using Evvanor.VR.Entities;
-using Evvanor.VR.Adapters;
 using Evvanor.VR.ServerServiceLibrary.Common;
 using System.Security.Cryptography;
 using Evvanor.Common;

@@ -6,7 +6,6 @@ using Evvanor.VR.Entities;
 using System.Xml.Linq;
 using Evvanor.Common;
 using Evvanor.VR.ServerServiceLibrary.Entities;
-using Evvanor.VR.Adapters;
 using System.Security.Cryptography;
 using Evvanor.Common.Utility;
 

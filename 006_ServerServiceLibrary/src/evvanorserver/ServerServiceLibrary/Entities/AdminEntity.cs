@@ -1,7 +1,7 @@
 using Evvanor.Common.Utility;
-using Evvanor.Common.Utility.ActiveTherapistTasks;
+using static Evvanor.Common.Utility.ActiveTherapistTasks;
 using Evvanor.VR.Entities;
-using Evvanor.VR.Entities.AgreementAcceptance;
+using static Evvanor.VR.Entities.AgreementAcceptance;
 using Evvanor.VR.Shared.Utility;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Table;

@@ -1,5 +1,5 @@
 using Evvanor.Common.Utility;
-using Evvanor.Common.Utility.ActiveTherapistTasks;
+using static Evvanor.Common.Utility.ActiveTherapistTasks;
 using Evvanor.VR.Entities;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Table;
