@@ -29,6 +29,12 @@ namespace Evvanor.Common.Utility
         private static readonly string SettingsFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
         private readonly ClientTypes _clientType;
 
+        /// <summary>
+        /// The database folder the program's settings file names (appSettings DatabaseFolder, relative to the program), else the Data folder.
+        /// </summary>
+        private static string DefaultDatabaseFolder =>
+            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, System.Configuration.ConfigurationManager.AppSettings["DatabaseFolder"] ?? "Data");
+
         public SettingsDbManager(ClientTypes clientType)
         {
             _clientType = clientType;
@@ -62,7 +68,7 @@ namespace Evvanor.Common.Utility
             }
 
             return dataType == HandyDataTypes.Settings
-                ? new XElement("Settings", new XElement("databaseFolder", SettingsFolder), new XElement("backups"))
+                ? new XElement("Settings", new XElement("databaseFolder", DefaultDatabaseFolder), new XElement("backups"))
                 : null;
         }
 
