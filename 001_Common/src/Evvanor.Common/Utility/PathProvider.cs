@@ -46,5 +46,10 @@ namespace Evvanor.Common.Utility
         {
             return Path.Combine(PatientPanelResourcesPath, "Img", "ControlModes", variant.ToString(), controlModeId + ".png");
         }
+
+        public static string GetCategoryLogoPath(int categoryId)
+        {
+            return Path.Combine(PatientPanelResourcesPath, "Img", "Categories", categoryId + ".png");
+        }
     }
 }

@@ -24,6 +24,7 @@ namespace Evvanor.Common.Utility
             public string Mobile { get; set; }
             public string Phone { get; set; }
             public string Email { get; set; }
+            public string Country { get; set; }
         }
 
         public class InstitutionOnlyData
@@ -57,6 +58,44 @@ namespace Evvanor.Common.Utility
         {
             var xml = Serialization.SerializeToString(data);
             return Convert.ToBase64String(SymmetricEncryptor.FastEncrypt(Encoding.UTF8.GetBytes(xml), key));
+        }
+
+        public static bool TryDecryptPatientOnlyData(string encrypted, out PatientOnlyData data)
+        {
+            return TryDecrypt(encrypted, PatientOnlyDataKey, out data);
+        }
+
+        public static bool TryDecryptInstitutionOnlyData(string encrypted, out InstitutionOnlyData data)
+        {
+            return TryDecrypt(encrypted, InstitutionOnlyDataKey, out data);
+        }
+
+        public static bool TryDecryptSharedData(string encrypted, out SharedData data)
+        {
+            return TryDecrypt(encrypted, SharedDataKey, out data);
+        }
+
+        /// <summary>
+        /// Reads a part encrypted by Encrypt; false (and no data) for an empty or unreadable one.
+        /// </summary>
+        private static bool TryDecrypt<T>(string encrypted, string key, out T data)
+        {
+            data = default(T);
+            if (string.IsNullOrEmpty(encrypted))
+            {
+                return false;
+            }
+
+            try
+            {
+                var xml = SymmetricEncryptor.FastDecrypt(Convert.FromBase64String(encrypted), Encoding.UTF8.GetBytes(key));
+                data = Serialization.FromString<T>(xml);
+                return data != null;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }

@@ -170,5 +170,65 @@ namespace Evvanor.Common.Utility
                 File.SetAccessControl(path, security);
             }
         }
+
+        /// <summary>
+        /// Reads an enum value from its name; the default value for a missing or unknown name.
+        /// </summary>
+        public static T ParseEnum<T>(this string value, T defaultValue = default(T)) where T : struct
+        {
+            T result;
+            return !string.IsNullOrEmpty(value) && Enum.TryParse(value.Trim(), true, out result) ? result : defaultValue;
+        }
+
+        /// <summary>
+        /// True in a build for the company's own use (a Debug build), which shows what is marked debug-only.
+        /// </summary>
+        public static bool IsInternalBuild
+        {
+            get
+            {
+#if DEBUG
+                return true;
+#else
+                return false;
+#endif
+            }
+        }
+
+        /// <summary>
+        /// Copies the value of every public readable and writable property of source to target.
+        /// </summary>
+        public static void CopyProperties(object source, object target)
+        {
+            foreach (var property in source.GetType().GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
+            {
+                var targetProperty = target.GetType().GetProperty(property.Name);
+                if (targetProperty != null && targetProperty.CanWrite)
+                {
+                    targetProperty.SetValue(target, property.GetValue(source));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Where a value lies in the range min..max, in percent.
+        /// </summary>
+        public static double ConvertValueInRangeToPercent(double value, double minRange, double maxRange)
+        {
+            return maxRange == minRange ? 0 : (value - minRange) * 100.0 / (maxRange - minRange);
+        }
+
+        /// <summary>
+        /// The value at the given percentage of the range min..max.
+        /// </summary>
+        public static double ConvertPercentToValueInRange(double percent, double minRange, double maxRange)
+        {
+            return minRange + percent * (maxRange - minRange) / 100.0;
+        }
+
+        public static string ToLowerFirstChar(this string text)
+        {
+            return string.IsNullOrEmpty(text) ? text : char.ToLowerInvariant(text[0]) + text.Substring(1);
+        }
     }
 }

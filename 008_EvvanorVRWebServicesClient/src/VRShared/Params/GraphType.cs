@@ -5,5 +5,6 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         Sinusoid = 0,
         Trapezoid = 1,
         Square = 2,
+        SquaredSinus = 3,
     }
 }

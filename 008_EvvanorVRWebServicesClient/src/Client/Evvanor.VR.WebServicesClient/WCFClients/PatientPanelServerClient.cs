@@ -1,4 +1,5 @@
 namespace Evvanor.VR.WebServicesClient.PatientPanelServer {
+    using Evvanor.VR.WebServicesClient.Server;
     using System.Xml.Linq;
     
     

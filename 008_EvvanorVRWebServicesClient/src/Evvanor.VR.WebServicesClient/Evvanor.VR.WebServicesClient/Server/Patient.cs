@@ -1,11 +1,9 @@
-using Evvanor.VR.WebServicesClient.Client;
 using System;
 using System.Linq;
 using System.Security.Cryptography;
 using Evvanor.Common.Utility;
 using System.Net.Mail;
 using GalaSoft.MvvmLight.Messaging;
-using Evvanor.VR.Shared.Messages;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
 

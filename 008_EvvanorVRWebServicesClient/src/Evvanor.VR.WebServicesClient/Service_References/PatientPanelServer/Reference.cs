@@ -1,3 +1,5 @@
+using Evvanor.VR.WebServicesClient.Server;
+
 namespace Evvanor.VR.WebServicesClient.PatientPanelServer
 {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

@@ -61,13 +61,13 @@ namespace Evvanor.VR.WebServicesClient
 
 		public static IEnumerable<XElement> GetAllDeviceParameters()
         {
-			var xParameters = DocumentProvider.GetDocument(InstanceFactoryElements.DeviceSettings).Descendants("Parameters");
+			var xParameters = DocumentProvider.GetDocument(InstanceFactoryElements.Devices).Descendants("Parameters");
 			return xParameters;
         }
 
 		public static XElement GetDevice(HardwareType deviceId)
         {
-			var xDevices = DocumentProvider.GetDocument(InstanceFactoryElements.DeviceSettings).Element("Devices");
+			var xDevices = DocumentProvider.GetDocument(InstanceFactoryElements.Devices).Element("Devices");
 
 			var xDeviceElement = xDevices?.Elements("Device")?.FirstOrDefault(e => (string)e.Attribute("id") == deviceId.ToString());
 

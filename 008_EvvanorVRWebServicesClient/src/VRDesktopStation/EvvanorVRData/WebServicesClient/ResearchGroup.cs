@@ -1,7 +1,6 @@
 namespace Evvanor.VR.WebServicesClient
 {
 	using Common.Infrastructure;
-	using Common.Model;
 	using Common.Utility;
 	using Server;
 	using Common;

@@ -137,7 +137,7 @@ namespace Evvanor.VR.WebServicesClient
 
 		public static IEnumerable<XElement> GetAllTherapeuticTasks()
         {
-			var xTasks = DocumentProvider.GetDocument(InstanceFactoryElements.TherapeuticTask).Element("TherapeuticTasks").Elements("TherapeuticTask");
+			var xTasks = DocumentProvider.GetDocument(InstanceFactoryElements.TherapeuticTasks).Element("TherapeuticTasks").Elements("TherapeuticTask");
 			return xTasks;
         }
 	}

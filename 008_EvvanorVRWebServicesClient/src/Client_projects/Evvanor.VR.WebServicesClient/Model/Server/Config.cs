@@ -8,9 +8,7 @@ namespace Evvanor.VR.WebServicesClient.Server
   using Evvanor.Common;
   using Evvanor.Common.Services;
   using Evvanor.Common.Utility;
-  using Evvanor.Data;
   using Evvanor.VR.WebServicesClient.SharedLocal;
-  using Evvanor.VR.WebServicesClient.SharedLocal.Utility;
   using global::DamienG.Security.Cryptography;
   using GalaSoft.MvvmLight;
 

@@ -9,7 +9,6 @@ namespace Evvanor.VR.WebServicesClient.Server
   using Evvanor.Common.Services;
   using Evvanor.Common.Utility;
   using Evvanor.VR.WebServicesClient.SharedLocal.Params;
-  using Evvanor.VR.WebServicesClient.SharedLocal.Utility;
   using global::GalaSoft.MvvmLight;
 
   #endregion Using

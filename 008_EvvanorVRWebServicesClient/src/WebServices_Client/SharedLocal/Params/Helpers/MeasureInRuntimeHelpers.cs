@@ -6,7 +6,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params.Helpers
 {
     public static class MeasureInRuntimeHelpers
     {
-        public static string GetMeasureInRuntimeString(MeasureInRuntimeOptions measureInRuntimeOption)
+        public static string GetMeasureInRuntimeString(this MeasureInRuntimeOptions measureInRuntimeOption)
         {
             switch (measureInRuntimeOption)
             {

@@ -35,145 +35,6 @@ namespace Evvanor.VR.WebServicesClient.Server {
     }
     
     /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
-    [System.FlagsAttribute()]
-    [System.Runtime.Serialization.DataContractAttribute(Name="EvvanorExceptionType", Namespace="http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
-    public enum EvvanorExceptionType : int {
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        AdminToPatientConnectionError = 0,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        DatabaseError = 1,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        DataToSerializeIsTooLarge = 2,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        UnknownError = 3,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        IdAlreadyInUse = 4,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidDates = 5,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidId = 6,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidLogin = 7,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidLoginToken = 8,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidPassword = 9,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidLoginOrPassword = 10,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidToken = 11,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        LoginAlreadyInUse = 12,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        None = 13,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        PassedArgumentIsNull = 14,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        SpecifiedEntityDoesntExist = 15,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        QueueMessageProcessingFailed = 16,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        ReceivedButFailedToProcess = 17,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        WorkoutAlreadyFinished = 18,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        OperationAborted = 19,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        AdminNotLogedIn = 20,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        DistributorNotLogedIn = 21,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        ConnectionAlreadyExists = 22,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidSession = 23,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        ServerProtocolVersionTooLow = 24,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        ClientProtocolVersionTooLow = 25,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidAppVersion = 26,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        SentinelException = 27,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        UnZipMismatch = 28,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        InvalidAdminID = 29,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        DisplayError = 30,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        NewPasswordMatchesOldPassword = 31,
-        
-        /// <remarks/>
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        EmailNotSent = 32,
-    }
-    
-    /// <remarks/>
     public enum HardwareType {
         
         /// <remarks/>
@@ -487,6 +348,9 @@ namespace Evvanor.VR.WebServicesClient.Server {
         
         /// <remarks/>
         ActiveLifeCamera = 107,
+        
+        /// <remarks/>
+        FreeSBIONG_Ng_Android = 108,
         
         /// <remarks/>
         Special = 100,

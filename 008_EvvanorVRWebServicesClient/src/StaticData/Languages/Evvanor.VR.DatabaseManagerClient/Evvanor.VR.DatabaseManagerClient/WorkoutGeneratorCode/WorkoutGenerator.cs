@@ -5,7 +5,6 @@ using System.Runtime.Remoting.Contexts;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Evvanor.Common.Utility;
-using Evvanor.Serialization;
 using Evvanor.VR.Shared;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;

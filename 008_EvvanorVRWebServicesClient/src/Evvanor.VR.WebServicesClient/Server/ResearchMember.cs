@@ -1,0 +1,33 @@
+using System.Runtime.Serialization;
+
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    /// <summary>
+    /// The members the server's ResearchMember sends: the patient, its group, its tasks and its encrypted names.
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
+    public partial class ResearchMember
+    {
+        [DataMember]
+        public string PatientId { get; set; }
+
+        [DataMember]
+        public string GroupId { get; set; }
+
+        [DataMember]
+        public string xTasks { get; set; }
+
+        [DataMember]
+        public string EncryptedSharedData { get; set; }
+
+        [DataMember]
+        public new string FirstName
+        {
+            get { return base.FirstName; }
+            set { base.FirstName = value; }
+        }
+
+        [DataMember]
+        public string LastName { get; set; }
+    }
+}

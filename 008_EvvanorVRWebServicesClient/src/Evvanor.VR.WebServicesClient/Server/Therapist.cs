@@ -1,0 +1,44 @@
+using System.Runtime.Serialization;
+
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    /// <summary>
+    /// A therapist of an admin (institution); Superior is the institution on the client side.
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
+    public class Therapist : User, ILocalUser
+    {
+        public Therapist()
+        {
+        }
+
+        public Therapist(Facility superior)
+        {
+            Superior = superior as Admin;
+            AdminID = superior?.ID;
+        }
+
+        [DataMember]
+        public string AdminID { get; set; }
+
+        [DataMember]
+        public string AdditionalInfo { get; set; }
+
+        public Admin Superior { get; set; }
+
+        public bool IsLocalOnly
+        {
+            get { return IsUserLocalOnly(ID); }
+        }
+
+        protected override string SuperiorID
+        {
+            get { return AdminID; }
+        }
+
+        public Therapist Copy()
+        {
+            return (Therapist)Clone();
+        }
+    }
+}
