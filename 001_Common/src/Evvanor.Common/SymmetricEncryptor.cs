@@ -46,5 +46,10 @@ namespace Evvanor.Common
                 }
             }
         }
+
+        public static byte[] FastDecrypt(byte[] data, string password)
+        {
+            return Transform(data, Encoding.UTF8.GetBytes(password), false);
+        }
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Xml.Linq;
 using Evvanor.Common.Utility;
-using Evvanor.Common.Utility.ActiveTherapistTasks;
+using static Evvanor.Common.Utility.ActiveTherapistTasks;
 using Evvanor.VR.Entities;
 using Evvanor.VR.ServerServiceLibrary;
 using Evvanor.VR.ServerServiceLibrary.Common;

@@ -635,7 +635,7 @@ namespace Evvanor.Common.Utility
 			}
 		}
 
-		private string GetConnectionString(string pathToDatabase = null)
+		public string GetConnectionString(string pathToDatabase = null)
 		{
 			if (pathToDatabase == null)
 				pathToDatabase = SettingsDbManager.DatabasePath;

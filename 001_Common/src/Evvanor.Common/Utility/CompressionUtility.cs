@@ -47,5 +47,10 @@ namespace Evvanor.Common.Utility
         {
             return Unzip(Convert.FromBase64String(base64Data));
         }
+
+        public static byte[] Zip(XElement xml)
+        {
+            return Zip(xml.ToString());
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace Evvanor.Common.Utility
             }
         }
 
-        public static T FromString<T>(string xml)
+        public static T FromString<T>(this string xml)
         {
             var serializer = new XmlSerializer(typeof(T));
             using (var reader = new StringReader(xml))

@@ -176,7 +176,7 @@ namespace Evvanor.Common.Utility
         /// </summary>
         public static readonly DateTime VeryOldDate = new DateTime(1900, 1, 1);
 
-        public static T ParseEnum<T>(string value) where T : struct
+        public static T ParseEnum<T>(this string value) where T : struct
         {
             return (T)Enum.Parse(typeof(T), value, true);
         }

@@ -20,5 +20,24 @@ namespace Evvanor.Common.Utility
                 new XAttribute("PatientId", patientId),
                 new XAttribute("WorkoutId", workoutId));
         }
+
+        /// <summary>
+        /// The body of an analysis task: the therapeutic task to analyse (by the time it started), its workout and patient.
+        /// </summary>
+        public static XElement GenerateAnalysisTaskBody(long therapeuticTaskTimeStarted, long workoutId, string patientId)
+        {
+            return new XElement("xData",
+                new XAttribute("TherapeuticTaskTimeStarted", therapeuticTaskTimeStarted),
+                new XAttribute("WorkoutId", workoutId),
+                new XAttribute("PatientId", patientId));
+        }
+
+        /// <summary>
+        /// The execution index of a research task, read from its body.
+        /// </summary>
+        public static int GetResearchExecutionIndexFromTherapistTaskXData(this string xData)
+        {
+            return (int)XElement.Parse(xData).Attribute("ExecutionIndex");
+        }
     }
 }

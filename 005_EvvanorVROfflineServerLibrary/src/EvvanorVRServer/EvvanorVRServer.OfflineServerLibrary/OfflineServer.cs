@@ -29,7 +29,7 @@ namespace Evvanor.VR.OfflineServerLibrary
             }
         }
 
-        private void createPatient(Evvanor.VR.Entities.Patient patient, string assignedTherapistStringID, IEnumerable<Evvanor.VR.Entities.AgreementAcceptance> agreementAcceptances)
+        private void createPatient(Evvanor.VR.Entities.Patient patient, string assignedTherapistStringID, IEnumerable<Evvanor.VR.Entities.AgreementAcceptance> agreementAcceptances = null)
         {
             if(getPatientEntity(patient.ID) != null)
                 throw new EvvanorException(EvvanorExceptionType.ServerErrorEntityAlreadyExists);

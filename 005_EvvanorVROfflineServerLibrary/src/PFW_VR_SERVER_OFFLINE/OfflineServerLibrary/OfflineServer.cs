@@ -3,15 +3,12 @@ using Evvanor.VR.Entities;
 using Evvanor.VR.ServerServiceLibrary;
 using Evvanor.VR.ServerServiceLibrary.Common;
 using Evvanor.VR.ServerServiceLibrary.Entities;
-using Evvanor.VR.ServerServiceLibrary.EntitiesForSDK;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 using System.Xml.Linq;
 using System.ServiceModel;
-using Evvanor.VR.Entities.CheckIn;
-using Evvanor.VR.OfflineServerLibrary.SMTP_Service;
 
 namespace Evvanor.VR.OfflineServerLibrary
 {

@@ -7,16 +7,11 @@ using System.ServiceModel;
 using System.Text;
 using System.Xml.Linq;
 
-using Evvanor.Common.EvvanorResults;
 using Evvanor.Common.Utility;
-using Evvanor.Common.Utility.Repositories;
 
 using Evvanor.VR.Entities;
-using Evvanor.VR.Entities.TherapeuticTaskConfiguration;
 using Evvanor.VR.ServerServiceLibrary;
 using Evvanor.VR.ServerServiceLibrary.Common;
-using Evvanor.VR.ServerServiceLibrary.Data;
-using Evvanor.VR.OfflineServerLibrary.LocalData;
 using Evvanor.VR.OfflineServerLibrary.Utility;
 using Evvanor.VR.ServerServiceLibrary.Entities;
 

@@ -18,7 +18,6 @@ using Evvanor.VR.Entities;
 using Evvanor.VR.ServerServiceLibrary.Entities;
 using Evvanor.VR.ServerServiceLibrary.Common;
 using System.Resources;
-using Evvanor.VR.ServerServiceLibrary.StaticHelpers;
 using Microsoft.Win32;
 using Evvanor.VR.Shared.Utility;
 using Evvanor.Common;

@@ -1,5 +1,4 @@
 using Evvanor.Common;
-using Evvanor.Common.Serialization;
 using System;
 using System.Collections.Generic;
 using Evvanor.VR.Entities;

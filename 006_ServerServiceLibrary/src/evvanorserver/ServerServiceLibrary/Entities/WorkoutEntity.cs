@@ -13,6 +13,13 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         {
         }
 
+        public WorkoutEntity(string patientId, Workout workout)
+        {
+            PartitionKey = patientId;
+            RowKey = workout.TimePlanned.ToString();
+            AssignProperties(workout);
+        }
+
         #endregion  //Constructors
 
         #region Methods

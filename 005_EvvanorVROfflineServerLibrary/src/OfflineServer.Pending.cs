@@ -1,0 +1,404 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Xml.Linq;
+using Evvanor.VR.Entities;
+using Evvanor.VR.Entities.Entities.Trade;
+
+namespace Evvanor.VR.OfflineServerLibrary
+{
+    /// <summary>
+    /// The operations of IServer and IPatientPanelServer the offline server does not carry yet. Each group is
+    /// to be replaced by its real code in a file of its own.
+    /// </summary>
+    public partial class OfflineServer
+    {
+        // Versions and handshake
+        public string GetServerName()
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void OnlineSetTableName(string tableName)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public bool CheckAppVersion(int appVersion, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement CheckAppVersionEx(int appVersion, int protocolVersion, string panelType, string tag)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string GetPatientPanelServerName(int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement CheckPatientPanelAppVersion(int appVersion, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement CheckPatientPanelAppVersionEx(int appVersion, string tag, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Logins of distributor, supplier, producer and patient
+        public Distributor LoginDistributor(string login, string password)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public Supplier LoginSupplier(string login, string password)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public Producer LoginProducer(string password)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement LoginPatientHome(string login, string password, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string LoginPatientByTracker(string login, string password, int protocolVersion, out string firstName, out string lastName, out string adminId)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public bool CheckLoginReservation(string offlinePatientId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Instructions
+        public int CreateInstructions(string adminID, string instructions, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void RemoveInstructions(string adminID, string instructionsID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void UpdateInstructions(string adminID, string instructionsID, string instructions, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string GetAdminInstructions(string adminID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Messages
+        public void CommitMessageFromTherapist(string xMessage, string patientID, string adminID, long messageID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public List<string> GetMessagesFromTherapist(string patientID, string adminID, int messagesCount, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement CommitMessageFromPatient(string xMessage, string patientID, string adminID, long messageID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement GetMessagesFromPatient(string patientID, int messagesCount, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement GetMessagesInfo(string patientID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Distributors, suppliers, producers and exclusivities
+        public ObservableCollection<Distributor> GetDistributors(SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void CreateDistributor(Distributor d, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void UpdateDistributor(Distributor d, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void RemoveDistributor(Distributor d, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void CreateOrUpdateExclusivity(Exclusivity e, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public ObservableCollection<Supplier> GetSuppliers(SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void CreateSupplier(Supplier s, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void UpdateSupplier(Supplier s, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void RemoveSupplier(Supplier s, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void CommitProducer(Producer p, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Orders
+        public ObservableCollection<Order> GetOrders(string vendorId, UserType vendorType, SessionInfo sessionInfo, string clientId = "", UserType clientType = UserType.User, OrderStatus status = OrderStatus.None)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public ObservableCollection<Order> GetOrdersForSalesReport(string supplierId, DateTime from, DateTime to, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public Order GetOrder(string clientId, UserType clientType, string vendorId, UserType vendorType, long orderdID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Documents
+        public Document GetDocument(string patientID, DocumentId documentId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void SaveDocument(string patientID, Document document, DocumentId documentId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Modules, subscription and offline-server activation
+        public string ActivateOfflineServer(string adminID, long hardwareID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void DeactivateOfflineServer(long hardwareID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string GetLocalServerDataFile(string adminID, long hId)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public Admin GetAdminThatUsesGivenSentinel(long hardwareID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void RemoveModuleFromSubscription(string moduleId, bool isDemo, string globalId, string adminId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void ReturnDeletedModulesToDistributor(string adminId, string xSubscription, long sentinelHardwareId)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void ReturnAllAwaitingDeletedModules(string adminID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public ObservableCollection<Giveback> GetReturnsOfProductsToDistributor(string distributorId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Zoho billing
+        public string GetAdminZOHOSubscription(string adminId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string GetAvailableZOHOAddons(SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string GetZOHOCreditCardUpdateURL(string adminId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string GetZOHOCreateSubscriptionURL(string adminId, Dictionary<string, int> products, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string UpdateZOHOSubscription(string adminId, Dictionary<string, int> products, string cardId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string GetZOHOCustomer(string adminId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string DeleteZOHOCreditCard(string customerId, string cardId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Mail
+        public void SendFeedbeckViaMail(SessionInfo sessionInfo, byte[] log, string errorsList, string userComment)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void SendLegalDocumentViaMail(User user, bool isGDPRIncluded, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void SendEmail(string email, string subject, string content, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement SendPatientsGDPRDocumentViaMail(string email, string language, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement SendFeedBackViaMail(string log, string errorsList, string userComment, string aditionalInfo, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement SendFeedBackViaMailDebug(string log, string errorsList, string userComment, string mail)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement SendEmailFromPatientPanel(string email, string subject, string content, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Face recognition
+        public XElement LoginPatientByFaceRecognitionFromOnlineInstance(string image, string adminID, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement IdentifyPersonByFaceRecognition(string image, string adminID, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement UpdateFaceFromOnlineInstance(string image, string patientID, string adminID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement UpdateFaceFromOfflineInstance(string image, Guid personID, string adminID, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement CreateFaceRecognitionPersonFromOfflineInstance(string image, string patientID, string adminID, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement GetPatientFaceRecognitionID(string patientID, string adminID, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Simple trial, tracker, analytics and pronunciation
+        public XElement GetSimpleTrialInfo(string computerHardwareId, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement CommitSimpleTrialWorkout(string computerHardwareId, string workoutTemplateName, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement CommitSimpleTrialWorkoutResults(string computerHardwareId, long timePlanned, int completeness, int avgAccuracy, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public string CommitWorkoutResultsByTracker(string patientID, string xWorkout, string xResults, int protocolVersion)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void SendWorkoutAnalytics(ObservableCollection<WorkoutAnalytics> analytics)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public XElement GetPronunciationAssessment(string wavData, string referenceText, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        // Misc
+        public XElement MarkGDPRInformationAsDeliveredFromPatientPanel(string patientId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void GetFullWorkoutData(string mailAddress, string adminId, SessionInfo sessionInfo)
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public System.Threading.Tasks.Task<HelperTypeContainer> GetAllTypes()
+        {
+            throw new NotImplementedException("pending");
+        }
+
+        public void RecreateTestDB()
+        {
+            throw new NotImplementedException("pending");
+        }
+    }
+}
