@@ -445,6 +445,14 @@ namespace Evvanor.VR.OfflineServerLibrary
                 throw new EvvanorException(EvvanorExceptionType.BadVersion);
             }
 
+            return loginTherapist(login, password);
+        }
+
+        /// <summary>
+        /// The therapist's login from just behind the Sentinel check.
+        /// </summary>
+        internal Therapist loginTherapist(string login, string password)
+        {
             try
             {
                 return loginUserByPassword(UserType.Therapist, login, password) as Therapist;
