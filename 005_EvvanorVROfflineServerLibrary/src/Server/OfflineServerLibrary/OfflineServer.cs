@@ -18,7 +18,6 @@ using Evvanor.VR.Entities;
 using Evvanor.VR.ServerServiceLibrary.Entities;
 using Evvanor.VR.ServerServiceLibrary.Common;
 using System.Resources;
-using Evvanor.VR.ServerServiceLibrary.StaticHelpers;
 using Microsoft.Win32;
 using Evvanor.VR.Shared.Utility;
 using Evvanor.Common;
@@ -446,6 +445,14 @@ namespace Evvanor.VR.OfflineServerLibrary
                 throw new EvvanorException(EvvanorExceptionType.BadVersion);
             }
 
+            return loginTherapist(login, password);
+        }
+
+        /// <summary>
+        /// The therapist's login from just behind the Sentinel check.
+        /// </summary>
+        internal Therapist loginTherapist(string login, string password)
+        {
             try
             {
                 return loginUserByPassword(UserType.Therapist, login, password) as Therapist;
