@@ -16,6 +16,7 @@ namespace Evvanor.VR.Entities
             : base(type.ToString())
         {
             Type = type;
+            AdditionalMessage = type.ToString();
         }
 
         public EvvanorException(EvvanorExceptionType type, Exception innerException)
@@ -33,7 +34,8 @@ namespace Evvanor.VR.Entities
         }
 
         /// <summary>
-        /// Reads the kind of error from a fault sent by the server, or from an EvvanorException.
+        /// Reads the kind of error from a fault sent by the server (its code, or its reason where the WCF stack
+        /// hands on no code, as Mono's does), or from an EvvanorException.
         /// </summary>
         public static EvvanorExceptionType GetEvvanorExceptionTypeFromFaultException(Exception exception, EvvanorExceptionType defaultType = EvvanorExceptionType.UnknownError)
         {
@@ -43,8 +45,9 @@ namespace Evvanor.VR.Entities
             }
 
             EvvanorExceptionType type;
-            if (exception is FaultException faultException && faultException.Code != null
-                && Enum.TryParse(faultException.Code.Name, out type))
+            var faultException = exception as FaultException;
+            if (faultException != null && ((faultException.Code != null && Enum.TryParse(faultException.Code.Name, out type))
+                || Enum.TryParse(faultException.Message, out type)))
             {
                 return type;
             }

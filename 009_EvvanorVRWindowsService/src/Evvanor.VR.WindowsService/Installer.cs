@@ -17,7 +17,6 @@ using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.ModelContracts;
 using Evvanor.VR.ServerServiceLibrary.classes;
 using Evvanor.VR.ServerServiceLibrary.Communication;
-using Evvanor.VR.ServerServiceLibrary.Services_Interfaces;
 using Evvanor.VR.ServerServiceLibrary.WebServices;
 using Evvanor.VR.WebServicesClient;
 

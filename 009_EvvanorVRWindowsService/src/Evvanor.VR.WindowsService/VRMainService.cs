@@ -17,7 +17,9 @@ using Evvanor.VR.Contracts.ViewModelContracts.Servers;
 using Evvanor.VR.OfflineServerLibrary;
 using Evvanor.VR.ServerServiceLibrary.classes;
 using Evvanor.VR.ServerServiceLibrary.Communication;
-using Evvanor.VR.ServerServiceLibrary.Services_Interfaces;
+using EvvanorServerService = Evvanor.VR.OfflineServerLibrary.OfflineServer;
+using IEvvanorBroadcastService = Evvanor.VR.ServerServiceLibrary.IServer;
+using IEvvanorServerService = Evvanor.VR.ServerServiceLibrary.IPatientPanelServer;
 using Evvanor.VR.ServerServiceLibrary.WebServices;
 using Evvanor.VR.WebServicesClient;
 using Timer = System.Timers.Timer;
@@ -65,6 +67,17 @@ namespace Evvanor.VR.WindowsService
             Logger.Start<VRPatientPanelServerUserNameValidator>();
 
             string password = AppSettingManager.GetSetting("Server.Password");
+
+            var databaseManager = new Evvanor.Common.Utility.LocalServerDatabaseManager();
+            try
+            {
+                databaseManager.CreateDatabase();
+                databaseManager.UpdateDatabaseStructureIfNeeded();
+            }
+            catch (Exception ex)
+            {
+                Logger.LogApplicationErrorEvent("The local database cannot be created or updated", ex);
+            }
 
             var ventilatorWebService = new VentilatorWebService();
             WcfHelper.ShowServiceInfo(ventilatorWebService.Host);
@@ -121,6 +134,7 @@ namespace Evvanor.VR.WindowsService
                 _offlineTimer.Enabled = false;
                 _offlineTimer = null;
             }
+            Logger.Wcf.Manager.CloseHosts();
         }
 
         #region check offline patients

@@ -639,7 +639,8 @@ namespace Evvanor.Common.Utility
 		{
 			if (pathToDatabase == null)
 				pathToDatabase = SettingsDbManager.DatabasePath;
-			return $@"Data Source = {pathToDatabase};Version=3;Password=DATABASE_PASSWORD_PLACEHOLDER;";
+			// Enlist=False: the connections take no part in an ambient transaction (Mono's WCF leaves one on its threads).
+			return $@"Data Source = {pathToDatabase};Version=3;Password=DATABASE_PASSWORD_PLACEHOLDER;Enlist=False;";
 		}
 
 		private void MergeTherapists(XElement xTherapists, SQLiteConnection dbConnection)

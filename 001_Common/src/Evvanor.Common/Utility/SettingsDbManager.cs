@@ -87,7 +87,7 @@ namespace Evvanor.Common.Utility
         private static SQLiteConnection OpenConnection()
         {
             Directory.CreateDirectory(SettingsFolder);
-            var connection = new SQLiteConnection($@"Data Source={Path.Combine(SettingsFolder, SettingsFileName)};Version=3;");
+            var connection = new SQLiteConnection($@"Data Source={Path.Combine(SettingsFolder, SettingsFileName)};Version=3;Enlist=False;");
             connection.Open();
             using (var command = new SQLiteCommand("CREATE TABLE IF NOT EXISTS Data (ClientType INTEGER NOT NULL, DataType INTEGER NOT NULL, Value TEXT NOT NULL, PRIMARY KEY (ClientType, DataType))", connection))
             {
