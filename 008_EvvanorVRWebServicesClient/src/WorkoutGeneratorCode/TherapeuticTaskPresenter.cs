@@ -36,7 +36,7 @@ namespace Evvanor.VR.WorkoutGeneratorCode
         public static List<TherapeuticTaskPresenter> Get(Device device, int cognitiveDifficulty, int physicalDifficulty, 
             Func<int, HardwareType, bool> canRun, IEnumerable<string> filters)
         {
-            var therapeuticTasks = TherapeuticTask.GetAllTasksFromDatabase();
+            var therapeuticTasks = WebServicesClient.Server.TherapeuticTask.GetAllTasksFromDatabase();
             return CreateTherapeuticTaskPresenterList(therapeuticTasks, device, cognitiveDifficulty, physicalDifficulty, canRun, filters);
         }
 
@@ -186,7 +186,7 @@ namespace Evvanor.VR.WorkoutGeneratorCode
         public static List<TherapeuticTaskPresenter> Get(IEnumerable<int> therapeuticTaskIds,Device device, int cognitiveDifficulty, int physicalDifficulty,
             Func<int, HardwareType, bool> canRun, IEnumerable<string> filters = null, TherapeuticTaskPlayerModes playerMode = TherapeuticTaskPlayerModes.Exercise)
         {
-            var therapeuticTasks = TherapeuticTask.GetAllTasksFromDatabase().Where(task => therapeuticTaskIds.Contains((int) task.Attribute("id"))).ToList();
+            var therapeuticTasks = WebServicesClient.Server.TherapeuticTask.GetAllTasksFromDatabase().Where(task => therapeuticTaskIds.Contains((int) task.Attribute("id"))).ToList();
 
             var listOfMarkers = CreateTherapeuticTaskPresenterList(therapeuticTasks, device, cognitiveDifficulty, physicalDifficulty, canRun, filters);
             listOfMarkers.RemoveAll(x => x.TherapeuticTask.PlayerMode != playerMode);

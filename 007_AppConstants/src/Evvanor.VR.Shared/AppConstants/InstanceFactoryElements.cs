@@ -13,5 +13,6 @@ namespace Evvanor.VR.Shared
         Dictionary,
         TermsOfUse,
         PrivacyPolicy,
+        AllModulesFromDB,
     }
 }

@@ -6,7 +6,7 @@ using Evvanor.Common.Utility;
 namespace Evvanor.VR.WebServicesClient.Server
 {
     /// <summary>
-    /// A device (hardware type) as the devices database describes it: &lt;Device id group reversableDirection configTaskId&gt;.
+    /// A device (hardware type) as the devices database describes it: &lt;Device id group reversableDirection constantPhysicalDifficulty configTaskId&gt;.
     /// </summary>
     public class Device
     {
@@ -37,6 +37,12 @@ namespace Evvanor.VR.WebServicesClient.Server
         public string IconPath
         {
             get { return Path.Combine(PathProvider.PatientPanelResourcesPath, "Img", "Devices", Id + ".png"); }
+        }
+
+        /// <summary>Whether the physical effort on the device is the same whatever the control mode (the devices database's constantPhysicalDifficulty).</summary>
+        public bool HasConstantPhysicalDifficulty
+        {
+            get { return (bool?)XDevice?.Attribute("constantPhysicalDifficulty") ?? false; }
         }
 
         /// <summary>Id of the configuration task of the device, or 0 if it has none.</summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Evvanor.VR.WebServicesClient.Server
@@ -28,6 +30,7 @@ namespace Evvanor.VR.WebServicesClient.Server
             LicenceType = (LicenceType)Enum.Parse(typeof(LicenceType), (string)xPatientPanelInstance.Attribute("LicenceType") ?? LicenceType.Offline.ToString());
             SubscriptionPlanId = (string)xPatientPanelInstance.Attribute("SubscriptionPlanId");
             ActiveTo = (DateTime?)xPatientPanelInstance.Attribute("ActiveTo");
+            xModuleIds = xPatientPanelInstance.Element("ModuleIds") ?? new XElement("ModuleIds");
         }
 
         public Guid GlobalId { get; private set; }
@@ -55,5 +58,34 @@ namespace Evvanor.VR.WebServicesClient.Server
             get { return LicenceType == LicenceType.Offline; }
         }
 
+        private XElement xModuleIds;
+        private ObservableCollection<Module> _modules;
+
+        /// <summary>
+        /// The modules licensed to the instance (&lt;ModuleIds&gt;&lt;int IsDemo DistributorId&gt;id&lt;/int&gt;...);
+        /// an instance not read from a subscription (home, unspecified) is bound to no licence and has all modules.
+        /// </summary>
+        public ObservableCollection<Module> Modules
+        {
+            get
+            {
+                if (_modules == null)
+                {
+                    var allModules = Module.AllAvailableModules;
+                    _modules = new ObservableCollection<Module>(xModuleIds == null ? allModules :
+                        xModuleIds.Elements("int").Select(xId => allModules.FirstOrDefault(m => m.Id == (int)xId && m.IsDemo == ((bool?)xId.Attribute("IsDemo") ?? false)))
+                            .Where(m => m != null));
+                }
+                return _modules;
+            }
+        }
+
+        /// <summary>
+        /// Whether one of the instance's modules brings the therapeutic task and covers the hardware.
+        /// </summary>
+        public bool CanRun(int therapeuticTaskId, HardwareType hardwareType)
+        {
+            return Modules.Any(m => m.TherapeuticTasksIds.Contains(therapeuticTaskId) && m.Devices.Any(d => d.Id == hardwareType));
+        }
     }
 }

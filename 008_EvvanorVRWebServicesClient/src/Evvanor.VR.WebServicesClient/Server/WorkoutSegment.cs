@@ -98,5 +98,17 @@ namespace Evvanor.VR.WebServicesClient.Server
 
             return xSegment;
         }
+
+        /// <summary>
+        /// Moves the segment and its tasks to another device.
+        /// </summary>
+        public void ChangeDevice(HardwareType newHardwareType)
+        {
+            DeviceRequired = new Device(newHardwareType);
+            foreach (TherapeuticTask task in Tasks)
+            {
+                task.ChangeDevice(newHardwareType);
+            }
+        }
     }
 }

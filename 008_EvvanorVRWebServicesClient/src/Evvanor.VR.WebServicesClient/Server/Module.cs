@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Evvanor.Common;
+using Evvanor.Common.Utility;
+using Evvanor.VR.Shared;
+
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    /// <summary>
+    /// A module (a product sold with a licence): the devices it covers and the therapeutic tasks it brings.
+    /// The modules database (registered in InstanceFactory as InstanceFactoryElements.AllModulesFromDB) describes each:
+    /// &lt;Module id&gt;&lt;Hardware&gt;&lt;VectisMini_Left/&gt;...&lt;/Hardware&gt;&lt;TherapeuticTasks&gt;&lt;TT id/&gt;...
+    /// </summary>
+    public class Module
+    {
+        public Module(XElement xModule, bool isDemo, bool isNewlyAdded = false, bool isDeleted = false)
+        {
+            XModule = xModule;
+            Id = (int)xModule.Attribute("id");
+            IsDemo = isDemo;
+            IsNewlyAdded = isNewlyAdded;
+            IsDeleted = isDeleted;
+        }
+
+        /// <summary>
+        /// Every module of the modules database, each as full module and as demo.
+        /// </summary>
+        public static List<Module> AllAvailableModules
+        {
+            get
+            {
+                var xModules = InstanceFactory.GetInstance<XElement>(InstanceFactoryElements.AllModulesFromDB.ToString()).Elements("Module");
+                return xModules.SelectMany(xModule => new[] { new Module(xModule, false), new Module(xModule, true) }).ToList();
+            }
+        }
+
+        public XElement XModule { get; private set; }
+
+        public int Id { get; private set; }
+
+        public bool IsDemo { get; private set; }
+
+        public bool IsNewlyAdded { get; private set; }
+
+        public bool IsDeleted { get; private set; }
+
+        public List<Device> Devices
+        {
+            get
+            {
+                return XModule.Element("Hardware").Elements()
+                    .Select(xHardware => new Device(StaticHelpers.ParseEnum(xHardware.Name.LocalName, HardwareType.Unknown)))
+                    .ToList();
+            }
+        }
+
+        public List<int> TherapeuticTasksIds
+        {
+            get { return XModule.Element("TherapeuticTasks").Elements("TT").Select(xTask => (int)xTask.Attribute("id")).ToList(); }
+        }
+    }
+}
