@@ -235,5 +235,21 @@ namespace Evvanor.Common.Utility
         {
             return string.IsNullOrEmpty(text) ? text : char.ToLowerInvariant(text[0]) + text.Substring(1);
         }
+
+        /// <summary>
+        /// Number of the week (Monday to Sunday) that holds the moment: the whole weeks since 1 January 0001, a Monday.
+        /// </summary>
+        public static int GetWeekNumber(long ticks)
+        {
+            return (int)(ticks / TimeSpan.TicksPerDay / 7);
+        }
+
+        /// <summary>
+        /// The Monday that starts the week of the given number (see GetWeekNumber).
+        /// </summary>
+        public static DateTime GetWeekStartDate(int weekNumber)
+        {
+            return new DateTime(weekNumber * 7L * TimeSpan.TicksPerDay);
+        }
     }
 }

@@ -132,6 +132,7 @@ namespace Evvanor.VR.Shared
         _10002_Romberg = 10002,
         _10005_Vos = 10005,
         _10007_RotationalTrackTest = 10007,
+        VideoData,
     }
 
     public enum CalculationMethods
@@ -365,5 +366,24 @@ namespace Evvanor.VR.Shared
         Balance,
         Fluency,
         CenterOfMass,
+    }
+
+    /// <summary>
+    /// Statistic types of the Supplier category: the files a supplier's device records beside the values.
+    /// </summary>
+    public enum SupplierStatisticTypes
+    {
+        MyoMovieFile,
+        Skeleton,
+        Audio,
+        Json,
+    }
+
+    /// <summary>
+    /// Statistic types of the Balance category that are not a protocol phase.
+    /// </summary>
+    public enum BalanceGeneralStatTypes
+    {
+        ProtocolResult,
     }
 }

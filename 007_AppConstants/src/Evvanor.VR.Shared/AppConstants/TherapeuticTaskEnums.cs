@@ -123,4 +123,16 @@ namespace Evvanor.VR.Shared
         FreeSBIONG_Ng_Android_GameGoumaan_HighJumpFullscreen = 5,
         FreeSBIONG_Ng_Android_GameGoumaan_HighJumpFullscreenSeance = 6,
     }
+
+    /// <summary>
+    /// Therapeutic tasks whose results make up a pseudo report category (PseudoCategories.Pcs&lt;task&gt;).
+    /// </summary>
+    public enum TherapeuticTasks
+    {
+        BalloonPop,
+        CirclingGame,
+        ForwardsBack,
+        SpecializedTaskGame,
+        UpAndDown,
+    }
 }

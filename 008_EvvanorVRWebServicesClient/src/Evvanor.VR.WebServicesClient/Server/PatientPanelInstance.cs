@@ -58,6 +58,11 @@ namespace Evvanor.VR.WebServicesClient.Server
             get { return LicenceType == LicenceType.Offline; }
         }
 
+        public static PatientPanelInstance FakePatientPanelInstance(string name)
+        {
+            return new PatientPanelInstance(Guid.NewGuid(), LicenceType.Offline) { Name = name };
+        }
+
         private XElement xModuleIds;
         private ObservableCollection<Module> _modules;
 

@@ -200,7 +200,7 @@ namespace Evvanor.VR.WebServicesClient._TrainingRoom
         {
             get
             {
-                return (WorkoutReport.Workout.IsFinished && !IsIncomplete && !IsForAnalysis && Statistics.Any(stat => stat.StatisticCategory == StatisticCategory.VideoData && stat.StatisticType == 13));
+                return (WorkoutReport.Workout.IsFinished && !IsIncomplete && !IsForAnalysis && Statistics.Any(stat => stat.StatisticCategory == StatisticCategories.VideoData && stat.StatisticType == 13));
 
             }
         }

@@ -493,7 +493,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         public static string GetCategoryName(StatisticCategories categoryType)
         {
             string expressionId = GetCategoryNameExpressionId(categoryType);
-            return InstanceFactory.GetInstance<ModalDialogService>(null).GetText(expressionId);
+            return InstanceFactory.GetInstance<IDialogService>(null).GetText(expressionId);
         }
 
         /// <summary>

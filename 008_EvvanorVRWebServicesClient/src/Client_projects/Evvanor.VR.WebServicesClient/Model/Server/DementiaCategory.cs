@@ -31,7 +31,7 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
       get
       {
-        return new DementiaCategory(new System.Collections.Generic.List<DementiaReport>() { new Server.DementiaReport(DementiaReport.SampleXElement1), new DementiaReport(DementiaReport.SampleXElement2) });
+        return new DementiaCategory(new System.Collections.Generic.List<DementiaReport>() { new DementiaReport(DementiaReport.SampleXElement1), new DementiaReport(DementiaReport.SampleXElement2) });
       }
     }
 

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Evvanor.VR.Shared;
+using Evvanor.VR.WebServicesClient._TrainingRoom;
+
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    /// <summary>
+    /// A statistic a running or finished therapeutic task recorded, as the patient panel sends it:
+    /// &lt;statistic CategoryId Type RepresentativeValue&gt;&lt;i t v/&gt;...
+    /// </summary>
+    public class Statistic : StatisticBaseInfo
+    {
+        private readonly List<DataPointEx> _dataPoints = new List<DataPointEx>();
+        private readonly HashSet<DateTime> _times = new HashSet<DateTime>();
+
+        /// <summary>
+        /// Adds the statistic to the task's results, or brings the one it has up to date (values not yet known are added).
+        /// </summary>
+        public static Statistic CreateOrUpdateStatistic(TherapeuticTaskResults parent, XElement xStatistic)
+        {
+            var category = (StatisticCategories)(int)xStatistic.Attribute("CategoryId");
+            var type = (int)xStatistic.Attribute("Type");
+            Statistic statistic = parent.Statistics.SingleOrDefault(s => s.StatisticCategory == category && s.StatisticType == type);
+            if (statistic == null)
+            {
+                statistic = new Statistic(parent, category, type);
+                parent.Statistics.Add(statistic);
+            }
+
+            statistic.Update(xStatistic);
+            return statistic;
+        }
+
+        private Statistic(TherapeuticTaskResults parent, StatisticCategories statisticCategory, int statisticType)
+            : base(statisticCategory, statisticType)
+        {
+            TherapeuticTaskResults = parent;
+        }
+
+        public TherapeuticTaskResults TherapeuticTaskResults { get; private set; }
+
+        public double? RepresentativeValue { get; private set; }
+
+        public List<DataPointEx> DataPoints
+        {
+            get { return _dataPoints; }
+        }
+
+        private void Update(XElement xStatistic)
+        {
+            RepresentativeValue = (double?)xStatistic.Attribute("RepresentativeValue");
+            foreach (XElement xValue in xStatistic.Elements("i"))
+            {
+                var time = new DateTime((long)xValue.Attribute("t"));
+                if (_times.Add(time))
+                {
+                    _dataPoints.Add(new DataPointEx(time, (double)xValue.Attribute("v")));
+                }
+            }
+        }
+    }
+}
