@@ -149,7 +149,7 @@ namespace Evvanor.VR.WebServicesClient
         {
             get
             {
-                string name = InstanceFactory.GetInstance<ModalDialogService>().GetText("therapeuticTaskCategory" + _categoryId.ToString() + "Name");
+                string name = InstanceFactory.GetInstance<IDialogService>().GetText("therapeuticTaskCategory" + _categoryId.ToString() + "Name");
                 if (_subCategoryId != 0)
                     name += string.Format(" ({0})", _subCategoryId);
                 return name;
