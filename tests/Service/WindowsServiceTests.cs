@@ -45,6 +45,8 @@ namespace Evvanor.Tests.Service
             finally
             {
                 service.Finish();
+                // Mono's WCF leaves an ambient transaction on this thread; the next tests' connections would enlist in it.
+                System.Transactions.Transaction.Current = null;
             }
 
             Assert.Throws<EndpointNotFoundException>(() => Client<ClientTimeServer>(new BasicHttpBinding(), "http://127.0.0.1:8090/TimeServer").GetTime());

@@ -116,9 +116,6 @@ namespace Evvanor.VR.ServerServiceLibrary.Communication
                     }
 
                     host.Open();
-                    // Mono's ServiceHost.Open leaves an ambient transaction on this thread, in which the database
-                    // connections opened by the thread afterwards would enlist and keep the database locked.
-                    System.Transactions.Transaction.Current = null;
                     lock (hosts)
                     {
                         hosts.Add(host);
