@@ -71,7 +71,7 @@ namespace Evvanor.Tests.Server
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             _manager.SettingsDbManager.Save(SettingsDbManager.HandyDataTypes.Settings, _previousSettings);
             SQLiteConnection.ClearAllPools();
