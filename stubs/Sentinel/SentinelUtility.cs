@@ -17,6 +17,14 @@ namespace Evvanor.Common.Utility
         {
             throw new InvalidOperationException("No Sentinel key is present");
         }
+
+        /// <summary>
+        /// Clears the licence data from the key: false, as no key is present.
+        /// </summary>
+        public static bool Erase()
+        {
+            return false;
+        }
     }
 
     /// <summary>

@@ -51,5 +51,14 @@ namespace Evvanor.Common
         {
             return Transform(data, Encoding.UTF8.GetBytes(password), false);
         }
+
+        /// <summary>
+        /// The text encrypted with the program's own key, as Base64: the same text always gives the same result,
+        /// so a password kept this way is checked by encrypting the one typed.
+        /// </summary>
+        public static string Encrypt(string text)
+        {
+            return System.Convert.ToBase64String(FastEncrypt(text, Keys.secondaryKey.ToString()));
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace Evvanor.Common.Services
 
 		Task<DialogResponse> ShowMessage(
 			string messageId,
-			string captionId,
+			string captionId = "",
 			bool translateMessage = true);
 
 		Task<DialogResponse> ShowMessage(

@@ -35,7 +35,7 @@ namespace Evvanor.Common.Utility
             }
         }
 
-        public static XElement Unzip(byte[] data)
+        public static XElement Unzip(this byte[] data)
         {
             return XElement.Parse(UnzipToString(data));
         }

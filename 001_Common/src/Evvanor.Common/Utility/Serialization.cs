@@ -33,5 +33,19 @@ namespace Evvanor.Common.Utility
         {
             return XElement.Parse(SerializeToString(value));
         }
+
+        /// <summary>
+        /// The XML of the object as the type it is (not the type it is seen as), as the services log the parameters
+        /// of a call that failed.
+        /// </summary>
+        public static string SerializeToString(this object value)
+        {
+            var serializer = new XmlSerializer(value.GetType());
+            using (var writer = new StringWriter())
+            {
+                serializer.Serialize(writer, value);
+                return writer.ToString();
+            }
+        }
     }
 }

@@ -251,5 +251,37 @@ namespace Evvanor.Common.Utility
         {
             return new DateTime(weekNumber * 7L * TimeSpan.TicksPerDay);
         }
+
+        /// <summary>
+        /// The number of a version tag year.version[.revision] (2025.1 gives 20250100), as the clients send it with the tag.
+        /// </summary>
+        public static int ConvertTagToVersion(string tag)
+        {
+            var parts = tag.Split('.').Select(int.Parse).Concat(new[] { 0, 0 }).ToArray();
+            return parts[0] * 10000 + parts[1] * 100 + parts[2];
+        }
+
+        /// <summary>
+        /// The last moment (the last tick) of the day of the date.
+        /// </summary>
+        public static DateTime GetLastMomentOfDay(DateTime date)
+        {
+            return date.Date.AddDays(1).AddTicks(-1);
+        }
+
+        /// <summary>
+        /// True for an address a mail can be sent to.
+        /// </summary>
+        public static bool IsEmailAddressValid(string email)
+        {
+            try
+            {
+                return !string.IsNullOrWhiteSpace(email) && new System.Net.Mail.MailAddress(email).Address == email;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+        }
     }
 }

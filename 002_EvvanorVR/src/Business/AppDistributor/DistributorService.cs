@@ -43,12 +43,12 @@ namespace Evvanor.VR.Business.AppDistributor
                 try
                 {
                     var sharedService = InstanceFactory.GetInstance<ISharedService>();
-                    var versionCheckResult = await server.CheckAppVersionExAsync(StaticHelpers.ConvertTagToVersion("2025.1"), VRConsts.ProtocolVersion, UserType.AppDistributor.ToString(), "2025.1");
+                    var versionCheckResult = await server.CheckAppVersionExAsync(StaticHelpers.ConvertTagToVersion("2025.1"), VRConsts.ProtocolVersion, UserType.Distributor.ToString(), "2025.1");
                     await sharedService.AnnounceVersionCheckResult(versionCheckResult);
 
 
                     _loggedInDistributor = await server.LoginDistributorAsync(login, password);
-                    InstanceFactory.RegisterInstance(new SessionInfo(UserType.AppDistributor, LoggedInDistributor.ID, "",LoggedInDistributor.SessionToken, VRConsts.ProtocolVersion,""));
+                    InstanceFactory.RegisterInstance(new SessionInfo(UserType.Distributor, LoggedInDistributor.ID, "",LoggedInDistributor.SessionToken, VRConsts.ProtocolVersion,""));
                     return LoggedInDistributor;
                 }
                 catch (Exception e)
@@ -156,7 +156,7 @@ namespace Evvanor.VR.Business.AppDistributor
                 try
                 {
 
-                    await server.ChangeUserPasswordAsync(UserType.AppDistributor, iD, string.Empty, password, InstanceFactory.GetInstance<SessionInfo>());
+                    await server.ChangeUserPasswordAsync(UserType.Distributor, iD, string.Empty, password, InstanceFactory.GetInstance<SessionInfo>());
                     return;
 
                 }
@@ -564,7 +564,7 @@ namespace Evvanor.VR.Business.AppDistributor
             while (dr == DialogResponse.Retry)
                 try
                 {
-                    await server.CommitNoteAsync(note.GetSerializedNote(UserType.Admin), note.Created.Ticks, LoggedInDistributor.ID, UserType.AppDistributor,
+                    await server.CommitNoteAsync(note.GetSerializedNote(UserType.Admin), note.Created.Ticks, LoggedInDistributor.ID, UserType.Distributor,
                         adminId, UserType.Admin, InstanceFactory.GetInstance<SessionInfo>());
                     return;
                 }
@@ -597,7 +597,7 @@ namespace Evvanor.VR.Business.AppDistributor
             while (dr == DialogResponse.Retry)
                 try
                 {
-                    await server.RemoveNoteAsync(note.Created.Ticks, LoggedInDistributor.ID, UserType.AppDistributor,
+                    await server.RemoveNoteAsync(note.Created.Ticks, LoggedInDistributor.ID, UserType.Distributor,
                         adminId, UserType.Admin, InstanceFactory.GetInstance<SessionInfo>());
                     return;
                 }
@@ -727,7 +727,7 @@ namespace Evvanor.VR.Business.AppDistributor
                 try
                 {
 
-                    var rawData = await server.GetNotesAsync(LoggedInDistributor.ID, UserType.AppDistributor,
+                    var rawData = await server.GetNotesAsync(LoggedInDistributor.ID, UserType.Distributor,
                         adminId, UserType.Admin, InstanceFactory.GetInstance<SessionInfo>());
                     var data = new ObservableCollection<Note>();
                     foreach (var l in rawData)

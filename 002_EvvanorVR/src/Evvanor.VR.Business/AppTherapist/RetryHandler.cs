@@ -11,9 +11,9 @@ namespace Evvanor.VR.Business.AppTherapist {
         Action action,
         IDialogService dialogService,
         string retryTag,
-        string methodDescription,
-        List<string> paramsList = null,
-        Func<EvvanorExceptionType, IDialogService, Task<bool>> handleKnownExceptions = null) {
+        string signature,
+        List<string> paramsForFunctionDescription = null,
+        Func<EvvanorExceptionType, IDialogService, Task<bool>> ExtraFaultHandling = null) {
       await Do(
           () => {
             action();
@@ -21,25 +21,25 @@ namespace Evvanor.VR.Business.AppTherapist {
           },
           dialogService,
           retryTag,
-          methodDescription,
-          paramsList,
-          handleKnownExceptions);
+          signature,
+          paramsForFunctionDescription,
+          ExtraFaultHandling);
     }
 
     public static async Task<T> Do<T>(
         Func<T> function,
         IDialogService dialogService,
         string retryTag,
-        string methodDescription,
-        List<string> paramsList = null,
-        Func<EvvanorExceptionType, IDialogService, Task<bool>> handleKnownExceptions = null) {
+        string signature,
+        List<string> paramsForFunctionDescription = null,
+        Func<EvvanorExceptionType, IDialogService, Task<bool>> ExtraFaultHandling = null) {
       bool retry;
       do {
         try {
           return function();
         }
         catch (Exception ex) {
-          retry = await HandleKnownOrRetry(ex, dialogService, methodDescription, retryTag, paramsList, handleKnownExceptions);
+          retry = await HandleKnownOrRetry(ex, dialogService, signature, retryTag, paramsForFunctionDescription, ExtraFaultHandling);
         }
       } while (retry);
 
@@ -50,9 +50,9 @@ namespace Evvanor.VR.Business.AppTherapist {
         Func<Task> function,
         IDialogService dialogService,
         string retryTag,
-        string methodDescription,
-        List<string> paramsList = null,
-        Func<EvvanorExceptionType, IDialogService, Task<bool>> handleKnownExceptions = null) {
+        string signature,
+        List<string> paramsForFunctionDescription = null,
+        Func<EvvanorExceptionType, IDialogService, Task<bool>> ExtraFaultHandling = null) {
       bool retry;
       do {
         try {
@@ -60,7 +60,7 @@ namespace Evvanor.VR.Business.AppTherapist {
           return;
         }
         catch (Exception ex) {
-          retry = await HandleKnownOrRetry(ex, dialogService, methodDescription, retryTag, paramsList, handleKnownExceptions);
+          retry = await HandleKnownOrRetry(ex, dialogService, signature, retryTag, paramsForFunctionDescription, ExtraFaultHandling);
         }
       } while (retry);
 
@@ -71,16 +71,16 @@ namespace Evvanor.VR.Business.AppTherapist {
         Func<Task<T>> function,
         IDialogService dialogService,
         string retryTag,
-        string methodDescription,
-        List<string> paramsList = null,
-        Func<EvvanorExceptionType, IDialogService, Task<bool>> handleKnownExceptions = null) {
+        string signature,
+        List<string> paramsForFunctionDescription = null,
+        Func<EvvanorExceptionType, IDialogService, Task<bool>> ExtraFaultHandling = null) {
       bool retry;
       do {
         try {
           return await function();
         }
         catch (Exception ex) {
-          retry = await HandleKnownOrRetry(ex, dialogService, methodDescription, retryTag, paramsList, handleKnownExceptions);
+          retry = await HandleKnownOrRetry(ex, dialogService, signature, retryTag, paramsForFunctionDescription, ExtraFaultHandling);
         }
       } while (retry);
 

@@ -3,7 +3,6 @@ using Evvanor.Common.Server;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Business.Sandbox;
-using Evvanor.VR.Business.Sandbox.Enumerations;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
@@ -589,6 +588,12 @@ namespace Evvanor.VR.Business.AppTherapist
         public async Task ChangePatientLogin(string offlinePatientLogin, string onlinePatientLogin)
         {
             await FunctionIsNotAvailableInSandboxMode(nameof(ChangePatientLogin));
+            throw FunctionIsNotAvailableInSandboxModeException();
+        }
+
+        public async Task<bool> CheckPatientLoginReservation(string patientLogin)
+        {
+            await FunctionIsNotAvailableInSandboxMode(nameof(CheckPatientLoginReservation));
             throw FunctionIsNotAvailableInSandboxModeException();
         }
         #endregion

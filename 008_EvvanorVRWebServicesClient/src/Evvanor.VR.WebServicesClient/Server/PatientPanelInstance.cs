@@ -92,5 +92,16 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return Modules.Any(m => m.TherapeuticTasksIds.Contains(therapeuticTaskId) && m.Devices.Any(d => d.Id == hardwareType));
         }
+
+        /// <summary>
+        /// The id of the unspecified instance a workout gets when it is planned on the server of the type (online or local)
+        /// before the patient chooses where to run it.
+        /// </summary>
+        public static Guid GetUnspecifiedInstanceId(Evvanor.Common.Server.ServerTypes serverType)
+        {
+            return serverType == Evvanor.Common.Server.ServerTypes.Online || serverType == Evvanor.Common.Server.ServerTypes.OnlineTR
+                ? UnspecifiedOnlineInstance.GlobalId
+                : UnspecifiedOfflineInstance.GlobalId;
+        }
     }
 }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using System.Runtime.Serialization;
 
 namespace Evvanor.VR.WebServicesClient.Server
@@ -43,5 +46,22 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         [DataMember]
         public bool IsArchived { get; set; }
+
+        /// <summary>
+        /// The groups of the research, read from xGroups: &lt;Groups&gt;&lt;Group Name Description/&gt;...&lt;/Groups&gt;.
+        /// </summary>
+        public List<ResearchGroup> ResearchGroups
+        {
+            get
+            {
+                return string.IsNullOrEmpty(xGroups) ? new List<ResearchGroup>() :
+                    XElement.Parse(xGroups).Elements("Group").Select(g => new ResearchGroup((string)g.Attribute("Name"), (string)g.Attribute("Description"))).ToList();
+            }
+        }
+
+        public Research Copy()
+        {
+            return (Research)MemberwiseClone();
+        }
     }
 }

@@ -52,6 +52,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         private void Update(XElement xStatistic)
         {
             RepresentativeValue = (double?)xStatistic.Attribute("RepresentativeValue");
+            ResourceId = (string)xStatistic.Attribute("ResourceId") ?? ResourceId;
             foreach (XElement xValue in xStatistic.Elements("i"))
             {
                 var time = new DateTime((long)xValue.Attribute("t"));
@@ -60,6 +61,49 @@ namespace Evvanor.VR.WebServicesClient.Server
                     _dataPoints.Add(new DataPointEx(time, (double)xValue.Attribute("v")));
                 }
             }
+        }
+
+        /// <summary>
+        /// The id of the workout's resource that holds the statistic's values (a movie, a skeleton, a long recording),
+        /// which the results then carry no values for; null when the values come with the results.
+        /// </summary>
+        public string ResourceId { get; private set; }
+
+        public bool NeedsLoadingResources
+        {
+            get { return ResourceId != null && !IsMovie && !IsSkeleton && !_dataPoints.Any(); }
+        }
+
+        public bool NeedsLoadingMovie
+        {
+            get { return ResourceId != null && IsMovie && MoviePath == null; }
+        }
+
+        public bool NeedsLoadingSkeleton
+        {
+            get { return ResourceId != null && IsSkeleton && Skeleton == null; }
+        }
+
+        /// <summary>
+        /// Where the movie of a movie statistic was saved once loaded.
+        /// </summary>
+        public string MoviePath { get; set; }
+
+        public SkeletonData Skeleton { get; private set; }
+
+        /// <summary>
+        /// Takes the values from the statistic's resource (&lt;statistic&gt;&lt;i t v/&gt;...).
+        /// </summary>
+        public void ApplyResource(XElement xResource)
+        {
+            var xValues = new XElement(xResource);
+            xValues.SetAttributeValue("RepresentativeValue", RepresentativeValue);
+            Update(xValues);
+        }
+
+        public void ParseSkeleton(byte[] resource)
+        {
+            Skeleton = new SkeletonData(resource);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Serialization;
 
 namespace Evvanor.VR.WebServicesClient.Server
@@ -35,5 +36,10 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         [DataMember]
         public long TimeFinished { get; set; }
+
+        public TaskTypes Type
+        {
+            get { return (TaskTypes)Enum.Parse(typeof(TaskTypes), TaskType); }
+        }
     }
 }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using System.Runtime.Serialization;
 
 namespace Evvanor.VR.WebServicesClient.Server
@@ -27,5 +30,68 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         [DataMember]
         public string xBody { get; set; }
+
+        private List<TrainingPlanElement> _elements;
+
+        /// <summary>
+        /// The workouts of the plan: a workout template on a training day (InWeekIndex: the first, second ... training
+        /// day) of a week (WeekIndex), kept in xBody as
+        /// &lt;TrainingPlan&gt;&lt;Element WeekIndex InWeekIndex&gt;&lt;WorkoutTemplate .../&gt;&lt;/Element&gt;...&lt;/TrainingPlan&gt;.
+        /// </summary>
+        public List<TrainingPlanElement> Elements
+        {
+            get
+            {
+                if (_elements == null)
+                {
+                    _elements = string.IsNullOrEmpty(xBody) ? new List<TrainingPlanElement>() : XElement.Parse(xBody).Elements("Element")
+                        .Select(e => new TrainingPlanElement(this, (int)e.Attribute("WeekIndex"), (int)e.Attribute("InWeekIndex"), new WorkoutTemplate(e.Element("WorkoutTemplate"), null)))
+                        .ToList();
+                }
+                return _elements;
+            }
+        }
+
+        /// <summary>
+        /// A new plan with the same workouts (no id yet).
+        /// </summary>
+        public TrainingPlan Clone()
+        {
+            return new TrainingPlan(0, xSummary, SerializeElements());
+        }
+
+        [OnSerializing]
+        private void OnSerializing(StreamingContext context)
+        {
+            if (_elements != null)
+            {
+                xBody = SerializeElements();
+            }
+        }
+
+        private string SerializeElements()
+        {
+            return _elements == null ? xBody : new XElement("TrainingPlan", _elements.Select(e => new XElement("Element",
+                new XAttribute("WeekIndex", e.WeekIndex), new XAttribute("InWeekIndex", e.InWeekIndex), e.WorkoutTemplate.ToXElement()))).ToString();
+        }
+
+        public class TrainingPlanElement
+        {
+            public TrainingPlanElement(TrainingPlan parent, int weekIndex, int inWeekIndex, WorkoutTemplate workoutTemplate)
+            {
+                Parent = parent;
+                WeekIndex = weekIndex;
+                InWeekIndex = inWeekIndex;
+                WorkoutTemplate = workoutTemplate;
+            }
+
+            public TrainingPlan Parent { get; private set; }
+
+            public int WeekIndex { get; private set; }
+
+            public int InWeekIndex { get; private set; }
+
+            public WorkoutTemplate WorkoutTemplate { get; private set; }
+        }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evvanor.Common.Utility;
-using Evvanor.Common.Utility.ActiveTherapistTasks;
+using static Evvanor.Common.Utility.ActiveTherapistTasks;
 using Evvanor.VR.WebServicesClient.Server;
 
 namespace Evvanor.VR.Business.Sandbox

@@ -5,7 +5,6 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 
 using Evvanor.Common;
-using Evvanor.Common.CDR;
 using Evvanor.Common.Server;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
@@ -173,11 +172,11 @@ namespace Evvanor.VR.Business.AppAdmin
                 try
                 {
                     var SharedService = InstanceFactory.GetInstance<ISharedService>();
-                    var resp = await server.CheckAppVersionExAsync(Common.Utility.StaticHelpers.ConvertTagToVersion("2025.1"), VRConsts.ProtocolVersion, UserType.Occupational_Therapist.ToString(), "2025.1");
+                    var resp = await server.CheckAppVersionExAsync(Common.Utility.StaticHelpers.ConvertTagToVersion("2025.1"), VRConsts.ProtocolVersion, UserType.Admin.ToString(), "2025.1");
                     await SharedService.AnnounceVersionCheckResult(resp);
 
                     _loggedInAdmin = await server.LoginAdminAsync(login, password);
-                    var mainSessionInfo = new SessionInfo(UserType.Occupational_Therapist, _loggedInAdmin.ID, "", _loggedInAdmin.SessionToken, VRConsts.ProtocolVersion, "");
+                    var mainSessionInfo = new SessionInfo(UserType.Admin, _loggedInAdmin.ID, "", _loggedInAdmin.SessionToken, VRConsts.ProtocolVersion, "");
                     InstanceFactory.RegisterInstance(mainSessionInfo);
                     InstanceFactory.RegisterInstance(_loggedInAdmin);
                     
@@ -193,7 +192,7 @@ namespace Evvanor.VR.Business.AppAdmin
                             {
                                 var wsAdmin = await windowsService.LoginAdminAsync(login, password);
                                 InstanceFactory.RegisterInstance(windowsService, "WS");
-                                InstanceFactory.RegisterInstance(new SessionInfo(UserType.Occupational_Therapist, wsAdmin.ID, "", wsAdmin.SessionToken, VRConsts.ProtocolVersion, ""), "WS");
+                                InstanceFactory.RegisterInstance(new SessionInfo(UserType.Admin, wsAdmin.ID, "", wsAdmin.SessionToken, VRConsts.ProtocolVersion, ""), "WS");
                             }
                             else if (mainServerType == ServerTypes.TPS || mainServerType == ServerTypes.LocalForEditing)
                             {
@@ -290,7 +289,7 @@ namespace Evvanor.VR.Business.AppAdmin
 			{
 				try
 				{
-					await server.ChangeUserPasswordAsync(UserType.Occupational_Therapist, adminID, string.Empty, password, InstanceFactory.GetInstance<SessionInfo>());
+					await server.ChangeUserPasswordAsync(UserType.Admin, adminID, string.Empty, password, InstanceFactory.GetInstance<SessionInfo>());
 					return;
 				}
                 catch (Exception ex)
