@@ -1,4 +1,5 @@
 using System.IO;
+using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -35,15 +36,18 @@ namespace Evvanor.Common.Utility
         }
 
         /// <summary>
-        /// The XML of the object as the type it is (not the type it is seen as), as the services log the parameters
-        /// of a call that failed.
+        /// The object as its data contract says it (as it crosses the wire), for the type it is rather than the type it
+        /// is seen as: the services log the parameters of a call that failed so.
         /// </summary>
         public static string SerializeToString(this object value)
         {
-            var serializer = new XmlSerializer(value.GetType());
+            var serializer = new DataContractSerializer(value.GetType());
             using (var writer = new StringWriter())
             {
-                serializer.Serialize(writer, value);
+                using (var xmlWriter = XmlWriter.Create(writer))
+                {
+                    serializer.WriteObject(xmlWriter, value);
+                }
                 return writer.ToString();
             }
         }
