@@ -11,6 +11,7 @@ using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;
 using System.Windows;
 using Evvanor.VR.Contracts;
+using Evvanor.VR.Business.Shared;
 
 namespace Evvanor.VR.Business.AppDistributor
 {
@@ -98,7 +99,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -131,7 +132,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -167,7 +168,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -208,7 +209,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -239,7 +240,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -270,7 +271,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -301,7 +302,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -333,7 +334,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -368,7 +369,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -403,7 +404,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -440,7 +441,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -476,7 +477,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ProtocolVersionTooLow:
@@ -511,7 +512,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -575,7 +576,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -608,7 +609,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -644,7 +645,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -702,7 +703,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -743,7 +744,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -806,7 +807,7 @@ namespace Evvanor.VR.Business.AppDistributor
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");

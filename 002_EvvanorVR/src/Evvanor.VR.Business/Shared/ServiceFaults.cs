@@ -38,7 +38,7 @@ namespace Evvanor.VR.Business.Shared
         /// compiles a method as a whole and fails on a type it cannot load).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void Shutdown()
+        internal static void Shutdown()
         {
             Application.Current.Shutdown();
         }

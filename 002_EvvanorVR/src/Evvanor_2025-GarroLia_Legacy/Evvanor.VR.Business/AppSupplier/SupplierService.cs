@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Evvanor.Common.Services;
 using Evvanor.VR.Contracts;
+using Evvanor.VR.Business.Shared;
 
 namespace Evvanor.VR.Business.AppSupplier
 {
@@ -91,7 +92,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -128,7 +129,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -171,7 +172,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -210,7 +211,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -247,7 +248,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -283,7 +284,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -319,7 +320,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -355,7 +356,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -391,7 +392,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -429,7 +430,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -466,7 +467,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
@@ -509,7 +510,7 @@ namespace Evvanor.VR.Business.AppSupplier
                     {
                         case EvvanorExceptionType.SessionInvalid:
                             await dialogService.ShowMessage("invalidSession", string.Empty, true);
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
 
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:

@@ -123,7 +123,7 @@ namespace Evvanor.VR.Business.Shared
 			{
 				case EvvanorExceptionType.UnknownSession:
 					await dialogService.ShowMessage("invalidSession", "", true); // The session is invalid.
-					Application.Current.Shutdown();
+					ServiceFaults.Shutdown();
 					break;
 				case EvvanorExceptionType.ServerProtocolVersionTooLow:
 					await dialogService.ShowMessage("serverProtocolVersionTooLow", "", true);

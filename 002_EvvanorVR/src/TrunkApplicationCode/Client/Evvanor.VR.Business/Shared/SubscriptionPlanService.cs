@@ -354,7 +354,7 @@ namespace Evvanor.VR.Business.Shared
             {
                 case EvvanorExceptionType.InvalidSession:
                     await dialogService.ShowMessage("invalidSession", "", true);
-                    Application.Current.Shutdown();
+                    ServiceFaults.Shutdown();
                     break;
                 case EvvanorExceptionType.ServerProtocolOutOfDate:
                     await dialogService.ShowMessage("serverProtocolVersionTooLow", "", true);

@@ -16,6 +16,7 @@ using Evvanor.VR.Shared.Utility;
 
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;
+using Evvanor.VR.Business.Shared;
 
 namespace Evvanor.VR.Business.AppAdmin
 {
@@ -81,7 +82,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -145,7 +146,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -222,7 +223,7 @@ namespace Evvanor.VR.Business.AppAdmin
 
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -264,7 +265,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -299,7 +300,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -340,7 +341,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -382,7 +383,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -432,7 +433,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -478,7 +479,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -519,7 +520,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -568,7 +569,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -620,7 +621,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ServerProtocolVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -660,7 +661,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     {
                         case EvvanorExceptionType.InvalidSession:
                             await dialogService.ShowMessage("invalidSession");
-                            System.Windows.Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.WorkoutDoesntExist:
                             dr = await dialogService.ShowMessage("workoutDoesntExist");
@@ -693,7 +694,7 @@ namespace Evvanor.VR.Business.AppAdmin
             {
                 case EvvanorExceptionType.InvalidSession:
                     await dialogService.ShowMessage("invalidSession");
-                    System.Windows.Application.Current.Shutdown();
+                    ServiceFaults.Shutdown();
                     break;
                 case EvvanorExceptionType.ServerProtocolVersionTooLow:
                     await dialogService.ShowMessage("serverProtocolVersionTooLow");

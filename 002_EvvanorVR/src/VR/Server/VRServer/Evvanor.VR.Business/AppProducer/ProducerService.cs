@@ -3,6 +3,7 @@ using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts.AppProducer;
 using Evvanor.VR.WebServicesClient.Server;
+using Evvanor.VR.Business.Shared;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -125,7 +126,7 @@ namespace Evvanor.VR.Business.AppProducer
                     {
                         case EvvanorExceptionType.NotAuthorisedException:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolServerVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -195,7 +196,7 @@ namespace Evvanor.VR.Business.AppProducer
                     {
                         case EvvanorExceptionType.NotAuthorisedException:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolServerVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -300,7 +301,7 @@ namespace Evvanor.VR.Business.AppProducer
                     {
                         case EvvanorExceptionType.NotAuthorisedException:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolServerVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -343,7 +344,7 @@ namespace Evvanor.VR.Business.AppProducer
                     {
                         case EvvanorExceptionType.NotAuthorisedException:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolServerVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
@@ -380,7 +381,7 @@ namespace Evvanor.VR.Business.AppProducer
                     {
                         case EvvanorExceptionType.NotAuthorisedException:
                             await dialogService.ShowMessage("invalidSession");
-                            Application.Current.Shutdown();
+                            ServiceFaults.Shutdown();
                             break;
                         case EvvanorExceptionType.ProtocolServerVersionTooLow:
                             await dialogService.ShowMessage("serverProtocolVersionTooLow");
