@@ -116,8 +116,7 @@ namespace Evvanor.VR.Business.Shared
         {
             try
             {
-                var discoveryClient = new DiscoveryClient(new UdpDiscoveryEndpoint());
-                var response = await discoveryClient.FindTaskAsync(new FindCriteria(typeof(IServer)) { Duration = TimeSpan.FromSeconds(3) });
+                var response = await Task.Run(() => new DiscoveryClient(new UdpDiscoveryEndpoint()).Find(new FindCriteria(typeof(IServer)) { Duration = TimeSpan.FromSeconds(3) }));
                 return response.Endpoints.Select(e => e.Address.Uri.Host).Distinct().ToList();
             }
             catch (Exception ex)
@@ -201,7 +200,6 @@ namespace Evvanor.VR.Business.Shared
                 {
                     ExceptionHandler.Handle(ex, "GS(s h, i t)", hostName, timeoutInSeconds);
                 }
-                client.Abort();
                 return null;
             }
             return SynchronousServer.Create(client);
