@@ -54,10 +54,11 @@ namespace Evvanor.VR.WindowsService
             {
                 bool createdNew;
 
-                using (new Mutex(true, "sdfhsdfDFHGsfdfgsdfghsdfg45y435sfg5", out createdNew))
+                using (var mutex = new Mutex(true, "sdfhsdfDFHGsfdfgsdfghsdfg45y435sfg5", out createdNew))
                 {
                     if (!createdNew)
                         return;
+                    mutex.ReleaseMutex();
                 }
             }
 
