@@ -51,7 +51,7 @@ namespace Evvanor.Tests.Client
             Assert.Equal(5, segment.Duration);
         }
 
-        private static TTo RoundTrip<TFrom, TTo>(TFrom value)
+        internal static TTo RoundTrip<TFrom, TTo>(TFrom value)
         {
             using (var stream = new MemoryStream())
             {
