@@ -46,7 +46,7 @@ namespace Evvanor.Tests.Common
 
             var path = _manager.SettingsDbManager.DatabasePath;
             Assert.Equal(Path.Combine(_folder, "VRDatabase.db"), path);
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
                 Assert.Equal("23", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
@@ -74,7 +74,7 @@ namespace Evvanor.Tests.Common
             // The next starts find the database there and at the last version.
             _manager.CreateDatabase();
             _manager.UpdateDatabaseStructureIfNeeded();
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
                 Assert.Equal("23", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
@@ -97,20 +97,20 @@ namespace Evvanor.Tests.Common
         public void ADatabaseMadeWithAPasswordCannotBeOpenedWithoutIt()
         {
             var path = Path.Combine(_folder, "encrypted.db");
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
                 new SQLiteCommand("CREATE TABLE Secret (Value TEXT); INSERT INTO Secret VALUES ('patient data');", connection).ExecuteNonQuery();
             }
 
             Assert.DoesNotContain("patient data", File.ReadAllText(path));
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Enlist=False;"))
             {
                 connection.Open();
                 Assert.Throws<SQLiteException>(() => Scalar(connection, "SELECT Value FROM Secret"));
             }
 
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
                 Assert.Equal("patient data", Scalar(connection, "SELECT Value FROM Secret"));

@@ -32,8 +32,6 @@ namespace Evvanor.Tests.Service
         public override void Dispose()
         {
             service.Finish();
-            // Mono's WCF leaves an ambient transaction on this thread; the next tests' connections would enlist in it.
-            System.Transactions.Transaction.Current = null;
             base.Dispose();
         }
     }
