@@ -322,7 +322,7 @@ namespace Evvanor.VR.OfflineServerLibrary
             return patient;
         }
 
-        private List<PatientLight> getPatientLights(bool includeSuspendedAccounts, string assignedTherapistStringId)
+        internal List<PatientLight> getPatientLights(bool includeSuspendedAccounts, string assignedTherapistStringId)
         {
             using (var DbConnect = new SQLiteConnection(ConnectionString))
             {

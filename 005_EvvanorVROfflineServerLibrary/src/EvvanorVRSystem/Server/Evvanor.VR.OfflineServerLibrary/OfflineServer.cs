@@ -499,16 +499,24 @@ namespace Evvanor.VR.OfflineServerLibrary
             try
             {
                 if (!performSentinelSecurityCheck()) throw new EvvanorException(EvvanorExceptionType.NotPresent);
-                var patient = getPatientEntity(patientLogin).ConvertToPatient();
-                patient.EncryptedInstitutionOnlyData =
-                    getPatientLightEntity(patient.ID).EncryptedInstitutionOnlyData;
-                return patient;
+                return getPatient(patientLogin);
             }
             catch (Exception exception)
             {
                 commitErrorMessage(exception, "GetPatient", patientLogin, adminID);
                 throw new FaultException((string)null, new FaultCode(exception.Message));
             }
+        }
+
+        /// <summary>
+        /// The patient from just behind the Sentinel check of GetPatient.
+        /// </summary>
+        internal Patient getPatient(string patientLogin)
+        {
+            var patient = getPatientEntity(patientLogin).ConvertToPatient();
+            patient.EncryptedInstitutionOnlyData =
+                getPatientLightEntity(patient.ID).EncryptedInstitutionOnlyData;
+            return patient;
         }
 
         public void UpdatePatientID(string offlinePatientId, string onlinePatientId, SessionInfo sessionInfo)
