@@ -439,6 +439,8 @@ namespace Evvanor.VR.OfflineServerLibrary
             throwFaultIfStandardSessionCheckFails(sessionInfo);
             try
             {
+                if (!performSentinelSecurityCheck())
+                    throw new EvvanorException(EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck);
                 var result = commitAnalysisResults(results, xMetadata, patientId, workoutId, taskId,
                     therapeuticTaskStartTime, therapeuticTaskTimeFinished, configId, therapeuticTaskId, controlModeId,
                     hardwareTypeId, levelId, categoryId, researchId, researchExecutionIndex);
@@ -558,14 +560,22 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         private void commitWorkouts(List<Workout> workouts, string patientStringID)
         {
+            if (!performSentinelSecurityCheck())
+            {
+                throw new EvvanorException(EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck);
+            }
+
+            storeWorkouts(workouts, patientStringID);
+        }
+
+        /// <summary>
+        /// The workouts saved from just behind the Sentinel check of commitWorkouts.
+        /// </summary>
+        internal void storeWorkouts(List<Workout> workouts, string patientStringID)
+        {
             using (var dbConnection = new SQLite.SQLiteConnection(ConnectionString))
             {
                 dbConnection.Open();
-
-                if (!performSentinelSecurityCheck())
-                {
-                    throw new EvvanorException(EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck);
-                }
 
                 foreach (var w in workouts)
                 {

@@ -275,6 +275,14 @@ public partial class OfflineServer : Server, IServer, IPatientPanelServer
             if (!performSentinelSecurityCheck())
                 throw new EvvanorException(EvvanorExceptionType.PatientNotFoundInDb);
 
+        return getPatientResults(patientID);
+    }
+
+    /// <summary>
+    /// The patient's results from just behind the Sentinel check of GetPatientResults.
+    /// </summary>
+    internal List<byte[]> getPatientResults(string patientID)
+    {
         try
         {
             List<byte[]> workouts = new List<byte[]>();

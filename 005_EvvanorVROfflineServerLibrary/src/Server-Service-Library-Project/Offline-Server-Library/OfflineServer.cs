@@ -129,7 +129,7 @@ namespace Evvanor.VR.OfflineServerLibrary
     /// </summary>
     /// <param name="results">a list of performance taken out of the world </param>
     /// <param name="xMetadata">World Metadata, that describe the performance timing and length etc</param>
-    private XElement commitAnalysisResults(
+    internal XElement commitAnalysisResults(
       List<List<string>> results,
       XElement xMetadata,
       string patientId,
@@ -164,7 +164,7 @@ namespace Evvanor.VR.OfflineServerLibrary
       //save workout
       var list = new List<Workout>();
       list.Add(thisWorkout);
-      commitWorkouts(list, patientId);
+      storeWorkouts(list, patientId);
 
       //set completed and finished
       SQLiteConnection conn = new SQLiteConnection(ConnectionString);

@@ -66,8 +66,11 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             {
                 case TaskTypes.Daily:
                 case TaskTypes.Initial:
+                case TaskTypes.Therapeutic:
+                case TaskTypes.Analysis:
                     return true;
                 case TaskTypes.Followup:
+                case TaskTypes.Research:
                     return researchExecutionIndex == 0;
                 default:
                     throw new Exception("Not supported task type");
