@@ -378,8 +378,8 @@ namespace Evvanor.VR.OfflineServerLibrary
             if (member == null)
                 throw new EvvanorException(EvvanorExceptionType.RESEARCH_TASK_IS_NOT_ACTIVE);
 
-            var therapistTask = member.xTasks.Split(new[] { Constants.XActiveTherapistTasksStringSeparator }, StringSplitOptions.RemoveEmptyEntries)
-                            .Select(taskIdAsString => getTherapistTask(Convert.ToInt64(taskIdAsString), dbConnection))
+            var therapistTask = ServersStaticHelpers.GetAllTaskIdsForResearchMember(member.xTasks)
+                            .Select(taskId => getTherapistTask(taskId, dbConnection))
                             .FirstOrDefault(task => task?.xData.GetResearchExecutionIndexFromTherapistTaskXData() == executionIndex);
 
             if (therapistTask == null)

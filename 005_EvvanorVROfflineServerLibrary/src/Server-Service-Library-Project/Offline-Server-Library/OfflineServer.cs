@@ -181,7 +181,7 @@ namespace Evvanor.VR.OfflineServerLibrary
 
             // If it was a research task - save its results to the research summary
             if (researchId > 0)
-              updateResearchWorkoutSummaryXResults(researchId, researchExecutionIndex, patientId, Encoding.UTF8.GetBytes(thisWorkout.xResults), conn);
+              updateResearchWorkoutSummaryXResults(researchId, researchExecutionIndex, patientId, Convert.FromBase64String(thisWorkout.xResults), conn);
 
             transaction.Commit();
           }
