@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using System.ServiceModel;
 using Evvanor.Common;
 using Evvanor.Tests.Service;
@@ -23,15 +22,6 @@ namespace Evvanor.Tests.Client
         private SessionInfo ClientSession(string sessionToken)
         {
             return new SessionInfo(UserType.Therapist, Therapist.ID, Therapist.AdminID, sessionToken, VRConsts.ProtocolVersion, "");
-        }
-
-        /// <summary>
-        /// The server's own private reader that a guarded operation runs just behind its Sentinel check (GetPatient and
-        /// GetPatientLights have no internal half, as LoginTherapist has in loginTherapist).
-        /// </summary>
-        private T Behind<T>(string method, params object[] args)
-        {
-            return (T)typeof(OfflineServer).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Server, args);
         }
 
         [Fact]
@@ -58,9 +48,9 @@ namespace Evvanor.Tests.Client
             Assert.Equal("GetPatient,GetPatientLights", Scalar("SELECT group_concat(Method) FROM Errors WHERE ErrorMessage LIKE '%NotPresent%'"));
             client.Close();
 
-            var stored = WebServicesClientTests.RoundTrip<Entities.Patient, Patient>(Behind<PatientEntity>("getPatientEntity", patient.ID).ConvertToPatient());
+            var stored = WebServicesClientTests.RoundTrip<Entities.Patient, Patient>(Server.getPatient(patient.ID));
             Assert.Equal(("Jana", "Novakova", "jana@example.org", 170), (stored.FirstName, stored.LastName, stored.Email, stored.BodyHeight));
-            var lights = Behind<List<Entities.PatientLight>>("getPatientLights", false, TherapistId);
+            var lights = Server.getPatientLights(false, TherapistId);
             Assert.Equal(patient.ID, Assert.Single(lights).ID);
         }
 
