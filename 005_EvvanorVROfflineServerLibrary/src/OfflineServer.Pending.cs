@@ -13,73 +13,6 @@ namespace Evvanor.VR.OfflineServerLibrary
     /// </summary>
     public partial class OfflineServer
     {
-        // Versions and handshake
-        public string GetServerName()
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void OnlineSetTableName(string tableName)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public bool CheckAppVersion(int appVersion, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement CheckAppVersionEx(int appVersion, int protocolVersion, string panelType, string tag)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public string GetPatientPanelServerName(int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement CheckPatientPanelAppVersion(int appVersion, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement CheckPatientPanelAppVersionEx(int appVersion, string tag, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        // Logins of distributor, supplier, producer and patient
-        public Distributor LoginDistributor(string login, string password)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public Supplier LoginSupplier(string login, string password)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public Producer LoginProducer(string password)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement LoginPatientHome(string login, string password, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public string LoginPatientByTracker(string login, string password, int protocolVersion, out string firstName, out string lastName, out string adminId)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public bool CheckLoginReservation(string offlinePatientId, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
         // Instructions
         public int CreateInstructions(string adminID, string instructions, SessionInfo sessionInfo)
         {
@@ -387,16 +320,6 @@ namespace Evvanor.VR.OfflineServerLibrary
         }
 
         public void GetFullWorkoutData(string mailAddress, string adminId, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public System.Threading.Tasks.Task<HelperTypeContainer> GetAllTypes()
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void RecreateTestDB()
         {
             throw new NotImplementedException("pending");
         }

@@ -136,6 +136,12 @@ namespace Evvanor.VR.OfflineServerLibrary
                     tableName = "Patients";
                     idColumnName = "PatientStringID";
                     break;
+                case UserType.Distributor:
+                case UserType.Supplier:
+                case UserType.Producer:
+                    tableName = userType + "s";
+                    idColumnName = "ID";
+                    break;
             }
 
             return $"UPDATE {tableName} SET SessionToken = @SessionToken, SessionValidTo = @SessionValidTo WHERE {idColumnName} = @ID";
@@ -197,6 +203,12 @@ namespace Evvanor.VR.OfflineServerLibrary
                 case UserType.Patient:
                     tableName = "Patients";
                     idColumnName = "PatientStringID";
+                    break;
+                case UserType.Distributor:
+                case UserType.Supplier:
+                case UserType.Producer:
+                    tableName = sessionInfo.Type + "s";
+                    idColumnName = "ID";
                     break;
             }
 

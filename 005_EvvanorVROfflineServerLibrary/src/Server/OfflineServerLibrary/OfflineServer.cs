@@ -567,6 +567,15 @@ namespace Evvanor.VR.OfflineServerLibrary
                 case UserType.Therapist:
                     return getTherapistEntity(userData.Login);
 
+                case UserType.Distributor:
+                    return getVendorEntity<DistributorEntity>("Distributors", userData.Login);
+
+                case UserType.Supplier:
+                    return getVendorEntity<SupplierEntity>("Suppliers", userData.Login);
+
+                case UserType.Producer:
+                    return getVendorEntity<ProducerEntity>("Producers", userData.Login);
+
                 default:
                     throw new Exception("User type not supported");
             }
