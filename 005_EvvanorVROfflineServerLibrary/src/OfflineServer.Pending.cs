@@ -13,53 +13,6 @@ namespace Evvanor.VR.OfflineServerLibrary
     /// </summary>
     public partial class OfflineServer
     {
-        // Instructions
-        public int CreateInstructions(string adminID, string instructions, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void RemoveInstructions(string adminID, string instructionsID, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void UpdateInstructions(string adminID, string instructionsID, string instructions, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public string GetAdminInstructions(string adminID, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        // Messages
-        public void CommitMessageFromTherapist(string xMessage, string patientID, string adminID, long messageID, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public List<string> GetMessagesFromTherapist(string patientID, string adminID, int messagesCount, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement CommitMessageFromPatient(string xMessage, string patientID, string adminID, long messageID, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement GetMessagesFromPatient(string patientID, int messagesCount, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement GetMessagesInfo(string patientID, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
         // Distributors, suppliers, producers and exclusivities
         public ObservableCollection<Distributor> GetDistributors(SessionInfo sessionInfo)
         {
