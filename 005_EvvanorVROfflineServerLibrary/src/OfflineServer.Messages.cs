@@ -1,16 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.SQLite;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using System.Runtime.Serialization;
 using System.ServiceModel;
+using System.Text;
 using System.Xml.Linq;
+using Evvanor.Common.Utility;
 using Evvanor.VR.Entities;
 
 namespace Evvanor.VR.OfflineServerLibrary
 {
     /// <summary>
-    /// What the offline server passes on between people: the admin's instructions and the messages between therapists
-    /// and patients.
+    /// What the offline server passes on between people: the admin's instructions, the messages between therapists
+    /// and patients, and mails (feedback, legal documents, workout data) through the SMTP host of the service's settings.
     /// </summary>
     public partial class OfflineServer
     {
@@ -218,6 +225,246 @@ namespace Evvanor.VR.OfflineServerLibrary
             {
                 commitErrorMessage(ex, "GetMessagesInfo", patientID);
                 return convertEvvanorExceptionToXElementException(EvvanorExceptionType.UnknownError);
+            }
+        }
+
+        #endregion
+
+        #region GDPR
+
+        /// <summary>
+        /// The offline database keeps no time of the patient's GDPR confirmation: the activity log records that the
+        /// information was delivered.
+        /// </summary>
+        public XElement MarkGDPRInformationAsDeliveredFromPatientPanel(string patientId, SessionInfo sessionInfo)
+        {
+            try
+            {
+                throwIfBadUserSession(sessionInfo);
+                throwIfBadProtocolVersion(sessionInfo.ProtocolVer);
+            }
+            catch (EvvanorException evvanorException)
+            {
+                return convertEvvanorExceptionToXElementException(evvanorException);
+            }
+
+            try
+            {
+                TryInsertActivityLogMessageGDPRInformationDelivered(sessionInfo, MinimalDataToIdentifyUserInDatabase.GetMinimalUserData(UserType.Patient, patientId));
+                return GetStandardSuccessAnswerForPatientPanel(sessionInfo);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, "MarkGDPRInformationAsDeliveredFromPatientPanel", patientId);
+                return convertEvvanorExceptionToXElementException(EvvanorExceptionType.UnknownError);
+            }
+        }
+
+        #endregion
+
+        #region Mail
+
+        public void SendFeedbeckViaMail(SessionInfo sessionInfo, byte[] log, string errorsList, string userComment)
+        {
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+            try
+            {
+                // The log comes gzipped, as CompressionUtility.Zip gives it.
+                sendMail(ConfigurationManager.AppSettings["Mail.FeedbackTo"], "Feedback from " + sessionInfo.Type + " " + sessionInfo.UserId,
+                    userComment + Environment.NewLine + Environment.NewLine + errorsList, false, new Attachment(new MemoryStream(log), "log.gz"));
+            }
+            catch (EvvanorException ex)
+            {
+                commitErrorMessage(ex, "SendFeedbeckViaMail", sessionInfo.UserId, errorsList, userComment);
+                throw convertEvvanorExceptionToFaultException(ex);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, "SendFeedbeckViaMail", sessionInfo.UserId, errorsList, userComment);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
+        }
+
+        /// <summary>
+        /// Mails the user the intended use and the disclaimers, and the GDPR information if asked, in the user's language.
+        /// </summary>
+        public void SendLegalDocumentViaMail(User user, bool isGDPRIncluded, SessionInfo sessionInfo)
+        {
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+            try
+            {
+                sendMail(user.Email, LanguageUtility.GetText("legalDocuments", user.Language),
+                    FormalTextsUtility.GetGDPRIntendedUseDisclaimersWebPageString(isGDPRIncluded, true, true, user.Language, null), true);
+            }
+            catch (EvvanorException ex)
+            {
+                commitErrorMessage(ex, "SendLegalDocumentViaMail", user.ID, user.Email, isGDPRIncluded.ToString());
+                throw convertEvvanorExceptionToFaultException(ex);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, "SendLegalDocumentViaMail", user.ID, user.Email, isGDPRIncluded.ToString());
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
+        }
+
+        public void SendEmail(string email, string subject, string content, SessionInfo sessionInfo)
+        {
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+            try
+            {
+                sendMail(email, subject, content, false);
+            }
+            catch (EvvanorException ex)
+            {
+                commitErrorMessage(ex, "SendEmail", email, subject);
+                throw convertEvvanorExceptionToFaultException(ex);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, "SendEmail", email, subject);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
+        }
+
+        public XElement SendPatientsGDPRDocumentViaMail(string email, string language, SessionInfo sessionInfo)
+        {
+            try
+            {
+                throwIfBadUserSession(sessionInfo);
+                throwIfBadProtocolVersion(sessionInfo.ProtocolVer);
+            }
+            catch (EvvanorException evvanorException)
+            {
+                return convertEvvanorExceptionToXElementException(evvanorException);
+            }
+
+            return sendMailFromPatientPanel(sessionInfo, "SendPatientsGDPRDocumentViaMail", email, LanguageUtility.GetText("GDPRInformation_Header", language),
+                FormalTextsUtility.GetGDPRIntendedUseDisclaimersWebPageString(true, false, false, language, null), true);
+        }
+
+        public XElement SendFeedBackViaMail(string log, string errorsList, string userComment, string aditionalInfo, int protocolVersion)
+        {
+            try
+            {
+                throwIfBadProtocolVersion(protocolVersion);
+            }
+            catch (EvvanorException evvanorException)
+            {
+                return convertEvvanorExceptionToXElementException(evvanorException);
+            }
+
+            return sendFeedBack(ConfigurationManager.AppSettings["Mail.FeedbackTo"], log, errorsList, userComment, aditionalInfo);
+        }
+
+        public XElement SendFeedBackViaMailDebug(string log, string errorsList, string userComment, string mail)
+        {
+            return sendFeedBack(mail, log, errorsList, userComment, string.Empty);
+        }
+
+        public XElement SendEmailFromPatientPanel(string email, string subject, string content, SessionInfo sessionInfo)
+        {
+            try
+            {
+                throwIfBadUserSession(sessionInfo);
+                throwIfBadProtocolVersion(sessionInfo.ProtocolVer);
+            }
+            catch (EvvanorException evvanorException)
+            {
+                return convertEvvanorExceptionToXElementException(evvanorException);
+            }
+
+            return sendMailFromPatientPanel(sessionInfo, "SendEmailFromPatientPanel", email, subject, content, false);
+        }
+
+        /// <summary>
+        /// Mails the address all workouts completed at this server, with their results, as the XML of the
+        /// WorkoutExportData list GetWorkoutsCompleted answers.
+        /// </summary>
+        public void GetFullWorkoutData(string mailAddress, string adminId, SessionInfo sessionInfo)
+        {
+            List<WorkoutExportData> workouts = GetWorkoutsCompleted(adminId, DateTime.MinValue, DateTime.MaxValue, sessionInfo);
+            try
+            {
+                MemoryStream data = new MemoryStream();
+                new DataContractSerializer(typeof(List<WorkoutExportData>)).WriteObject(data, workouts);
+                data.Position = 0;
+                sendMail(mailAddress, "Workout data", string.Empty, false, new Attachment(data, "FullWorkoutData.xml"));
+            }
+            catch (EvvanorException ex)
+            {
+                commitErrorMessage(ex, "GetFullWorkoutData", mailAddress, adminId);
+                throw convertEvvanorExceptionToFaultException(ex);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, "GetFullWorkoutData", mailAddress, adminId);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
+        }
+
+        private XElement sendFeedBack(string to, string log, string errorsList, string userComment, string aditionalInfo)
+        {
+            try
+            {
+                sendMail(to, "Patient panel feedback", userComment + Environment.NewLine + Environment.NewLine + errorsList + Environment.NewLine + Environment.NewLine + aditionalInfo,
+                    false, new Attachment(new MemoryStream(Encoding.UTF8.GetBytes(log ?? string.Empty)), "log.txt"));
+                return new XElement("Data", "true");
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, "SendFeedBackViaMail", to, errorsList, userComment, aditionalInfo);
+                return convertEvvanorExceptionToXElementException(EvvanorExceptionType.EmailNotSent);
+            }
+        }
+
+        private XElement sendMailFromPatientPanel(SessionInfo sessionInfo, string methodName, string to, string subject, string body, bool isBodyHtml)
+        {
+            try
+            {
+                sendMail(to, subject, body, isBodyHtml);
+                return GetStandardSuccessAnswerForPatientPanel(sessionInfo);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, methodName, to, subject);
+                return convertEvvanorExceptionToXElementException(EvvanorExceptionType.EmailNotSent);
+            }
+        }
+
+        /// <summary>
+        /// Sends the mail through the SMTP host of the service's settings (appSettings Mail.*); with no host or sender
+        /// set no mail can go, which is EmailNotSent.
+        /// </summary>
+        private static void sendMail(string to, string subject, string body, bool isBodyHtml, params Attachment[] attachments)
+        {
+            string host = ConfigurationManager.AppSettings["Mail.SmtpHost"];
+            string from = ConfigurationManager.AppSettings["Mail.From"];
+            if (string.IsNullOrEmpty(host) || string.IsNullOrEmpty(from))
+            {
+                throw new EvvanorException(EvvanorExceptionType.EmailNotSent);
+            }
+
+            using (MailMessage message = new MailMessage(from, to, subject, body))
+            using (SmtpClient client = new SmtpClient(host))
+            {
+                message.IsBodyHtml = isBodyHtml;
+                foreach (Attachment attachment in attachments)
+                {
+                    message.Attachments.Add(attachment);
+                }
+
+                int port;
+                if (int.TryParse(ConfigurationManager.AppSettings["Mail.SmtpPort"], out port))
+                {
+                    client.Port = port;
+                }
+                client.EnableSsl = ConfigurationManager.AppSettings["Mail.EnableSsl"] == "true";
+                if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["Mail.UserName"]))
+                {
+                    client.Credentials = new NetworkCredential(ConfigurationManager.AppSettings["Mail.UserName"], ConfigurationManager.AppSettings["Mail.Password"]);
+                }
+                client.Send(message);
             }
         }
 

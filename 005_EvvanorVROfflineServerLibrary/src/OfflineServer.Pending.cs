@@ -168,42 +168,6 @@ namespace Evvanor.VR.OfflineServerLibrary
             throw new NotImplementedException("pending");
         }
 
-        // Mail
-        public void SendFeedbeckViaMail(SessionInfo sessionInfo, byte[] log, string errorsList, string userComment)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void SendLegalDocumentViaMail(User user, bool isGDPRIncluded, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void SendEmail(string email, string subject, string content, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement SendPatientsGDPRDocumentViaMail(string email, string language, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement SendFeedBackViaMail(string log, string errorsList, string userComment, string aditionalInfo, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement SendFeedBackViaMailDebug(string log, string errorsList, string userComment, string mail)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement SendEmailFromPatientPanel(string email, string subject, string content, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
         // Face recognition
         public XElement LoginPatientByFaceRecognitionFromOnlineInstance(string image, string adminID, int protocolVersion)
         {
@@ -262,17 +226,6 @@ namespace Evvanor.VR.OfflineServerLibrary
         }
 
         public XElement GetPronunciationAssessment(string wavData, string referenceText, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        // Misc
-        public XElement MarkGDPRInformationAsDeliveredFromPatientPanel(string patientId, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void GetFullWorkoutData(string mailAddress, string adminId, SessionInfo sessionInfo)
         {
             throw new NotImplementedException("pending");
         }

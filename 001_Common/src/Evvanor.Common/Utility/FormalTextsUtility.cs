@@ -188,7 +188,7 @@ namespace Evvanor.Common.Utility
 
             foreach (var expression in expressions)
             {
-                bodyString = bodyString.Replace(expression, HttpUtility.HtmlEncode(translatedExpressions[expression]));
+                bodyString = bodyString.Replace(expression, System.Net.WebUtility.HtmlEncode(translatedExpressions[expression]));
             }
             resultPage.Add(XElement.Parse(bodyString));
         }
