@@ -39,5 +39,21 @@ namespace Evvanor.Tests.Server
             var fault = Assert.Throws<FaultException>(() => Server.GetWorkoutCompleted(PatientId, workoutId, TherapistSession));
             Assert.Equal(EvvanorExceptionType.WorkoutIDDoesntExist, EvvanorException.GetEvvanorExceptionTypeFromFaultException(fault));
         }
+
+        [Fact]
+        public void WithoutASentinelKeyThePatientIsNotGivenAndNoWorkoutIsSaved()
+        {
+            var workout = new Workout(DateTime.Now.Ticks, "<WorkoutTemplate />", Guid.NewGuid(), AdminId, TherapistId);
+            var refusals = new[]
+            {
+                Assert.Throws<FaultException>(() => Server.GetPatient(PatientId, AdminId, TherapistSession)),
+                Assert.Throws<FaultException>(() => Server.CommitWorkouts(new List<Workout> { workout }, PatientId, TherapistSession)),
+                Assert.Throws<FaultException>(() => Server.CommitAnalysisResults(new List<List<string>>(), new XElement("meta"), PatientId, workout.ID, 1, 1, 2, "cfg", 7, 1, "hw", "l1", 2, 0, 0, TherapistSession)),
+            };
+
+            Assert.Equal(new[] { EvvanorExceptionType.NotPresent, EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck, EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck },
+                refusals.Select(f => EvvanorException.GetEvvanorExceptionTypeFromFaultException(f)).ToArray());
+            Assert.Equal("0", Scalar("SELECT COUNT(*) FROM Workouts"));
+        }
     }
 }

@@ -9,6 +9,13 @@ namespace Evvanor.VR.Entities
     [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
     public class Workout
     {
+        /// <summary>
+        /// For the XML serializer the server's error log writes the workouts of a failed commit with.
+        /// </summary>
+        public Workout()
+        {
+        }
+
         public Workout(long timePlanned, string xWorkoutTemplate, Guid patientPanelInstanceId, string adminID, string therapistID, string preplayDurationString = null)
         {
             TimePlanned = timePlanned;
