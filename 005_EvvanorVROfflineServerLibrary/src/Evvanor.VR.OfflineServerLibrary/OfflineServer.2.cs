@@ -585,7 +585,17 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         public long CreateOrder(Order order, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                return createOrder(order);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(CreateOrder), order.ClientId, order.VendorId);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public void UpdateOrder(Order order, SessionInfo sessionInfo)
@@ -600,7 +610,17 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         public void OrderMarkAsPaid(Order order, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                markOrderAsPaid(order);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(OrderMarkAsPaid), order.OrderId.ToString());
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public void CancelOrder(Order order, SessionInfo sessionInfo)

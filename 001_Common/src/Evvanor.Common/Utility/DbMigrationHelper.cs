@@ -329,9 +329,92 @@ namespace Evvanor.Common.Utility
                         SQLiteCommand addAnalyticsMetadataOptimizationToWorkout = new SQLiteCommand("ALTER TABLE Workouts ADD COLUMN xAggregateReport TEXT;", dbConnection);
                         addAnalyticsMetadataOptimizationToWorkout.ExecuteNonQuery();
                     };
+                case 23:
+                    return (dbconnection) =>
+                    {
+                        SQLiteCommand createProducersTable = new SQLiteCommand("CREATE TABLE `Producers`" +
+                                                                                 "(" +
+                                                                                        "`ID` TEXT NOT NULL PRIMARY KEY," +
+                                                                                        "`PasswordHash` TEXT NOT NULL," +
+                                                                                        "`PasswordSalt` TEXT NOT NULL," +
+                                                                                        "`SessionToken` TEXT," +
+                                                                                        "`SessionValidTo` DateTime," +
+                                                                                        "`FirstName` TEXT," +
+                                                                                        "`LastName` TEXT," +
+                                                                                        "`Language` TEXT," +
+                                                                                        "`xSubscriptionPlansDatabase` TEXT" +
+                                                                                 ")", dbConnection);
+
+                        SQLiteCommand createExclusivitiesTable = new SQLiteCommand("CREATE TABLE `Exclusivities`" +
+                                                                                 "(" +
+                                                                                        "`Country` TEXT NOT NULL," +
+                                                                                        "`Module` TEXT NOT NULL," +
+                                                                                        "`DistributorId` TEXT NOT NULL," +
+                                                                                        "PRIMARY KEY (`Country`, `Module`)" +
+                                                                                 ")", dbConnection);
+
+                        SQLiteCommand createOrdersTable = new SQLiteCommand("CREATE TABLE `Orders`" +
+                                                                                 "(" +
+                                                                                        "`OrderId` INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT UNIQUE," +
+                                                                                        "`ClientId` TEXT NOT NULL," +
+                                                                                        "`ClientType` TEXT NOT NULL," +
+                                                                                        "`VendorId` TEXT NOT NULL," +
+                                                                                        "`VendorType` TEXT NOT NULL," +
+                                                                                        "`Status` TEXT NOT NULL," +
+                                                                                        "`Created` DateTime NOT NULL," +
+                                                                                        "`LastStatusChanged` DateTime NOT NULL," +
+                                                                                        "`MarkedAsPaid` DateTime," +
+                                                                                        "`xOrderBody` TEXT," +
+                                                                                        "`PONumber` TEXT," +
+                                                                                        "`InvoiceNumber` TEXT," +
+                                                                                        "`ProformaNumber` TEXT," +
+                                                                                        "`Comments` TEXT" +
+                                                                                 ")", dbConnection);
+
+                        createFacilityUsersTable("Distributors", "xInventory", dbconnection);
+                        createFacilityUsersTable("Suppliers", "xAllowedModules", dbconnection);
+                        createProducersTable.ExecuteNonQuery();
+                        createExclusivitiesTable.ExecuteNonQuery();
+                        createOrdersTable.ExecuteNonQuery();
+                    };
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// Creates the table of users that are institutions (distributors, suppliers): their login, session and facility
+        /// columns and one XML column of their own.
+        /// </summary>
+        private static void createFacilityUsersTable(string tableName, string xColumnName, SQLiteConnection dbConnection)
+        {
+            SQLiteCommand createTable = new SQLiteCommand($"CREATE TABLE `{tableName}`" +
+                                                                     "(" +
+                                                                            "`ID` TEXT NOT NULL PRIMARY KEY," +
+                                                                            "`PasswordHash` TEXT NOT NULL," +
+                                                                            "`PasswordSalt` TEXT NOT NULL," +
+                                                                            "`SessionToken` TEXT," +
+                                                                            "`SessionValidTo` DateTime," +
+                                                                            "`LastTimePasswordChanged` DateTime," +
+                                                                            "`FirstName` TEXT," +
+                                                                            "`LastName` TEXT," +
+                                                                            "`Email` TEXT," +
+                                                                            "`Mobile` TEXT," +
+                                                                            "`Phone` TEXT," +
+                                                                            "`Language` TEXT," +
+                                                                            "`Country` TEXT," +
+                                                                            "`Address` TEXT," +
+                                                                            "`City` TEXT," +
+                                                                            "`Department` TEXT," +
+                                                                            "`InstitutionName` TEXT," +
+                                                                            "`LogoPath` TEXT," +
+                                                                            "`PostalCode` TEXT," +
+                                                                            "`IsPasswordChangeReminderEnabled` BIT," +
+                                                                            "`PasswordChangeReminderTimeSpanInDays` INTEGER," +
+                                                                            "`Agreements` TEXT," +
+                                                                            $"`{xColumnName}` TEXT" +
+                                                                     ")", dbConnection);
+            createTable.ExecuteNonQuery();
         }
 
         /// <summary>
