@@ -127,17 +127,6 @@ namespace Evvanor.VR.OfflineServerLibrary
             throw new NotImplementedException("pending");
         }
 
-        // Documents
-        public Document GetDocument(string patientID, DocumentId documentId, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void SaveDocument(string patientID, Document document, DocumentId documentId, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
         // Modules, subscription and offline-server activation
         public string ActivateOfflineServer(string adminID, long hardwareID, SessionInfo sessionInfo)
         {
@@ -283,21 +272,6 @@ namespace Evvanor.VR.OfflineServerLibrary
         }
 
         // Simple trial, tracker, analytics and pronunciation
-        public XElement GetSimpleTrialInfo(string computerHardwareId, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement CommitSimpleTrialWorkout(string computerHardwareId, string workoutTemplateName, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement CommitSimpleTrialWorkoutResults(string computerHardwareId, long timePlanned, int completeness, int avgAccuracy, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
         public string CommitWorkoutResultsByTracker(string patientID, string xWorkout, string xResults, int protocolVersion)
         {
             throw new NotImplementedException("pending");

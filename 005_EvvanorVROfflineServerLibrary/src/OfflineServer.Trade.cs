@@ -13,7 +13,8 @@ namespace Evvanor.VR.OfflineServerLibrary
     /// <summary>
     /// What the distributor, supplier and producer panels keep on the server: the distributors and suppliers (tables
     /// Distributors and Suppliers: login, session, facility and their inventory or allowed modules), the producer
-    /// (Producers), the distributors' exclusivities (Exclusivities) and the orders of clients to vendors (Orders).
+    /// (Producers), the distributors' exclusivities (Exclusivities), the orders of clients to vendors (Orders) and the
+    /// patients' documents (Documents).
     /// </summary>
     public partial class OfflineServer
     {
@@ -509,6 +510,75 @@ namespace Evvanor.VR.OfflineServerLibrary
             }
 
             return orders;
+        }
+
+        #endregion
+
+        #region Documents
+
+        /// <summary>
+        /// The patient's document kept under the id, or null if there is none.
+        /// </summary>
+        public Document GetDocument(string patientID, DocumentId documentId, SessionInfo sessionInfo)
+        {
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                using (var connection = new SQLiteConnection(ConnectionString))
+                {
+                    connection.Open();
+                    using (var command = new SQLiteCommand("SELECT Type, Content, TimeCreated, TimeLastModified FROM Documents WHERE UserID = @UserID AND DocumentID = @DocumentID", connection))
+                    {
+                        command.Parameters.Add(new SQLiteParameter("@UserID", patientID));
+                        command.Parameters.Add(new SQLiteParameter("@DocumentID", documentId.ToString()));
+                        using (var reader = command.ExecuteReader())
+                        {
+                            return reader.Read()
+                                ? new Document { Type = (DocumentType)reader.GetInt32(0), Content = reader[1] as string, TimeCreated = reader.GetDateTime(2), TimeLastModified = reader.GetDateTime(3) }
+                                : null;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(GetDocument), patientID, documentId.ToString());
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
+        }
+
+        /// <summary>
+        /// Keeps the patient's document under the id (the row key of DocumentEntity): created now the first time, last
+        /// modified now every time.
+        /// </summary>
+        public void SaveDocument(string patientID, Document document, DocumentId documentId, SessionInfo sessionInfo)
+        {
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                using (var connection = new SQLiteConnection(ConnectionString))
+                {
+                    connection.Open();
+                    using (var command = new SQLiteCommand("INSERT OR IGNORE INTO Documents (UserID, DocumentID, Type, Content, TimeCreated, TimeLastModified) " +
+                        "VALUES (@UserID, @DocumentID, @Type, @Content, @Now, @Now); " +
+                        "UPDATE Documents SET Type = @Type, Content = @Content, TimeLastModified = @Now WHERE UserID = @UserID AND DocumentID = @DocumentID", connection))
+                    {
+                        command.Parameters.Add(new SQLiteParameter("@UserID", patientID));
+                        command.Parameters.Add(new SQLiteParameter("@DocumentID", documentId.ToString()));
+                        command.Parameters.Add(new SQLiteParameter("@Type", (int)document.Type));
+                        command.Parameters.Add(new SQLiteParameter("@Content", document.Content));
+                        command.Parameters.Add(new SQLiteParameter("@Now", DateTime.UtcNow));
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(SaveDocument), patientID, documentId.ToString());
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         #endregion

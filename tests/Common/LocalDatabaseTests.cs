@@ -49,10 +49,10 @@ namespace Evvanor.Tests.Common
             using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
             {
                 connection.Open();
-                Assert.Equal("24", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
-                Assert.Equal(new[] { "Admins", "AwaitingConvertedPatients", "DBValues", "Distributors", "Errors", "Exclusivities", "Instructions", "Logs",
+                Assert.Equal("25", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
+                Assert.Equal(new[] { "Admins", "AwaitingConvertedPatients", "DBValues", "Distributors", "Documents", "Errors", "Exclusivities", "Instructions", "Logs",
                         "Messages", "Notes", "Orders", "Patients", "Producers", "Protocols", "Research", "ResearchMember", "ResearchWorkoutSummary",
-                        "Suppliers", "TherapisTasks", "Therapists", "TrainingPlans", "UserType", "WorkoutTemplates", "Workouts" },
+                        "SimpleTrialWorkouts", "Suppliers", "TherapisTasks", "Therapists", "TrainingPlans", "UserType", "WorkoutTemplates", "Workouts" },
                     Column(connection, "SELECT name FROM sqlite_master WHERE type = 'table' AND name <> 'sqlite_sequence' ORDER BY name"));
                 Assert.Equal(new[] { "PatientID", "PatientStringID", "CreationTime", "LoginToken", "PasswordHash", "PasswordSalt",
                         "IsFlagged", "IsSuspended", "LastWorkoutTime", "FlagDismissedTime", "AssignedTherapistStringID",
@@ -77,7 +77,7 @@ namespace Evvanor.Tests.Common
             using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
             {
                 connection.Open();
-                Assert.Equal("24", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
+                Assert.Equal("25", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
             }
         }
 

@@ -48,5 +48,22 @@ namespace Evvanor.Tests.Server
             Server.RemoveDistributor(distributor, session);
             Assert.Empty(Server.GetDistributors(session));
         }
+
+        [Fact]
+        public void APatientsDocumentIsKeptUnderItsIdCreatedOnceAndModifiedOnEverySave()
+        {
+            var documentId = default(DocumentId);
+            Assert.Null(Server.GetDocument("patient1", documentId, TherapistSession));
+
+            Server.SaveDocument("patient1", new Document { Content = "<Consent />" }, documentId, TherapistSession);
+            var first = Server.GetDocument("patient1", documentId, TherapistSession);
+            Server.SaveDocument("patient1", new Document { Content = "<Consent Signed=\"true\" />" }, documentId, TherapistSession);
+            var second = Server.GetDocument("patient1", documentId, TherapistSession);
+
+            Assert.Equal("<Consent Signed=\"true\" />", second.Content);
+            Assert.Equal(first.TimeCreated, second.TimeCreated);
+            Assert.True(second.TimeLastModified > first.TimeLastModified);
+            Assert.Null(Server.GetDocument("patient2", documentId, TherapistSession));
+        }
     }
 }

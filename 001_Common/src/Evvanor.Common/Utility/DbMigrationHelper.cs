@@ -377,6 +377,33 @@ namespace Evvanor.Common.Utility
                         createExclusivitiesTable.ExecuteNonQuery();
                         createOrdersTable.ExecuteNonQuery();
                     };
+                case 24:
+                    return (dbconnection) =>
+                    {
+                        SQLiteCommand createDocumentsTable = new SQLiteCommand("CREATE TABLE `Documents`" +
+                                                                                 "(" +
+                                                                                        "`UserID` TEXT NOT NULL," +
+                                                                                        "`DocumentID` TEXT NOT NULL," +
+                                                                                        "`Type` INTEGER NOT NULL," +
+                                                                                        "`Content` TEXT," +
+                                                                                        "`TimeCreated` DateTime NOT NULL," +
+                                                                                        "`TimeLastModified` DateTime NOT NULL," +
+                                                                                        "PRIMARY KEY (`UserID`, `DocumentID`)" +
+                                                                                 ")", dbConnection);
+
+                        SQLiteCommand createSimpleTrialWorkoutsTable = new SQLiteCommand("CREATE TABLE `SimpleTrialWorkouts`" +
+                                                                                 "(" +
+                                                                                        "`ComputerHardwareId` TEXT NOT NULL," +
+                                                                                        "`TimeStamp` INTEGER NOT NULL," +
+                                                                                        "`WorkoutTemplateName` TEXT," +
+                                                                                        "`Completeness` INTEGER NOT NULL," +
+                                                                                        "`AvgAccuracy` INTEGER NOT NULL," +
+                                                                                        "PRIMARY KEY (`ComputerHardwareId`, `TimeStamp`)" +
+                                                                                 ")", dbConnection);
+
+                        createDocumentsTable.ExecuteNonQuery();
+                        createSimpleTrialWorkoutsTable.ExecuteNonQuery();
+                    };
                 default:
                     return null;
             }
