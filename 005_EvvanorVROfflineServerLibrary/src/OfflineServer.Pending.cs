@@ -240,53 +240,6 @@ namespace Evvanor.VR.OfflineServerLibrary
             throw new NotImplementedException("pending");
         }
 
-        // Face recognition
-        public XElement LoginPatientByFaceRecognitionFromOnlineInstance(string image, string adminID, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement IdentifyPersonByFaceRecognition(string image, string adminID, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement UpdateFaceFromOnlineInstance(string image, string patientID, string adminID, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement UpdateFaceFromOfflineInstance(string image, Guid personID, string adminID, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement CreateFaceRecognitionPersonFromOfflineInstance(string image, string patientID, string adminID, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement GetPatientFaceRecognitionID(string patientID, string adminID, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        // Simple trial, tracker, analytics and pronunciation
-        public string CommitWorkoutResultsByTracker(string patientID, string xWorkout, string xResults, int protocolVersion)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public void SendWorkoutAnalytics(ObservableCollection<WorkoutAnalytics> analytics)
-        {
-            throw new NotImplementedException("pending");
-        }
-
-        public XElement GetPronunciationAssessment(string wavData, string referenceText, SessionInfo sessionInfo)
-        {
-            throw new NotImplementedException("pending");
-        }
-
         // Misc
         public XElement MarkGDPRInformationAsDeliveredFromPatientPanel(string patientId, SessionInfo sessionInfo)
         {

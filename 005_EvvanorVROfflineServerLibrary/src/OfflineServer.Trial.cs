@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data.SQLite;
+using System.Linq;
+using System.ServiceModel;
 using System.Xml.Linq;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Entities;
@@ -7,8 +11,9 @@ using Evvanor.VR.Entities;
 namespace Evvanor.VR.OfflineServerLibrary
 {
     /// <summary>
-    /// The simple trial of the patient panel: the workouts done on a computer without a licence, kept by the computer's
-    /// hardware id (table SimpleTrialWorkouts, as SimpleTrialWorkoutEntity).
+    /// The simple trial of the patient panel (the workouts done on a computer without a licence, kept by the computer's
+    /// hardware id in table SimpleTrialWorkouts, as SimpleTrialWorkoutEntity), the workouts a tracker commits, the
+    /// analytics of finished workouts and the pronunciation assessment.
     /// </summary>
     public partial class OfflineServer
     {
@@ -138,6 +143,71 @@ namespace Evvanor.VR.OfflineServerLibrary
                 commitErrorMessage(e, nameof(CommitSimpleTrialWorkoutResults), computerHardwareId, timePlanned.ToString(), completeness.ToString(), avgAccuracy.ToString());
                 return convertEvvanorExceptionToXElementException(EvvanorExceptionType.DatabaseError);
             }
+        }
+
+        /// <summary>
+        /// A tracker commits a workout it ran together with its results: the workout in the patient panel's form (as
+        /// WorkoutEntity.Serialize writes it) is committed as CommitWorkouts does it (behind the Sentinel check), then the
+        /// results (the Results element the patient panel sends for a workout) as CommitWorkoutResults takes them.
+        /// </summary>
+        public string CommitWorkoutResultsByTracker(string patientID, string xWorkout, string xResults, int protocolVersion)
+        {
+            XElement xPatientResults;
+            try
+            {
+                throwIfBadProtocolVersion(protocolVersion);
+                xPatientResults = new XElement("patient", new XAttribute("Id", patientID), XElement.Parse(xResults));
+                var x = XElement.Parse(xWorkout);
+                var workout = new Workout((long)x.Attribute("Id"), x.Element("WorkoutTemplate").ToString(), (Guid)x.Attribute("PatientPanelInstanceId"),
+                    (string)x.Attribute("AdminID"), (string)x.Attribute("TherapistID"), (string)x.Attribute("PreplayDuration"));
+                commitWorkouts(new List<Workout> { workout }, patientID);
+            }
+            catch (EvvanorException e)
+            {
+                return convertEvvanorExceptionToXElementException(e).ToString();
+            }
+            catch (Exception e)
+            {
+                commitErrorMessage(e, nameof(CommitWorkoutResultsByTracker), patientID, xWorkout, protocolVersion.ToString());
+                return convertEvvanorExceptionToXElementException(EvvanorExceptionType.WorkoutResultsFormatError).ToString();
+            }
+
+            return CommitWorkoutResults(new XElement("Results", xPatientResults), protocolVersion).ToString();
+        }
+
+        /// <summary>
+        /// The analytics of this server's finished workouts have arrived: their workouts no longer wait to be sent
+        /// (see GetWorkoutAnalyticsNotSent).
+        /// </summary>
+        public void SendWorkoutAnalytics(ObservableCollection<WorkoutAnalytics> analytics)
+        {
+            try
+            {
+                MarkWorkoutsAnalyticsAsSent(analytics.Select(a => a.TimePlanned));
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(SendWorkoutAnalytics), string.Join(",", analytics.Select(a => a.TimePlanned)));
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
+        }
+
+        /// <summary>
+        /// The assessment is made by a speech service, which the local server does not have: it answers that none is available.
+        /// </summary>
+        public XElement GetPronunciationAssessment(string wavData, string referenceText, SessionInfo sessionInfo)
+        {
+            try
+            {
+                throwIfBadUserSession(sessionInfo);
+                throwIfBadProtocolVersion(sessionInfo.ProtocolVer);
+            }
+            catch (EvvanorException e)
+            {
+                return convertEvvanorExceptionToXElementException(e);
+            }
+
+            return convertEvvanorExceptionToXElementException(EvvanorExceptionType.NoServiceAvailable);
         }
     }
 }
