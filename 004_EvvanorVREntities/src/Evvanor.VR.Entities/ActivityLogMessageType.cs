@@ -33,5 +33,6 @@ namespace Evvanor.VR.Entities
         WorkoutTemplateRemoved,
         TrainingPlanCommited,
         TrainingPlanRemoved,
+        ReturnedDeletedModules,
     }
 }
