@@ -187,12 +187,15 @@ namespace Evvanor.VR.OfflineServerLibrary
                     xInstance.Add(new XElement("AwaitingDeletedModules"));
                 }
                 xInstance.Element("AwaitingDeletedModules").Add(new XElement("Product", new XAttribute("id", moduleId), new XAttribute("IsDemo", isDemo),
-                    new XAttribute("DistributorId", (string)xModule.Attribute("DistributorId"))));
-                updateAdminSubscription(adminId, xSubscription.ToString());
+                    xModule.Attribute("DistributorId")));
 
                 if (getDatabaseHardwareId() == 0)
                 {
-                    returnModulesToDistributors(adminId, getAwaitingDeletedModules(xSubscription).ToList());
+                    returnModulesToDistributors(adminId, xSubscription, getAwaitingDeletedModules(xSubscription).ToList());
+                }
+                else
+                {
+                    updateAdminSubscription(adminId, xSubscription.ToString());
                 }
             }
             catch (Exception ex)
@@ -214,7 +217,8 @@ namespace Evvanor.VR.OfflineServerLibrary
                     throw new EvvanorException(EvvanorExceptionType.InvalidSentinelKey);
 
                 var xModulesToReturn = XElement.Parse(xSubscription).Elements("Product").ToList();
-                returnModulesToDistributors(adminId, getAwaitingDeletedModules(XElement.Parse(getAdminEntity(adminId).xSubscription))
+                XElement xAdminSubscription = XElement.Parse(getAdminEntity(adminId).xSubscription);
+                returnModulesToDistributors(adminId, xAdminSubscription, getAwaitingDeletedModules(xAdminSubscription)
                     .Where(p => xModulesToReturn.Any(r => XNode.DeepEquals(p, r))).ToList());
             }
             catch (Exception ex)
@@ -234,7 +238,8 @@ namespace Evvanor.VR.OfflineServerLibrary
 
             try
             {
-                returnModulesToDistributors(adminID, getAwaitingDeletedModules(XElement.Parse(getAdminEntity(adminID).xSubscription)).ToList());
+                XElement xSubscription = XElement.Parse(getAdminEntity(adminID).xSubscription);
+                returnModulesToDistributors(adminID, xSubscription, getAwaitingDeletedModules(xSubscription).ToList());
             }
             catch (Exception ex)
             {
@@ -272,16 +277,15 @@ namespace Evvanor.VR.OfflineServerLibrary
         }
 
         /// <summary>
-        /// Puts the modules awaiting deletion back in their distributors' inventories (a licence each), takes them off the
-        /// admin's subscription and logs a giveback for each distributor. A module of a distributor the server does not
-        /// know cannot be returned.
+        /// Puts the modules awaiting deletion (elements of the admin's subscription) back in their distributors' inventories,
+        /// a licence each, saves the subscription without them and logs a giveback for each distributor. A module of a
+        /// distributor the server does not know cannot be returned.
         /// </summary>
-        private void returnModulesToDistributors(string adminId, List<XElement> xModules)
+        private void returnModulesToDistributors(string adminId, XElement xSubscription, List<XElement> xModules)
         {
             if (!xModules.Any())
                 return;
 
-            XElement xSubscription = XElement.Parse(getAdminEntity(adminId).xSubscription);
             var givebacks = new List<ActivityLogMessage>();
             using (var connection = new SQLiteConnection(ConnectionString))
             {
@@ -310,7 +314,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                             }
                             string licenses = (bool)xModule.Attribute("IsDemo") ? "licensesDemo" : "licenses";
                             xProduct.SetAttributeValue(licenses, ((int?)xProduct.Attribute(licenses) ?? 0) + 1);
-                            getAwaitingDeletedModules(xSubscription).First(p => XNode.DeepEquals(p, xModule)).Remove();
+                            xModule.Remove();
                         }
 
                         using (var command = new SQLiteCommand("UPDATE Distributors SET xInventory = @xInventory WHERE ID = @ID", connection))
