@@ -38,5 +38,15 @@ namespace Evvanor.Tests.Server
             Assert.True(Server.CheckLoginReservation(PatientId, TherapistSession));
             Assert.False(Server.CheckLoginReservation("patient2", TherapistSession));
         }
+
+        [Fact]
+        public void TheMobileAppChecksItsSessionAndReportsItsErrors()
+        {
+            Assert.True(Server.CheckSession(TherapistSession));
+            Assert.False(Server.CheckSession(new SessionInfo { Type = UserType.Therapist, UserId = TherapistId, SessionToken = "forged", ProtocolVer = VRConsts.ProtocolVersion }));
+
+            Server.LogError("Mobile app", "crashed on start");
+            Assert.Contains("crashed on start", Scalar("SELECT ErrorMessage FROM Errors WHERE Method = 'LogError' AND Param1 = 'Mobile app'"));
+        }
     }
 }
