@@ -22,5 +22,57 @@ namespace Evvanor.VR.WebServicesClient.Server
         Supplier,
         [EnumMember]
         Web,
+        [EnumMember]
+        ADMIN,
+        [EnumMember]
+        AdminCentral,
+        [EnumMember]
+        COMPANY,
+        [EnumMember]
+        Client,
+        [EnumMember]
+        DISTRIBUTOR,
+        [EnumMember]
+        ExpertUser,
+        [EnumMember]
+        Facility,
+        [EnumMember]
+        Global,
+        [EnumMember]
+        HardwareTester,
+        [EnumMember]
+        Hospital,
+        [EnumMember]
+        Institution,
+        [EnumMember]
+        Institutional,
+        [EnumMember]
+        LocalServerManager,
+        [EnumMember]
+        MainSupplier,
+        [EnumMember]
+        Manufacturer,
+        [EnumMember]
+        Mine,
+        [EnumMember]
+        None,
+        [EnumMember]
+        PAYMENT_PATIENT,
+        [EnumMember]
+        PatientAdmin,
+        [EnumMember]
+        ResearchMode,
+        [EnumMember]
+        Sandbox,
+        [EnumMember]
+        THERAPIST,
+        [EnumMember]
+        TechnicalStaff,
+        [EnumMember]
+        ThisInstitution,
+        [EnumMember]
+        Unknown,
+        [EnumMember]
+        Unspecified,
     }
 }

@@ -70,5 +70,13 @@ namespace Evvanor.VR.WebServicesClient.Server
                     .Select(xValue => new XElement(xValue)));
             return new WeeklyConfigResult(parent, xCopy);
         }
+
+        /// <summary>
+        /// The score of the configuration in the week: its latest value.
+        /// </summary>
+        public double Score
+        {
+            get { return ScoreComponents.Last().Y; }
+        }
     }
 }

@@ -4,5 +4,8 @@ namespace Evvanor.VR.ViewModel.ViewModels
     {
         None,
         MultiTest,
+        CustomToneEvaluation,
+        Multitest,
+        Steptest,
     }
 }

@@ -6,7 +6,6 @@ using Evvanor.Common.FontResources;
 using ClosedXML.Excel;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.Common.Services;
-using OxyPlot.Wpf;
 using OxyPlot;
 using Evvanor.VR.ViewModel.PrintOuts.Helpers;
 using Evvanor.Common.Report;

@@ -1,4 +1,6 @@
 namespace Evvanor.VR.ViewModel.AppTherapist
 {
-    public enum WorkoutTemplateSelectorViewStates { Lister, SelectorToStart, SelectorToSchedule }
+    public enum WorkoutTemplateSelectorViewStates { Lister, SelectorToStart, SelectorToSchedule,
+ SelectWorkoutTemplateForPlanner,
+ SelectWorkoutForAdHocWorkout, }
 }

@@ -1,4 +1,6 @@
 namespace Evvanor.VR.ViewModel.AppTherapist
 {
-    internal enum WorkoutReportVisualStates { LivePreview, Report, ReportNoAnalysis }
+    internal enum WorkoutReportVisualStates { LivePreview, Report, ReportNoAnalysis,
+ ReportPreview,
+ ResearchReportPreview, }
 }

@@ -1,4 +1,7 @@
 namespace Evvanor.VR.ViewModel.AppTherapist
 {
-    internal enum TrainingPlanVisualStates { PreviewState, EditAndAssignState, EditAndSaveState, CreateState }
+    internal enum TrainingPlanVisualStates { PreviewState, EditAndAssignState, EditAndSaveState, CreateState,
+ EditState,
+ EditAndCommitState,
+ EditAndCommitAsTherapistState, }
 }

@@ -4,5 +4,7 @@ namespace Evvanor.VR.ViewModel.Helpers.Entities
     {
         RefreshPreview,
         DisplayPreview,
+        ShowPreview,
+        ClosePreview,
     }
 }

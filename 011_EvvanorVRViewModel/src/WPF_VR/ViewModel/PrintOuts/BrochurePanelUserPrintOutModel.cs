@@ -26,7 +26,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Shapes;
 using Path = System.Windows.Shapes.Path;
-using PdfSharp.Xps;
 using PdfSharp.Pdf;
 using Evvanor.VR.ViewModel.AppTherapist;
 

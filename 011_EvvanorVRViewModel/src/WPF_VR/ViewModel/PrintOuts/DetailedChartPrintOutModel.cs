@@ -19,7 +19,6 @@ using System.Windows.Xps;
 using System.Windows.Xps.Serialization;
 using Evvanor.Common.Utility;
 using PdfSharp.Pdf;
-using PdfSharp.Xps;
 using Evvanor.VR.Shared;
 using Evvanor.Common;
 using Evvanor.VR.Business.Export.Utility;

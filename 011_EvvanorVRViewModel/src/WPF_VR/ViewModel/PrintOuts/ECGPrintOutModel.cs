@@ -17,7 +17,6 @@ using System.Windows.Xps;
 using System.Windows.Xps.Serialization;
 using Evvanor.Common.Utility;
 using PdfSharp.Pdf;
-using PdfSharp.Xps;
 using Evvanor.VR.Shared;
 using Evvanor.Common;
 using Evvanor.VR.ViewModel.PrintOuts.Helpers;
