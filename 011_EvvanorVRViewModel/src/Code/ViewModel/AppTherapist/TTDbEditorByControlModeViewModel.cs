@@ -13,7 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static DbEditorsHelpers;
+using static Evvanor.VR.ViewModel.AppTherapist.DbEditorsHelpers;
 
 namespace Evvanor.VR.ViewModel.AppTherapist
 {

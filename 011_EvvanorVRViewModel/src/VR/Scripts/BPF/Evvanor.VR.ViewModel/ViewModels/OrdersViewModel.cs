@@ -10,7 +10,6 @@ using GalaSoft.MvvmLight.Command;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.Common;
-using Evvanor.Common.Logging;
 using Evvanor.VR.Shared;
 using Evvanor.VR.Contracts.AppDistributor;
 using Evvanor.VR.Contracts.AppTherapist;
