@@ -45,7 +45,7 @@ namespace Evvanor.Tests.Common
         /// <summary>
         /// Frames every 1000/fps ms for 3 s, with one float item following a sine.
         /// </summary>
-        private static XElement Frames(double fps, bool controller)
+        internal static XElement Frames(double fps, bool controller)
         {
             var frameLength = 1000 / fps;
             var count = (int)(3000 / frameLength);
@@ -61,7 +61,7 @@ namespace Evvanor.Tests.Common
             return root;
         }
 
-        private static XElement Statistics(bool reversed)
+        internal static XElement Statistics(bool reversed)
         {
             var started = new DateTime(2026, 1, 1).Ticks;
             var values = Enumerable.Range(0, 20).Select(i => 10.0 + i).ToList();

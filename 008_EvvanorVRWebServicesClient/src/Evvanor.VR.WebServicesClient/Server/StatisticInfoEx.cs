@@ -14,5 +14,10 @@ namespace Evvanor.VR.WebServicesClient.Server
         public int Category { get; private set; }
 
         public int Type { get; private set; }
+
+        public string FullDescription
+        {
+            get { return Evvanor.Common.Utility.StatisticHelpers.GetFullDescription((Evvanor.VR.Shared.StatisticCategories)Category, Type); }
+        }
     }
 }

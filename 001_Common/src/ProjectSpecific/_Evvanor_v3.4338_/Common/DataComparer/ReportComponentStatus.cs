@@ -10,6 +10,10 @@ namespace Evvanor.Common.DataComparer
 
         // **************** Exceptions :( ********************
         CanceledFailed, // Failed but canceled, so it OK :)
-        FailedDetails   // for reporting purposes :)
+        FailedDetails,  // for reporting purposes :)
+
+        // the test player's names for OK
+        SUCCESS = OK,
+        Passed = OK
     }
 }
