@@ -12,5 +12,8 @@ namespace Evvanor.VR.Entities
 
         [DataMember]
         public string xSubscriptionPlansDatabase { get; set; }
+
+        [DataMember]
+        public string xModulesDatabase { get; set; }
     }
 }

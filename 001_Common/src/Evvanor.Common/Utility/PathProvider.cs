@@ -51,5 +51,7 @@ namespace Evvanor.Common.Utility
         {
             return Path.Combine(PatientPanelResourcesPath, "Img", "Categories", categoryId + ".png");
         }
+
+        public static string BrochuresDictionaryPath => Path.Combine(ResourcesPath, "BrochuresDictionary.xml");
     }
 }

@@ -21,5 +21,13 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         [DataMember]
         public XElement xModulesToReturn { get; set; }
+
+        /// <summary>
+        /// A giveback for the design-time view model (GivebackDetailsViewModel.Fake).
+        /// </summary>
+        public static Giveback FakeGiveback()
+        {
+            return new Giveback { DistributorId = "distributor", AdminId = "admin", CreationDate = DateTime.Now, xModulesToReturn = new XElement("ModulesToReturn") };
+        }
     }
 }

@@ -10,5 +10,8 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
         [DataMember]
         public string xSubscriptionPlansDatabase { get; set; }
+
+        [DataMember]
+        public string xModulesDatabase { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts;
