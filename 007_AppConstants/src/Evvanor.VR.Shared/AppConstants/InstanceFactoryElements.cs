@@ -14,5 +14,6 @@ namespace Evvanor.VR.Shared
         TermsOfUse,
         PrivacyPolicy,
         AllModulesFromDB,
+        VRConfiguration,
     }
 }

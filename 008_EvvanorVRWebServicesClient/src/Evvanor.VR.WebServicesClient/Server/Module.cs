@@ -59,5 +59,20 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get { return XModule.Element("TherapeuticTasks").Elements("TT").Select(xTask => (int)xTask.Attribute("id")).ToList(); }
         }
+
+        /// <summary>
+        /// The product name of the module, from the dictionary (product{id}Name).
+        /// </summary>
+        public string Name
+        {
+            get { return InstanceFactory.GetInstance<Common.Services.IDialogService>().GetText("product" + Id + "Name"); }
+        }
+
+        public bool IsArchived
+        {
+            get { return (bool?)XModule.Attribute("Archived") ?? false; }
+        }
+
+        public bool IsSelected { get; set; }
     }
 }
