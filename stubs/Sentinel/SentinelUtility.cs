@@ -25,6 +25,11 @@ namespace Evvanor.Common.Utility
         {
             return false;
         }
+
+        public static bool IsSentinelAvailable
+        {
+            get { return false; }
+        }
     }
 
     /// <summary>
@@ -33,5 +38,9 @@ namespace Evvanor.Common.Utility
     public class SentinelData
     {
         public string AdminId { get; }
+
+        public bool IsEmpty { get; }
+
+        public string RawData { get; }
     }
 }

@@ -16,6 +16,15 @@ namespace Evvanor.Common.Utility
         /// The blob was successfully uploaded to the server.
         /// </summary>
         Success = 2,
+
+        /// <summary>
+        /// The data would take from the key modules it holds: they are to be migrated first.
+        /// </summary>
+        RequestedDeletedModules = 3,
+        Completed = Success,
+        comleted = Success,
+        error = Error,
+        needMigration = RequestedDeletedModules,
     }
 
     public enum TrendTimeRanges
