@@ -60,11 +60,11 @@ namespace Evvanor.Common.Utility
             var dataType = cell.GetType();
             if(dataType == typeof(byte[]))
             {
-                ws.AddPicture(ExcelHelpers.ConvertImageToXLPicture((byte[])cell, rowIndex, colIndex));
+                ws.AddPicture(ExcelHelpers.ConvertImageToXLPicture((byte[])cell, rowIndex, colIndex)).MoveTo(ws.Cell(rowIndex, colIndex));
             }
             else if(dataType == typeof(string) && ExcelHelpers.CheckIfValueIsImage((string)cell))
             {
-                ws.AddPicture(ExcelHelpers.ConvertImageToXLPicture((string)cell, rowIndex, colIndex));
+                ws.AddPicture(ExcelHelpers.ConvertImageToXLPicture((string)cell, rowIndex, colIndex)).MoveTo(ws.Cell(rowIndex, colIndex));
             }
             else if(dataType == typeof(string))
             {

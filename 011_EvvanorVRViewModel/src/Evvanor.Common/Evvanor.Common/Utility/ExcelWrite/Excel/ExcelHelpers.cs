@@ -28,40 +28,16 @@ namespace Evvanor.Common.Utility
             return false;
         }
 
-        public static XLPicture ConvertImageToXLPicture(string imagePath, int row, int column)
+        public static Stream ConvertImageToXLPicture(string imagePath, int row, int column)
         {
             byte[] image = File.ReadAllBytes(imagePath);
-            XLPicture xlPicture = new XLPicture
-            {
-                NoChangeAspect = false,
-                NoMove = false,
-                NoResize = false,
-                ImageStream = new MemoryStream(image),
-                Name = String.Empty
-            };
-
-            var xlMarker = new XLMarker { ColumnId = column, RowId = row };
-            xlPicture.AddMarker(xlMarker);
-
-            return xlPicture;
+            // ClosedXML places the picture itself: ws.AddPicture(stream).MoveTo(ws.Cell(row, column))
+            return new MemoryStream(image);
         }
 
-        public static XLPicture ConvertImageToXLPicture(byte[] image, int row, int column)
+        public static Stream ConvertImageToXLPicture(byte[] image, int row, int column)
         {
-            XLPicture xlPicture = new XLPicture
-            {
-                NoChangeAspect = false,
-                NoMove = false,
-                NoResize = false,
-                ImageStream = new MemoryStream(image),
-                Name = String.Empty
-            };
-
-            // Choose an initial place to put the picture (row + column)
-            var xlMarker = new XLMarker { ColumnId = column, RowId = row };
-            xlPicture.AddMarker(xlMarker);
-
-            return xlPicture;
+            return new MemoryStream(image);
         }
 
     }
