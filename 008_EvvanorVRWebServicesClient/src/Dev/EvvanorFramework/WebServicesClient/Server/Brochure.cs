@@ -1,0 +1,21 @@
+namespace Evvanor.VR.WebServicesClient.Server
+{
+    /// <summary>
+    /// A producer brochure: its name, kind and the id of what it describes (a module id for module brochures).
+    /// </summary>
+    public class Brochure
+    {
+        public Brochure(string name, BrochureTypes type, int id)
+        {
+            Name = name;
+            Type = type;
+            Id = id;
+        }
+
+        public string Name { get; set; }
+
+        public BrochureTypes Type { get; set; }
+
+        public int Id { get; set; }
+    }
+}
