@@ -6,5 +6,10 @@ namespace Evvanor.Common
         /// Version of the protocol between the panels and the server; both sides must have the same one.
         /// </summary>
         public const int ProtocolVersion = 1;
+
+        /// <summary>
+        /// Software release printed on the brochures' title pages.
+        /// </summary>
+        public const string ReleaseVersion = "2024.1";
     }
 }
