@@ -283,5 +283,13 @@ namespace Evvanor.Common.Utility
                 return false;
             }
         }
+
+        /// <summary>
+        /// The date alone, in the current culture's short date format.
+        /// </summary>
+        public static string DateToShortFormat(DateTime date)
+        {
+            return date.ToShortDateString();
+        }
     }
 }
