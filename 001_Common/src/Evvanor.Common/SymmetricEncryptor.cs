@@ -60,5 +60,13 @@ namespace Evvanor.Common
         {
             return System.Convert.ToBase64String(FastEncrypt(text, Keys.secondaryKey.ToString()));
         }
+
+        /// <summary>
+        /// The text of a Base64 encryption made by Encrypt.
+        /// </summary>
+        public static string Decrypt(string encryptedText)
+        {
+            return Encoding.UTF8.GetString(FastDecrypt(System.Convert.FromBase64String(encryptedText), Keys.secondaryKey.ToString()));
+        }
     }
 }

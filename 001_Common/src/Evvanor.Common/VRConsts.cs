@@ -6,5 +6,10 @@ namespace Evvanor.Common
         /// Version of the protocol between the panels and the server; both sides must have the same one.
         /// </summary>
         public const int ProtocolVersion = 1;
+
+        /// <summary>
+        /// The name of the computer the program runs on, shown with the version so support can tell the installations apart.
+        /// </summary>
+        public static string SystemIdentifier => System.Environment.MachineName;
     }
 }

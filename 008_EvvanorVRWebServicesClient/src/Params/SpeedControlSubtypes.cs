@@ -5,6 +5,10 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         none = 0,
         automatic,
         movement,
-        position
+        position,
+
+        Automatic = automatic,
+        ByMovement = movement,
+        ByPosition = position,
     }
 }

@@ -4,6 +4,11 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
         planned = 0,
         finished = 1,
-        missed = 2
+        missed = 2,
+
+        Finished = finished,
+        Missed = missed,
+        Ready = planned,
+        WaitingToStart = planned,
     }
 }

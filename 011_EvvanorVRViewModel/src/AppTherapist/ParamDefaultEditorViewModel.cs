@@ -1,13 +1,9 @@
 namespace Evvanor.VR.ViewModel.AppTherapist
 {
 	using Evvanor.Common.Services;
-	using Evvanor.Common.Services.AppSpecific;
 	using Evvanor.VR.Business.AppTherapist;
-	using Evvanor.VR.Common;
-	using Evvanor.VR.Common.Logic;
 	using Evvanor.VR.Contracts;
 	using Evvanor.VR.Contracts.AppTherapist;
-	using Evvanor.VR.ViewModel.Models.AppTherapist;
 	using Evvanor.VR.WebServicesClient.Server;
 	using Evvanor.VR.WebServicesClient.SharedLocal.Params;
 	using GalaSoft.MvvmLight.Command;

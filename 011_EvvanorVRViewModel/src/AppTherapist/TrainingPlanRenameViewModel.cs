@@ -2,8 +2,6 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 {
 	using Evvanor.Common;
 	using Evvanor.Common.Services;
-	using Evvanor.Common.Services.AppSpecific;
-	using Evvanor.VR.Common;
 	using Evvanor.VR.Contracts;
 	using Evvanor.VR.Contracts.AppTherapist;
 	using Evvanor.VR.WebServicesClient.Server;

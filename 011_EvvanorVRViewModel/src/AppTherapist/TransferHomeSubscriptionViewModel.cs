@@ -1,5 +1,4 @@
 using Evvanor.Common.Utility;
-using Evvanor.VR.Common;
 
 namespace Evvanor.VR.ViewModel.AppTherapist
 {

@@ -6,7 +6,7 @@ namespace Evvanor.VR.ViewModel.Helpers
 {
     public static class ViewModelStaticHelpers 
     {
-        public static bool SearchPatient(PatientLight patient, string filter)
+        public static bool SearchPatient(this PatientLight patient, string filter)
         {
             var newName = patient.LastName + " " + patient.FirstName;
             if (patient.FullName.ToLower().Contains(filter) || newName.ToLower().Contains(filter)

@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using Evvanor.Common.Services;
 using Evvanor.Common;
 using Evvanor.Common.Utility;
+using Evvanor.VR.ViewModel.Models;
 
 namespace Evvanor.VR.ViewModel.AppTherapist
 {

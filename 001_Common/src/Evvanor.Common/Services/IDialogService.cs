@@ -17,17 +17,21 @@ namespace Evvanor.Common.Services
 		Task<DialogResponse> ShowMessage(
 			string messageId,
 			string captionId = "",
-			bool translateMessage = true);
+			bool translateMessage = true,
+			bool isWarning = false,
+			bool isError = false,
+			bool isTextKey = false,
+			bool useInvalidImage = false);
 
 		Task<DialogResponse> ShowMessage(
 			string messageId,
 			string captionId,
 			string additionalText);
 
-		Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, string tag = null);
+		Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId = "", string tag = null);
 		Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, bool translateMessage);
 
-		Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId, bool translateMessage = true, DialogButton buttons = DialogButton.YesNo);
+		Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId = "", bool translateMessage = true, DialogButton buttons = DialogButton.YesNo, bool showCancelButton = false);
 
 		Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, params object[] args);
 
@@ -47,5 +51,10 @@ namespace Evvanor.Common.Services
 		new string LanguageId { get; set; }
 
 		object Context { set; }
+
+		Task<DialogResponse> ShowMessage(string messageId, string captionId, DialogImage image);
+
+		// ids of the languages the dictionary holds texts in
+		System.Collections.Generic.List<string> GetLanguages();
 	}
 }

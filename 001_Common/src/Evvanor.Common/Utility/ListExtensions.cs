@@ -23,5 +23,13 @@ namespace Evvanor.Common.Utility
                 yield return values.Skip(i).Take(windowSize).Average();
             }
         }
+
+        public static void ForEach<T>(this IEnumerable<T> items, System.Action<T> action)
+        {
+            foreach (var item in items.ToList())
+            {
+                action(item);
+            }
+        }
     }
 }

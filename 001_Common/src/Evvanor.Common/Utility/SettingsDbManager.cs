@@ -15,13 +15,16 @@ namespace Evvanor.Common.Utility
         public enum ClientTypes
         {
             Server,
-            VR_server = Server
+            VR_server = Server,
+            Therapist,
         }
 
         public enum HandyDataTypes
         {
             Settings,
-            License
+            License,
+            LocalServerUrl,
+            IsIpAddressAutoconfigurationEnabled,
         }
 
         private const string SettingsFileName = "settings.db";
@@ -95,6 +98,19 @@ namespace Evvanor.Common.Utility
             }
 
             return connection;
+        }
+
+        public void Save(HandyDataTypes dataType, string value)
+        {
+            Save(dataType, new XElement(dataType.ToString(), value));
+        }
+
+        /// <summary>
+        /// The address of the local server the therapist panel was set to connect to; empty when it looks for one itself.
+        /// </summary>
+        public static string GetLocalServerUrl()
+        {
+            return (string)new SettingsDbManager(ClientTypes.Therapist).Get(HandyDataTypes.LocalServerUrl);
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Evvanor.Common.Services;
 using Evvanor.VR.Shared;
+using System.Threading.Tasks;
 
 namespace Evvanor.Common.Utility
 {
@@ -282,6 +283,64 @@ namespace Evvanor.Common.Utility
             {
                 return false;
             }
+        }
+
+        public static string DateToShortFormat(DateTime date)
+        {
+            return date.ToShortDateString();
+        }
+
+        /// <summary>
+        /// The day and the short month name of the date in the language of the dialog service (12 Mar).
+        /// </summary>
+        public static string DateToShortDayMonthFormat(DateTime date, IDialogService dialogService)
+        {
+            return date.ToString("d MMM", CultureInfo.GetCultureInfo(dialogService.LanguageId));
+        }
+
+        /// <summary>
+        /// Lets the task run on its own; its failure is handled (logged) instead of being lost.
+        /// </summary>
+        public static void FireAndForget(Task task)
+        {
+            task.ContinueWith(t => ExceptionHandler.Handle(t.Exception, "FireAndForget"), TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>
+        /// Whether a therapeutic task of the player mode can be played in a workout of the other mode: Both takes any task,
+        /// Solo (a workout not for more players) the tasks one player can play, Multi the tasks for more players.
+        /// </summary>
+        public static bool AreTTPlayerModesCompatible(TherapeuticTaskPlayerModes taskPlayerMode, TherapeuticTaskPlayerModes workoutPlayerMode)
+        {
+            var forMorePlayersOnly = new[] { TherapeuticTaskPlayerModes.MultiPlayer, TherapeuticTaskPlayerModes.Multi, TherapeuticTaskPlayerModes.TwoPlayers, TherapeuticTaskPlayerModes.COMPETITIVE };
+            var forMorePlayers = forMorePlayersOnly.Concat(new[] { TherapeuticTaskPlayerModes.Both, TherapeuticTaskPlayerModes.OnePlayerOrMoreEqualLocked });
+            switch (workoutPlayerMode)
+            {
+                case TherapeuticTaskPlayerModes.Solo:
+                    return !forMorePlayersOnly.Contains(taskPlayerMode);
+                case TherapeuticTaskPlayerModes.Multi:
+                    return forMorePlayers.Contains(taskPlayerMode);
+                default:
+                    return true;
+            }
+        }
+
+        /// <summary>
+        /// A login for a new user: the letters of the first and last name in lower case and four random digits (johndoe5285).
+        /// </summary>
+        public static string GenerateUserLogin(string firstName, string lastName)
+        {
+            var letters = new string(((firstName ?? "") + (lastName ?? "")).Where(char.IsLetter).ToArray()).ToLowerInvariant();
+            return letters + new Random().Next(1000, 10000);
+        }
+
+        /// <summary>
+        /// The first day (midnight) of the week the date lies in, the week starting on the day given.
+        /// </summary>
+        public static DateTime StartOfWeek(this DateTime date, DayOfWeek startOfWeek)
+        {
+            int difference = (7 + (date.DayOfWeek - startOfWeek)) % 7;
+            return date.AddDays(-difference).Date;
         }
     }
 }

@@ -55,5 +55,21 @@ namespace Evvanor.VR.WebServicesClient.Server
                 Email = "clinic@example.com"
             };
         }
+
+        /// <summary>
+        /// Whether the institution pays by a subscription plan (it has a plan subscription).
+        /// </summary>
+        public bool IsSubscriptionPlanClient
+        {
+            get { return !string.IsNullOrEmpty(SubscriptionId); }
+        }
+
+        /// <summary>
+        /// Whether to remind the institution to extend its plan: the trial of its plan ends within a week.
+        /// </summary>
+        public bool ShouldBeWarnedAboutSubscriptionPlans
+        {
+            get { return IsSubscriptionPlanClient && SubscriptionPlanTrialUntil > DateTime.Now && SubscriptionPlanTrialUntil <= DateTime.Now.AddDays(7); }
+        }
     }
 }

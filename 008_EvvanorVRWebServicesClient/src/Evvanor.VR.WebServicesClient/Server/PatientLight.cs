@@ -9,7 +9,7 @@ namespace Evvanor.VR.WebServicesClient.Server
     /// A patient as the patient list shows it; names and external ids come encrypted and are read by OnDeserialize.
     /// </summary>
     [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
-    public class PatientLight : ILocalUser
+    public class PatientLight : ILocalUser, IPatient
     {
         [DataMember]
         public string ID { get; set; }
@@ -91,6 +91,78 @@ namespace Evvanor.VR.WebServicesClient.Server
         public string SerializeToString()
         {
             return Serialization.SerializeToString(this);
+        }
+
+        public string FullName
+        {
+            get { return string.Format("{0} {1}", FirstName, LastName).Trim(); }
+        }
+
+        public bool IsAnonymous
+        {
+            get { return Patient.IsPatientAnonymous(ID); }
+        }
+
+        /// <summary>
+        /// The name the lists show: the full name, or the id of an anonymous or unnamed patient.
+        /// </summary>
+        public string DisplayedName
+        {
+            get { return IsAnonymous || string.IsNullOrWhiteSpace(FullName) ? ID : FullName; }
+        }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>The patient's home therapy ends within a week.</summary>
+        public bool IsThereHomeTherapyAlert
+        {
+            get { return HomeTherapyActiveTo > DateTime.Now && HomeTherapyActiveTo <= DateTime.Now.AddDays(7); }
+        }
+
+        /// <summary>The server flagged the patient for low activity.</summary>
+        public bool IsThereLowActivityAlert
+        {
+            get { return IsFlagged; }
+        }
+
+        /// <summary>A message came from the patient after the therapist last dismissed the patient's alerts.</summary>
+        public bool IsThereMessageAlert
+        {
+            get { return LastMessageRecivedTime > FlagDismissedTime; }
+        }
+
+        /// <summary>The patient has therapist tasks not done yet.</summary>
+        public bool IsThereTherapistTaskAlert
+        {
+            get { return ActiveTherapistTasks != null && ActiveTherapistTasks.Count > 0; }
+        }
+
+        public bool IsThereAnyAlert
+        {
+            get { return IsThereHomeTherapyAlert || IsThereLowActivityAlert || IsThereMessageAlert; }
+        }
+
+        /// <summary>
+        /// Takes the values of an updated copy of the patient (the list keeps showing this object).
+        /// </summary>
+        public void CopyFrom(PatientLight other)
+        {
+            ID = other.ID;
+            FirstName = other.FirstName;
+            LastName = other.LastName;
+            HomeTherapyActiveTo = other.HomeTherapyActiveTo;
+            LastWorkoutTime = other.LastWorkoutTime;
+            IsFlagged = other.IsFlagged;
+            FlagDismissedTime = other.FlagDismissedTime;
+            IsSuspended = other.IsSuspended;
+            AssignedTherapistId = other.AssignedTherapistId;
+            LastMessageRecivedTime = other.LastMessageRecivedTime;
+            CreationTime = other.CreationTime;
+            EncryptedInstitutionOnlyData = other.EncryptedInstitutionOnlyData;
+            EncryptedSharedData = other.EncryptedSharedData;
+            ActiveTherapistTasks = other.ActiveTherapistTasks;
+            ExtId = other.ExtId;
+            ExtId2 = other.ExtId2;
         }
     }
 }

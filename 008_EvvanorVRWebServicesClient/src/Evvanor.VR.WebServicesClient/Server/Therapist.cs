@@ -40,5 +40,13 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return (Therapist)Clone();
         }
+
+        /// <summary>
+        /// Whether this is the sandbox therapist (the sandbox names it sandbox@ and its admin's id).
+        /// </summary>
+        public bool IsSandbox
+        {
+            get { return ID != null && ID.StartsWith("sandbox@"); }
+        }
     }
 }

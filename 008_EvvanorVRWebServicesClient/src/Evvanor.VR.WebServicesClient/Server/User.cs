@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.Serialization;
 using Evvanor.Common.Utility;
 
@@ -141,6 +142,31 @@ namespace Evvanor.VR.WebServicesClient.Server
         public void RaisePropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// True when the user has not accepted the version in force of one of the agreements (AgreementsPresenter registered by the program).
+        /// </summary>
+        public bool AnyAcceptanceNeedsUpdating
+        {
+            get
+            {
+                var agreementsPresenter = Evvanor.Common.InstanceFactory.GetInstance<Evvanor.VR.Shared.Agreements.AgreementsPresenter>();
+                if (agreementsPresenter == null)
+                {
+                    return false;
+                }
+
+                return agreementsPresenter.Agreements.Any(a => Agreements == null || !Agreements.Any(u => u.Type == a.Type && u.Version == a.Version));
+            }
+        }
+
+        /// <summary>
+        /// The first letters of the first and last name (JD).
+        /// </summary>
+        public string Initials
+        {
+            get { return (string.IsNullOrEmpty(FirstName) ? "" : FirstName.Substring(0, 1)) + (string.IsNullOrEmpty(LastName) ? "" : LastName.Substring(0, 1)); }
         }
     }
 }

@@ -6,6 +6,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         any,
         felt,
         tripod,
-        sucker
+        sucker,
+        MotionPlaform,
     }
 }

@@ -6,5 +6,11 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         Trapezoid = 1,
         Square = 2,
         SquaredSinus = 3,
+
+        SINUSOIDAL = Sinusoid,
+        Senudoids = Sinusoid,
+        TRAPEZOIDAL = Trapezoid,
+        Trapezois = Trapezoid,
+        SQUARE = Square,
     }
 }

@@ -6,7 +6,6 @@ namespace Evvanor.VR.ViewModel.AppTherapist
     using System.Threading.Tasks;
     using Evvanor.Common;
     using Evvanor.Common.Utility;
-    using Evvanor.VR.Business.Managers;
     using Evvanor.VR.Contracts;
     using Evvanor.VR.WebServicesClient;
     using Evvanor.VR.Shared;

@@ -1,5 +1,4 @@
 using Evvanor.Common.Services;
-using Evvanor.Common.ViewModel;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.WebServicesClient._TrainingRoom;
 using Evvanor.VR.WebServicesClient.Server;

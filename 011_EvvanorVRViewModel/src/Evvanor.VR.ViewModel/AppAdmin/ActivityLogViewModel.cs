@@ -1,6 +1,5 @@
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.Translations;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using GalaSoft.MvvmLight.Command;

@@ -1,21 +1,16 @@
 using Evvanor.Common;
-using Evvanor.Common.Messages.DialogMessages;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.Translations;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppAdmin;
-using Evvanor.VR.Contracts.Helpers;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.ViewModels;
 using Evvanor.VR.WebServicesClient;
-using Evvanor.VR.WebServicesClient.Client;
 using Evvanor.VR.WebServicesClient.Server;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using Evvanor.VR.ViewModel.AppOthers;
 
 namespace Evvanor.VR.ViewModel.AppAdmin
 {

@@ -4,7 +4,6 @@ using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppAdmin;
 using Evvanor.VR.ViewModel.Helpers;
-using Evvanor.VR.ViewModel.Helpers.Localization;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.ViewModel.ViewModels;
 using Evvanor.VR.WebServicesClient.Server;

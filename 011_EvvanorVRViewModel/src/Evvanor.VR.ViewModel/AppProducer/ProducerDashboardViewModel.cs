@@ -1,12 +1,8 @@
-using Evvanor.Common.Messages.DialogMessages;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.Translations;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppProducer;
-using Evvanor.VR.Contracts.Helpers;
 using Evvanor.VR.WebServicesClient;
-using Evvanor.VR.WebServicesClient.Client;
 using Evvanor.VR.WebServicesClient.Server;
 using GalaSoft.MvvmLight.Command;
 using System;

@@ -1,6 +1,5 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
-using Evvanor.Translations;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.ViewModel.Helpers.Utility;
 using GalaSoft.MvvmLight.Command;

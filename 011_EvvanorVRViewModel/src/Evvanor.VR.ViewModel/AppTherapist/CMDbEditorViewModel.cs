@@ -1,13 +1,10 @@
 namespace Evvanor.VR.ViewModel.AppTherapist
 {
     using Evvanor.Common;
-    using Evvanor.Common.Interfaces;
     using Evvanor.Common.Services;
     using Evvanor.Common.Utility;
     using Evvanor.VR.Contracts;
     using Evvanor.VR.Services;
-    using Evvanor.VR.ViewModel.AppTherapist.Navigatable;
-    using Evvanor.VR.ViewModel.AppTherapist.Popups;
     using Evvanor.VR.WebServicesClient;
     using Evvanor.VR.WebServicesClient.Server;
     using GalaSoft.MvvmLight;

@@ -4,7 +4,6 @@ using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient.Server;
-using Evvanor.VR.WebServicesClient.Sessions;
 using GalaSoft.MvvmLight.Command;
 using PdfSharp.Pdf;
 using System;

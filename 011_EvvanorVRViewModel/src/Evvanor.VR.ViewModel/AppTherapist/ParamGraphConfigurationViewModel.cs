@@ -13,7 +13,6 @@ using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.Common.Services;
 using Evvanor.VR.ViewModel.AppTherapist;
-using Evvanor.VR.ViewModel.Common;
 
 namespace Evvanor.VR.ViewModel.AppTherapist
 {

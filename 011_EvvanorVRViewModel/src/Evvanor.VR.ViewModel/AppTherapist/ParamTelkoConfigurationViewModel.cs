@@ -2,7 +2,6 @@ using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
-using Evvanor.VR.ViewModel.Services;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System;

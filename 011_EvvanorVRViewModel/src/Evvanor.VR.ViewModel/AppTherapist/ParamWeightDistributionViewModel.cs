@@ -2,8 +2,6 @@ using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
-using Evvanor.VR.Contracts.AppTherapist.DeviceSettings;
-using Evvanor.VR.ViewModel.Services;
 using GalaSoft.MvvmLight.Command;
 using System.Windows.Input;
 

@@ -1,5 +1,4 @@
 using Evvanor.Common;
-using Evvanor.Common.UIUtility;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;

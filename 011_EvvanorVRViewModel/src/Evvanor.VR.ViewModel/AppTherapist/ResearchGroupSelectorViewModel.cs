@@ -3,7 +3,6 @@
 using Evvanor.Common.Services;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
-using Evvanor.VR.ViewModel.Extensions;
 using Evvanor.VR.WebServicesClient;
 using GalaSoft.MvvmLight.Command;
 using System.Collections.ObjectModel;

@@ -2,10 +2,6 @@
 
 using Evvanor.Common;
 using Evvanor.VR.Contracts;
-using Evvanor.VR.Contracts.Server;
-using Evvanor.VR.Shared.Enums;
-using Evvanor.VR.ViewModel.Exceptions;
-using Evvanor.VR.ViewModel.Extensions;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient.Server;
 using GalaSoft.MvvmLight.Command;

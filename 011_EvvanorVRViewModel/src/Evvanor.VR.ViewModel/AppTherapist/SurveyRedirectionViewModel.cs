@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using Evvanor.Common;
 using QRCoder;
-using Evvanor.VR.ViewModel.Extensions;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.ViewModel.Models;
 using GalaSoft.MvvmLight.Command;

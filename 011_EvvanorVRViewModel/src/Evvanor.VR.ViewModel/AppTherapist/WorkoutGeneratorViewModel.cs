@@ -1,9 +1,7 @@
 using Evvanor.Common;
-using Evvanor.Common.Enums;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts;
-using Evvanor.VR.ScreenPlayGenerator;
 using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Models;

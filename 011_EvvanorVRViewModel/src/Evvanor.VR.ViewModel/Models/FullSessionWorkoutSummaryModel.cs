@@ -1,4 +1,3 @@
-using Evvanor.Common.View;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Shared;
 using Evvanor.VR.WebServicesClient;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Evvanor.Common;
-using Evvanor.Common.Enums;
-using Evvanor.VR.Common;
 using Evvanor.VR.WebServicesClient.Server;
 
 namespace Evvanor.VR.ViewModel

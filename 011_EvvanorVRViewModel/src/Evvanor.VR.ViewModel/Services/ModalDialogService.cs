@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
@@ -102,10 +103,16 @@ namespace Evvanor.Common.Services
             return Task.FromResult(Show(GetText(message), GetText(caption), button, image));
         }
 
-        public Task<DialogResponse> ShowMessage(string messageId, string captionId = "", bool translateMessage = true)
+        public Task<DialogResponse> ShowMessage(string messageId, string captionId = "", bool translateMessage = true, bool isWarning = false, bool isError = false, bool isTextKey = false, bool useInvalidImage = false)
         {
-            var message = translateMessage ? GetText(messageId) : messageId;
-            return Task.FromResult(Show(message, GetText(captionId), DialogButton.OK, DialogImage.Information));
+            var message = translateMessage || isTextKey ? GetText(messageId) : messageId;
+            var image = isError ? DialogImage.Error : isWarning || useInvalidImage ? DialogImage.Warning : DialogImage.Information;
+            return Task.FromResult(Show(message, GetText(captionId), DialogButton.OK, image));
+        }
+
+        public Task<DialogResponse> ShowMessage(string messageId, string captionId, DialogImage image)
+        {
+            return Task.FromResult(Show(GetText(messageId), GetText(captionId), DialogButton.OK, image));
         }
 
         public Task<DialogResponse> ShowMessage(string messageId, string captionId, string additionalText)
@@ -113,7 +120,7 @@ namespace Evvanor.Common.Services
             return Task.FromResult(Show(GetText(messageId) + additionalText, GetText(captionId), DialogButton.OK, DialogImage.Information));
         }
 
-        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, string tag = null)
+        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId = "", string tag = null)
         {
             return Task.FromResult(Show(GetText(messageId), GetText(captionId), DialogButton.YesNo, DialogImage.Alert));
         }
@@ -130,10 +137,29 @@ namespace Evvanor.Common.Services
             return Task.FromResult(Show(message, GetText(captionId), DialogButton.YesNo, DialogImage.Alert));
         }
 
-        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId, bool translateMessage = true, DialogButton buttons = DialogButton.YesNo)
+        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId = "", bool translateMessage = true, DialogButton buttons = DialogButton.YesNo, bool showCancelButton = false)
         {
             var message = translateMessage ? GetText(messageId) : messageId;
+            if (showCancelButton && buttons == DialogButton.YesNo)
+            {
+                buttons = DialogButton.YesNoCancel;
+            }
+
             return Task.FromResult(Show(message, GetText(captionId), buttons, DialogImage.Information));
+        }
+
+        /// <summary>
+        /// The languages the dictionary holds texts in.
+        /// </summary>
+        public List<string> GetLanguages()
+        {
+            var dictionary = InstanceFactory.GetInstance<XDocument>(InstanceFactoryElements.Dictionary.ToString());
+            if (dictionary?.Root == null)
+            {
+                return new List<string> { languageId };
+            }
+
+            return dictionary.Root.Elements("Expression").Elements("Text").Select(t => (string)t.Attribute("Language")).Where(l => l != null).Distinct().ToList();
         }
 
         public Task<DialogResponse> ShowSystemMessage(string messageId, string captionId, bool translateMessage = true)

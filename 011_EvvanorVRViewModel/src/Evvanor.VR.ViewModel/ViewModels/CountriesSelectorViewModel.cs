@@ -202,7 +202,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
             }
             else
             {
-                throw new WebServicesClient.Server.EvvanorException("Invalid arguments when initializing countries selector view model.");
+                throw new EvvanorException("Invalid arguments when initializing countries selector view model.");
             }
         }
 

@@ -187,7 +187,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
             }
             else
             {
-                throw new WebServicesClient.Server.EvvanorException("Invalid arguments when initializing patient password printout.");
+                throw new EvvanorException("Invalid arguments when initializing patient password printout.");
             }
         }
 

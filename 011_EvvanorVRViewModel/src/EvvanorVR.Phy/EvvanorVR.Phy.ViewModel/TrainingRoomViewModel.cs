@@ -12,7 +12,6 @@ using Evvanor.VR.Contracts.AppTherapist;
 using System.Threading.Tasks;
 using Evvanor.VR.Business.AppTherapist;
 using System.Windows.Threading;
-using Evvanor.VR.WebServicesClient.TrainingRoomModel;
 using Evvanor.Common.Utility;
 using System.Threading;
 

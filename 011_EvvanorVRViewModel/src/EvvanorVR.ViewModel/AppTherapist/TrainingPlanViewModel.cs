@@ -2,7 +2,6 @@ using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Business;
-using Evvanor.VR.Business.Helpers;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.ViewModel.Helpers;
@@ -639,7 +638,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     {
                         await therapistService.CommitTrainingPlan(Model.TrainingPlan, therapistService.LoggedInTherapist.AdminID, therapistService.LoggedInTherapist.ID, serverType);
                     }
-                    catch (WSC.Server.EvvanorException)
+                    catch (EvvanorException)
                     {
                         return false;
                     }
@@ -650,7 +649,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     {
                         await therapistService.CommitTrainingPlan(Model.TrainingPlan, therapistService.LoggedInTherapist.AdminID, "", serverType);
                     }
-                    catch (WSC.Server.EvvanorException)
+                    catch (EvvanorException)
                     {
                         return false;
                     }
@@ -661,7 +660,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     {
                         await therapistService.CommitTrainingPlan(Model.TrainingPlan, "", "", serverType);
                     }
-                    catch (WSC.Server.EvvanorException)
+                    catch (EvvanorException)
                     {
                         return false;
                     }
@@ -694,7 +693,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         break;
                 }
             }
-            catch (WSC.Server.EvvanorException)
+            catch (EvvanorException)
             {
                 return;
             }

@@ -1,13 +1,10 @@
 using Evvanor.Common;
-using Evvanor.Common.Logger;
 using Evvanor.Common.Services;
-using Evvanor.VR.Business.SharedLocal;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.WebServicesClient.Server;
 using Evvanor.VR.WebServicesClient.SharedLocal.Params;
-using Evvanor.VR.WebServicesClient.SharedLocal.Report;
 using Evvanor.VR.Shared;
 using ClosedXML.Excel;
 using GalaSoft.MvvmLight.Command;

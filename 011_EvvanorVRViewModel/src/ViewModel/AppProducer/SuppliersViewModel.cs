@@ -5,7 +5,6 @@ using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Helpers.Utility;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.ViewModel.ViewModels;
-using Evvanor.VR.WebServicesClient.Helpers;
 using Evvanor.VR.WebServicesClient.Server;
 using GalaSoft.MvvmLight.Command;
 using System;

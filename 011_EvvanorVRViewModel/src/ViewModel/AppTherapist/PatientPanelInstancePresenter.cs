@@ -2,7 +2,6 @@ using Evvanor.Common;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
-using Evvanor.VR.ViewModel.Extensions;
 using Evvanor.VR.ViewModel.Models.ChartModels;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;

@@ -17,7 +17,6 @@ using OxyPlot.Axes;
 using System.Windows.Documents;
 using Evvanor.Common.Services;
 using Evvanor.VR.ViewModel.ViewModels;
-using Evvanor.VR.ViewModel.ViewModels.Tasks;
 using Evvanor.Common.Utility;
 using Evvanor.VR.ViewModel.PrintOuts.Helpers;
 using ClosedXML.Excel;

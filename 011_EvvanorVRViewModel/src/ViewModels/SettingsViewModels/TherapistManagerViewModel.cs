@@ -1,6 +1,5 @@
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.VR.Business.Utils;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppAdmin;
 using Evvanor.VR.Contracts.AppTherapist;
@@ -249,7 +248,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
             else
             {
                 IsBusy = false;
-                throw new WebServicesClient.Server.EvvanorException("Invalid arguments when initializing therapist manager view model.");
+                throw new EvvanorException("Invalid arguments when initializing therapist manager view model.");
             }
             IsBusy = false;
 
@@ -360,7 +359,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await printTherapistDetails();
                     }
                 }
-                catch (WebServicesClient.Server.EvvanorException)
+                catch (EvvanorException)
                 {
                     IsBusy = false;
                 }

@@ -1,7 +1,6 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.VR.Business.Utils;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Shared.Utility;
 using Evvanor.VR.ViewModel.Models;

@@ -2,13 +2,11 @@ using System;
 using Evvanor.VR.WebServicesClient.Server;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.Common;
-using Evvanor.Common.FontResources;
 using ClosedXML.Excel;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.Common.Services;
 using OxyPlot;
 using Evvanor.VR.ViewModel.PrintOuts.Helpers;
-using Evvanor.Common.Report;
 
 namespace Evvanor.VR.ViewModel
 {

@@ -1,8 +1,6 @@
 using Evvanor.VR.Contracts;
-using Evvanor.VR.WebServicesClient.DomainModelSharedLocal.Classes;
 using Evvanor.VR.WebServicesClient.Server;
 using Evvanor.VR.WebServicesClient.SharedLocal.Params;
-using Evvanor.VR.WebServicesClient.SharedSHCH;
 using GalaSoft.MvvmLight.Command;
 
 using Evvanor.Common;

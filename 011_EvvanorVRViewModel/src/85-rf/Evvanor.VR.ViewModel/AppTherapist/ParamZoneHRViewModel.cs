@@ -2,12 +2,10 @@ using Evvanor.VR.Contracts;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient.SharedLocal;
-using Evvanor.VR.WebServicesClient.SharedSHCH;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using static Evvanor.VR.WebServicesClient.DomainModelSharedLocal.Classes.ENDevice;
 using static Evvanor.VR.WebServicesClient.SharedLocal.Params.ParamZoneHR;
 
 using GalaSoft.MvvmLight.Command;
@@ -17,7 +15,6 @@ using Evvanor.VR.WebServicesClient.SharedLocal.Params;
 using Evvanor.VR.WebServicesClient.Server;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.VR.WebServicesClient.DomainModelSharedLocal.Classes;
 
 namespace Evvanor.VR.ViewModel.AppTherapist
 {

@@ -98,7 +98,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         IsBusy = false;
 
                     }
-                    catch (WebServicesClient.Server.EvvanorException)
+                    catch (EvvanorException)
                     {
                         IsBusy = false;
                     }
@@ -123,7 +123,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     }
                     IsBusy = false;
                 }
-                catch (WebServicesClient.Server.EvvanorException)
+                catch (EvvanorException)
                 {
                     IsBusy = false;
                 }
@@ -181,7 +181,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 RaisePropertyChanged(() => PresetOptions);
                 RaisePropertyChanged(() => IsAnyPresetSelected);
             }
-            catch (WebServicesClient.Server.EvvanorException)
+            catch (EvvanorException)
             {
                 IsBusy = false;
             }

@@ -1,7 +1,6 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.VR.Business.Services;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;

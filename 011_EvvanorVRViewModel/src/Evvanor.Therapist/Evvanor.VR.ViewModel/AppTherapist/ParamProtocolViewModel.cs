@@ -1,4 +1,3 @@
-using Evvanor.Common.Interfaces;
 using Evvanor.Common.Server;
 using Evvanor.Common.Services;
 using Evvanor.VR.Contracts;

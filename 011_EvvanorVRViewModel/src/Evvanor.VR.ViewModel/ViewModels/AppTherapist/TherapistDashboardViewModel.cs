@@ -10,8 +10,6 @@ using System;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 
-using Evvanor.VR.Shared.Messages;
-using Evvanor.VR.Shared.Messages.Internet;
 using System.Windows;
 using System.ComponentModel.Design;
 using System.Windows.Controls;

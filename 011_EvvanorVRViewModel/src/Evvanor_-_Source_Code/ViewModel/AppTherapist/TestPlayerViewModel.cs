@@ -1,6 +1,5 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
-using Evvanor.Common.Tools;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;

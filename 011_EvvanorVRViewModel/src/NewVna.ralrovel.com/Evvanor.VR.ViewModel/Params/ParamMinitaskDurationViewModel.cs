@@ -1,18 +1,11 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
-using Evvanor.VR.Business.Environments;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Contracts;
-using Evvanor.VR.Business.Meta2D;
-using Evvanor.VR.Business.Params;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Evvanor.VR.Business.Trainables;
-using Evvanor.VR.ViewModel.TherapistStats;
-using Evvanor.VR.ViewModel.Routing.Restrictions;
 using System.Windows;
 using Evvanor.VR.ViewModel.Models;
-using Evvanor.VR.WebServicesClient.Params;
 using Evvanor.VR.WebServicesClient.SharedLocal.Params;
 
 namespace Evvanor.VR.ViewModel.AppTherapist {

@@ -17,9 +17,6 @@ using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.Common.Utility;
 using Evvanor.VR.WebServicesClient._TrainingRoom;
 using Evvanor.VR.Contracts;
-using Evvanor.VR.Business.Providers;
-using Evvanor.VR.Contracts.Providers;
-using Evvanor.VR.ViewModel.Plannings;
 using Evvanor.VR.ViewModel.PrintOuts.BrochuresPrintOutModels.BrochureFromXmlProviders;
 
 namespace Evvanor.VR.ViewModel

@@ -4,7 +4,6 @@ using Evvanor.Common.Utility;
 using Evvanor.VR.Business;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppDistributor;
-using Evvanor.VR.Shared.Helpers;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Helpers.Utility;
 using Evvanor.VR.ViewModel.Models;

@@ -75,7 +75,7 @@ namespace Evvanor.VR.ViewModel.Models
             }
 
             if (Statistics.Count < 1)
-                throw new Server.EvvanorException("Task does not contain statistic to summarize");
+                throw new EvvanorException("Task does not contain statistic to summarize");
         }
 
         private void SelectStatisticsToComparison(List<Server.WeeklyConfigResult> sameConfigResults)
@@ -84,7 +84,7 @@ namespace Evvanor.VR.ViewModel.Models
             List<Server.StatisticInfo> uniqueStatistics = GetUniqueStatisticsFromResults(resultsForReferenceTask);
             Statistics = uniqueStatistics;
             if (Statistics.Count < 1)
-                throw new Server.EvvanorException("Task does not contain statistic to summarize");
+                throw new EvvanorException("Task does not contain statistic to summarize");
         }
 
         private List<Server.WeeklyConfigResult> GetResultsForReferenceTask(List<Server.WeeklyConfigResult> sameConfigResults)

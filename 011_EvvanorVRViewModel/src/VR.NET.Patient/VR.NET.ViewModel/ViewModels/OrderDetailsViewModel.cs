@@ -1,4 +1,3 @@
-using Evvanor.VR.Contracts.Event;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.WebServicesClient.Server;
 using GalaSoft.MvvmLight.Command;

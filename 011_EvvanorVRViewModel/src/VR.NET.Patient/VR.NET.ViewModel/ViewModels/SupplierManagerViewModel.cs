@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System;
-using Evvanor.VR.Contracts.Event;
 
 namespace Evvanor.VR.ViewModel.ViewModels
 {

@@ -3,7 +3,6 @@ using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.AppTherapist;
-using Evvanor.VR.ViewModel.StaticCode;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient._TrainingRoom;
 using Evvanor.VR.WebServicesClient.Server;

@@ -1,5 +1,4 @@
 using Evvanor.Common;
-using Evvanor.Common.Classes;
 using Evvanor.Common.Services;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;

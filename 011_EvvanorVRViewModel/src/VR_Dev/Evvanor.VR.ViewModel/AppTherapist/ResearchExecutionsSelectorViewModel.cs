@@ -1,13 +1,9 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
-using Evvanor.VR.Business.TherapistBusiness.MetaModel;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
-using Evvanor.VR.Shared.Resources;
-using Evvanor.VR.ViewModel.AppTherapist.MetaModel;
-using Evvanor.VR.ViewModel.Common;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.Generic;
@@ -17,8 +13,6 @@ using System.Windows;
 using System.Xml.Linq;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;
-using Evvanor.VR.Business.TherapistBusiness;
-using Evvanor.VR.ViewModel.Upload;
 
 namespace Evvanor.VR.ViewModel.AppTherapist
 {

@@ -3,7 +3,6 @@ using Evvanor.Common.Utility;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
-using Evvanor.VR.ViewModel.AppPatientPanel;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient.Server;

@@ -21,7 +21,6 @@ using Evvanor.Common.Utility;
 using PdfSharp.Pdf;
 using Evvanor.VR.Shared;
 using Evvanor.Common;
-using Evvanor.VR.Business.Export.Utility;
 
 namespace Evvanor.VR.ViewModel
 {

@@ -1,5 +1,4 @@
 using Evvanor.Common.Services;
-using Evvanor.VR.Business.Export.Utility;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.VR.ViewModel.Helpers;

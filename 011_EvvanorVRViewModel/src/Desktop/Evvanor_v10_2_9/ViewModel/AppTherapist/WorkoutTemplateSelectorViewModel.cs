@@ -9,8 +9,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Evvanor.Common;
-using Evvanor.Common.Configuration.ApplicationParameters;
-using Evvanor.Common.Exceptions;
 using Evvanor.Common.Server;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
@@ -21,7 +19,6 @@ using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Helpers.Utility;
 using Evvanor.VR.ViewModel.Models;
-using Evvanor.VR.ViewModel.Models.ForHub;
 using Evvanor.VR.WebServicesClient.Server;
 
 namespace Evvanor.VR.ViewModel.AppTherapist

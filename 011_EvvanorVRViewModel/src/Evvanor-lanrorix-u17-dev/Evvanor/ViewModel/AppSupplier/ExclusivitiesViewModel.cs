@@ -1,7 +1,5 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
-using Evvanor.VR.Business.Services;
-using Evvanor.VR.Business.Services.AppSupplier;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppSupplier;
 using Evvanor.VR.ViewModel.ViewModels;
@@ -468,7 +466,7 @@ namespace Evvanor.VR.ViewModel.AppSupplier
                         }
                     }
                 }
-                catch (WebServicesClient.Server.EvvanorException)
+                catch (EvvanorException)
                 {
                     IsBusy = false;
                     return;
@@ -664,7 +662,7 @@ namespace Evvanor.VR.ViewModel.AppSupplier
             if (model is ExclusivityProductsModel)
                 Model = model as ExclusivityProductsModel;
             else
-                throw new WebServicesClient.Server.EvvanorException("Invalid arguments when initializing exclusivity product view model.");
+                throw new EvvanorException("Invalid arguments when initializing exclusivity product view model.");
 
             fillProductsList(Model);
         }

@@ -1,6 +1,5 @@
 using Evvanor.Common.Infrastructure;
 using Evvanor.Common.Utility;
-using Evvanor.VR.ViewModel.Helpers.Analyze;
 using Evvanor.VR.ViewModel.Helpers.Utility;
 using Evvanor.VR.WebServicesClient.Server;
 using OxyPlot;

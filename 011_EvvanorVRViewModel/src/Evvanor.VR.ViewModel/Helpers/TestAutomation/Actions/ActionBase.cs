@@ -4,7 +4,6 @@ using Evvanor.Common.Utility;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.WebServicesClient;
-using Evvanor.VR.WebServicesClient._VR.Game;
 using Evvanor.VR.WebServicesClient.Server;
 using System.Linq;
 using System.Xml.Linq;

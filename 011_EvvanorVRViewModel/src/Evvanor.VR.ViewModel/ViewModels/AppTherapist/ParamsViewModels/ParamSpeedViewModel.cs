@@ -3,7 +3,6 @@ using System.Linq;
 using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.VR.Contracts;
-using Evvanor.VR.Contracts.Requests;
 using Evvanor.VR.WebServicesClient.Server;
 using GalaSoft.MvvmLight.Command;
 using Evvanor.VR.WebServicesClient.SharedLocal.Params;

@@ -1,8 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
-using Evvanor.Common.BusinessLogic.Client;
 using Evvanor.VR.Contracts;
-using Evvanor.VR.ViewModel.Extensions;
-using Evvanor.VR.ViewModel.Messages;
 using Evvanor.VR.WebServicesClient;
 using OxyPlot;
 using OxyPlot.Annotations;

@@ -1,4 +1,3 @@
-using Evvanor.Common.BusinessLogic.Client;
 using Evvanor.Common.Utility;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;

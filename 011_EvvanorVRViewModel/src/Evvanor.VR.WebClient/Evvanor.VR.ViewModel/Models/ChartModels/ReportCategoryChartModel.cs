@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Shared;
-using Evvanor.VR.ViewModel.Extensions;
-using Evvanor.VR.ViewModel.Messages;
 using Evvanor.VR.WebServicesClient;
 using OxyPlot;
 

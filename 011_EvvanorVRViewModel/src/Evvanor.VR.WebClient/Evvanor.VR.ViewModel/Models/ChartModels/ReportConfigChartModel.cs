@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight.Messaging;
-using Evvanor.Common.BusinessLogic.Client;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Shared;
-using Evvanor.VR.ViewModel.Messages;
 using Evvanor.VR.WebServicesClient;
 using OxyPlot;
 using OxyPlot.Annotations;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Evvanor.Common;
-using Evvanor.Common.DataProviders.DataItems;
-using Evvanor.Common.DataProviders.DataItems.PageToInsertFactories.Local;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts;

@@ -7,14 +7,10 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 
 using System.Threading.Tasks;
-using Evvanor.VR.ViewModel.Models.StatisticsModels.PlotableObjects;
-using Evvanor.VR.ViewModel.ModelExtensions;
 
 using Evvanor.VR.ViewModel.ViewModels;
 using System;
-using Evvanor.Common.Services.Interfaces;
 using Evvanor.Common.Utility;
-using Evvanor.VR.ViewModel.Models.Admin;
 using Evvanor.VR.ViewModel.Helpers;
 
 namespace Evvanor.VR.ViewModel.AppTherapist

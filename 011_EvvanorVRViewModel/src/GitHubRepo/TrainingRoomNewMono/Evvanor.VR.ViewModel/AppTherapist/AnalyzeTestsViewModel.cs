@@ -5,8 +5,6 @@ using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
-using Evvanor.VR.Shared.Resource;
-using Evvanor.VR.Shared.Configuration;
 using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Helpers.AnalyzeHelpers;
 using Evvanor.VR.ViewModel.Helpers.Utility;

@@ -2,7 +2,6 @@ using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.ViewModel.Helpers;
-using Evvanor.VR.ViewModel.Helpers.Interface;
 using Evvanor.VR.WebServicesClient._TrainingRoom;
 using Evvanor.VR.WebServicesClient.Server;
 using GalaSoft.MvvmLight;

@@ -18,7 +18,6 @@ using System.Windows;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient._TrainingRoom;
-using Evvanor.VR.WebServicesClient.SharedLocal.Params.Constraints;
 using Evvanor.VR.Shared;
 using System.Xml.Linq;
 

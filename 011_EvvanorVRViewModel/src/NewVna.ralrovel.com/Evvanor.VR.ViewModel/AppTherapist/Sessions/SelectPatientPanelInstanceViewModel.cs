@@ -7,8 +7,6 @@ using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Business.AppTherapist;
-using Evvanor.VR.ViewModel.AppTherapist.Programs.Selectors;
-using Evvanor.VR.Business.Packages;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.WebServicesClient;

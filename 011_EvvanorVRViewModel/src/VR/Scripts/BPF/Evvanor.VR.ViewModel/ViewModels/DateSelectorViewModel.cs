@@ -105,7 +105,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
             }
             else
             {
-                throw new Server.EvvanorException("Invalid arguments when initializing add date selector view model.");
+                throw new EvvanorException("Invalid arguments when initializing add date selector view model.");
             }
             RaisePropertyChanged("Model");
             RaisePropertyChanged("IsAnyDateSelected");

@@ -34,7 +34,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
         {
             dialogService = InstanceFactory.GetInstance<IDialogService>();
             _logMessages = new List<UserLogMessage>();
-            _logMessages.Add(new UserLogMessage(new Server.EvvanorException(Server.EvvanorExceptionType.DatabaseError), ""));
+            _logMessages.Add(new UserLogMessage(new EvvanorException(EvvanorExceptionType.DatabaseError), ""));
         }
 
         public ErrorsListViewModel(INavigationService navigationService, IDialogService dialogService, ISharedService sharedService)

@@ -10,7 +10,6 @@ using GalaSoft.MvvmLight.Command;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.Common;
-using Evvanor.Common.Logging;
 using Evvanor.VR.Shared;
 using Evvanor.VR.Contracts.AppDistributor;
 using Evvanor.VR.Contracts.AppTherapist;
@@ -350,7 +349,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         {
                             await tradeService.UpdateOrder(odm.OrderDetail);
                         }
-                        catch (Server.EvvanorException exception)
+                        catch (EvvanorException exception)
                         {
                             IsBusy = false;
                             return;
@@ -386,9 +385,9 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await tradeService.MarkOrderAsPaid(order);
                         order.Status = OrderStatus.PENDING_DELIVERY;
                     }
-                    catch (Server.EvvanorException exception)
+                    catch (EvvanorException exception)
                     {
-                        if(exception.Type != Server.EvvanorExceptionType.OrderCancelled)
+                        if(exception.Type != EvvanorExceptionType.OrderCancelled)
                         {
                             IsBusy = false;
                             return;
@@ -416,9 +415,9 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await tradeService.CancelOrder(order);
                         order.Status = OrderStatus.REJECTED;
                     }
-                    catch (Server.EvvanorException exception)
+                    catch (EvvanorException exception)
                     {
-                        if(exception.Type != Server.EvvanorExceptionType.OrderCancelled)
+                        if(exception.Type != EvvanorExceptionType.OrderCancelled)
                         {
                             IsBusy = false;
                             return;
@@ -444,7 +443,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await tradeService.MarkOrderAsCompleted(order);
 
                     }
-                    catch (Server.EvvanorException exception)
+                    catch (EvvanorException exception)
                     {
                         IsBusy = false;
                         return;
@@ -463,7 +462,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                 {
                     await InstanceFactory.GetInstance<IDistributorService>().RefreshDistributor();
                 }
-                catch (Server.EvvanorException exception)
+                catch (EvvanorException exception)
                 {
                     return;
                 }

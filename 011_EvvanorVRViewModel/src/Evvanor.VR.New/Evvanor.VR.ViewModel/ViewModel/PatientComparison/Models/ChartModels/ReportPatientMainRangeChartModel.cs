@@ -3,7 +3,6 @@ using OxyPlot;
 using OxyPlot.Annotations;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using Evvanor.VR.ViewModel.Models.HandModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
