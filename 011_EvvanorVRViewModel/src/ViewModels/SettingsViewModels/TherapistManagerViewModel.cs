@@ -248,7 +248,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
             else
             {
                 IsBusy = false;
-                throw new Evvanor.VR.Entities.EvvanorException("Invalid arguments when initializing therapist manager view model.");
+                throw new EvvanorException("Invalid arguments when initializing therapist manager view model.");
             }
             IsBusy = false;
 
@@ -359,7 +359,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await printTherapistDetails();
                     }
                 }
-                catch (Evvanor.VR.Entities.EvvanorException)
+                catch (EvvanorException)
                 {
                     IsBusy = false;
                 }

@@ -466,7 +466,7 @@ namespace Evvanor.VR.ViewModel.AppSupplier
                         }
                     }
                 }
-                catch (Evvanor.VR.Entities.EvvanorException)
+                catch (EvvanorException)
                 {
                     IsBusy = false;
                     return;
@@ -662,7 +662,7 @@ namespace Evvanor.VR.ViewModel.AppSupplier
             if (model is ExclusivityProductsModel)
                 Model = model as ExclusivityProductsModel;
             else
-                throw new Evvanor.VR.Entities.EvvanorException("Invalid arguments when initializing exclusivity product view model.");
+                throw new EvvanorException("Invalid arguments when initializing exclusivity product view model.");
 
             fillProductsList(Model);
         }

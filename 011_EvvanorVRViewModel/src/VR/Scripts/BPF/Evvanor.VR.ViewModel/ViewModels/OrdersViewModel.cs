@@ -349,7 +349,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         {
                             await tradeService.UpdateOrder(odm.OrderDetail);
                         }
-                        catch (Server.EvvanorException exception)
+                        catch (EvvanorException exception)
                         {
                             IsBusy = false;
                             return;
@@ -385,9 +385,9 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await tradeService.MarkOrderAsPaid(order);
                         order.Status = OrderStatus.PENDING_DELIVERY;
                     }
-                    catch (Server.EvvanorException exception)
+                    catch (EvvanorException exception)
                     {
-                        if(exception.Type != Server.EvvanorExceptionType.OrderCancelled)
+                        if(exception.Type != EvvanorExceptionType.OrderCancelled)
                         {
                             IsBusy = false;
                             return;
@@ -415,9 +415,9 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await tradeService.CancelOrder(order);
                         order.Status = OrderStatus.REJECTED;
                     }
-                    catch (Server.EvvanorException exception)
+                    catch (EvvanorException exception)
                     {
-                        if(exception.Type != Server.EvvanorExceptionType.OrderCancelled)
+                        if(exception.Type != EvvanorExceptionType.OrderCancelled)
                         {
                             IsBusy = false;
                             return;
@@ -443,7 +443,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                         await tradeService.MarkOrderAsCompleted(order);
 
                     }
-                    catch (Server.EvvanorException exception)
+                    catch (EvvanorException exception)
                     {
                         IsBusy = false;
                         return;
@@ -462,7 +462,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                 {
                     await InstanceFactory.GetInstance<IDistributorService>().RefreshDistributor();
                 }
-                catch (Server.EvvanorException exception)
+                catch (EvvanorException exception)
                 {
                     return;
                 }
