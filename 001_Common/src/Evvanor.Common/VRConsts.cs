@@ -11,6 +11,8 @@ namespace Evvanor.Common
         /// Software release printed on the brochures' title pages.
         /// </summary>
         public const string ReleaseVersion = "2024.1";
+
+        /// <summary>
         /// The name of the computer the program runs on, shown with the version so support can tell the installations apart.
         /// </summary>
         public static string SystemIdentifier => System.Environment.MachineName;
