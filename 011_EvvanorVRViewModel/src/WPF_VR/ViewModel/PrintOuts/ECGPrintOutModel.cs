@@ -1,5 +1,4 @@
 using Evvanor.Common.Services;
-using Evvanor.VR.Business.Export.Utility;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.VR.ViewModel.Helpers;
@@ -17,7 +16,6 @@ using System.Windows.Xps;
 using System.Windows.Xps.Serialization;
 using Evvanor.Common.Utility;
 using PdfSharp.Pdf;
-using PdfSharp.Xps;
 using Evvanor.VR.Shared;
 using Evvanor.Common;
 using Evvanor.VR.ViewModel.PrintOuts.Helpers;
