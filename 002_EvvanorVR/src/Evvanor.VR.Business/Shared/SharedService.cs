@@ -212,9 +212,7 @@ namespace Evvanor.VR.Business.Shared
         /// </summary>
         public ObservableCollection<Language> GetAvailableLanguages()
         {
-            var dictionary = InstanceFactory.GetInstance<XDocument>(InstanceFactoryElements.Dictionary.ToString());
-            var languageIds = dictionary?.Root?.Elements("Expression").Elements("Text").Attributes("Language").Select(a => a.Value).Distinct() ?? Enumerable.Empty<string>();
-            return new ObservableCollection<Language>(languageIds.Select(id => new Language(id)));
+            return new ObservableCollection<Language>(InstanceFactory.GetInstance<IDialogService>().GetLanguages().Select(id => new Language(id)));
         }
 
         /// <summary>

@@ -437,7 +437,7 @@ namespace Evvanor.VR.Business.Sandbox
             research.ResearchMembers.Add(sandboxMember);
 
             var xData = XmlGenerators.GenerateResearchTaskBody(researchId, 0, researchGroup, member.PatientId, 0).ToString();
-            therapistTasks.Add(new SandboxTherapistTask(new TherapistTask(taskId, xData, TaskTypes.Research.ToString(), false, 0))
+            therapistTasks.Add(new SandboxTherapistTask(new TherapistTask(taskId, xData, nameof(TaskTypes.Research), false, 0))
             {
                 TherapistId = LoggedInTherapist.ID,
                 PatientId = member.PatientId,
