@@ -74,11 +74,26 @@ namespace Evvanor.Tests.Business
         }
 
         [Fact]
-        public async Task ResearchesAreCommittedArchivedAndRestored()
+        public async Task MessagesToAPatientAreSentAndRead()
+        {
+            await service.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId);
+            await service.SendMessage(await service.GetPatientLight("patient1"), "Well done");
+
+            var message = Assert.Single(await service.GetMessages("patient1", 10));
+            Assert.Equal(("Well done", UserType.Therapist, "Jana Novakova"), (message.Text, message.SenderType, message.ReciverName));
+        }
+
+        [Fact]
+        public async Task ResearchesGetMembersAndAreArchivedAndRestored()
         {
             var research = new Research(0, "Balance study", "", "<WorkoutTemplate Name=\"Balance\" Description=\"\" />", "<Groups><Group Name=\"A\" /></Groups>", "<executions />", false);
             long id = await service.CommitResearch(research);
 
+            await service.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId);
+            await service.AddPatientToResearchGroup(id, "A", new ResearchMember { PatientId = "patient1" }, await service.GetPatientLight("patient1"));
+
+            // The members are read back from the server's database: the client's ResearchMember does not cross the wire yet.
+            Assert.Equal("A", Scalar($"SELECT GroupID FROM ResearchMember WHERE ResearchID = {id} AND PatientID = 'patient1'"));
             Assert.Equal("A", (await service.GetResearch(id)).ResearchGroups.Single().Name);
             await service.ArchiveResearch(id);
             Assert.DoesNotContain(await service.GetResearch(false), r => r.ID == id);

@@ -26,7 +26,11 @@ namespace Evvanor.Tests.Service
 
         protected HostedServerTestBase()
         {
-            service.Start();
+            // Mono's ServiceHost.Open leaves its transaction scope on the opening thread, and the closing completes it:
+            // opened on a thread of its own, the service leaves the test's thread free for the database.
+            var starting = new System.Threading.Thread(service.Start);
+            starting.Start();
+            starting.Join();
         }
 
         public override void Dispose()
