@@ -37,5 +37,10 @@ namespace Evvanor.Common
                 return reader.ReadToEnd();
             }
         }
+
+        // The sample workout of 2020-02-21 (a template and its results, shown with a patient's history) is not in the
+        // repository: the sample pair 3 stands in for it.
+        public static string sampleWorkoutTemplate_2020_02_21_isaasi1982 => sampleWorkoutTemplate3;
+        public static string sampleWorkoutResults_2020_02_21_isaasi1982 => sampleWorkoutResults3;
     }
 }

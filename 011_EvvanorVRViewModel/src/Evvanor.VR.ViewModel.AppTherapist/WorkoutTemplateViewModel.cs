@@ -1630,7 +1630,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         List<TherapeuticTaskFactory> GetTasksInSelectedSegment()
         {
             return TherapeuticTaskFactories
-                .Select(workoutTemplateTtf => workoutTemplateTtf).ToList();
+                .Select(workoutTemplateTtf => (TherapeuticTaskFactory)workoutTemplateTtf).ToList();
         }
 
         #endregion

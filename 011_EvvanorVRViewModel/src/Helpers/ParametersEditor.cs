@@ -1,4 +1,5 @@
 using Evvanor.VR.Contracts;
+using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient.SharedLocal.Params;
 using System;

@@ -14,5 +14,7 @@ namespace Evvanor.VR.Shared
         TermsOfUse,
         PrivacyPolicy,
         AllModulesFromDB,
+        DBTherapeuticTasks = TherapeuticTasks,
+        IgeUserLicences = AllModulesFromDB,
     }
 }

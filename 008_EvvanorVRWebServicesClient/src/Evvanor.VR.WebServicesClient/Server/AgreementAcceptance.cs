@@ -31,4 +31,45 @@ namespace Evvanor.VR.WebServicesClient.Server
         [DataMember]
         public AgreementAcceptance AgreementAcceptance { get; set; }
     }
+
+    /// <summary>
+    /// An acceptance given for the patient by someone authorized to (the therapist or a legal guardian).
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
+    public class AgreementAcceptanceAuthorized : AgreementAcceptanceInfo
+    {
+        [DataMember]
+        public PatientAuthorization Authorization { get; set; }
+    }
+
+    /// <summary>
+    /// Who accepted for the patient: the patient (UserType, UserId) and the person who authorized the acceptance.
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
+    public abstract class PatientAuthorization
+    {
+        [DataMember]
+        public string UserType { get; set; }
+
+        [DataMember]
+        public string UserId { get; set; }
+
+        [DataMember]
+        public string Authorizer { get; set; }
+    }
+
+    [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
+    public class PatientAuthorizationByTherapist : PatientAuthorization
+    {
+    }
+
+    /// <summary>
+    /// The legal guardian (Authorizer) accepted, with the approval of the therapist.
+    /// </summary>
+    [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/Evvanor.VR.Entities")]
+    public class PatientAuthorizationByLegalGuardian : PatientAuthorization
+    {
+        [DataMember]
+        public string ApprovingTherapistId { get; set; }
+    }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -61,5 +62,91 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get { return DeviceDatabaseHelper.GetDevice(Id); }
         }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>Whether the patient-panel instance in use can run the device (set by the screens that list devices).</summary>
+        public bool CanRunAtInstance { get; set; }
+
+        /// <summary>The special device: any therapeutic task of the database can be played on it.</summary>
+        public bool IsSpecialDevice
+        {
+            get { return Id == HardwareType.Special; }
+        }
+
+        /// <summary>Whether the device belongs to a group of devices (a subdevice of the group's parent).</summary>
+        public bool HasParentDevice
+        {
+            get { return XDevice?.Attribute("group") != null && GetSubdeviceGroups().Any(g => g.Devices.Count > 1 && g.Devices.Contains(this)); }
+        }
+
+        /// <summary>Whether the device's control modes include both sitting and standing ones.</summary>
+        public bool SupportsBothSittingAndStandingCMs
+        {
+            get
+            {
+                var controlModes = ControlMode.GetAll(this);
+                return controlModes.Any(cm => cm.IsSitting) && controlModes.Any(cm => cm.IsStanding);
+            }
+        }
+
+        /// <summary>
+        /// Every device of the devices database.
+        /// </summary>
+        public static List<HardwareType> GetAllHardwareTypes()
+        {
+            return AllXDevices().Select(x => StaticHelpers.ParseEnum((string)x.Attribute("id"), HardwareType.Unknown)).Where(h => h != HardwareType.Unknown).ToList();
+        }
+
+        /// <summary>
+        /// The devices of the devices database a patient may use at home (homeTherapy="true").
+        /// </summary>
+        public static List<HardwareType> GetAllHardwareTypesForHomeTherapy()
+        {
+            return AllXDevices().Where(x => (bool?)x.Attribute("homeTherapy") ?? false)
+                .Select(x => StaticHelpers.ParseEnum((string)x.Attribute("id"), HardwareType.Unknown)).Where(h => h != HardwareType.Unknown).ToList();
+        }
+
+        /// <summary>
+        /// The devices of the devices database grouped by their group attribute (a device without one makes its own group).
+        /// </summary>
+        public static List<SubdeviceGroup> GetSubdeviceGroups()
+        {
+            return GetAllHardwareTypes().Select(h => new Device(h)).GroupBy(d => d.Name).Select(g => new SubdeviceGroup(g.Key, g.ToList())).ToList();
+        }
+
+        private static IEnumerable<XElement> AllXDevices()
+        {
+            return DocumentProvider.GetDocument(Evvanor.VR.Shared.InstanceFactoryElements.Devices).Element("Devices")?.Elements("Device") ?? Enumerable.Empty<XElement>();
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Device device && device.Id == Id;
+        }
+
+        public override int GetHashCode()
+        {
+            return Id.GetHashCode();
+        }
+
+        /// <summary>
+        /// Devices sharing a group in the devices database (one device with its subdevices).
+        /// </summary>
+        public class SubdeviceGroup
+        {
+            public SubdeviceGroup(string name, List<Device> devices)
+            {
+                Name = name;
+                Devices = devices;
+            }
+
+            public string Name { get; private set; }
+
+            public List<Device> Devices { get; private set; }
+        }
+
+        /// <summary>Whether a list shows the device for its whole group (set by the device selector).</summary>
+        public bool TreatAsParentDevice { get; set; }
     }
 }

@@ -59,5 +59,29 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get { return XModule.Element("TherapeuticTasks").Elements("TT").Select(xTask => (int)xTask.Attribute("id")).ToList(); }
         }
+
+        /// <summary>The module's name in the modules database (its id when it has none).</summary>
+        public string Name
+        {
+            get { return (string)XModule.Attribute("name") ?? Id.ToString(); }
+        }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>
+        /// The modules of the patient-panel instance that cover the device.
+        /// </summary>
+        public static List<Module> GetModulesAvailableForSelectedInstanceAndDevice(PatientPanelInstance instance, HardwareType hardwareType)
+        {
+            return instance.Modules.Where(m => m.Devices.Any(d => d.Id == hardwareType)).ToList();
+        }
+
+        /// <summary>
+        /// The (full, not demo) modules of the modules database that cover the device.
+        /// </summary>
+        public static List<Module> GetAllAvailableModulesForDevice(HardwareType hardwareType)
+        {
+            return AllAvailableModules.Where(m => !m.IsDemo && m.Devices.Any(d => d.Id == hardwareType)).ToList();
+        }
     }
 }

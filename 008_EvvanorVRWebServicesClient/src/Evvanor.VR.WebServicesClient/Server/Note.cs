@@ -54,5 +54,15 @@ namespace Evvanor.VR.WebServicesClient.Server
                 DaysAssignedTo = new ObservableCollection<DateTime>(note.Element("DaysAssignedTo").Elements("Day").Select(day => new DateTime((long)day)))
             };
         }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>
+        /// A sample note written now with the text, for the screens' design-time data.
+        /// </summary>
+        public static Note FakeNote(string text)
+        {
+            return new Note { Created = DateTime.Now, LastUpdate = DateTime.Now, Text = text, AuthorFirstName = "John", AuthorLastName = "Doe" };
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
@@ -29,8 +30,10 @@ namespace Evvanor.VR.WebServicesClient.Server
             Name = (string)xPatientPanelInstance.Attribute("Name");
             LicenceType = (LicenceType)Enum.Parse(typeof(LicenceType), (string)xPatientPanelInstance.Attribute("LicenceType") ?? LicenceType.Offline.ToString());
             SubscriptionPlanId = (string)xPatientPanelInstance.Attribute("SubscriptionPlanId");
-            ActiveTo = (DateTime?)xPatientPanelInstance.Attribute("ActiveTo");
+            ActiveTo = (DateTime?)xPatientPanelInstance.Attribute("ActiveTo") ?? DateTime.MaxValue;
             xModuleIds = xPatientPanelInstance.Element("ModuleIds") ?? new XElement("ModuleIds");
+            MachineName = (string)xPatientPanelInstance.Attribute("MachineName") ?? string.Empty;
+            ActiveHardwareId = (string)xPatientPanelInstance.Attribute("ActiveHardwareId") ?? string.Empty;
         }
 
         public Guid GlobalId { get; private set; }
@@ -41,7 +44,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         public string SubscriptionPlanId { get; private set; }
 
-        public DateTime? ActiveTo { get; private set; }
+        public DateTime ActiveTo { get; private set; } = DateTime.MaxValue;
 
         public bool HasSubscriptionPlan
         {
@@ -102,6 +105,70 @@ namespace Evvanor.VR.WebServicesClient.Server
             return serverType == Evvanor.Common.Server.ServerTypes.Online || serverType == Evvanor.Common.Server.ServerTypes.OnlineTR
                 ? UnspecifiedOnlineInstance.GlobalId
                 : UnspecifiedOfflineInstance.GlobalId;
+        }
+
+        /// <summary>
+        /// An instance with the data the subscription gives (the screens' design-time data).
+        /// </summary>
+        public PatientPanelInstance(Guid globalId, string activeHardwareId, string machineName, DateTime activeTo, string subscriptionPlanId, List<Module> modules)
+            : this(globalId, LicenceType.Offline)
+        {
+            ActiveHardwareId = activeHardwareId;
+            MachineName = machineName;
+            ActiveTo = activeTo;
+            SubscriptionPlanId = subscriptionPlanId;
+            _modules = new ObservableCollection<Module>(modules);
+        }
+
+        /// <summary>The name of the computer the instance is activated on (empty until it is).</summary>
+        public string MachineName { get; private set; } = string.Empty;
+
+        /// <summary>The hardware id of the computer the instance is activated on (empty until it is).</summary>
+        public string ActiveHardwareId { get; private set; } = string.Empty;
+
+        public bool IsExpired
+        {
+            get { return ActiveTo < DateTime.Now; }
+        }
+
+        public bool IsHomeInstance
+        {
+            get { return GlobalId == HomeInstance.GlobalId; }
+        }
+
+        /// <summary>One of the instances a workout gets before the patient chooses where to run it.</summary>
+        public bool IsUnspecifiedInstance
+        {
+            get { return GlobalId == UnspecifiedOnlineInstance.GlobalId || GlobalId == UnspecifiedOfflineInstance.GlobalId; }
+        }
+
+        /// <summary>
+        /// The devices the instance's modules cover, each once.
+        /// </summary>
+        public List<Device> AvailableDevices
+        {
+            get { return Modules.SelectMany(m => m.Devices).GroupBy(d => d.Id).Select(g => g.First()).ToList(); }
+        }
+
+        public bool CanRun(Device device)
+        {
+            return Modules.Any(m => m.Devices.Any(d => d.Id == device.Id));
+        }
+
+        /// <summary>
+        /// Whether the instance can run every task of the template on its device.
+        /// </summary>
+        public bool CanRun(WorkoutTemplate workoutTemplate)
+        {
+            return workoutTemplate != null && workoutTemplate.Segments.SelectMany(s => s.Tasks).All(t => CanRun(t.Id, t.HardwareType));
+        }
+
+        /// <summary>
+        /// Whether the instance can run every workout template of the plan.
+        /// </summary>
+        public bool CanRun(TrainingPlan trainingPlan)
+        {
+            return trainingPlan != null && trainingPlan.Elements.All(e => CanRun(e.WorkoutTemplate));
         }
     }
 }

@@ -29,5 +29,10 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         [DataMember]
         public string LastName { get; set; }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>Whether the member was added in the group manager and is not yet on the server.</summary>
+        public bool IsNewlyAdded { get; set; }
     }
 }

@@ -48,5 +48,13 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get { return ID != null && ID.StartsWith("sandbox@"); }
         }
+
+        /// <summary>
+        /// The id of the therapist an institution gets with its account (therapist@ and the institution's id, as the sandbox's is sandbox@).
+        /// </summary>
+        public static string GetDefaultTherapistId(string adminId)
+        {
+            return "therapist@" + adminId;
+        }
     }
 }

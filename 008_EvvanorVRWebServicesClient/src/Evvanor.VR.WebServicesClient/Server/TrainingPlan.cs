@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using System.Runtime.Serialization;
+using Evvanor.Common;
 
 namespace Evvanor.VR.WebServicesClient.Server
 {
@@ -92,6 +93,85 @@ namespace Evvanor.VR.WebServicesClient.Server
             public int InWeekIndex { get; private set; }
 
             public WorkoutTemplate WorkoutTemplate { get; private set; }
+        }
+
+        /// <summary>
+        /// The summary of the plan as XML: &lt;TrainingPlanSummary Name Description WeeksNumber WorkoutsPerWeek/&gt;.
+        /// </summary>
+        private XElement XSummary
+        {
+            get { return string.IsNullOrEmpty(xSummary) ? new XElement("TrainingPlanSummary") : XElement.Parse(xSummary); }
+        }
+
+        private void SetSummaryValue(string name, object value)
+        {
+            var summary = XSummary;
+            summary.SetAttributeValue(name, value);
+            xSummary = summary.ToString();
+        }
+
+        public string Name
+        {
+            get { return (string)XSummary.Attribute("Name"); }
+            set { SetSummaryValue("Name", value); }
+        }
+
+        public string Description
+        {
+            get { return (string)XSummary.Attribute("Description"); }
+            set { SetSummaryValue("Description", value); }
+        }
+
+        public int WeeksNumber
+        {
+            get { return (int?)XSummary.Attribute("WeeksNumber") ?? 0; }
+            set { SetSummaryValue("WeeksNumber", value); }
+        }
+
+        public int WorkoutsPerWeek
+        {
+            get { return (int?)XSummary.Attribute("WorkoutsPerWeek") ?? 0; }
+            set { SetSummaryValue("WorkoutsPerWeek", value); }
+        }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>
+        /// The plan as one XML element: &lt;TrainingPlan&gt; with its summary (when asked) and its elements (when asked).
+        /// </summary>
+        public XElement GetXElementRepresentation(bool withSummary, bool withElements)
+        {
+            var xPlan = new XElement("TrainingPlan");
+            if (withSummary)
+            {
+                xPlan.Add(XSummary);
+            }
+
+            if (withElements)
+            {
+                xPlan.Add(Elements.Select(e => new XElement("Element",
+                    new XAttribute("WeekIndex", e.WeekIndex), new XAttribute("InWeekIndex", e.InWeekIndex), e.WorkoutTemplate.ToXElement())));
+            }
+
+            return xPlan;
+        }
+
+        /// <summary>
+        /// The plan (summary and elements) encrypted with the program's key, as it is saved to a file.
+        /// </summary>
+        public byte[] GetEncryptedBytes()
+        {
+            return SymmetricEncryptor.FastEncrypt(GetXElementRepresentation(true, true).ToString(), Keys.secondaryKey.ToString());
+        }
+
+        /// <summary>
+        /// A new plan (no id) from a file saved by GetEncryptedBytes.
+        /// </summary>
+        public static TrainingPlan ParseEncryptedBytes(byte[] bytes)
+        {
+            var xPlan = XElement.Parse(System.Text.Encoding.UTF8.GetString(SymmetricEncryptor.FastDecrypt(bytes, Keys.secondaryKey.ToString())));
+            var xBody = new XElement("TrainingPlan", xPlan.Elements("Element"));
+            return new TrainingPlan(0, xPlan.Element("TrainingPlanSummary")?.ToString(), xBody.ToString());
         }
     }
 }

@@ -177,5 +177,91 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return string.IsNullOrEmpty(xWorkoutTemplate) ? null : XElement.Parse(xWorkoutTemplate).Attribute(name);
         }
+
+        /// <summary>
+        /// A sample finished workout of a sample template with the name, for the screens' design-time data.
+        /// </summary>
+        public static Workout FakeWorkout(DateTime date, string workoutTemplateName, bool isFinished = true)
+        {
+            return new Workout(WorkoutTemplate.FakeWorkoutTemplate(workoutTemplateName).Serialize(), date.Ticks, "admin", "therapist", Guid.Empty, PreplayDurationPreset.None)
+            {
+                TimeFinished = isFinished ? date.Ticks : 0
+            };
+        }
+
+        /// <summary>
+        /// How much of the workout was done, in percent: the Completeness its results summary gives (0 when there is none).
+        /// </summary>
+        public int Completeness
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(xResultsSummary) || !xResultsSummary.TrimStart().StartsWith("<"))
+                {
+                    return 0;
+                }
+
+                return (int?)XElement.Parse(xResultsSummary).DescendantsAndSelf().Attributes("Completeness").FirstOrDefault() ?? 0;
+            }
+        }
+
+        /// <summary>
+        /// The preplay as the workout keeps it (PreplayDurationString).
+        /// </summary>
+        public static string GetPreplayDurationString(PreplayDurationPreset preplayDuration)
+        {
+            return preplayDuration.ToString();
+        }
+
+        /// <summary>
+        /// How long the preplay lasts; none for no preplay and for the one the therapist ends.
+        /// </summary>
+        public static int GetPreplayDurationInSeconds(PreplayDurationPreset preplayDuration)
+        {
+            switch (preplayDuration)
+            {
+                case PreplayDurationPreset.s20:
+                    return 20;
+                case PreplayDurationPreset.s30:
+                    return 30;
+                case PreplayDurationPreset.AtLeast1Minute:
+                    return 60;
+                case PreplayDurationPreset.Part1Minute30:
+                    return 90;
+                default:
+                    return 0;
+            }
+        }
+
+        public void ChangeXWorkoutTemplate(string newXWorkoutTemplate)
+        {
+            xWorkoutTemplate = newXWorkoutTemplate;
+        }
+
+        /// <summary>
+        /// The day the calendar shows the workout on: the day it was done, else the day it is planned for.
+        /// </summary>
+        public DateTime DateInCalendar
+        {
+            get { return IsFinished ? DateFinished : DatePlanned; }
+        }
+
+        /// <summary>
+        /// Finished, missed (planned for a day gone by) or planned.
+        /// </summary>
+        public WorkoutState WorkoutState
+        {
+            get
+            {
+                if (IsFinished)
+                {
+                    return WorkoutState.finished;
+                }
+
+                return DatePlanned.Date < DateTime.Today ? WorkoutState.missed : WorkoutState.planned;
+            }
+        }
+
+        public bool IsSelected { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace Evvanor.VR.WebServicesClient.Server
 {
@@ -13,5 +14,23 @@ namespace Evvanor.VR.WebServicesClient.Server
         public ObservableCollection<Note> Notes { get; set; }
 
         public ObservableCollection<Workout> Workouts { get; set; }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>The day the entry stands for (its date without the time).</summary>
+        public DateTime DayInfo
+        {
+            get { return Date.Date; }
+        }
+
+        public bool IsAnyWorkoutScheduled
+        {
+            get { return Workouts != null && Workouts.Any(w => !w.IsFinished); }
+        }
+
+        public bool IsAnyWorkoutFinished
+        {
+            get { return Workouts != null && Workouts.Any(w => w.IsFinished); }
+        }
     }
 }

@@ -45,6 +45,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             Duration = (int?)xSegment.Attribute("Duration") ?? 0;
             Type = StaticHelpers.ParseEnum((string)xSegment.Attribute("Type"), SegmentTypes.Normal);
+            ConnectedSegmentId = (Guid?)xSegment.Attribute("ConnectedSegmentId") ?? Guid.Empty;
             Tasks = xSegment.Elements("therapeuticTask").Select(xTask => new TherapeuticTask(this, xTask)).ToList();
         }
 
@@ -59,7 +60,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         /// <summary>Planned length of the segment in minutes.</summary>
         public int Duration { get; set; }
 
-        public List<TherapeuticTask> Tasks { get; private set; }
+        public List<TherapeuticTask> Tasks { get; set; }
 
         public bool IsConfigurationSegment
         {
@@ -91,6 +92,10 @@ namespace Evvanor.VR.WebServicesClient.Server
                 new XAttribute("Duration", Duration),
                 new XAttribute("Id", Id),
                 new XAttribute("Type", Type));
+            if (ConnectedSegmentId != Guid.Empty)
+            {
+                xSegment.Add(new XAttribute("ConnectedSegmentId", ConnectedSegmentId));
+            }
             foreach (TherapeuticTask task in Tasks)
             {
                 xSegment.Add(task.Serialize());
@@ -108,6 +113,72 @@ namespace Evvanor.VR.WebServicesClient.Server
             foreach (TherapeuticTask task in Tasks)
             {
                 task.ChangeDevice(newHardwareType);
+            }
+        }
+
+        /// <summary>
+        /// The segment this one belongs with (a configuration or instructions segment and the segment it serves, both ways); none if empty.
+        /// </summary>
+        public Guid ConnectedSegmentId { get; set; }
+
+        public bool IsSelected { get; set; }
+
+        /// <summary>A segment of the special device (its tasks are the special tasks only).</summary>
+        public bool IsSpecialSegment
+        {
+            get { return DeviceRequired != null && DeviceRequired.Id == HardwareType.Special; }
+        }
+
+        private int TasksDurationInSeconds
+        {
+            get { return Tasks.Sum(t => (t.Parameters.FirstOrDefault(p => p.Type == ParamTypes.Duration) as ParamDuration)?.DurationInSeconds ?? 0); }
+        }
+
+        /// <summary>How long the segment's tasks take once, in minutes.</summary>
+        public double OneLoopDurationInMinutes
+        {
+            get { return TasksDurationInSeconds / 60.0; }
+        }
+
+        /// <summary>Whether the tasks take a known time, so the number of loops in the segment's duration can be told.</summary>
+        public bool IsLoopsCountAvaiable
+        {
+            get { return TasksDurationInSeconds > 0; }
+        }
+
+        /// <summary>
+        /// Identifies the tasks of the segment with all their settings (two segments with the same tasks have the same one).
+        /// </summary>
+        public int TasksAllInclusiveHash
+        {
+            get { return string.Concat(Tasks.Select(t => t.Serialize().ToString())).GetHashCode(); }
+        }
+
+        /// <summary>
+        /// A copy of the segment in the same template: with new ids for it and its tasks, or the same ones (an
+        /// unchanged copy then serializes as the original does).
+        /// </summary>
+        public WorkoutSegment Clone(bool withNewIds)
+        {
+            var copy = new WorkoutSegment(Parent, DeviceRequired, withNewIds ? Guid.NewGuid() : Id) { Type = Type, Duration = Duration, ConnectedSegmentId = ConnectedSegmentId };
+            copy.Tasks = Tasks.Select(t => withNewIds ? t.Clone(copy) : new TherapeuticTask(copy, t.Serialize())).ToList();
+            return copy;
+        }
+
+        /// <summary>
+        /// Removes the segment from its template, with the segment connected to it.
+        /// </summary>
+        public void Remove()
+        {
+            if (Parent == null)
+            {
+                return;
+            }
+
+            Parent.Segments.Remove(this);
+            if (ConnectedSegmentId != Guid.Empty)
+            {
+                Parent.Segments.RemoveAll(s => s.Id == ConnectedSegmentId);
             }
         }
     }

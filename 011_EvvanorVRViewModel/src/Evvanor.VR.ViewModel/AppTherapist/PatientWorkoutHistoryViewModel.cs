@@ -55,7 +55,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         public PatientWorkoutHistoryViewModel()
         {
             dialogService = InstanceFactory.GetInstance<IDialogService>();
-            Model = new PatientWorkoutHistoryModel(Server.Patient.Fake(), PatientPanelInstance.UnspecifiedOfflineInstance);
+            Model = new PatientWorkoutHistoryModel(WSC.Server.Patient.Fake(), PatientPanelInstance.UnspecifiedOfflineInstance);
             string wts1Name = dialogService.GetText("workoutTemplate") + " 1";
             string wts2Name = dialogService.GetText("workoutTemplate") + " 2";
             string wts3Name = dialogService.GetText("workoutTemplate") + " 3";

@@ -1,5 +1,6 @@
 #region
 
+using Evvanor.Common;
 using Evvanor.Common.Services;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;

@@ -538,7 +538,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 try
                 {
                     var wg = await WorkoutGenerator.GetWorkoutGenerator(Model.AvailableControlModes, Model.TherapeuticTasks, Model.Device, Model.LoopDuration, Model.PhysicalDifficulty, Model.MaxPhysicalDifficulty, Model.CognitiveDifficulty, Model.MaxCognitiveDifficulty, Model.SingleTaskDuration, dialogService.GetText("workout"));
-                    var wt = wg.GenerateDebugWithAllCMs(debugOnly: false);
+                    var wt = wg.GenerateDebugWithAllCMs(includeOnlyControlModesWithDebugOnlyFlag: false);
                     if (wt != null && wt.SegmentsCount > 0)
                     {
                         Model.GeneratedWorkoutTemplate = wt;
@@ -563,7 +563,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 try
                 {
                     var wg = await WorkoutGenerator.GetWorkoutGenerator(Model.AvailableControlModes, Model.TherapeuticTasks, Model.Device, Model.LoopDuration, Model.PhysicalDifficulty, Model.MaxPhysicalDifficulty, Model.CognitiveDifficulty, Model.MaxCognitiveDifficulty, Model.SingleTaskDuration, dialogService.GetText("workout"));
-                    var wt = wg.GenerateDebugWithAllCMs(debugOnly: true);
+                    var wt = wg.GenerateDebugWithAllCMs(includeOnlyControlModesWithDebugOnlyFlag: true);
                     if (wt != null && wt.SegmentsCount > 0)
                     {
                         Model.GeneratedWorkoutTemplate = wt;

@@ -618,7 +618,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             if (string.IsNullOrEmpty(Model.TrainingPlan.Name))
                 return false;
 
-            Server.ServerTypes serverType = Server.ServerTypes.WebServicesServer;
+            Common.Server.ServerTypes serverType = Common.Server.ServerTypes.WebServicesServer;
 
             if (Model.TrainingPlan.ID == 0 && therapistService.CompanionServer != null)
             {

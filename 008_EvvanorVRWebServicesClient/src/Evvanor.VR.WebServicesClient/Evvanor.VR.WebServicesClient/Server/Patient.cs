@@ -312,5 +312,7 @@ namespace Evvanor.VR.WebServicesClient.Server
                 this.Country = pod.Country;
             }
         }
+
+        public bool IsSelected { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using Evvanor.Common.Utility;
 using Evvanor.VR.WebServicesClient.Server;
 using ClosedXML.Excel;
 

@@ -329,7 +329,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
       ShowWorkoutDetailsCommand = new RelayCommand<Workout>(workout =>
       {
-        if (_visualStateName == nameof(PatientCalendarVisualStates.WorkoutSelector))
+        if (_visualStateName == nameof(PatientCalendarViewStates.WorkoutSelector))
         {
           ReturnSelectedWorkoutCommand.Execute(workout);
           return;
@@ -511,7 +511,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
       ScheduleWorkoutToSelectedDaysCommand = new RelayCommand(async () =>
       {
-        if (_visualStateName == nameof(PatientCalendarVisualStates.WorkoutSelector))
+        if (_visualStateName == nameof(PatientCalendarViewStates.WorkoutSelector))
           return;
 
         if (!IsAnyDaySelected)

@@ -142,7 +142,9 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             yellow,
             orange,
             red,
-            custom
+            custom,
+
+            Moderate = yellow,
         }
     }
 }
