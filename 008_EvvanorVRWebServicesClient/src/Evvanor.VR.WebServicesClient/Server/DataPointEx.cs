@@ -23,5 +23,20 @@ namespace Evvanor.VR.WebServicesClient.Server
         public XElement XData { get; private set; }
 
         public XElement XAdditionalInfo { get; private set; }
+
+        /// <summary>
+        /// A value with how long the play it scores took (seconds) and its place in its series.
+        /// </summary>
+        public DataPointEx(DateTime x, double y, XElement xData, XElement xAdditionalInfo, int duration, int index)
+            : this(x, y, xData, xAdditionalInfo)
+        {
+            Duration = duration;
+            Index = index;
+        }
+
+        /// <summary>How long the play the value scores took, in seconds (0 when not known).</summary>
+        public int Duration { get; private set; }
+
+        public int Index { get; private set; }
     }
 }

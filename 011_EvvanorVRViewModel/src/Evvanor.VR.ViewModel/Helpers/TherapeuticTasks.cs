@@ -1,23 +1,36 @@
 using System.Linq;
 using Evvanor.VR.WebServicesClient.Server;
 
+namespace Evvanor.VR.ViewModel
+{
+    /// <summary>
+    /// Ids of therapeutic tasks the screens name, found in the therapeutic-task database by the task's name attribute
+    /// (&lt;TherapeuticTask id name="RiseFromChair" ...&gt;); -1 when the database has no such task.
+    /// </summary>
+    public static class TherapeuticTaskKeys
+    {
+        public static int RiseFromChair => Find(nameof(RiseFromChair));
+
+        public static int OneLegStanding => Find(nameof(OneLegStanding));
+
+        internal static int Find(string name)
+        {
+            var xTask = TherapeuticTask.GetAllTasksFromDatabase().FirstOrDefault(x => (string)x.Attribute("name") == name);
+            return xTask == null ? -1 : (int)xTask.Attribute("id");
+        }
+    }
+}
+
 namespace Evvanor.VR.ViewModel.Helpers
 {
     /// <summary>
-    /// Therapeutic tasks the screens treat specially, found in the therapeutic-task database by their name attribute.
+    /// Therapeutic tasks the workout template screen treats specially (see TherapeuticTaskKeys).
     /// </summary>
     public static class TherapeuticTasks
     {
         /// <summary>
-        /// The task that starts the recording of a therapy plan (name="StartRecording"); -1 when the database has none.
+        /// The task that starts the recording of a therapy plan.
         /// </summary>
-        public static int StartRecording
-        {
-            get
-            {
-                var xTask = TherapeuticTask.GetAllTasksFromDatabase().FirstOrDefault(x => (string)x.Attribute("name") == nameof(StartRecording));
-                return xTask == null ? -1 : (int)xTask.Attribute("id");
-            }
-        }
+        public static int StartRecording => TherapeuticTaskKeys.Find(nameof(StartRecording));
     }
 }
