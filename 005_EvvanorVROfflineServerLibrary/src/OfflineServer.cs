@@ -136,6 +136,12 @@ namespace Evvanor.VR.OfflineServerLibrary
                     tableName = "Patients";
                     idColumnName = "PatientStringID";
                     break;
+                case UserType.Distributor:
+                case UserType.Supplier:
+                case UserType.Producer:
+                    tableName = userType + "s";
+                    idColumnName = "ID";
+                    break;
             }
 
             return $"UPDATE {tableName} SET SessionToken = @SessionToken, SessionValidTo = @SessionValidTo WHERE {idColumnName} = @ID";
@@ -197,6 +203,12 @@ namespace Evvanor.VR.OfflineServerLibrary
                 case UserType.Patient:
                     tableName = "Patients";
                     idColumnName = "PatientStringID";
+                    break;
+                case UserType.Distributor:
+                case UserType.Supplier:
+                case UserType.Producer:
+                    tableName = sessionInfo.Type + "s";
+                    idColumnName = "ID";
                     break;
             }
 
@@ -439,6 +451,8 @@ namespace Evvanor.VR.OfflineServerLibrary
             throwFaultIfStandardSessionCheckFails(sessionInfo);
             try
             {
+                if (!performSentinelSecurityCheck())
+                    throw new EvvanorException(EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck);
                 var result = commitAnalysisResults(results, xMetadata, patientId, workoutId, taskId,
                     therapeuticTaskStartTime, therapeuticTaskTimeFinished, configId, therapeuticTaskId, controlModeId,
                     hardwareTypeId, levelId, categoryId, researchId, researchExecutionIndex);
@@ -558,14 +572,22 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         private void commitWorkouts(List<Workout> workouts, string patientStringID)
         {
+            if (!performSentinelSecurityCheck())
+            {
+                throw new EvvanorException(EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck);
+            }
+
+            storeWorkouts(workouts, patientStringID);
+        }
+
+        /// <summary>
+        /// The workouts saved from just behind the Sentinel check of commitWorkouts.
+        /// </summary>
+        internal void storeWorkouts(List<Workout> workouts, string patientStringID)
+        {
             using (var dbConnection = new SQLite.SQLiteConnection(ConnectionString))
             {
                 dbConnection.Open();
-
-                if (!performSentinelSecurityCheck())
-                {
-                    throw new EvvanorException(EvvanorExceptionType.WorkoutSaveDeniedBySecurityCheck);
-                }
 
                 foreach (var w in workouts)
                 {

@@ -1,4 +1,4 @@
-// The view models take the error kinds from the client proxy's namespace, where one EvvanorException served all parts;
-// it stands in 004 (Evvanor.VR.Entities) beside the other server types, whose names the client's types share.
+// The view models catch and throw the exception of 004 by its bare name, without importing Evvanor.VR.Entities
+// (whose Order, Distributor, ... would clash with the web-service data contracts they use).
 global using EvvanorException = Evvanor.VR.Entities.EvvanorException;
 global using EvvanorExceptionType = Evvanor.VR.Entities.EvvanorExceptionType;

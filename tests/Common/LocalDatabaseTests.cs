@@ -46,13 +46,13 @@ namespace Evvanor.Tests.Common
 
             var path = _manager.SettingsDbManager.DatabasePath;
             Assert.Equal(Path.Combine(_folder, "VRDatabase.db"), path);
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
-                Assert.Equal("23", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
-                Assert.Equal(new[] { "Admins", "AwaitingConvertedPatients", "DBValues", "Errors", "Instructions", "Logs",
-                        "Messages", "Notes", "Patients", "Protocols", "Research", "ResearchMember", "ResearchWorkoutSummary",
-                        "TherapisTasks", "Therapists", "TrainingPlans", "UserType", "WorkoutTemplates", "Workouts" },
+                Assert.Equal("25", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
+                Assert.Equal(new[] { "Admins", "AwaitingConvertedPatients", "DBValues", "Distributors", "Documents", "Errors", "Exclusivities", "Instructions", "Logs",
+                        "Messages", "Notes", "Orders", "Patients", "Producers", "Protocols", "Research", "ResearchMember", "ResearchWorkoutSummary",
+                        "SimpleTrialWorkouts", "Suppliers", "TherapisTasks", "Therapists", "TrainingPlans", "UserType", "WorkoutTemplates", "Workouts" },
                     Column(connection, "SELECT name FROM sqlite_master WHERE type = 'table' AND name <> 'sqlite_sequence' ORDER BY name"));
                 Assert.Equal(new[] { "PatientID", "PatientStringID", "CreationTime", "LoginToken", "PasswordHash", "PasswordSalt",
                         "IsFlagged", "IsSuspended", "LastWorkoutTime", "FlagDismissedTime", "AssignedTherapistStringID",
@@ -74,10 +74,10 @@ namespace Evvanor.Tests.Common
             // The next starts find the database there and at the last version.
             _manager.CreateDatabase();
             _manager.UpdateDatabaseStructureIfNeeded();
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
-                Assert.Equal("23", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
+                Assert.Equal("25", Scalar(connection, "SELECT Value FROM DBValues WHERE Key = 'DBVer'"));
             }
         }
 
@@ -97,20 +97,20 @@ namespace Evvanor.Tests.Common
         public void ADatabaseMadeWithAPasswordCannotBeOpenedWithoutIt()
         {
             var path = Path.Combine(_folder, "encrypted.db");
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
                 new SQLiteCommand("CREATE TABLE Secret (Value TEXT); INSERT INTO Secret VALUES ('patient data');", connection).ExecuteNonQuery();
             }
 
             Assert.DoesNotContain("patient data", File.ReadAllText(path));
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Enlist=False;"))
             {
                 connection.Open();
                 Assert.Throws<SQLiteException>(() => Scalar(connection, "SELECT Value FROM Secret"));
             }
 
-            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};"))
+            using (var connection = new SQLiteConnection($"Data Source={path};Version=3;Password={Password};Enlist=False;"))
             {
                 connection.Open();
                 Assert.Equal("patient data", Scalar(connection, "SELECT Value FROM Secret"));

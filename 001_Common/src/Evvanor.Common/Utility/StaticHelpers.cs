@@ -285,6 +285,9 @@ namespace Evvanor.Common.Utility
             }
         }
 
+        /// <summary>
+        /// The date alone, in the current culture's short date format.
+        /// </summary>
         public static string DateToShortFormat(DateTime date)
         {
             return date.ToShortDateString();

@@ -14,6 +14,7 @@ namespace Evvanor.VR.Shared
         TermsOfUse,
         PrivacyPolicy,
         AllModulesFromDB,
+        VRConfiguration,
         DBTherapeuticTasks = TherapeuticTasks,
         IgeUserLicences = AllModulesFromDB,
     }

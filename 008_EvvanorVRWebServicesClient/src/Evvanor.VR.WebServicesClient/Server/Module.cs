@@ -60,10 +60,17 @@ namespace Evvanor.VR.WebServicesClient.Server
             get { return XModule.Element("TherapeuticTasks").Elements("TT").Select(xTask => (int)xTask.Attribute("id")).ToList(); }
         }
 
-        /// <summary>The module's name in the modules database (its id when it has none).</summary>
+        /// <summary>
+        /// The product name of the module, from the dictionary (product{id}Name).
+        /// </summary>
         public string Name
         {
-            get { return (string)XModule.Attribute("name") ?? Id.ToString(); }
+            get { return InstanceFactory.GetInstance<Common.Services.IDialogService>().GetText("product" + Id + "Name"); }
+        }
+
+        public bool IsArchived
+        {
+            get { return (bool?)XModule.Attribute("Archived") ?? false; }
         }
 
         public bool IsSelected { get; set; }

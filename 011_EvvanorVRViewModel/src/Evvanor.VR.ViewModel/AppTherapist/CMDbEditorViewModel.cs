@@ -4,7 +4,6 @@ namespace Evvanor.VR.ViewModel.AppTherapist
     using Evvanor.Common.Services;
     using Evvanor.Common.Utility;
     using Evvanor.VR.Contracts;
-    using Evvanor.VR.Services;
     using Evvanor.VR.WebServicesClient;
     using Evvanor.VR.WebServicesClient.Server;
     using GalaSoft.MvvmLight;

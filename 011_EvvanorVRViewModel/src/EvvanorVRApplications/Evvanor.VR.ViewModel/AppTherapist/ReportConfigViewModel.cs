@@ -535,14 +535,14 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             return plotModel;
         }
 
-        private ConfigReportChartModel CreateConfigReportChartModel()
+        private ReportConfigChartModel CreateConfigReportChartModel()
         {
-            var model = new ConfigReportChartModel();
+            var model = new ReportConfigChartModel();
             SetPlotUnit(model);
             return model;
         }
 
-        private void SetPlotUnit(ConfigReportChartModel reportChartModel)
+        private void SetPlotUnit(ReportConfigChartModel reportChartModel)
         {
             var units = listHavingRequiredConfigResults
                 .Where(stat => stat.IsSelected)
@@ -553,7 +553,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 reportChartModel.ReportLinearAxis.Unit = units[0];
         }
 
-        private LineSeries CreateLineSeries(Config config, StatisticTypeResults statisticType, StatisticTypeResults localStatisticType, ConfigReportChartModel reportChartModel)
+        private LineSeries CreateLineSeries(Config config, StatisticTypeResults statisticType, StatisticTypeResults localStatisticType, ReportConfigChartModel reportChartModel)
         {
             string id = config.StatisticTypeId + "/" + config.Id;
             var configCopy = statisticType.Parent.AllConfigs.FirstOrDefault(e => e.Id == config.Id && e.StatisticTypeId == statisticType.Id);
@@ -562,7 +562,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             return lineSeries;
         }
 
-        private void AddSelectionOfExecutionEventToLineSeries(LineSeries lineSeries, ConfigReportChartModel reportChartModel)
+        private void AddSelectionOfExecutionEventToLineSeries(LineSeries lineSeries, ReportConfigChartModel reportChartModel)
         {
             lineSeries.MouseDown += (s, e) =>
                 {
@@ -593,7 +593,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             lineSeries.TrackerKey = "Default";
         }
 
-        private void AddDataPointToSeries(DataPointEx result, StatisticTypeResults statisticType, StatisticTypeResults localStatisticType, bool showAnnotations, LineSeries lineSeries, ConfigReportChartModel reportChartModel)
+        private void AddDataPointToSeries(DataPointEx result, StatisticTypeResults statisticType, StatisticTypeResults localStatisticType, bool showAnnotations, LineSeries lineSeries, ReportConfigChartModel reportChartModel)
         {
             var yValue = GetResultValue(result);
             var newDataPoint = ReportMainChartModel.CreateWeeklyDataPoint(result.X, yValue);
