@@ -30,11 +30,12 @@ namespace Evvanor.Tests.Business
 
         public DialogResponse ShowException(string message, DialogImage image = DialogImage.Error) => Show(message, DialogResponse.OK).Result;
         public Task<DialogResponse> ShowMessage(string message, string caption, DialogButton button, DialogImage image) => Show(message, DialogResponse.OK);
-        public Task<DialogResponse> ShowMessage(string messageId, string captionId = "", bool translateMessage = true) => Show(messageId, DialogResponse.OK);
+        public Task<DialogResponse> ShowMessage(string messageId, string captionId = "", bool translateMessage = true, bool isWarning = false, bool isError = false, bool isTextKey = false, bool useInvalidImage = false) => Show(messageId, DialogResponse.OK);
+        public Task<DialogResponse> ShowMessage(string messageId, string captionId, DialogImage image) => Show(messageId, DialogResponse.OK);
         public Task<DialogResponse> ShowMessage(string messageId, string captionId, string additionalText) => Show(messageId, DialogResponse.OK);
         public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, string tag = null) => Show(messageId, DialogResponse.No);
         public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, bool translateMessage) => Show(messageId, DialogResponse.No);
-        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId, bool translateMessage = true, DialogButton buttons = DialogButton.YesNo) => Show(messageId, DialogResponse.No);
+        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId = "", bool translateMessage = true, DialogButton buttons = DialogButton.YesNo, bool showCancelButton = false) => Show(messageId, DialogResponse.No);
         public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, params object[] args) => Show(messageId, DialogResponse.No);
         public Task<DialogResponse> ShowSystemMessage(string messageId, string captionId, bool translateMessage = true) => Show(messageId, DialogResponse.OK);
         public string GetText(string id) => id;
@@ -44,5 +45,6 @@ namespace Evvanor.Tests.Business
         public void LoadExpressions(string dictionaryPath) { }
         public void SaveLog() { }
         public bool IsAnyDialogVisible() => false;
+        public List<string> GetLanguages() => new List<string> { LanguageId };
     }
 }
