@@ -69,7 +69,7 @@ namespace Evvanor.Tests.Business
             Assert.Equal("Legs", Assert.Single((await sandbox.GetTrainingPlan(planId, AdminId, therapistId)).Elements).WorkoutTemplate.Name);
 
             await sandbox.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, therapistId);
-            long researchId = await sandbox.CommitResearch(new Research(0, "Balance study", "", "<WorkoutTemplate Name=\"Balance\" Description=\"\" />", "<Groups><Group Name=\"A\" /></Groups>", "<executions />", false));
+            long researchId = await sandbox.CommitResearch(new Research(0, "Balance study", "", "<WorkoutTemplate Name=\"Balance\" Description=\"\" />", "<groups><group name=\"A\" description=\"\" /></groups>", "<executions />", false));
             var light = await sandbox.GetPatientLight("#patient1");
             await sandbox.AddPatientToResearchGroup(researchId, "A", new ResearchMember { PatientId = light.ID }, light);
 

@@ -76,7 +76,7 @@ namespace Evvanor.Tests.Business
         [Fact]
         public async Task ResearchesAreCommittedArchivedAndRestored()
         {
-            var research = new Research(0, "Balance study", "", "<WorkoutTemplate Name=\"Balance\" Description=\"\" />", "<Groups><Group Name=\"A\" /></Groups>", "<executions />", false);
+            var research = new Research(0, "Balance study", "", "<WorkoutTemplate Name=\"Balance\" Description=\"\" />", "<groups><group name=\"A\" description=\"\" /></groups>", "<executions />", false);
             long id = await service.CommitResearch(research);
 
             Assert.Equal("A", (await service.GetResearch(id)).ResearchGroups.Single().Name);

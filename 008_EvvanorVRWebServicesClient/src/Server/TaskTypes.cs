@@ -14,11 +14,5 @@ namespace Evvanor.VR.WebServicesClient.Server
         Research = 1,
         [EnumMember]
         Survey = 2,
-
-        analysis = TaskAnalisys,
-        Result = TaskAnalisys,
-        research = Research,
-        RESEARCH = Research,
-        SurveyResults = Survey,
     }
 }
