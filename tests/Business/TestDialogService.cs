@@ -46,5 +46,6 @@ namespace Evvanor.Tests.Business
         public void LoadExpressions(string dictionaryPath) { }
         public void SaveLog() { }
         public bool IsAnyDialogVisible() => false;
+        public List<string> GetLanguages() => new List<string> { LanguageId };
     }
 }

@@ -86,7 +86,7 @@ namespace Evvanor.Tests.Business
         [Fact]
         public async Task ResearchesGetMembersAndAreArchivedAndRestored()
         {
-            var research = new Research(0, "Balance study", "", "<WorkoutTemplate Name=\"Balance\" Description=\"\" />", "<Groups><Group Name=\"A\" /></Groups>", "<executions />", false);
+            var research = new Research(0, "Balance study", "", "<WorkoutTemplate Name=\"Balance\" Description=\"\" />", "<groups><group name=\"A\" description=\"\" /></groups>", "<executions />", false);
             long id = await service.CommitResearch(research);
 
             await service.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId);

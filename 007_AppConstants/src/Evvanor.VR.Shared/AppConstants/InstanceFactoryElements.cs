@@ -15,5 +15,7 @@ namespace Evvanor.VR.Shared
         PrivacyPolicy,
         AllModulesFromDB,
         VRConfiguration,
+        DBTherapeuticTasks = TherapeuticTasks,
+        IgeUserLicences = AllModulesFromDB,
     }
 }

@@ -9,7 +9,6 @@ using OxyPlot.Axes;
 using OxyPlot.Series;
 using System;
 using System.Windows.Media;
-using VMM = Evvanor.VR.ViewModel.Messages;
 
 namespace Evvanor.VR.ViewModel.Models.ChartModels
 {
