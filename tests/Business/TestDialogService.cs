@@ -41,7 +41,6 @@ namespace Evvanor.Tests.Business
         public string GetText(string id) => id;
         public string GetText(string id, string languageId) => id;
         public Expression GetExpression(string id, string language = null) => null;
-        public List<string> GetLanguages() => new List<string> { LanguageId };
         public string GetFullLanguageNameFromLanguageId(string languageId) => languageId;
         public void LoadExpressions(string dictionaryPath) { }
         public void SaveLog() { }
