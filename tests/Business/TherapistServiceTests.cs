@@ -92,8 +92,8 @@ namespace Evvanor.Tests.Business
             await service.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId);
             await service.AddPatientToResearchGroup(id, "A", new ResearchMember { PatientId = "patient1" }, await service.GetPatientLight("patient1"));
 
-            // The members are read back from the server's database: the client's ResearchMember does not cross the wire yet.
-            Assert.Equal("A", Scalar($"SELECT GroupID FROM ResearchMember WHERE ResearchID = {id} AND PatientID = 'patient1'"));
+            var member = Assert.Single(await service.GetResearchMembersGroup(id, "A"));
+            Assert.Equal(("patient1", "A"), (member.PatientId, member.GroupId));
             Assert.Equal("A", (await service.GetResearch(id)).ResearchGroups.Single().Name);
             await service.ArchiveResearch(id);
             Assert.DoesNotContain(await service.GetResearch(false), r => r.ID == id);

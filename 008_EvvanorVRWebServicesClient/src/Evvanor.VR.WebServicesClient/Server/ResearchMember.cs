@@ -21,11 +21,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         public string EncryptedSharedData { get; set; }
 
         [DataMember]
-        public new string FirstName
-        {
-            get { return base.FirstName; }
-            set { base.FirstName = value; }
-        }
+        public string FirstName { get; set; }
 
         [DataMember]
         public string LastName { get; set; }

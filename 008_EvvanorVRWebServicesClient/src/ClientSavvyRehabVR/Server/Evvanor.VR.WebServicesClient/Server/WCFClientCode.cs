@@ -54,7 +54,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
 	[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.datacontract.org/2004/07/Evvanor.VR.WebServices.HelperClasses")]
 	[System.SerializableAttribute()]
-	public partial class ResearchMember : ResearchUser {
+	public partial class ResearchMember {
 		
 		[System.Runtime.Serialization.OptionalFieldAttribute()]
 		private string GroupIDField;
