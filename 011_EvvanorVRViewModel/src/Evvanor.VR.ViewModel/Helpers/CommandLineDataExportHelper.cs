@@ -68,17 +68,17 @@ namespace Evvanor.VR.ViewModel.Helpers
             }
             catch (ExportException ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                CommandLineHelper.ShowMessage(ex.Message);
             }
             catch (AggregateException ae)
             {
                 if (ae.InnerExceptions.OfType<ExportException>().Any())
                 {
-                    System.Windows.MessageBox.Show(ae.InnerExceptions.OfType<ExportException>().First().Message);
+                    CommandLineHelper.ShowMessage(ae.InnerExceptions.OfType<ExportException>().First().Message);
                 }
                 else
                 {
-                    System.Windows.MessageBox.Show("Unexpected error");
+                    CommandLineHelper.ShowMessage("Unexpected error");
                 }
             }
         }

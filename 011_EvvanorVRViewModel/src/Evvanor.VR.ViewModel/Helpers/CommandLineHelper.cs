@@ -43,12 +43,21 @@ namespace Evvanor.VR.ViewModel.Helpers
                         CommandLineDataExportHelper.RunAndWait();
                         break;
                     default:
-                        System.Windows.MessageBox.Show("Not supported command line action");
+                        ShowMessage("Not supported command line action");
                         break;
                 }
 
                 System.Environment.Exit(0);
             }
+        }
+
+        /// <summary>
+        /// Shows the message in a WPF message box. Called through here, a method that shows one still compiles where
+        /// WPF cannot be loaded (Mono).
+        /// </summary>
+        internal static void ShowMessage(string message)
+        {
+            System.Windows.MessageBox.Show(message);
         }
 
 
