@@ -82,12 +82,12 @@ namespace Evvanor.Common.Utility
         /// <summary>
         /// Converts a value in a metric unit into the unit system.
         /// </summary>
-        public static double ConvertValue(double value, string metricalUnit, UnitSystems unitSystem)
+        public static double ConvertValue(this double value, string metricalUnit, UnitSystems unitSystem)
         {
             return ConvertUnit(metricalUnit, unitSystem) == metricalUnit ? value : ConvertValue(value, metricalUnit);
         }
 
-        public static string ConvertUnit(string metricalUnit, UnitSystems unitSystem)
+        public static string ConvertUnit(this string metricalUnit, UnitSystems unitSystem)
         {
             return unitSystem == UnitSystems.Imperial && CanUnitBeConverted(metricalUnit) ? GetComplementaryUnit(metricalUnit) : metricalUnit;
         }
@@ -344,6 +344,40 @@ namespace Evvanor.Common.Utility
         {
             int difference = (7 + (date.DayOfWeek - startOfWeek)) % 7;
             return date.AddDays(-difference).Date;
+        }
+
+        /// <summary>
+        /// The date and the time in the current culture's short formats, or null without a date.
+        /// </summary>
+        public static string DateToLongFormat(this DateTime? date)
+        {
+            return date?.ToString("g");
+        }
+
+        public static string DateToShortFormat(DateTime? date)
+        {
+            return date.HasValue ? DateToShortFormat(date.Value) : null;
+        }
+
+        /// <summary>
+        /// The value formatted as FormatValue does, followed by its unit (12.5 cm, 80%).
+        /// </summary>
+        public static string FormatValueWithUnit(double value, string unit)
+        {
+            return FormatValue(value) + GetSpaceForUnit(unit) + unit;
+        }
+
+        /// <summary>
+        /// Cuts the list into consecutive pieces of at most pieceSize items (the pages of a print-out).
+        /// </summary>
+        public static List<List<T>> CutListToPieces<T>(this List<T> list, int pieceSize)
+        {
+            var pieces = new List<List<T>>();
+            for (int i = 0; i < list.Count; i += pieceSize)
+            {
+                pieces.Add(list.GetRange(i, Math.Min(pieceSize, list.Count - i)));
+            }
+            return pieces;
         }
     }
 }

@@ -56,5 +56,16 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return "therapist@" + adminId;
         }
+
+        public static Therapist Fake()
+        {
+            var admin = Admin.Fake();
+            return new Therapist(admin)
+            {
+                ID = GetDefaultTherapistId(admin.ID),
+                FirstName = "Anna",
+                LastName = "Smith"
+            };
+        }
     }
 }

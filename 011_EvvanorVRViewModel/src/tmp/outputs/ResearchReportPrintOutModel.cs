@@ -176,7 +176,7 @@ namespace Evvanor.VR.ViewModel
                 ws.RowsUsed().Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
                 ws.ColumnsUsed().Width = 20;
 
-                bool hasPicture = ws.Pictures()?.Count > 0;
+                bool hasPicture = ws.Pictures?.Count > 0;
 
                 ws.FirstRow().Height = hasPicture ? 110 : 30;
                 ws.FirstRow().Style.Font.Bold = true;

@@ -53,7 +53,7 @@ namespace Evvanor.VR.ViewModel.PrintOuts.Helpers
             ws.ColumnsUsed().Width = 20;
 
             // nagłówki
-            bool hasLogo = ws.Pictures()?.Count > 0;
+            bool hasLogo = ws.Pictures?.Count > 0;
             int headerRow = hasLogo ? 2 : 1;
             ws.Row(headerRow).Height = 30;
             ws.Row(headerRow).Style.Font.Bold = true;

@@ -131,7 +131,7 @@ namespace Evvanor.VR.ViewModel
                 base.FormatWorksheet(ws);
                 if (_summariesInfoRows > 0)
                 {
-                    int headerEndingColumn = ws.Pictures()?.Count > 0 ? 3 : 2; // logo column
+                    int headerEndingColumn = ws.Pictures?.Count > 0 ? 3 : 2; // logo column
                     int statsEndColumn = headerEndingColumn + _summariesInfoRows - 1;
                     for (int i = 1; i <= ws.RangeUsed()?.ColumnCount(); i++)
                     {
