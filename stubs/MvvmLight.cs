@@ -142,6 +142,20 @@ namespace GalaSoft.MvvmLight.Command
     }
 }
 
+namespace GalaSoft.MvvmLight.CommandWpf
+{
+    /// <summary>
+    /// The WPF flavour of the command (MvvmLight's CommandWpf namespace); it works as the plain one.
+    /// </summary>
+    public class RelayCommand : Command.RelayCommand
+    {
+        public RelayCommand(Action execute, Func<bool> canExecute = null)
+            : base(execute, canExecute)
+        {
+        }
+    }
+}
+
 namespace GalaSoft.MvvmLight.Messaging
 {
     public interface IMessenger

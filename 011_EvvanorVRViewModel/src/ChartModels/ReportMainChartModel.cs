@@ -115,7 +115,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels {
                 TextColor = OxyColor.FromRgb(100, 100, 100),
                 TicklineColor = OxyColors.LightGray,
                 MajorGridlineStyle = LineStyle.Dash,
-                MinorGridlineStyle = LineStyle.Hidden,
+                MinorGridlineStyle = LineStyle.None,
                 MajorGridlineColor = OxyColor.FromRgb(233, 233, 233),
                 MinorGridlineColor = OxyColor.FromRgb(233, 233, 233),
                 MajorTickSize = 3,

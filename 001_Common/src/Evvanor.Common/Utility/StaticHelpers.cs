@@ -345,5 +345,13 @@ namespace Evvanor.Common.Utility
             int difference = (7 + (date.DayOfWeek - startOfWeek)) % 7;
             return date.AddDays(-difference).Date;
         }
+
+        /// <summary>
+        /// The Monday (midnight) that starts the week of the date (see GetWeekNumber).
+        /// </summary>
+        public static DateTime GetWeekStartDate(this DateTime date)
+        {
+            return GetWeekStartDate(GetWeekNumber(date.Ticks));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;
+using _TrainingRoom = Evvanor.VR.WebServicesClient._TrainingRoom;
 using System.Linq;
 
 

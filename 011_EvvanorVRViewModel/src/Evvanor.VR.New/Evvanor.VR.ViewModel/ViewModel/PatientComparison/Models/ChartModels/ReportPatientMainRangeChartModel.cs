@@ -382,7 +382,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
 
         private List<RectangleAnnotation> CreateBasicRangeBar(double y, double[] ranges, string unit = "")
         {
-            int alpha = 180;
+            byte alpha = 180;
             var from = OxyColor.FromAColor(alpha, OxyColors.YellowGreen);
             var to = OxyColor.FromAColor(alpha, OxyColors.OrangeRed);
 
