@@ -379,5 +379,13 @@ namespace Evvanor.Common.Utility
             }
             return pieces;
         }
+
+        /// <summary>
+        /// The Monday (midnight) that starts the week of the date (see GetWeekNumber).
+        /// </summary>
+        public static DateTime GetWeekStartDate(this DateTime date)
+        {
+            return GetWeekStartDate(GetWeekNumber(date.Ticks));
+        }
     }
 }
