@@ -148,5 +148,26 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         /// <summary>Whether a list shows the device for its whole group (set by the device selector).</summary>
         public bool TreatAsParentDevice { get; set; }
+
+        /// <summary>The device's tags in the devices database, the primary one first.</summary>
+        public List<DeviceTagAssignment> DeviceTags
+        {
+            get { return DeviceTag.Parse(XDevice); }
+        }
+
+        /// <summary>The device's first tag, or null.</summary>
+        public DeviceTag PrimaryDeviceTag
+        {
+            get { return DeviceTags.FirstOrDefault(t => t.IsPrimary)?.DeviceTag; }
+        }
+
+        /// <summary>Whether two patients can play on the device at once (the devices database's multiplayer).</summary>
+        public bool SupportsMultiplayer
+        {
+            get { return (bool?)XDevice?.Attribute("multiplayer") ?? false; }
+        }
+
+        /// <summary>Whether a list shows the device as unusable (set by the device selector).</summary>
+        public bool IsGrayedOut { get; set; }
     }
 }

@@ -29,7 +29,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 TherapeuticTask = new TherapeuticTask(new WorkoutSegment(null, new Device(HardwareType.Hmd), default(Guid)), 
                                                       100, 
-                                                      default(TherapeuticTaskType), 
+                                                      default(int), 
                                                       -1, 
                                                       -1)
             };

@@ -88,7 +88,7 @@ namespace Evvanor.VR.ViewModel.AppAdmin
         {
             BackCommand = new RelayCommand(() =>
             {
-                navigationService.CurrentViewModel.BackCommand.Execute(null);
+                navigationService.GoBack(Key);
             });
         }
 

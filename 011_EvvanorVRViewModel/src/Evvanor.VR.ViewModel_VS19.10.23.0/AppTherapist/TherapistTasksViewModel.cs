@@ -45,11 +45,11 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 			ObservableCollection<TherapistTask> allTasks = new ObservableCollection<TherapistTask>();
 			var fakeResearch = ResearchViewModel.FakeResearch();
 
-			var fakeTask1 = TherapistTask.FakeResearchTask(fakeResearch.ID, "johndoe5285", TaskTypes.analysis);
+			var fakeTask1 = TherapistTask.FakeResearchTask(fakeResearch.ID, "johndoe5285", TaskTypes.TaskAnalisys);
 			fakeTask1.IsAnyDateTask = true;
 			allTasks.Add(fakeTask1);
 
-			var fakeTask2 = TherapistTask.FakeResearchTask(fakeResearch.ID, "johndoe5285", TaskTypes.research);
+			var fakeTask2 = TherapistTask.FakeResearchTask(fakeResearch.ID, "johndoe5285", TaskTypes.Research);
 			fakeTask2.IsAnyDateTask = false;
 			fakeTask2.ID = DateTime.Now.Ticks;
 			allTasks.Add(fakeTask2);
@@ -73,7 +73,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 				var fakeTask = TherapistTask.Fake();
 				fakeTask.ID = DateTime.Now.AddDays(i).Ticks;
 				fakeTask.IsAnyDateTask = true;
-				fakeTask.TaskType = TaskTypes.analysis.ToString();
+				fakeTask.TaskType = TaskTypes.TaskAnalisys.ToString();
 				allTasks.Add(fakeTask);
 			}
 
@@ -81,7 +81,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 			{
 				var fakeTask = TherapistTask.Fake();
 				fakeTask.ID = DateTime.Now.AddDays(i - 10).Ticks;
-				fakeTask.TaskType = TaskTypes.research.ToString();
+				fakeTask.TaskType = TaskTypes.Research.ToString();
 				allTasks.Add(fakeTask);
 			}
 
@@ -308,7 +308,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 			}
 		}
 		public bool IsAnyTaskSelected => SelectedTask != null;
-		public bool IsAnalysisTaskSelected => IsAnyTaskSelected && SelectedTask.Type == TaskTypes.analysis;
+		public bool IsAnalysisTaskSelected => IsAnyTaskSelected && SelectedTask.Type == TaskTypes.TaskAnalisys;
 		public bool IsFilterMenuVisible
 		{
 			get { return _isFilterMenuVisible; }

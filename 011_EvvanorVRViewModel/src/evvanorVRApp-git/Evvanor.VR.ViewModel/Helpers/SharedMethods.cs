@@ -158,7 +158,7 @@ namespace Evvanor.VR.ViewModel.Helpers
 
             switch (task.Type)
             {
-                case TaskTypes.Result:
+                case TaskTypes.TaskAnalisys:
                     var patient = await therapistService.GetPatient(task.PatientID);
                     var workoutReport = new WorkoutReport(await therapistService.GetPatientWorkout(patient.ID, task.AnalysisWorkoutID));
                     var ttr = workoutReport.TherapeuticTasks.LastOrDefault(tt => tt.TaskTimeStarted == new DateTime(task.AnalysisTaskID));
@@ -172,7 +172,7 @@ namespace Evvanor.VR.ViewModel.Helpers
                     var researchTaskModel = new ResearchTaskModel(task, research);
                     await navigationService.AwaitableNavigate("Views/ResearchTaskView.xaml", researchTaskModel, key);
                     break;
-                case TaskTypes.SurveyResults:
+                case TaskTypes.Survey:
                     var model = new SurveyRedirectionModel(await therapistService.GetPatient(task.PatientID));
                     await navigationService.AwaitableNavigate("Views/SurveyRedirectionView.xaml", model, key);
                     break;
