@@ -48,5 +48,9 @@ namespace Evvanor.VR.ViewModel
             _phaseSummary = new List<PhaseSummary>();
         }
 
+        public override IExcelSheet ExportData()
+        {
+            return null;
+        }
     }
 }

@@ -781,7 +781,7 @@ namespace Evvanor.Common.Utility
             return String.Format("{0} ({1}_{2}){3}", name, (int)statisticCategory, statisticType, string.IsNullOrEmpty(unit) ? "" : String.Format(" [{0}]", unit));
         }
 
-        public static string GetNominalValueDescription(StatisticCategories category, int statisticTypeId, double value)
+        public static string GetNominalValueDescription(this StatisticCategories category, int statisticTypeId, double value)
         {
             if (!IsNominal(category, statisticTypeId))
                 throw new ArgumentException("Statistic is not nominal");

@@ -30,12 +30,12 @@ namespace Evvanor.Common.Utility
             { "kg", Tuple.Create("lb", 1 / 0.45359237) },
         };
 
-        public static bool CanUnitBeConverted(string unit)
+        public static bool CanUnitBeConverted(this string unit)
         {
             return unit != null && imperialUnits.ContainsKey(unit);
         }
 
-        public static string GetComplementaryUnit(string unit)
+        public static string GetComplementaryUnit(this string unit)
         {
             if (unit == null)
             {
@@ -54,12 +54,12 @@ namespace Evvanor.Common.Utility
         /// <summary>
         /// Converts the value from the unit into its complementary unit (metric to imperial or back).
         /// </summary>
-        public static double ConvertValue(double value, string unit)
+        public static double ConvertValue(this double value, string unit)
         {
             return ConvertValue(value, unit, GetComplementaryUnit(unit));
         }
 
-        public static double ConvertValue(double value, string fromUnit, string toUnit)
+        public static double ConvertValue(this double value, string fromUnit, string toUnit)
         {
             if (fromUnit == toUnit)
             {
@@ -100,7 +100,7 @@ namespace Evvanor.Common.Utility
         /// <summary>
         /// Formats a value with at most two decimals, fewer for larger values.
         /// </summary>
-        public static string FormatValue(double value, string format = null)
+        public static string FormatValue(this double value, string format = null)
         {
             if (format == null)
             {
@@ -386,6 +386,25 @@ namespace Evvanor.Common.Utility
         public static DateTime GetWeekStartDate(this DateTime date)
         {
             return GetWeekStartDate(GetWeekNumber(date.Ticks));
+        }
+
+        /// <summary>
+        /// Turns a list of columns into the list of its rows (the i-th row holds the i-th item of every column).
+        /// </summary>
+        public static List<List<T>> RearrangeColListToRowList<T>(List<List<T>> columns)
+        {
+            var rows = new List<List<T>>();
+            for (int i = 0; i < columns.Max(c => c.Count); i++)
+            {
+                rows.Add(columns.Where(c => i < c.Count).Select(c => c[i]).ToList());
+            }
+
+            return rows;
+        }
+
+        public static T CastTo<T>(this string value)
+        {
+            return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
     }
 }

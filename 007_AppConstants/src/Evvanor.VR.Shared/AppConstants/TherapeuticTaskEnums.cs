@@ -108,6 +108,32 @@ namespace Evvanor.VR.Shared
     public enum StatisticTypes
     {
         Launch = 0,
+        // Romberg test (DevicesStatistics): the centre of pressure and its measures with eyes open and closed
+        xEyesOpened,
+        xEyesClosed,
+        yEyesOpened,
+        yEyesClosed,
+        MaxDEVxEyesOpened,
+        MaxDEVxEyesClosed,
+        MaxDEVyEyesOpened,
+        MaxDEVyEyesClosed,
+        VELxEyesOpened,
+        VELxEyesClosed,
+        VELyEyesOpened,
+        VELyEyesClosed,
+        eyesOpenedPath,
+        eyesClosedPath,
+        eyesOpenedArea,
+        eyesClosedArea,
+        // supplementaryAdditionalTestStatistics
+        ADDTTestResult,
+        // Go/No-Go task (STAT_CATEGORY_GONOGO and its reaction times)
+        STAT_TYPE_GONOGO__TASK_RESULTS,
+        STAT_TYPE_GONOGO__REACTION_TIME,
+        STAT_TYPE_GONOGO__MEAN_REACTION_TIME,
+        STAT_TYPE_GONOGO__NUMBER_OF_TICK_STUMULES,
+        STAT_TYPE_GONOGO_REACTION_TIME_NOGO_DISTRACTION,
+        STAT_TYPE_GONOGO_REACTION_TIME_GO_NOGO,
     }
 
     /// <summary>

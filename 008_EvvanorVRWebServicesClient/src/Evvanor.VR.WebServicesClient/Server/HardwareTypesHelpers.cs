@@ -23,5 +23,14 @@ namespace Evvanor.VR.WebServicesClient.Server
                     return false;
             }
         }
+
+        /// <summary>
+        /// Whether the device can be zeroed again during a task (the platforms and the angle and force sensors).
+        /// </summary>
+        public static bool IsResetAvailable(this HardwareType hardwareType)
+        {
+            var name = hardwareType.ToString();
+            return name.Contains("Platform") || name.Contains("Angle") || name.Contains("Force") || name.StartsWith("Cubito") || name.StartsWith("CarpiMini");
+        }
     }
 }

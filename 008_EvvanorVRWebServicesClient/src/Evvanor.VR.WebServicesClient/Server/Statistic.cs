@@ -42,7 +42,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         public TherapeuticTaskResults TherapeuticTaskResults { get; private set; }
 
-        public double? RepresentativeValue { get; private set; }
+        public double RepresentativeValue { get; private set; }
 
         public List<DataPointEx> DataPoints
         {
@@ -51,7 +51,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         private void Update(XElement xStatistic)
         {
-            RepresentativeValue = (double?)xStatistic.Attribute("RepresentativeValue");
+            RepresentativeValue = (double?)xStatistic.Attribute("RepresentativeValue") ?? 0;
             ResourceId = (string)xStatistic.Attribute("ResourceId") ?? ResourceId;
             foreach (XElement xValue in xStatistic.Elements("i"))
             {
@@ -104,6 +104,44 @@ namespace Evvanor.VR.WebServicesClient.Server
         public void ParseSkeleton(byte[] resource)
         {
             Skeleton = new SkeletonData(resource);
+        }
+
+        /// <summary>
+        /// A statistic with no values yet, added to the results (for the example reports of the brochures).
+        /// </summary>
+        public static Statistic CreateFakeStatisticTemp(TherapeuticTaskResults parent, StatisticCategories statisticCategory, int statisticType)
+        {
+            var statistic = new Statistic(parent, statisticCategory, statisticType);
+            parent.Statistics.Add(statistic);
+            return statistic;
+        }
+
+        public DateTime TimeStarted
+        {
+            get { return TherapeuticTaskResults.TimeStarted; }
+        }
+
+        public DateTime TimeTo
+        {
+            get { return TherapeuticTaskResults.TimeTo; }
+        }
+
+        /// <summary>
+        /// Whether the statistic has its values (a resource of the workout, or values that came with the results).
+        /// </summary>
+        public bool HasResources
+        {
+            get { return _dataPoints.Any(); }
+        }
+
+        /// <summary>
+        /// The statistic as the patient panel sends it: &lt;statistic CategoryId Type RepresentativeValue [ResourceId]&gt;&lt;i t v/&gt;...
+        /// </summary>
+        public string Serialize()
+        {
+            return new XElement("statistic", new XAttribute("CategoryId", (int)StatisticCategory), new XAttribute("Type", StatisticType),
+                new XAttribute("RepresentativeValue", RepresentativeValue), ResourceId == null ? null : new XAttribute("ResourceId", ResourceId),
+                _dataPoints.Select(dp => new XElement("i", new XAttribute("t", dp.X.Ticks), new XAttribute("v", dp.Y)))).ToString();
         }
     }
 }

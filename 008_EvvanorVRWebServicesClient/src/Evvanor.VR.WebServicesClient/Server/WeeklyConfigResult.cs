@@ -78,5 +78,23 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get { return ScoreComponents.Last().Y; }
         }
+
+        public int CategoryId
+        {
+            get { return (int)Parent.Parent.ParentType; }
+        }
+
+        public int StatisticTypeId
+        {
+            get { return Parent.Parent.Id; }
+        }
+
+        /// <summary>
+        /// A copy of the configuration's XML (&lt;CFG_id ...&gt;&lt;v t workoutId&gt;value&lt;/v&gt;...), for the log.
+        /// </summary>
+        public XElement GetInside()
+        {
+            return new XElement(_xConfigResult);
+        }
     }
 }

@@ -181,5 +181,22 @@ namespace Evvanor.VR.WebServicesClient.Server
                 Parent.Segments.RemoveAll(s => s.Id == ConnectedSegmentId);
             }
         }
+
+        /// <summary>
+        /// The place of the segment in its template.
+        /// </summary>
+        public int Index
+        {
+            get { return Parent.Segments.IndexOf(this); }
+        }
+
+        /// <summary>
+        /// Tells apart segments by how many tasks they hold and in which order (two segments with the same tasks in the
+        /// same order have the same one, whatever the tasks' settings).
+        /// </summary>
+        public int TaskCountAndOrderHash
+        {
+            get { return string.Join(",", Tasks.Select(t => t.Id)).GetHashCode(); }
+        }
     }
 }

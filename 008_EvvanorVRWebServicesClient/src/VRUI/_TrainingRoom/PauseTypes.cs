@@ -3,6 +3,7 @@ namespace Evvanor.VR.WebServicesClient._TrainingRoom
     public enum PauseTypes
     {
         Manual = 0,
-        Device
+        Device,
+        Pause
     }
 }

@@ -49,5 +49,18 @@ namespace Evvanor.VR.WebServicesClient._TrainingRoom
         public bool IsFinished { get; private set; }
 
         public PauseTypes Type { get; private set; }
+
+        public TimeSpan Duration
+        {
+            get { return TimeTo - TimeFrom; }
+        }
+
+        /// <summary>
+        /// Whether the pause still holds the time of the task back: it is not finished and began in the task.
+        /// </summary>
+        public bool GetHasTimeModifyingPauseState(TherapeuticTaskResults task)
+        {
+            return !IsFinished && (task == null || TimeFrom >= task.TimeStarted);
+        }
     }
 }

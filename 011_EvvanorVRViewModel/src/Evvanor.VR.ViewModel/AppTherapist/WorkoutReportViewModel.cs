@@ -2384,7 +2384,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 		{
 
 			var medMetrics = await therapistService.GetPatient(Model.Patient.ID);
-			var notes = await therapistService.GetReportCategories(Model.Patient.ID);
+			var notes = await therapistService.GetReportCategories(Model.Patient.ID, new ObservableCollection<Note>());
 			var report = Model.WorkoutReport;
 			try
 			{

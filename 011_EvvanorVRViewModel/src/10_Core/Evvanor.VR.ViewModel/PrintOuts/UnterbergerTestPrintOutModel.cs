@@ -5,6 +5,7 @@ using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Shared;
+using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.PrintOuts.Helpers;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient._TrainingRoom;

@@ -626,5 +626,13 @@ namespace Evvanor.VR.ViewModel.Helpers
             }
             return twpm;
         }
+
+        /// <summary>
+        /// A factory that only shows the task (the print-outs): it navigates nowhere.
+        /// </summary>
+        public TherapeuticTaskFactory(TherapeuticTask therapeuticTask)
+            : this(therapeuticTask, NavigationKeys.Default)
+        {
+        }
     }
 }

@@ -102,7 +102,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
 
         private void populateAreaSeriesWithData()
         {
-            var trainingTaskCountStatistics = _therapeuticTaskResults.Statistics.FirstOrDefault(x => x.StatisticCategory == StatisticCategory.Category950 && x.StatisticType == 1);
+            var trainingTaskCountStatistics = _therapeuticTaskResults.Statistics.FirstOrDefault(x => x.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && x.StatisticType == 1);
             if (trainingTaskCountStatistics == null)
             {
                 return;
@@ -125,7 +125,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
 
         private void populateLineSeriesToGetWhiteBorder()
         {
-            var trainingTaskCountStatistics = _therapeuticTaskResults.Statistics.FirstOrDefault(x => x.StatisticCategory == StatisticCategory.Category950 && x.StatisticType == 1);
+            var trainingTaskCountStatistics = _therapeuticTaskResults.Statistics.FirstOrDefault(x => x.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && x.StatisticType == 1);
             if (trainingTaskCountStatistics == null)
             {
                 return;

@@ -1,6 +1,7 @@
 using Evvanor.Common.Utility;
 using Evvanor.VR.WebServicesClient.Server;
 using OxyPlot;
+using OxyPlot.Axes;
 using OxyPlot.Series;
 
 namespace Evvanor.VR.ViewModel.Models.ChartModels

@@ -50,7 +50,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
         {
             get
             {
-                return Statistic.StatisticCategory == StatisticCategory.Category170;
+                return Statistic.StatisticCategory == (VR.Shared.StatisticCategories)170;
             }
         }
     }

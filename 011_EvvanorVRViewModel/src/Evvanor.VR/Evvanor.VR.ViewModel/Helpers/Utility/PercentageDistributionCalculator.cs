@@ -2,6 +2,7 @@ using ClosedXML.Excel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Evvanor.Common.Utility;
 
 namespace Evvanor.VR.ViewModel.Helpers.Utility
 {
@@ -16,7 +17,7 @@ namespace Evvanor.VR.ViewModel.Helpers.Utility
         private Dictionary<TKey, int> groupedData;
         private uint decimalPlaces;
 
-        public static Dictionary<TKey, double> GetPercentageDistribution(Dictionary<TKey, int> groupedData, uint numberOfFloatingPoints)
+        public static Dictionary<TKey, double> GetPercentageDistribution(Dictionary<TKey, int> groupedData, uint numberOfFloatingPoints = 0)
         {
             return new PercentageDistributionCalculator<TKey>(groupedData, numberOfFloatingPoints).GetPercentages();
         }

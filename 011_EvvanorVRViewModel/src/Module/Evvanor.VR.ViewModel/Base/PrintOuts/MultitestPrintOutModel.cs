@@ -41,7 +41,7 @@ namespace Evvanor.VR.ViewModel
 
             var statisticsXelements = new List<XElement>();
 
-            foreach (var statistic in therapeuticTaskResults.Statistics.Where(x => (x.HasResources && (x.StatisticCategory == StatisticCategoryType.Platform && x.StatisticType == 14 || x.StatisticCategory == StatisticCategoryType.Platform && x.StatisticType == 15))))
+            foreach (var statistic in therapeuticTaskResults.Statistics.Where(x => (x.HasResources && (x.StatisticCategory == StatisticCategories._950_TherapeuticTask && x.StatisticType == 14 || x.StatisticCategory == StatisticCategories._950_TherapeuticTask && x.StatisticType == 15))))
             {
                 statisticsXelements.Add(XElement.Parse(statistic.Serialize()));
             }
