@@ -207,6 +207,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 						}
 
 						return Model.Patient.DisplayedName + " (" + CurrentPatientPanelInstance.PatientPanelInstance.MachineName + ")";
+					case WorkoutReportVisualStates.Report:
 					case WorkoutReportVisualStates.ReportPreview:
 					case WorkoutReportVisualStates.ResearchReportPreview:
 						return dialogService.GetText("report").ToUpper();
@@ -227,6 +228,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 				{
 					case WorkoutReportVisualStates.LivePreview:
 						return dialogService.GetText("livePreview").ToLower();
+					case WorkoutReportVisualStates.Report:
 					case WorkoutReportVisualStates.ReportPreview:
 					case WorkoutReportVisualStates.ResearchReportPreview:
 						if (Model?.WorkoutReport == null)
@@ -971,6 +973,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 					refreshModel(trainingRoomService.TrainingRoom);
 					loadCharts();
 					break;
+				case WorkoutReportVisualStates.Report:
 				case WorkoutReportVisualStates.ReportPreview:
 				case WorkoutReportVisualStates.ResearchReportPreview:
 					loadCharts();
