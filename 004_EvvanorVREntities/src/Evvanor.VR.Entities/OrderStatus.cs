@@ -7,5 +7,35 @@ namespace Evvanor.VR.Entities
     {
         [EnumMember]
         None = 0,
+        [EnumMember]
+        InActivation,
+        [EnumMember]
+        AwaitsCompleting,
+        [EnumMember]
+        Completed,
+        [EnumMember]
+        Paid,
+        [EnumMember]
+        Accepted,
+        [EnumMember]
+        OrderApproved,
+        [EnumMember]
+        InProgress,
+        [EnumMember]
+        Manufacturing,
+        [EnumMember]
+        Delivered,
+        [EnumMember]
+        PENDING_PAYMENT,
+        [EnumMember]
+        AWAITING_PAYMENT,
+        [EnumMember]
+        PENDING_DELIVERY,
+        [EnumMember]
+        AWAITING_DELIVERY,
+        [EnumMember]
+        ORDER_CANCELLED,
+        [EnumMember]
+        REJECTED,
     }
 }

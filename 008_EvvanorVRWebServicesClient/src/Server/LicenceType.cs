@@ -12,5 +12,10 @@ namespace Evvanor.VR.WebServicesClient.Server
         Offline = 0,
         [EnumMember]
         Online = 1,
+        [EnumMember]
+        Unlimited = 2,
+
+        // The offline licence under the name the screens give it.
+        Local = Offline,
     }
 }

@@ -74,5 +74,8 @@ namespace Evvanor.VR.WebServicesClient.Server
         Unknown,
         [EnumMember]
         Unspecified,
+
+        // A second spelling: the value of Patient, so it crosses the wire under that name.
+        PATIENT = Patient,
     }
 }

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 
 namespace Evvanor.VR.Contracts
 {
     public interface INavigationService
     {
-        Frame Frame { get; set; }
-
         IViewModel CurrentViewModel { get; set; }
 
         List<string> History { get; }

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using System.Xml.Linq;
 
 namespace Evvanor.VR.WebServicesClient.Server
 {
@@ -10,5 +11,13 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
         [DataMember]
         public string xInventory { get; set; }
+
+        /// <summary>
+        /// The inventory: &lt;xInventory&gt;&lt;Product id days licenses daysDemo licensesDemo/&gt;...
+        /// </summary>
+        public XElement XInventory
+        {
+            get { return string.IsNullOrEmpty(xInventory) ? new XElement("xInventory") : XElement.Parse(xInventory); }
+        }
     }
 }

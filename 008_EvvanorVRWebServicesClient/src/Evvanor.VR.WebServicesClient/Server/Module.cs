@@ -90,5 +90,15 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return AllAvailableModules.Where(m => !m.IsDemo && m.Devices.Any(d => d.Id == hardwareType)).ToList();
         }
+
+        /// <summary>
+        /// Whether the module of the modules database may be sold with an online licence (unless its IsAvailableOnline says not).
+        /// </summary>
+        public static bool IsModuleAvailableOnline(int moduleId)
+        {
+            var xModule = InstanceFactory.GetInstance<XElement>(InstanceFactoryElements.AllModulesFromDB.ToString()).Elements("Module")
+                .FirstOrDefault(m => (int)m.Attribute("id") == moduleId);
+            return (bool?)xModule?.Attribute("IsAvailableOnline") ?? true;
+        }
     }
 }

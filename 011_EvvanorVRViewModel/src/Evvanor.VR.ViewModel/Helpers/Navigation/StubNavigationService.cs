@@ -7,7 +7,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 {
     public class StubNavigationService : INavigationService
     {
-        public Frame Frame { get; set; }
+        public Frame Frame { get { return null; } set { } }
         public IViewModel CurrentViewModel { get; set; }
         public List<string> History { get; }
         public Task Navigate(string uri, NavigationKeys key, object parameter = null) => Task.CompletedTask;

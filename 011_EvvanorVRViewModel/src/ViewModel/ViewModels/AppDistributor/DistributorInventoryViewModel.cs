@@ -516,12 +516,12 @@ emptyDistributor.xInventory = "<xInventory>\r\n    <Product id=\"3\" days=\"1150
 
                 // Navigate to order history.
                 var ordersVM = new OrdersModel(
-                    clientID: Model.Distributor.ID,
+                    clientId: Model.Distributor.ID,
                     clientType: UserType.Distributor,
-                    vendorID: supplierService.LoggedInSupplier.ID,
+                    vendorId: supplierService.LoggedInSupplier.ID,
                     vendorType: UserType.Supplier,
-                    status: OrderStatus.InActivation,
-                    isShownForSupplier: true);
+                    orderStatus: OrderStatus.InActivation,
+                    isAllowedToConfirmOrders: true);
 
                 await navigationService.AwaitableNavigate("SharedViews/OrdersView.xaml", ordersVM, this.Key);
 
@@ -538,22 +538,22 @@ emptyDistributor.xInventory = "<xInventory>\r\n    <Product id=\"3\" days=\"1150
                 if (supplierService.LoggedInSupplier != null)
                 {
                     ordersVM = new OrdersModel(
-                    clientID: Model.Distributor.ID,
+                    clientId: Model.Distributor.ID,
                     clientType: UserType.Distributor,
-                    vendorID: supplierService.LoggedInSupplier.ID,
+                    vendorId: supplierService.LoggedInSupplier.ID,
                     vendorType: UserType.Supplier,
-                    status: OrderStatus.InActivation,
-                    isShownForSupplier: true);
+                    orderStatus: OrderStatus.InActivation,
+                    isAllowedToConfirmOrders: true);
                 }
                 else
                 {
                     ordersVM = new OrdersModel(
-                    clientID: Model.Distributor.ID,
+                    clientId: Model.Distributor.ID,
                     clientType: UserType.Distributor,
-                    vendorID: "",
+                    vendorId: "",
                     vendorType: UserType.Supplier,
-                    status: OrderStatus.InActivation,
-                    isShownForSupplier: false);
+                    orderStatus: OrderStatus.InActivation,
+                    isAllowedToConfirmOrders: false);
                 }
 
                 await navigationService.AwaitableNavigate("SharedViews/OrdersView.xaml", ordersVM, this.Key);
