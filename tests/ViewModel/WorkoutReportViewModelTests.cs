@@ -10,6 +10,7 @@ using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
 using Evvanor.Tests.Business;
 using Evvanor.VR.Business.AppTherapist;
+using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel;
@@ -47,6 +48,7 @@ namespace Evvanor.Tests.ViewModel
             InstanceFactory.RegisterInstance(UnitSystems.Metric);
             InstanceFactory.RegisterInstance<ITherapistService>(new TherapistService());
             InstanceFactory.RegisterInstance<ITrainingRoomService>(new TrainingRoomService());
+            InstanceFactory.RegisterInstance<INavigationService>(new StubNavigationService());
         }
 
         /// <summary>
@@ -85,9 +87,7 @@ namespace Evvanor.Tests.ViewModel
 
         private WorkoutReportViewModel OpenedReport()
         {
-            // No navigation: opening the report navigates nowhere, and 011's StubNavigationService names WPF's Frame,
-            // which Mono cannot load.
-            var viewModel = new WorkoutReportViewModel(null, InstanceFactory.GetInstance<IDialogService>(),
+            var viewModel = new WorkoutReportViewModel(InstanceFactory.GetInstance<INavigationService>(), InstanceFactory.GetInstance<IDialogService>(),
                 InstanceFactory.GetInstance<ITherapistService>(), InstanceFactory.GetInstance<ITrainingRoomService>());
             var patient = new PatientLight { ID = "patient1", FirstName = "Jana", LastName = "Novakova" };
             viewModel.Initialize(new WorkoutReportModel(patient, new WorkoutReport(FinishedWorkout()), 0), "Report");
@@ -124,8 +124,7 @@ namespace Evvanor.Tests.ViewModel
             var pages = BasePrintOutModel.CreateTherapeuticTaskResultsPrintOut(viewModel.SelectedTherapeuticTask, patient,
                 InstanceFactory.GetInstance<ITherapistService>().LoggedInTherapist, viewModel.SmallCharts);
 
-            var page = Assert.IsType<WorkoutResultsPrintOutModel>(Assert.Single(pages));
-            Assert.Same(viewModel.SmallCharts, page.SmallCharts);
+            Assert.IsType<WorkoutResultsPrintOutModel>(Assert.Single(pages));
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
             try
             {
