@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using ClosedXML.Excel;
 using Evvanor.Common;
@@ -13,6 +14,7 @@ using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
+using Entities = Evvanor.VR.Entities;
 using Evvanor.VR.ViewModel;
 using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.VR.WebServicesClient.Server;
@@ -29,11 +31,13 @@ namespace Evvanor.Tests.ViewModel
     {
         private const string SegmentId = "ee2cb951-5258-4f7c-8a64-69ca85dcf7e1";
         private const string InstanceId = "5b036502-d67c-4a3d-b3cf-d1b0d830e8d9";
+        private const string PatientId = "patient1";
         private const int BalanceType = (int)BalanceTypes.Balance;
-        private static readonly DateTime Planned = new DateTime(2024, 5, 21, 10, 0, 0);
+        private static readonly DateTime Recorded = new DateTime(2024, 5, 21, 10, 0, 0);
         private static readonly DateTime Finished = DateTime.Now.Date.AddHours(-14);
 
-        private readonly XElement results = WorkoutResultsGenerator.Generate(Results(), Finished, 80);
+        /// <summary>The results as the patient panel sent them (retimed and varied by the generator).</summary>
+        private XElement sentResults;
 
         public WorkoutReportViewModelTests()
         {
@@ -51,46 +55,52 @@ namespace Evvanor.Tests.ViewModel
             InstanceFactory.RegisterInstance<INavigationService>(new StubNavigationService());
         }
 
+        private static XElement Template()
+        {
+            return XElement.Parse("<WorkoutTemplate Name='Balance' Description=''><workoutSegment HardwareType='Touch' Duration='10' Id='" + SegmentId + "' Type='Normal'>" +
+                "<therapeuticTask TherapeuticTaskId='10' InstanceId='" + InstanceId + "' ControlModeId='1' Config='1'><parameters Level='1'><Duration>60</Duration></parameters></therapeuticTask>" +
+                "</workoutSegment></WorkoutTemplate>");
+        }
+
         /// <summary>
         /// What the patient panel recorded: one segment of one task whose balance was measured four times.
         /// </summary>
         private static XElement Results()
         {
-            long At(int seconds) => Planned.AddSeconds(seconds).Ticks;
+            long At(int seconds) => Recorded.AddSeconds(seconds).Ticks;
             return new XElement("workoutResults", new XAttribute("TimeFinished", At(120)), new XAttribute("AvgAccuracy", 90),
                 new XElement("workoutSegment", new XAttribute("Id", SegmentId), new XAttribute("HardwareType", "Touch"), new XAttribute("Type", "Normal"), new XAttribute("TimeStarted", At(0)),
                     new XElement("therapeuticTask", new XAttribute("TherapeuticTaskId", 10), new XAttribute("InstanceId", InstanceId), new XAttribute("TimeStarted", At(0)),
-                        new XElement("statistics", new XAttribute("TimeStarted", At(0)), new XAttribute("ControlModeId", 1),
-                            new XElement("parameters", new XElement("Duration", 60)),
+                        new XElement("statistics", new XAttribute("TimeStarted", At(0)), new XAttribute("TimeFinished", At(60)), new XAttribute("ControlModeId", 1), new XAttribute("Config", 1),
+                            new XElement("parameters", new XAttribute("Level", 1), new XElement("Duration", 60)),
                             new XElement("statistic", new XAttribute("CategoryId", (int)StatisticCategories.Balance), new XAttribute("Type", BalanceType), new XAttribute("RepresentativeValue", 50),
                                 new[] { 40, 55, 50, 60 }.Select((v, i) => new XElement("i", new XAttribute("t", At(10 * (i + 1))), new XAttribute("v", v))))))));
         }
 
-        /// <summary>
-        /// The finished workout as the therapist service gives it: its template and its zipped results.
-        /// </summary>
-        private Workout FinishedWorkout()
-        {
-            return new Workout("<WorkoutTemplate Name='Balance' Description=''><workoutSegment HardwareType='Touch' Duration='10' Id='" + SegmentId + "' Type='Normal'>" +
-                "<therapeuticTask TherapeuticTaskId='10' InstanceId='" + InstanceId + "' ControlModeId='1'><parameters><Duration>60</Duration></parameters></therapeuticTask>" +
-                "</workoutSegment></WorkoutTemplate>", Planned.Ticks, AdminId, TherapistId, Guid.Empty, PreplayDurationPreset.None)
-            {
-                TimeFinished = (long)results.Attribute("TimeFinished"),
-                xResults = Convert.ToBase64String(CompressionUtility.Zip(results.ToString()))
-            };
-        }
-
         private List<double> RecordedValues()
         {
-            return results.Descendants("i").Select(i => (double)i.Attribute("v")).ToList();
+            return sentResults.Descendants("i").Select(i => (double)i.Attribute("v")).ToList();
         }
 
-        private WorkoutReportViewModel OpenedReport()
+        /// <summary>
+        /// A patient's workout planned and its results sent by the patient panel (saved from just behind the licence
+        /// check), then the report opened as the calendar opens a finished workout: through the therapist service.
+        /// </summary>
+        private async Task<WorkoutReportViewModel> OpenedReport()
         {
+            Server.CreatePatient(Serialization.SerializeToString(new Entities.Patient { ID = PatientId, FirstName = "Jana", LastName = "Novakova", Password = "PatientPass1", xSettings = "<Settings />" }),
+                PatientId, AdminId, TherapistId, TherapistId, TherapistSession);
+            // The generator gives the workout the id of the moment it finished.
+            Server.storeWorkouts(new List<Entities.Workout> { new Entities.Workout(Finished.Ticks, Template().ToString(), Guid.NewGuid(), AdminId, TherapistId) }, PatientId);
+            var sent = WorkoutResultsGenerator.GenerateAsPatientPanel(Results(), Template(), Finished, 80, AdminId, TherapistId, PatientId, "Jana", "Novakova", new List<Resource>(), false);
+            Assert.Equal("True", Server.CommitWorkoutResults(sent, VRConsts.ProtocolVersion).Value);
+            sentResults = CompressionUtility.Unzip(sent.Descendants("Workout").Single().Value);
+
+            var therapistService = InstanceFactory.GetInstance<ITherapistService>();
+            var workout = await therapistService.GetPatientWorkout(PatientId, Finished.Ticks);
             var viewModel = new WorkoutReportViewModel(InstanceFactory.GetInstance<INavigationService>(), InstanceFactory.GetInstance<IDialogService>(),
-                InstanceFactory.GetInstance<ITherapistService>(), InstanceFactory.GetInstance<ITrainingRoomService>());
-            var patient = new PatientLight { ID = "patient1", FirstName = "Jana", LastName = "Novakova" };
-            viewModel.Initialize(new WorkoutReportModel(patient, new WorkoutReport(FinishedWorkout()), 0), "Report");
+                therapistService, InstanceFactory.GetInstance<ITrainingRoomService>());
+            viewModel.Initialize(new WorkoutReportModel(await therapistService.GetPatientLight(PatientId), new WorkoutReport(workout), 0), "Report");
             // The small charts are drawn on a task of their own.
             for (int i = 0; i < 100 && !viewModel.SmallCharts.Any(); i++)
             {
@@ -101,9 +111,9 @@ namespace Evvanor.Tests.ViewModel
         }
 
         [Fact]
-        public void TheReportOfAFinishedWorkoutChartsItsTaskStatisticsWithTheirSummary()
+        public async Task TheReportOfAFinishedWorkoutChartsItsTaskStatisticsWithTheirSummary()
         {
-            var viewModel = OpenedReport();
+            var viewModel = await OpenedReport();
 
             Assert.Empty(Dialogs.Shown);
             var task = Assert.Single(viewModel.Model.WorkoutReport.TherapeuticTasks);
@@ -116,10 +126,11 @@ namespace Evvanor.Tests.ViewModel
         }
 
         [Fact]
-        public void ThePrintOutOfTheTaskExportsItsValuesToExcel()
+        public async Task ThePrintOutOfTheTaskExportsItsValuesToExcel()
         {
-            var viewModel = OpenedReport();
-            var patient = new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" };
+            var viewModel = await OpenedReport();
+            // The patient as the report's print gets it from just behind the licence check of GetPatient.
+            var patient = new Patient { ID = PatientId, FirstName = "Jana", LastName = "Novakova" };
 
             var pages = BasePrintOutModel.CreateTherapeuticTaskResultsPrintOut(viewModel.SelectedTherapeuticTask, patient,
                 InstanceFactory.GetInstance<ITherapistService>().LoggedInTherapist, viewModel.SmallCharts);
