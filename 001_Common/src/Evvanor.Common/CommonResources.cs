@@ -28,6 +28,8 @@ namespace Evvanor.Common
         public static string resourcesStepsTestStatisticType15_2017_04_24_pp => Read(nameof(resourcesStepsTestStatisticType15_2017_04_24_pp));
         public static string resourcesECGStatisticType24_2020_02_17_johcar6566 => Read(nameof(resourcesECGStatisticType24_2020_02_17_johcar6566));
         public static string resourcesECGStatisticType25_2020_02_17_johcar6566 => Read(nameof(resourcesECGStatisticType25_2020_02_17_johcar6566));
+        public static string ECGWorkout_2020_02_17_johcar6566 => Read(nameof(ECGWorkout_2020_02_17_johcar6566));
+        public static string ECGWorkoutResults_2020_02_17_johcar6566 => Read(nameof(ECGWorkoutResults_2020_02_17_johcar6566));
 
         private static string Read(string name)
         {
