@@ -29,5 +29,17 @@ namespace Evvanor.Common.Utility
         {
             return LineStyles[Math.Abs(index) % LineStyles.Length];
         }
+
+        /// <summary>
+        /// The colour of the series' index as "#AARRGGBB": a shade above 0 lightens it a quarter towards white per step
+        /// (the tasks of one segment), in turn over four shades.
+        /// </summary>
+        public static string GetColorString(int index, int shade, byte alpha = 255)
+        {
+            int rgb = Convert.ToInt32(GetColorString(index).Substring(1), 16);
+            int lighten = Math.Abs(shade) % 4;
+            Func<int, int> channel = c => c + (255 - c) * lighten / 4;
+            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", alpha, channel((rgb >> 16) & 0xFF), channel((rgb >> 8) & 0xFF), channel(rgb & 0xFF));
+        }
     }
 }

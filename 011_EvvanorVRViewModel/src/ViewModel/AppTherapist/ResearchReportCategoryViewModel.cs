@@ -277,7 +277,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 				}
 
 
-				String valueInfo = Server.ReportCategory.GetMeasureValueInfo(Model.ReportCategory.CategoryType, dialogService);
+				String valueInfo = WebServicesClient.Server.ReportCategory.GetMeasureValueInfo(Model.ReportCategory.CategoryType, dialogService);
 
 				if (!string.IsNullOrEmpty(valueInfo))
 				{
