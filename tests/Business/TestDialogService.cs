@@ -7,11 +7,13 @@ namespace Evvanor.Tests.Business
 {
     /// <summary>
     /// The dialogs the services show, recorded by message id (the WPF ModalDialogService does not run here);
-    /// every question to try again is answered No.
+    /// every question (to try again, to confirm) is answered with Answer, No unless a test says otherwise.
     /// </summary>
     public class TestDialogService : IDialogService
     {
         public List<string> Shown { get; } = new List<string>();
+
+        public DialogResponse Answer { get; set; } = DialogResponse.No;
 
         public event EventHandler LanguageChanged;
 
@@ -33,10 +35,10 @@ namespace Evvanor.Tests.Business
         public Task<DialogResponse> ShowMessage(string messageId, string captionId = "", bool translateMessage = true, bool isWarning = false, bool isError = false, bool isTextKey = false, bool useInvalidImage = false) => Show(messageId, DialogResponse.OK);
         public Task<DialogResponse> ShowMessage(string messageId, string captionId, DialogImage image) => Show(messageId, DialogResponse.OK);
         public Task<DialogResponse> ShowMessage(string messageId, string captionId, string additionalText) => Show(messageId, DialogResponse.OK);
-        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, string tag = null) => Show(messageId, DialogResponse.No);
-        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, bool translateMessage) => Show(messageId, DialogResponse.No);
-        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId = "", bool translateMessage = true, DialogButton buttons = DialogButton.YesNo, bool showCancelButton = false) => Show(messageId, DialogResponse.No);
-        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, params object[] args) => Show(messageId, DialogResponse.No);
+        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, string tag = null) => Show(messageId, Answer);
+        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, bool translateMessage) => Show(messageId, Answer);
+        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId = "", bool translateMessage = true, DialogButton buttons = DialogButton.YesNo, bool showCancelButton = false) => Show(messageId, Answer);
+        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, params object[] args) => Show(messageId, Answer);
         public Task<DialogResponse> ShowSystemMessage(string messageId, string captionId, bool translateMessage = true) => Show(messageId, DialogResponse.OK);
         public string GetText(string id) => id;
         public string GetText(string id, string languageId) => id;

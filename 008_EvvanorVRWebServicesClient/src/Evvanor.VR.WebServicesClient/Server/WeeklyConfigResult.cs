@@ -96,5 +96,13 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return new XElement(_xConfigResult);
         }
+
+        /// <summary>
+        /// The result of one value of the configuration at the start of the week (the report screens' design-time data).
+        /// </summary>
+        public WeeklyConfigResult(WeeklyReport parent, string configId, double value)
+            : this(parent, new XElement("CFG_" + configId, new XElement("v", new XAttribute("t", parent.StartDate.Ticks), value)))
+        {
+        }
     }
 }
