@@ -30,7 +30,7 @@ namespace Evvanor.Tests.ViewModel
 
         public LoginViewModelTests()
         {
-            navigation = pages.Service;
+            navigation = pages;
             var sharedService = InstanceFactory.GetInstance<ISharedService>();
             var settingsService = SettingsService.GetSettingsServiceForTests(sharedService, settingsFolder);
             InstanceFactory.RegisterInstance<INavigationService>(navigation);
