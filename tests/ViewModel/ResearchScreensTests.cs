@@ -28,7 +28,7 @@ namespace Evvanor.Tests.ViewModel
 
         public ResearchScreensTests()
         {
-            navigation = pages.Service;
+            navigation = pages;
             InstanceFactory.RegisterInstance<ITherapistService>(new TherapistService());
             therapistService = InstanceFactory.GetInstance<ITherapistService>();
             pages.SubPages["Views/ResearchManagerView.xaml"] = parameter => pageParameter = parameter;

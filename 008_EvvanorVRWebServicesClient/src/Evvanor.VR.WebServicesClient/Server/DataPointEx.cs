@@ -38,5 +38,13 @@ namespace Evvanor.VR.WebServicesClient.Server
         public int Duration { get; private set; }
 
         public int Index { get; private set; }
+
+        /// <summary>
+        /// How many samples the value stands for (the c attribute of a report's &lt;v&gt; record; 0 when not known).
+        /// </summary>
+        public int SamplesCount
+        {
+            get { return (int?)XAdditionalInfo?.Attribute("c") ?? 0; }
+        }
     }
 }

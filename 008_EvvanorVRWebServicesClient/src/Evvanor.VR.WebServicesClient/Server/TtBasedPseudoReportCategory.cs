@@ -77,5 +77,14 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return StatisticCategories.CAT_TT_PTS;
         }
+
+        /// <summary>
+        /// A pseudo category shown in the given visual state, its results not yet added.
+        /// </summary>
+        public TtBasedPseudoReportCategory(PseudoCategories pseudoType, ReportCategoryVisualStates visualState)
+            : this(pseudoType)
+        {
+            _visualState = visualState;
+        }
     }
 }

@@ -26,7 +26,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         {
             dialogService = InstanceFactory.GetInstance<Common.Services.IDialogService>();
 
-            Server.Research research = ResearchViewModel.FakeResearch();
+            WebServicesClient.Server.Research research = ResearchViewModel.FakeResearch();
 
             ResearchReportCategory reportCategory = ResearchReportCategoryViewModel.FakeResearchReportCategory();
 

@@ -191,7 +191,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 
     private bool _isSelected = true;
 
-    public Config(IReportCategory parent, string configId, int statisticTypeId, int therapeuticTaskId, int controlModeId, HardwareType device, string levelId)
+    public Config(IReportCategory parent, string configId, int statisticTypeId, int therapeuticTaskId, int controlModeId, HardwareType device, string levelId = null)
     {
       this._parent = parent;
       this._id = configId;
