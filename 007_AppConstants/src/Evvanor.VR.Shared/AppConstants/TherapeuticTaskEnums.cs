@@ -33,6 +33,8 @@ namespace Evvanor.VR.Shared
         Walkingtransfering,
         FlyingGame,
         TREBasket,
+        Activity1D,
+        Activity2D,
     }
 
     /// <summary>

@@ -148,5 +148,11 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         /// <summary>Whether a list shows the device for its whole group (set by the device selector).</summary>
         public bool TreatAsParentDevice { get; set; }
+
+        /// <summary>Whether the device of that hardware type belongs to a group of devices.</summary>
+        public static bool HasParent(HardwareType hardwareId)
+        {
+            return new Device(hardwareId).HasParentDevice;
+        }
     }
 }

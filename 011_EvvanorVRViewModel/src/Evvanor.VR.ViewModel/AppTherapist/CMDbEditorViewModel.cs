@@ -266,7 +266,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 var relevantDevice = DeviceDatabaseHelper.GetDevice(Model.Device.Id);
                 var info = $"Control mode:\n{cmp.Info}\n\n Device:\n{relevantDevice}\n\nTasks for this control mode:\n{task}";
 
-                await dialogService.ShowMessage(info, "info", includeCancel: false);
+                await dialogService.ShowMessage(info, "info", translateMessage: false);
             });
 
             ClearWasModifiedCommand = new RelayCommand<CMDbControlModePresenter>(async (cmp) =>

@@ -53,7 +53,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 possibleDevices.Add(device);
             }
 
-            var controlModes = ControlMode.GetAll(device, allowDebugOnly: true);
+            var controlModes = ControlMode.GetAll(device);
 
             foreach (var cm in controlModes)
             {

@@ -214,7 +214,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 		}
 
 
-		public static async Task<Device> ChangeDevice(INavigationService navigationService, NavigationKeys key, bool navigateToSubDeviceSelectorIfAvailable = true)
+		public static async Task<Device> ChangeDevice(INavigationService navigationService, NavigationKeys key, bool navigateToSubDeviceSelectorIfAvailable = true, bool includeAll = false)
 		{
 			try
 			{
@@ -223,6 +223,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 				{
 					NumberOfPlayers = 1
 				};
+				if (includeAll)
+				{
+					model.AvailableDevices = new System.Collections.ObjectModel.ObservableCollection<Device>(Device.GetAllHardwareTypes().Select(t => new Device(t)));
+				}
 				Device device;
 				while (true)
 				{
