@@ -53,5 +53,13 @@ namespace Evvanor.Common.Utility
         }
 
         public static string BrochuresDictionaryPath => Path.Combine(ResourcesPath, "BrochuresDictionary.xml");
+
+        /// <summary>
+        /// The path of a brochure's XML description (its sections and pages), relative to the brochures folder of the resources.
+        /// </summary>
+        public static string GetXmlBrochurePath(string fileName)
+        {
+            return Path.Combine(ResourcesPath, "Brochures", fileName);
+        }
     }
 }

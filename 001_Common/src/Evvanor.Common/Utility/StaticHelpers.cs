@@ -379,5 +379,20 @@ namespace Evvanor.Common.Utility
             }
             return pieces;
         }
+
+        /// <summary>
+        /// Cuts the list into consecutive pieces of the given sizes, one piece per size (the pages of a text).
+        /// </summary>
+        public static List<List<T>> CutListToPieces<T>(this List<T> list, int[] pieceSizes)
+        {
+            var pieces = new List<List<T>>();
+            int start = 0;
+            foreach (int size in pieceSizes)
+            {
+                pieces.Add(list.GetRange(start, size));
+                start += size;
+            }
+            return pieces;
+        }
     }
 }

@@ -108,7 +108,7 @@ namespace Evvanor.VR.ViewModel
             var formalText = formalTexts.Element(name);
 
             var formalTextBrochureXml = ConvertFormalTextToBrochureFormat(formalText);
-            EnsurePageTitles(formalTextBrochureXml[0].Text);
+            EnsurePageTitles(formalTextBrochureXml[0].Text, TOCLevels.First);
 
             ///Deleting first element because it relates to section title
             return formalTextBrochureXml.Skip(1).ToList();

@@ -17,5 +17,15 @@ namespace Evvanor.VR.WebServicesClient.Server
         public BrochureTypes Type { get; set; }
 
         public int Id { get; set; }
+
+        public static Brochure GetPatientBrochure()
+        {
+            return new Brochure("PatientGuide", BrochureTypes.PatientGuide, 0);
+        }
+
+        public static Brochure GetLocalServerManagerBrochure()
+        {
+            return new Brochure("LocalServerManagerGuide", BrochureTypes.LocalServerManagerGuide, 0);
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace Evvanor.VR.ViewModel
             Common.Utility.PathProvider.GetXmlBrochurePath("BrochureLocalServerManager.xml");
 
         public BrochureLocalServerManagerPrintOutModel(string language, IDialogService dialogService, ISharedService sharedService, XElement xBrochuresData = null) :
-            base(language, dialogService, sharedService, payments: null, xBrochuresData: null)
+            base(language, dialogService, sharedService, xBrochuresData: null)
         {
             GenerateBrochurePages();
         }

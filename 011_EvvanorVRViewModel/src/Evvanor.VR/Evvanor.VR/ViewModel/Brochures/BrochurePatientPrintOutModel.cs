@@ -21,7 +21,7 @@ namespace Evvanor.VR.ViewModel
             Common.Utility.PathProvider.GetXmlBrochurePath("BrochurePatient.xml"); 
 
         public BrochurePatientPrintOutModel(string language, IDialogService dialogService, ISharedService sharedService, XElement xBrochuresData = null) :
-            base(language, dialogService, sharedService, payments: null, xBrochuresData: null)
+            base(language, dialogService, sharedService, xBrochuresData: null)
         {
             GenerateBrochurePages();
         }

@@ -32,6 +32,9 @@ namespace Evvanor.VR.WebServicesClient.Server {
         
         /// <remarks/>
         All,
+
+        /// <remarks/>
+        MULTIPLE_TASKS_SCREENSHOOTS,
     }
     
     /// <remarks/>
