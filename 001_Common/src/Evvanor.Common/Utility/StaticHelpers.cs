@@ -421,5 +421,23 @@ namespace Evvanor.Common.Utility
         {
             return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// Whether another process still holds the file open (a recording being written).
+        /// </summary>
+        public static bool IsFileLocked(FileInfo file)
+        {
+            try
+            {
+                using (file.Open(FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    return false;
+                }
+            }
+            catch (IOException)
+            {
+                return true;
+            }
+        }
     }
 }

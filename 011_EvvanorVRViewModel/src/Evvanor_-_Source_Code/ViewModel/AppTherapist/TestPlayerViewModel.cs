@@ -1,5 +1,6 @@
 using Evvanor.Common;
 using Evvanor.Common.Services;
+using Evvanor.Common.Utility;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
@@ -565,7 +566,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         }
         public void ReloadWorkoutReport()
         {
-            WorkoutReportModel model = new WorkoutReportModel(Patient);
+            WorkoutReportModel model = new WorkoutReportModel(Patient, null);
             PreviewViewModel.Initialize(model, nameof(WorkoutReportVisualStates.LivePreview));
         }
         private async Task StopTesting(bool doNotSaveRefRecords = false)
