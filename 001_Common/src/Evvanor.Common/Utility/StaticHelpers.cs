@@ -30,12 +30,12 @@ namespace Evvanor.Common.Utility
             { "kg", Tuple.Create("lb", 1 / 0.45359237) },
         };
 
-        public static bool CanUnitBeConverted(string unit)
+        public static bool CanUnitBeConverted(this string unit)
         {
             return unit != null && imperialUnits.ContainsKey(unit);
         }
 
-        public static string GetComplementaryUnit(string unit)
+        public static string GetComplementaryUnit(this string unit)
         {
             if (unit == null)
             {
@@ -54,12 +54,12 @@ namespace Evvanor.Common.Utility
         /// <summary>
         /// Converts the value from the unit into its complementary unit (metric to imperial or back).
         /// </summary>
-        public static double ConvertValue(double value, string unit)
+        public static double ConvertValue(this double value, string unit)
         {
             return ConvertValue(value, unit, GetComplementaryUnit(unit));
         }
 
-        public static double ConvertValue(double value, string fromUnit, string toUnit)
+        public static double ConvertValue(this double value, string fromUnit, string toUnit)
         {
             if (fromUnit == toUnit)
             {
@@ -82,12 +82,12 @@ namespace Evvanor.Common.Utility
         /// <summary>
         /// Converts a value in a metric unit into the unit system.
         /// </summary>
-        public static double ConvertValue(double value, string metricalUnit, UnitSystems unitSystem)
+        public static double ConvertValue(this double value, string metricalUnit, UnitSystems unitSystem)
         {
             return ConvertUnit(metricalUnit, unitSystem) == metricalUnit ? value : ConvertValue(value, metricalUnit);
         }
 
-        public static string ConvertUnit(string metricalUnit, UnitSystems unitSystem)
+        public static string ConvertUnit(this string metricalUnit, UnitSystems unitSystem)
         {
             return unitSystem == UnitSystems.Imperial && CanUnitBeConverted(metricalUnit) ? GetComplementaryUnit(metricalUnit) : metricalUnit;
         }
@@ -100,7 +100,7 @@ namespace Evvanor.Common.Utility
         /// <summary>
         /// Formats a value with at most two decimals, fewer for larger values.
         /// </summary>
-        public static string FormatValue(double value, string format = null)
+        public static string FormatValue(this double value, string format = null)
         {
             if (format == null)
             {
@@ -344,6 +344,67 @@ namespace Evvanor.Common.Utility
         {
             int difference = (7 + (date.DayOfWeek - startOfWeek)) % 7;
             return date.AddDays(-difference).Date;
+        }
+
+        /// <summary>
+        /// The date and the time in the current culture's short formats, or null without a date.
+        /// </summary>
+        public static string DateToLongFormat(this DateTime? date)
+        {
+            return date?.ToString("g");
+        }
+
+        public static string DateToShortFormat(DateTime? date)
+        {
+            return date.HasValue ? DateToShortFormat(date.Value) : null;
+        }
+
+        /// <summary>
+        /// The value formatted as FormatValue does, followed by its unit (12.5 cm, 80%).
+        /// </summary>
+        public static string FormatValueWithUnit(double value, string unit)
+        {
+            return FormatValue(value) + GetSpaceForUnit(unit) + unit;
+        }
+
+        /// <summary>
+        /// Cuts the list into consecutive pieces of at most pieceSize items (the pages of a print-out).
+        /// </summary>
+        public static List<List<T>> CutListToPieces<T>(this List<T> list, int pieceSize)
+        {
+            var pieces = new List<List<T>>();
+            for (int i = 0; i < list.Count; i += pieceSize)
+            {
+                pieces.Add(list.GetRange(i, Math.Min(pieceSize, list.Count - i)));
+            }
+            return pieces;
+        }
+
+        /// <summary>
+        /// The Monday (midnight) that starts the week of the date (see GetWeekNumber).
+        /// </summary>
+        public static DateTime GetWeekStartDate(this DateTime date)
+        {
+            return GetWeekStartDate(GetWeekNumber(date.Ticks));
+        }
+
+        /// <summary>
+        /// Turns a list of columns into the list of its rows (the i-th row holds the i-th item of every column).
+        /// </summary>
+        public static List<List<T>> RearrangeColListToRowList<T>(List<List<T>> columns)
+        {
+            var rows = new List<List<T>>();
+            for (int i = 0; i < columns.Max(c => c.Count); i++)
+            {
+                rows.Add(columns.Where(c => i < c.Count).Select(c => c[i]).ToList());
+            }
+
+            return rows;
+        }
+
+        public static T CastTo<T>(this string value)
+        {
+            return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
     }
 }
