@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 using Evvanor.VR.Contracts;
 
 namespace Evvanor.Tests.ViewModel
@@ -16,8 +15,6 @@ namespace Evvanor.Tests.ViewModel
         public Dictionary<string, Action<object>> SubPages { get; } = new Dictionary<string, Action<object>>();
 
         public List<string> Pages { get; } = new List<string>();
-
-        public Frame Frame { get; set; }
 
         public IViewModel CurrentViewModel { get; set; }
 

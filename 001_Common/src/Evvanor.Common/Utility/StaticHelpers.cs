@@ -381,6 +381,21 @@ namespace Evvanor.Common.Utility
         }
 
         /// <summary>
+        /// Cuts the list into consecutive pieces of the given sizes, one piece per size (the pages of a text).
+        /// </summary>
+        public static List<List<T>> CutListToPieces<T>(this List<T> list, int[] pieceSizes)
+        {
+            var pieces = new List<List<T>>();
+            int start = 0;
+            foreach (int size in pieceSizes)
+            {
+                pieces.Add(list.GetRange(start, size));
+                start += size;
+            }
+            return pieces;
+        }
+
+        /// <summary>
         /// The Monday (midnight) that starts the week of the date (see GetWeekNumber).
         /// </summary>
         public static DateTime GetWeekStartDate(this DateTime date)
@@ -405,6 +420,24 @@ namespace Evvanor.Common.Utility
         public static T CastTo<T>(this string value)
         {
             return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Whether another process still holds the file open (a recording being written).
+        /// </summary>
+        public static bool IsFileLocked(FileInfo file)
+        {
+            try
+            {
+                using (file.Open(FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    return false;
+                }
+            }
+            catch (IOException)
+            {
+                return true;
+            }
         }
     }
 }
