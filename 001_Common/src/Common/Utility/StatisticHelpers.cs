@@ -1100,5 +1100,13 @@ namespace Evvanor.Common.Utility
         {
             return !logoPath.EndsWith("empty.png");
         }
+
+        /// <summary>
+        /// The unit of the category's values, the same for all its statistic types (leg loads).
+        /// </summary>
+        public static string GetUnit(StatisticCategories category)
+        {
+            return GetUnit(category, 0);
+        }
     }
 }

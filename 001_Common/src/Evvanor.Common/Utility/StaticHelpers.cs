@@ -406,5 +406,13 @@ namespace Evvanor.Common.Utility
         {
             return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// Whether the unit is the imperial twin of a metric one (in, lb, ...).
+        /// </summary>
+        public static bool IsUnitImperial(string unit)
+        {
+            return imperialUnits.Values.Any(u => u.Item1 == unit);
+        }
     }
 }

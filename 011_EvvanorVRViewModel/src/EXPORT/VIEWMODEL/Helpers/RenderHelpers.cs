@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
+using UIElement = System.Windows.UIElement;
 
 namespace Evvanor.VR.ViewModel.Helpers
 {

@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
 using Evvanor.VR.ViewModel.AppTherapist;
+using Evvanor.VR.Shared;
 
 namespace Evvanor.VR.ViewModel.Helpers.AnalyzeHelpers
 {

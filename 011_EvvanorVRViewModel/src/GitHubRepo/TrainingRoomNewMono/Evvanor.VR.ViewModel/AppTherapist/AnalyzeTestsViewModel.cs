@@ -577,7 +577,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
             return new ViewModels.PrintOutModel(
                 BasePrintOutModel.CreateTherapeuticTaskResultsPrintOut(selectedTherapeuticTask, selectedPatient,
-                    therapist), reportType);
+                    therapist, null), reportType);
         }
 
         void IViewModel.OnNavigatedBack()
