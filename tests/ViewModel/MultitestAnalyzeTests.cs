@@ -63,7 +63,7 @@ namespace Evvanor.Tests.ViewModel
 
         private static MultitestAnalyzePresenter Analyze(AnalyzeMultitestModel model)
         {
-            var screen = new AnalyzeTestsViewModel(null, InstanceFactory.GetInstance<IDialogService>(), null);
+            var screen = new AnalyzeTestsViewModel(new StubNavigationService(), InstanceFactory.GetInstance<IDialogService>(), null);
             return new MultitestAnalyzePresenter(model, screen, "LeftLegLoad", "RightLegLoad");
         }
 

@@ -19,9 +19,8 @@ namespace Evvanor.Tests.ViewModel
 {
     /// <summary>
     /// The training room screen over the training-room service and the stand-in VR panel of the admin's subscription:
-    /// the screen's video commands go to every panel online, here the one the service found. Under Mono the screen
-    /// gets no navigation service (no INavigationService loads: the contract names WPF's Frame) and its panel list is
-    /// not built (a panel's patients carry WPF colours), so the screen's own refresh is followed through the code.
+    /// the screen's video commands go to every panel online, here the one the service found. The screen's panel list
+    /// is not built under Mono (a panel's patients carry WPF colours): its refresh is followed through the code.
     /// </summary>
     public class TrainingRoomViewModelTests
     {
@@ -44,7 +43,7 @@ namespace Evvanor.Tests.ViewModel
                 var detected = new TaskCompletionSource<object>();
                 trainingRoomService.PatientPanelInstanceDetected += (s, e) => detected.TrySetResult(s);
                 trainingRoomService.Start();
-                var screen = new TrainingRoomViewModel(null, dialogs, new TherapistService(), trainingRoomService);
+                var screen = new TrainingRoomViewModel(new StubNavigationService(), dialogs, new TherapistService(), trainingRoomService);
                 for (int i = 0; i < 50 && !detected.Task.IsCompleted; i++)
                 {
                     panel.SendBeacon(new IPEndPoint(IPAddress.Loopback, 51493));
