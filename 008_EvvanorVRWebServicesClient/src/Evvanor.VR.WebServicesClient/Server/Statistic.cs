@@ -143,5 +143,35 @@ namespace Evvanor.VR.WebServicesClient.Server
                 new XAttribute("RepresentativeValue", RepresentativeValue), ResourceId == null ? null : new XAttribute("ResourceId", ResourceId),
                 _dataPoints.Select(dp => new XElement("i", new XAttribute("t", dp.X.Ticks), new XAttribute("v", dp.Y)))).ToString();
         }
+
+        /// <summary>
+        /// The statistic of the category and type in the task's results, added without values when the results have
+        /// none (the ECG leads the client derives from the recorded ones).
+        /// </summary>
+        public static Statistic CreateOrGetStatistic(TherapeuticTaskResults parent, StatisticCategories statisticCategory, int statisticType)
+        {
+            return parent.Statistics.SingleOrDefault(s => s.StatisticCategory == statisticCategory && s.StatisticType == statisticType)
+                ?? CreateFakeStatisticTemp(parent, statisticCategory, statisticType);
+        }
+
+        /// <summary>
+        /// Adds the value unless the statistic has one at that time already.
+        /// </summary>
+        public void AddDataPoint(DateTime time, double value)
+        {
+            if (_times.Add(time))
+            {
+                _dataPoints.Add(new DataPointEx(time, value));
+            }
+        }
+
+        /// <summary>
+        /// Adds the value without looking for one at that time (the caller adds each time once).
+        /// </summary>
+        public void AddDataPointWithoutCheckingForCopys(DateTime time, double value)
+        {
+            _times.Add(time);
+            _dataPoints.Add(new DataPointEx(time, value));
+        }
     }
 }
