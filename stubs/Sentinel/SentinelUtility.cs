@@ -30,6 +30,14 @@ namespace Evvanor.Common.Utility
         {
             get { return false; }
         }
+
+        /// <summary>
+        /// Uploads the admin's licence data to the key: an error, as no key is present.
+        /// </summary>
+        public static SentinelUploadStates Write(string xData, string adminId)
+        {
+            return SentinelUploadStates.Error;
+        }
     }
 
     /// <summary>

@@ -34,12 +34,15 @@ namespace Evvanor.VR.WebServicesClient.Server
         public long OfflineServerHardwareId { get; set; }
 
         /// <summary>
-        /// The subscription read from xSubscription (the patient-panel instances the admin may run).
+        /// The subscription read from xSubscription (the patient-panel instances the admin may run), unless one was set.
         /// </summary>
         public Subscription Subscription
         {
-            get { return string.IsNullOrEmpty(xSubscription) ? new Subscription() : new Subscription(xSubscription); }
+            get { return _subscription ?? (string.IsNullOrEmpty(xSubscription) ? new Subscription() : new Subscription(xSubscription)); }
+            set { _subscription = value; }
         }
+
+        private Subscription _subscription;
 
         public static Admin Fake()
         {

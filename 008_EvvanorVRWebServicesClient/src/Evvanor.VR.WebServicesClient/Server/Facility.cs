@@ -25,5 +25,10 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         [DataMember]
         public string PostalCode { get; set; }
+
+        /// <summary>
+        /// Whether the facility is ticked in a list of the screens.
+        /// </summary>
+        public bool IsSelected { get; set; }
     }
 }

@@ -511,7 +511,7 @@ namespace Evvanor.VR.ViewModel.AppDistributor
                         model.Distributor.ID,
                         UserType.Distributor,
                         OrderStatus.AwaitsCompleting,
-                        showProgress: true);
+                        isAllowedToConfirmOrders: true);
                     await navigationService.AwaitableNavigate("SharedViews/OrdersView.xaml", ordersModel, Key);
                 }
                 catch (EvvanorException)
@@ -612,7 +612,7 @@ namespace Evvanor.VR.ViewModel.AppDistributor
             GoToOrdersHistoryCommand = new RelayCommand(async () =>
             {
                 var model = new OrdersModel(SelectedAdmin.ID, UserType.Admin, distributorService.LoggedInDistributor.ID,
-                    UserType.Distributor, OrderStatus.AwaitsCompleting, showProgress: true);
+                    UserType.Distributor, OrderStatus.AwaitsCompleting, isAllowedToConfirmOrders: true);
                 await navigationService.AwaitableNavigate("SharedViews/OrdersView.xaml", model, Key);
             });
 
