@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 
 namespace Evvanor.VR.WebServicesClient.Server
 {
@@ -36,6 +37,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         /// <summary>
         /// The subscription read from xSubscription (the patient-panel instances the admin may run), unless one was set.
         /// </summary>
+        [XmlIgnore]
         public Subscription Subscription
         {
             get { return _subscription ?? (string.IsNullOrEmpty(xSubscription) ? new Subscription() : new Subscription(xSubscription)); }

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 
 namespace Evvanor.VR.WebServicesClient.Server
 {
@@ -29,6 +30,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         /// <summary>
         /// Whether the facility is ticked in a list of the screens.
         /// </summary>
+        [XmlIgnore]
         public bool IsSelected { get; set; }
     }
 }

@@ -195,7 +195,7 @@ namespace Evvanor.VR.Business.AppAdmin
                                 InstanceFactory.RegisterInstance(windowsService, "WS");
                                 InstanceFactory.RegisterInstance(new SessionInfo(UserType.Admin, wsAdmin.ID, "", wsAdmin.SessionToken, VRConsts.ProtocolVersion, ""), "WS");
                             }
-                            else if (mainServerType == ServerTypes.TPS || mainServerType == ServerTypes.LocalForEditing)
+                            else if (mainServerType == ServerTypes.TPS || mainServerType == ServerTypes.LocalForEditing || mainServerType == ServerTypes.Local)
                             {
                                 InstanceFactory.RegisterInstance(server, "WS");
                                 InstanceFactory.RegisterInstance(mainSessionInfo, "WS");
