@@ -149,6 +149,12 @@ namespace Evvanor.VR.WebServicesClient.Server
         /// <summary>Whether a list shows the device for its whole group (set by the device selector).</summary>
         public bool TreatAsParentDevice { get; set; }
 
+        /// <summary>Whether the device of that hardware type belongs to a group of devices.</summary>
+        public static bool HasParent(HardwareType hardwareId)
+        {
+            return new Device(hardwareId).HasParentDevice;
+        }
+
         /// <summary>The device's tags in the devices database, the primary one first.</summary>
         public List<DeviceTagAssignment> DeviceTags
         {
