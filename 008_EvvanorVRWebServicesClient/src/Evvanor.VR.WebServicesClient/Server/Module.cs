@@ -43,7 +43,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         public bool IsNewlyAdded { get; private set; }
 
-        public bool IsDeleted { get; private set; }
+        public bool IsDeleted { get; set; }
 
         public List<Device> Devices
         {
@@ -100,5 +100,16 @@ namespace Evvanor.VR.WebServicesClient.Server
                 .FirstOrDefault(m => (int)m.Attribute("id") == moduleId);
             return (bool?)xModule?.Attribute("IsAvailableOnline") ?? true;
         }
+
+        /// <summary>
+        /// A module sold by the distributor (the DistributorId of the instance's module).
+        /// </summary>
+        public Module(XElement xModule, string ownerDistributorId, bool isDemo, bool isNewlyAdded = false, bool isDeleted = false)
+            : this(xModule, isDemo, isNewlyAdded, isDeleted)
+        {
+            OwnerDistributorId = ownerDistributorId;
+        }
+
+        public string OwnerDistributorId { get; private set; }
     }
 }

@@ -10,7 +10,7 @@ namespace Evvanor.VR.WebServicesClient.Server
     /// A licensed installation of the patient panel, as the admin's subscription lists it:
     /// &lt;PatientPanelInstance GlobalId Name LicenceType SubscriptionPlanId ActiveTo&gt;.
     /// </summary>
-    public class PatientPanelInstance
+    public class PatientPanelInstance : GalaSoft.MvvmLight.ObservableObject
     {
         public static readonly PatientPanelInstance HomeInstance = new PatientPanelInstance(new Guid("00000000-0000-0000-0000-000000000001"), LicenceType.Online);
 
@@ -34,6 +34,7 @@ namespace Evvanor.VR.WebServicesClient.Server
             xModuleIds = xPatientPanelInstance.Element("ModuleIds") ?? new XElement("ModuleIds");
             MachineName = (string)xPatientPanelInstance.Attribute("MachineName") ?? string.Empty;
             ActiveHardwareId = (string)xPatientPanelInstance.Attribute("ActiveHardwareId") ?? string.Empty;
+            IsAwaitingPayment = xPatientPanelInstance.Element("AwaitingPayments")?.HasElements ?? false;
         }
 
         public Guid GlobalId { get; private set; }
@@ -169,6 +170,27 @@ namespace Evvanor.VR.WebServicesClient.Server
         public bool CanRun(TrainingPlan trainingPlan)
         {
             return trainingPlan != null && trainingPlan.Elements.All(e => CanRun(e.WorkoutTemplate));
+        }
+
+        /// <summary>
+        /// An instance as the admin's inventory screen edits it: its modules, those awaiting deletion among them.
+        /// </summary>
+        public PatientPanelInstance(Guid globalId, string endPoint, string machineName, DateTime activeTo, string activeHardwareId, List<Module> modules,
+            bool isAwaitingPayment, List<Module> deletedModules, string subscriptionPlanId)
+            : this(globalId, activeHardwareId, machineName, activeTo, subscriptionPlanId, modules.Concat(deletedModules ?? new List<Module>()).ToList())
+        {
+            EndPoint = endPoint;
+            IsAwaitingPayment = isAwaitingPayment;
+        }
+
+        public string EndPoint { get; private set; }
+
+        /// <summary>Whether an order of the instance awaits payment (its AwaitingPayments hold any).</summary>
+        public bool IsAwaitingPayment { get; private set; }
+
+        public int DaysLeft
+        {
+            get { return ActiveTo == DateTime.MaxValue ? int.MaxValue : (int)(ActiveTo - DateTime.UtcNow).TotalDays; }
         }
     }
 }

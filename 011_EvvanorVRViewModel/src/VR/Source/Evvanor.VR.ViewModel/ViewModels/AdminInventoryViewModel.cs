@@ -524,7 +524,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
 
                     if (!ppi.Modules.Any(m => m.Id == module.Id))
                     {
-                        var moduleEx = new ModuleSelectorModel.ModuleEx(module.XModule, module.IsDemo, isEnabled: true, isHighlighted: false);
+                        var moduleEx = new ModuleSelectorModel.ModuleEx(module.XModule, module.IsDemo);
                         if (ppi.IsOfflineLicense)
                         {
                             var xDistributorProduct = distributorService.LoggedInDistributor.XInventory.Elements("Product").SingleOrDefault(product => product.Attribute("id").Value == module.Id.ToString());
@@ -788,7 +788,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                 _modulesVisibility = modulesVisibility;
             }
 
-            public PatientPanelInstanceEx(Guid globalId, string endPoint, string machineName, DateTime activeTo, string activeHardwareId, List<Module> modules, bool isAwaitingPayment = false, List<Module> deletedModules = null, int? subscriptionPlanId = null) :
+            public PatientPanelInstanceEx(Guid globalId, string endPoint, string machineName, DateTime activeTo, string activeHardwareId, List<Module> modules, bool isAwaitingPayment = false, List<Module> deletedModules = null, string subscriptionPlanId = null) :
                 base(globalId, endPoint, machineName, activeTo, activeHardwareId, modules, isAwaitingPayment, deletedModules, subscriptionPlanId)
             {
                 setDefaultModulesVisiblity(modules);
