@@ -50,7 +50,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         public LicenceType Type
         {
-            get { return (LicenceType)Enum.Parse(typeof(LicenceType), (string)XProduct.Attribute("Type") ?? LicenceType.Online.ToString()); }
+            get { return (LicenceType)Enum.Parse(typeof(LicenceType), (string)XProduct.Attribute("Type") ?? nameof(LicenceType.Online)); }
         }
 
         public bool IsOnline
