@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 
 namespace Evvanor.VR.WebServicesClient.Server
 {
@@ -25,5 +26,11 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         [DataMember]
         public string PostalCode { get; set; }
+
+        /// <summary>
+        /// Whether the facility is ticked in a list of the screens.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsSelected { get; set; }
     }
 }
