@@ -439,5 +439,13 @@ namespace Evvanor.Common.Utility
                 return true;
             }
         }
+
+        /// <summary>
+        /// The text with its first character in upper case (a heading made of a dictionary text).
+        /// </summary>
+        public static string ConvertToUppercaseFirstCharacter(string text)
+        {
+            return string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0]) + text.Substring(1);
+        }
     }
 }

@@ -17,5 +17,6 @@ namespace Evvanor.VR.Shared
         VRConfiguration,
         DBTherapeuticTasks = TherapeuticTasks,
         IgeUserLicences = AllModulesFromDB,
+        SoftwareInfo = AllModulesFromDB,
     }
 }

@@ -133,6 +133,8 @@ namespace Evvanor.VR.Shared
         _10005_Vos = 10005,
         _10007_RotationalTrackTest = 10007,
         VideoData,
+        PostureReading,
+        StatisticsSensorSplitsMechacardium = DevicesStatistics,
     }
 
     public enum CalculationMethods

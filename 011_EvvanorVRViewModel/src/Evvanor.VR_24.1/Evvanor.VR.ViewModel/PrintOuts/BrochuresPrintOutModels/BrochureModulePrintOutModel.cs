@@ -21,6 +21,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using StatisticCategory = Evvanor.VR.Shared.StatisticCategories;
 
 #endregion
 
