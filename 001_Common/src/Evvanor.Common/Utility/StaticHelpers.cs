@@ -447,5 +447,13 @@ namespace Evvanor.Common.Utility
         {
             return string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0]) + text.Substring(1);
         }
+
+        /// <summary>
+        /// Whether the unit is the imperial twin of a metric one (in, lb, ...).
+        /// </summary>
+        public static bool IsUnitImperial(string unit)
+        {
+            return imperialUnits.Values.Any(u => u.Item1 == unit);
+        }
     }
 }
