@@ -441,6 +441,14 @@ namespace Evvanor.Common.Utility
         }
 
         /// <summary>
+        /// The text with its first character in upper case (a heading made of a dictionary text).
+        /// </summary>
+        public static string ConvertToUppercaseFirstCharacter(string text)
+        {
+            return string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0]) + text.Substring(1);
+        }
+
+        /// <summary>
         /// Whether the unit is the imperial twin of a metric one (in, lb, ...).
         /// </summary>
         public static bool IsUnitImperial(string unit)
