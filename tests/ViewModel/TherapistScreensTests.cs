@@ -1,10 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Evvanor.Common;
 using Evvanor.Tests.Business;
+using Evvanor.Common.Server;
 using Evvanor.VR.Business.AppTherapist;
+using Evvanor.VR.Business.Shared;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
@@ -26,6 +30,7 @@ namespace Evvanor.Tests.ViewModel
     {
         private readonly ScreenNavigationService navigation = new ScreenNavigationService();
         private readonly ITherapistService therapistService;
+        private readonly string settingsFolder = Path.Combine(Path.GetTempPath(), "evvanor-screens-" + Guid.NewGuid().ToString("N"));
 
         public TherapistScreensTests()
         {
@@ -39,6 +44,9 @@ namespace Evvanor.Tests.ViewModel
 
             InstanceFactory.RegisterInstance<INavigationService>(navigation);
             InstanceFactory.RegisterType<ITherapistService, TherapistService>();
+            InstanceFactory.RegisterInstance<ISettingsService>(SettingsService.GetSettingsServiceForTests(InstanceFactory.GetInstance<ISharedService>(), settingsFolder));
+            InstanceFactory.RegisterType<ITradeService, TradeService>();
+            InstanceFactory.RegisterInstance(UnitSystems.Metric);
             therapistService = InstanceFactory.GetInstance<ITherapistService>();
         }
 
@@ -59,6 +67,26 @@ namespace Evvanor.Tests.ViewModel
             taskPresenters.ForEach(p => p.UpdateWeight(1, 1));
             var controlModePresenters = ControlModePresenter.Get(taskPresenters, new List<ControlModesFilter>(), 1, 1, device);
             return new WorkoutGenerator(controlModePresenters, taskPresenters, device, 2, 1, 5, 1, 5, 30, "Generated").Generate();
+        }
+
+        private PatientsViewModel PatientsScreen()
+        {
+            var screen = new PatientsViewModel(navigation, Dialogs, InstanceFactory.GetInstance<ISharedService>(), InstanceFactory.GetInstance<ISettingsService>(),
+                therapistService, InstanceFactory.GetInstance<ITrainingRoomService>(), InstanceFactory.GetInstance<ITradeService>());
+            screen.Initialize(null);
+            WaitUntil(() => !screen.IsBusy);
+            return screen;
+        }
+
+        [Fact]
+        public async Task ThePatientsListAsksForThePatientLightsWhichTheLicenceCheckRefuses()
+        {
+            await therapistService.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId);
+
+            var screen = PatientsScreen();
+
+            WaitUntil(() => Dialogs.Shown.Contains("operationFailedDoYouWantToTryAgain") && !screen.IsBusy);
+            Assert.Empty(screen.Patients);
         }
 
         [Fact]
@@ -93,6 +121,15 @@ namespace Evvanor.Tests.ViewModel
             var plan = (await therapistService.GetTrainingPlans(AdminId, TherapistId)).Single();
             var element = (await therapistService.GetTrainingPlan(plan.ID, AdminId, TherapistId)).Elements.Single();
             Assert.Equal((0, 1, "Generated"), (element.WeekIndex, element.InWeekIndex, element.WorkoutTemplate.Name));
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (Directory.Exists(settingsFolder))
+            {
+                Directory.Delete(settingsFolder, true);
+            }
         }
     }
 }
