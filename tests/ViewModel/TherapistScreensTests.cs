@@ -12,7 +12,9 @@ using Evvanor.VR.Business.Shared;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
+using Evvanor.VR.Shared.Agreements;
 using Evvanor.VR.ViewModel.AppTherapist;
+using Evvanor.VR.ViewModel.Helpers;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient;
 using Evvanor.VR.WebServicesClient.Server;
@@ -87,6 +89,42 @@ namespace Evvanor.Tests.ViewModel
 
             WaitUntil(() => Dialogs.Shown.Contains("operationFailedDoYouWantToTryAgain") && !screen.IsBusy);
             Assert.Empty(screen.Patients);
+        }
+
+        [Fact]
+        public async Task InTheSandboxAPatientAddedThroughThePatientManagerIsListedAndGetsANote()
+        {
+            // The sandbox as the login starts it for the admin: all in memory, behind no licence check.
+            InstanceFactory.RegisterType<ITherapistService, SandboxTherapistService>();
+            var sandbox = (SandboxTherapistService)InstanceFactory.GetInstance<ITherapistService>();
+            await sandbox.RegisterRealServers();
+            await sandbox.InitializeSandbox(AdminId);
+            InstanceFactory.RegisterInstance(new AgreementsPresenter());
+            navigation.SubPages["Views/PatientManagerView.xaml"] = p =>
+            {
+                var manager = new PatientManagerViewModel(navigation, Dialogs, sandbox, InstanceFactory.GetInstance<ITradeService>(), InstanceFactory.GetInstance<ISharedService>());
+                manager.Initialize(p, "Create");
+                WaitUntil(() => !manager.IsBusy);
+                ((PatientManagerModel)p).PatientToManage.FirstName = "Petr";
+                ((PatientManagerModel)p).PatientToManage.LastName = "Svoboda";
+                ((PatientManagerModel)p).PatientToManage.Country = "CZ";
+                ((PatientManagerModel)p).PatientAgreementsAcceptanceModel.AcceptanceWay = PatientAcceptanceWays.Later;
+                manager.CommitPatientCommand.Execute(null);
+            };
+            navigation.SubPages["SharedViews/AddNoteView.xaml"] = p => ((AddNoteModel)p).Note = new Note { Created = DateTime.Now, LastUpdate = DateTime.Now, Text = "Knee better" };
+            var screen = new PatientsViewModel(navigation, Dialogs, InstanceFactory.GetInstance<ISharedService>(), InstanceFactory.GetInstance<ISettingsService>(),
+                sandbox, InstanceFactory.GetInstance<ITrainingRoomService>(), InstanceFactory.GetInstance<ITradeService>());
+            screen.Initialize(null);
+            WaitUntil(() => !screen.IsBusy);
+
+            screen.AddPatientCommand.Execute(null);
+            WaitUntil(() => screen.Patients.Any() && screen.SelectedPatient != null);
+            Assert.Equal(("Petr", "Svoboda"), (screen.Patients.Single().FirstName, screen.SelectedPatient.LastName));
+
+            screen.AddNoteCommand.Execute(null);
+            WaitUntil(() => !screen.IsLoadingNotes && screen.NotesAboutSelectedPatient.Any());
+            Assert.Equal("Knee better", screen.NotesAboutSelectedPatient.Single().Text);
+            Assert.Empty(Dialogs.Shown);
         }
 
         [Fact]

@@ -1490,5 +1490,13 @@ namespace Evvanor.VR.Business.AppTherapist
             return new SessionInfo(UserType.Therapist, LoggedInTherapist.ID, LoggedInTherapist.AdminID, sessionToken, VRConsts.ProtocolVersion, "");
         }
         #endregion
+
+        /// <summary>
+        /// The sandbox over the registered server and dialogs, as the login makes it (InstanceFactory.RegisterType).
+        /// </summary>
+        public SandboxTherapistService()
+            : this(InstanceFactory.GetInstance<IServer>(), InstanceFactory.GetInstance<IDialogService>())
+        {
+        }
     }
 }
