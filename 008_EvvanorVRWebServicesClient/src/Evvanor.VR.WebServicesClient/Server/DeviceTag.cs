@@ -55,6 +55,16 @@ namespace Evvanor.VR.WebServicesClient.Server
             return Name.GetHashCode();
         }
 
+        public static bool operator ==(DeviceTag left, DeviceTag right)
+        {
+            return Equals(left, right);
+        }
+
+        public static bool operator !=(DeviceTag left, DeviceTag right)
+        {
+            return !Equals(left, right);
+        }
+
         public override string ToString()
         {
             return Name;

@@ -1,0 +1,38 @@
+using System.Linq;
+using System.Xml.Linq;
+using Evvanor.Common;
+using Evvanor.Common.Services;
+using Evvanor.Tests.Business;
+using Evvanor.VR.Shared;
+using Evvanor.VR.ViewModel.AppTherapist;
+using Evvanor.VR.WebServicesClient.Server;
+using Xunit;
+using static Evvanor.Tests.ViewModel.ScreenTestHelpers;
+
+namespace Evvanor.Tests.ViewModel
+{
+    /// <summary>
+    /// The device selector over a devices database whose devices carry tags: legacy devices are listed only once
+    /// their tag is chosen, and a chosen tag keeps the devices that carry it.
+    /// </summary>
+    public class DeviceSelectorTests
+    {
+        [Fact]
+        public void LegacyDevicesAreListedOnlyWhenTheirTagIsChosen()
+        {
+            InstanceFactory.RegisterInstance(XDocument.Parse("<Devices><Device id=\"Touch\" tags=\"Hands\" /><Device id=\"Kinect4A\" tags=\"Body,Legacy\" /><Device id=\"WebcamPose\" tags=\"Body\" /></Devices>"),
+                InstanceFactoryElements.Devices.ToString());
+            InstanceFactory.RegisterInstance(XElement.Parse("<Modules><Module id=\"3\"><Hardware><Touch /><Kinect4A /><WebcamPose /></Hardware></Module></Modules>"),
+                InstanceFactoryElements.IgeUserLicences.ToString());
+            var screen = new DeviceSelectorViewModel(new ScreenNavigationService(), new TestDialogService(), null);
+
+            screen.Initialize(new DeviceSelectorModel(PatientPanelInstance.UnspecifiedOfflineInstance));
+            WaitUntil(() => !screen.IsBusy && screen.DevicesToShow.Any());
+            Assert.Equal(new[] { "WebcamPose", "Touch" }, screen.DevicesToShow.Select(d => d.DeviceHardwareID));
+            Assert.Equal(new[] { "Body", "Hands", "Legacy", "Prototype" }, screen.Tags.Select(t => t.DeviceTag.Name).OrderBy(n => n));
+
+            screen.Tags.Single(t => t.DeviceTag.Equals(DeviceTag.Legacy)).IsSelected = true;
+            Assert.Equal(new[] { "Kinect4A" }, screen.DevicesToShow.Select(d => d.DeviceHardwareID));
+        }
+    }
+}
