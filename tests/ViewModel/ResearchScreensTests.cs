@@ -1,16 +1,22 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Evvanor.Common;
 using Evvanor.Common.Server;
 using Evvanor.Common.Services;
+using Evvanor.Common.Utility;
 using Evvanor.Tests.Business;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.ViewModel.AppTherapist;
+using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient.Server;
 using Xunit;
 using static Evvanor.Tests.ViewModel.ScreenTestHelpers;
+using Entities = Evvanor.VR.Entities;
 
 namespace Evvanor.Tests.ViewModel
 {
@@ -33,6 +39,8 @@ namespace Evvanor.Tests.ViewModel
             therapistService = InstanceFactory.GetInstance<ITherapistService>();
             pages.SubPages["Views/ResearchManagerView.xaml"] = parameter => pageParameter = parameter;
             pages.SubPages["Views/ResearchGroupManagerView.xaml"] = parameter => pageParameter = parameter;
+            pages.SubPages["Views/ResearchExecutionsSelectorView.xaml"] = parameter => pageParameter = parameter;
+            pages.SubPages["Views/ResearchReportCategoriesView.xaml"] = parameter => pageParameter = parameter;
         }
 
         [Fact]
@@ -75,6 +83,54 @@ namespace Evvanor.Tests.ViewModel
             var member = Assert.Single(groupManager.Members);
             Assert.Equal(("patient1", "A", true), (member.PatientId, member.GroupId, groupManager.IsSelectedMemberNewlyAdded));
             Assert.Equal("A", Assert.Single(therapistService.GetResearchMembersGroup(research.ID, "A").Result).GroupId);
+        }
+
+        [Fact]
+        public void The_report_of_the_execution_a_member_did_shows_the_category_of_its_results()
+        {
+            var research = new Research(0, "Balance study", "Sway after stroke", Template.ToString(),
+                "<groups><group name=\"A\" description=\"\" /></groups>", "<executions><execution workoutTemplateName=\"Balance\" nextWorkoutDay=\"0\" /></executions>", false);
+            research.ID = therapistService.CommitResearch(research).Result;
+            therapistService.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId).Wait();
+            therapistService.AddPatientToResearchGroup(research.ID, "A", new ResearchMember { PatientId = "patient1" }, therapistService.GetPatientLight("patient1").Result).Wait();
+            CommitResearchWorkout(research.ID, DateTime.Today.AddHours(-14));
+
+            var preview = new ResearchManagerViewModel(navigation, Dialogs, therapistService);
+            preview.Initialize(new ResearchManagerModel(therapistService.GetResearch(research.ID).Result), "Preview");
+            preview.ViewReportsCommand.Execute(null);
+            WaitUntil(() => pageParameter is ResearchExecutionsSelectorModel);
+            var executions = new ResearchExecutionsSelectorViewModel(navigation, Dialogs, therapistService);
+            executions.Initialize(pageParameter);
+            Assert.True(Assert.Single(executions.ExecutionsPlaceHolders).IsSelected);
+            executions.FinishCommand.Execute(null);
+            WaitUntil(() => pageParameter is ResearchReportCategoriesModel);
+            var reports = new ResearchReportCategoriesViewModel(navigation, Dialogs, therapistService);
+            reports.Initialize(pageParameter);
+
+            Assert.Equal(StatisticCategories.CAT_BAL_COP_ML, Assert.Single(reports.Categories).CategoryType);
+        }
+
+        /// <summary>The research's workout: one task.</summary>
+        private static readonly XElement Template = XElement.Parse("<WorkoutTemplate Name='Balance' Description=''><workoutSegment Type='Main' HardwareType='KinectOne'>" +
+            "<therapeuticTask TherapeuticTaskId='11' ControlModeId='2' Config='cfg1'><parameters Level='2' /></therapeuticTask></workoutSegment></WorkoutTemplate>");
+
+        /// <summary>
+        /// Plans a workout and commits what the patient panel sends for the research's first execution: one task with a
+        /// value of the balance (centre of pressure) category.
+        /// </summary>
+        private void CommitResearchWorkout(long researchId, DateTime finished)
+        {
+            var started = finished.AddMinutes(-5);
+            var xResults = XElement.Parse(
+                "<workout Id='1' TimeFinished='" + started.AddMinutes(5).Ticks + "' AvgAccuracy='80'><workoutSegment HardwareType='KinectOne'>" +
+                "<therapeuticTask TherapeuticTaskId='11' TimeStarted='" + started.Ticks + "'>" +
+                "<statistics Config='cfg1' ControlModeId='2' TimeFinished='" + started.AddMinutes(2).Ticks + "'><parameters Level='2' />" +
+                "<statistic CategoryId='" + (int)StatisticCategories.CAT_BAL_COP_ML + "' Type='1' RepresentativeValue='45' ResourceId='cop1' />" +
+                "</statistics></therapeuticTask></workoutSegment></workout>");
+            Server.storeWorkouts(new List<Entities.Workout> { new Entities.Workout(finished.Ticks, Template.ToString(), Guid.NewGuid(), AdminId, TherapistId) }, "patient1");
+            var sent = WorkoutResultsGenerator.GenerateAsPatientPanel(xResults, Template, finished, 90, AdminId, TherapistId, "patient1", "Jana", "Novakova", new List<Resource>());
+            sent.Descendants("Workout").Single().Add(new XAttribute("ResearchId", researchId), new XAttribute("ResearchExecutionIndex", 0));
+            Assert.Equal("True", Server.CommitWorkoutResults(sent, VRConsts.ProtocolVersion).Value);
         }
 
         [Fact]
