@@ -7,13 +7,15 @@ namespace Evvanor.Tests.Business
 {
     /// <summary>
     /// The dialogs the services show, recorded by message id (the WPF ModalDialogService does not run here);
-    /// every question (to try again, to confirm) is answered with Answer, No unless a test says otherwise.
+    /// every question (to try again, to confirm) is answered No, but those a test names in AnsweredYes.
     /// </summary>
     public class TestDialogService : IDialogService
     {
         public List<string> Shown { get; } = new List<string>();
 
-        public DialogResponse Answer { get; set; } = DialogResponse.No;
+        public HashSet<string> AnsweredYes { get; } = new HashSet<string>();
+
+        private Task<DialogResponse> Ask(string messageId) => Show(messageId, AnsweredYes.Contains(messageId) ? DialogResponse.Yes : DialogResponse.No);
 
         public event EventHandler LanguageChanged;
 
@@ -35,10 +37,10 @@ namespace Evvanor.Tests.Business
         public Task<DialogResponse> ShowMessage(string messageId, string captionId = "", bool translateMessage = true, bool isWarning = false, bool isError = false, bool isTextKey = false, bool useInvalidImage = false) => Show(messageId, DialogResponse.OK);
         public Task<DialogResponse> ShowMessage(string messageId, string captionId, DialogImage image) => Show(messageId, DialogResponse.OK);
         public Task<DialogResponse> ShowMessage(string messageId, string captionId, string additionalText) => Show(messageId, DialogResponse.OK);
-        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, string tag = null) => Show(messageId, Answer);
-        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, bool translateMessage) => Show(messageId, Answer);
-        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId = "", bool translateMessage = true, DialogButton buttons = DialogButton.YesNo, bool showCancelButton = false) => Show(messageId, Answer);
-        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, params object[] args) => Show(messageId, Answer);
+        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, string tag = null) => Ask(messageId);
+        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, bool translateMessage) => Ask(messageId);
+        public Task<DialogResponse> ShowMetroDialogAsync(string messageId, string captionId = "", bool translateMessage = true, DialogButton buttons = DialogButton.YesNo, bool showCancelButton = false) => Ask(messageId);
+        public Task<DialogResponse> ShowYesNoMessage(string messageId, string captionId, params object[] args) => Ask(messageId);
         public Task<DialogResponse> ShowSystemMessage(string messageId, string captionId, bool translateMessage = true) => Show(messageId, DialogResponse.OK);
         public string GetText(string id) => id;
         public string GetText(string id, string languageId) => id;

@@ -59,10 +59,9 @@ namespace Evvanor.Tests.ViewModel
             manager.ResearchDescription = "Sway after stroke";
             manager.ResearchWormoutTemplate = new WorkoutTemplate("<WorkoutTemplate Name=\"Balance\" Description=\"\" />", null);
             manager.AddExecutionCommand.Execute(null);
-            Dialogs.Answer = DialogResponse.Yes;
+            Dialogs.AnsweredYes.Add("confirmCommitResearch");
             manager.FinishCommnad.Execute(null);
             WaitUntil(() => !manager.IsBusy);
-            Dialogs.Answer = DialogResponse.No;
 
             researches.Initialize(null, "Manager");
             WaitUntil(() => researches.FilteredResearches.Any());
@@ -140,7 +139,7 @@ namespace Evvanor.Tests.ViewModel
             manager.Initialize(new ResearchManagerModel(new Research()));
             manager.ResearchName = "Balance study";
             manager.ResearchDescription = "Sway after stroke";
-            Dialogs.Answer = DialogResponse.Yes;
+            Dialogs.AnsweredYes.Add("confirmCommitResearch");
 
             manager.FinishCommnad.Execute(null);
             WaitUntil(() => !manager.IsBusy);
