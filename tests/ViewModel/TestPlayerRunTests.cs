@@ -1,15 +1,14 @@
 using System;
 using System.IO;
 using Evvanor.Common.DataComparer;
-using Evvanor.Tests.Common;
 using Evvanor.VR.ViewModel.Helpers.TestAutomation;
 using Xunit;
 
 namespace Evvanor.Tests.ViewModel
 {
     /// <summary>
-    /// A recorded test run and its reference, at the paths the test player's TestRunPathProvider gives them,
-    /// checked by its ReferenceDataVerifier and compared by the 001 TestPlayerComparer as ActionAskQuestion.RunComparer does.
+    /// The test player's ReferenceDataVerifier at the paths its TestRunPathProvider gives (the comparison of a replayed
+    /// run goes through TestPlayerViewModelTests).
     /// </summary>
     public class TestPlayerRunTests : IDisposable
     {
@@ -28,30 +27,6 @@ namespace Evvanor.Tests.ViewModel
             {
                 File.Delete(path);
             }
-        }
-
-        private void Record(bool isReference, bool reversedStatistics)
-        {
-            TestPlayerComparerTests.Frames(30, true).Save(paths.GetControllerPath(isReference));
-            TestPlayerComparerTests.Frames(30, false).Save(paths.GetScenePath(isReference));
-            TestPlayerComparerTests.Statistics(reversedStatistics).Save(paths.GetStatsPath(isReference));
-        }
-
-        [Fact]
-        public void ReplayedRunIsComparedWithItsReference()
-        {
-            Record(true, false);
-            Record(false, false);
-
-            var verifier = new ReferenceDataVerifier();
-            Assert.True(verifier.Verify(paths, TestFiles.Controller, null));
-            var comparer = new TestPlayerComparer();
-            Assert.True(comparer.Compare(paths, RecordedData));
-            Assert.False(comparer.Report.IsFailed);
-
-            Record(false, true);
-            comparer = new TestPlayerComparer();
-            Assert.False(comparer.Compare(paths, RecordedData));
         }
 
         [Fact]
