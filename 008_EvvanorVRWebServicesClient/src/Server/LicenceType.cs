@@ -17,5 +17,8 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         // The offline licence under the name the screens give it.
         Local = Offline,
+
+        // The time-limited licence of the admin brochure's sample order.
+        A5_License = Online,
     }
 }

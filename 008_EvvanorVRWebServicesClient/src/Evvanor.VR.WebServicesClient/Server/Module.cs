@@ -41,7 +41,7 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         public bool IsDemo { get; private set; }
 
-        public bool IsNewlyAdded { get; private set; }
+        public bool IsNewlyAdded { get; set; }
 
         public bool IsDeleted { get; set; }
 

@@ -214,5 +214,12 @@ namespace Evvanor.VR.WebServicesClient.Server
         // Any status: a filter of GetOrders.
         All = None,
         ALL = None,
+
+        // The names the brochures' sample orders give the statuses.
+        Undefined = None,
+        Unknown = None,
+        Sent = AwaitsCompleting,
+        Processed = Completed,
+        Rejected = REJECTED,
     }
 }

@@ -18,6 +18,8 @@ namespace Evvanor.VR.ViewModel
                 return WebServicesClient.Server.UserType.Distributor;
             }
         }
+        protected override string PathToImageFolder => "../../Img/Others/Brochures/Screenshots/";
+        protected override string XmlBrochurePath => Common.Utility.PathProvider.GetXmlBrochurePath("BrochureDistributor.xml");
 
         public BrochureDistributorPrintOutModel(string language, Common.Services.IDialogService dialogService, Contracts.ISharedService sharedService, System.Xml.Linq.XElement xBrochuresData = null) 
             : base(language, dialogService, sharedService)

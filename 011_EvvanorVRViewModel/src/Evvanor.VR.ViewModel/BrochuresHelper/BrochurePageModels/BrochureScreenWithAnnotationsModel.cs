@@ -32,6 +32,15 @@ namespace Evvanor.VR.ViewModel
             ScreenShotPage = screenShotPage;
         }
 
+        public BrochureScreenWithAnnotationsModel(string className, string xamlPath, IViewModel viewModel,
+            string title, string subTitle, string stepInfo, List<ScreenshotAnnotation> annotations,
+            List<IText> topSection, List<IText> mediaSection, List<IText> bottomSection,
+            string panelName, string visualState = "")
+            : this(className, xamlPath, viewModel, title, subTitle, stepInfo, annotations,
+                topSection, mediaSection, bottomSection, panelName, visualState, false, false, null)
+        {
+        }
+
         public int PageNumber { get; set; }
 
         public string ClassName { get; }

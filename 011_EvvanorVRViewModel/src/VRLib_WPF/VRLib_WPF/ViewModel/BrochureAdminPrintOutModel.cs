@@ -75,7 +75,7 @@ namespace Evvanor.VR.ViewModel
             Pages = new List<IBrochurePagePrintOutModel>();
             TableOfContent = new TableOfContent();
             PageNumber = 3;
-            var loader = new BrochureFromXmlProviders.BrochureFromXmlCreator(this);
+            var loader = new PrintOuts.BrochuresPrintOutModels.BrochureFromXmlProviders.BrochureFromXmlCreator(this);
             loader.FillPrintOutModelPages();
             InsertTOC();
         }

@@ -27,5 +27,15 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             return new Brochure("LocalServerManagerGuide", BrochureTypes.LocalServerManagerGuide, 0);
         }
+
+        public static Brochure GetAdminBrochure()
+        {
+            return new Brochure("AdminGuide", BrochureTypes.AdminGuide, 0);
+        }
+
+        public static Brochure GetDistributorBrochure()
+        {
+            return new Brochure("DistributorGuide", BrochureTypes.DistributorGuide, 0);
+        }
     }
 }
