@@ -2,10 +2,14 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Evvanor.Common;
 using Evvanor.Common.Utility;
 using Evvanor.Tests.Business;
 using Evvanor.VR.Business.Shared;
+using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel;
+using Evvanor.VR.ViewModel.AppProducer;
+using Evvanor.VR.WebServicesClient.Server;
 using Xunit;
 
 namespace Evvanor.Tests.ViewModel
@@ -40,6 +44,27 @@ namespace Evvanor.Tests.ViewModel
             Assert.Equal("Logging in", page.Title);
             Assert.Equal(new[] { "Your login", "Type your login and password." }, page.TopSection.Select(t => t.Text));
             Assert.Equal("Logging in", brochure.TableOfContent.Elements.Single().Name);
+        }
+
+        [Fact]
+        public void BrochuresScreenListsGuidesAndModulesAndShowsTheChosenOne()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            new XElement("Brochure", new XAttribute("Name", "#Patient guide")).Save(path);
+            InstanceFactory.RegisterInstance(XElement.Parse("<Modules><Module id=\"3\" /></Modules>"), InstanceFactoryElements.AllModulesFromDB.ToString());
+            var pages = new ScreenNavigationService();
+            object shown = null;
+            pages.SubPages["Views/BrochurePrintOutView.xaml"] = parameter => shown = parameter;
+
+            var brochures = new BrochuresViewModel(pages, new TestDialogService(), null, null, new SharedService());
+            brochures.Initialize(null);
+            brochures.FinishCommand.Execute(null);
+
+            Assert.Equal(new[] { "PatientGuide", "LocalServerManagerGuide", "TherapistGuide", "AdminGuide", "DistributorGuide", "product3Name", "All" },
+                brochures.AvailableBrochures.Select(b => b.Name));
+            Assert.True(brochures.AvailableBrochures[5].Type == BrochureTypes.Module && brochures.AvailableBrochures[5].Id == 3);
+            var guide = Assert.IsType<BrochurePatientPrintOutModel>(shown);
+            Assert.Equal("Patient guide", ((BrochureTitlePrintOutModel)guide.Pages[0]).Title);
         }
 
         [Fact]

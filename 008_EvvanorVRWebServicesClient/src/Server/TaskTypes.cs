@@ -14,5 +14,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         Research = 1,
         [EnumMember]
         Survey = 2,
+
+        RESEARCH = Research,
     }
 }

@@ -455,5 +455,13 @@ namespace Evvanor.Common.Utility
         {
             return imperialUnits.Values.Any(u => u.Item1 == unit);
         }
+
+        /// <summary>
+        /// Creates (if missing) the folder of that name on the desktop and returns its full path.
+        /// </summary>
+        public static string CreateDirectory(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), name)).FullName;
+        }
     }
 }

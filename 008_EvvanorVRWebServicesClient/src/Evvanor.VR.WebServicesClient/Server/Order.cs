@@ -221,5 +221,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         Sent = AwaitsCompleting,
         Processed = Completed,
         Rejected = REJECTED,
+        ACCEPTED = Accepted,
+        PENDING_CONFIRMATION = AwaitsCompleting,
     }
 }

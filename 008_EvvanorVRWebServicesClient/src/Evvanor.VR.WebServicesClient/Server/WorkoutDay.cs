@@ -32,5 +32,11 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get { return Workouts != null && Workouts.Any(w => w.IsFinished); }
         }
+
+        /// <summary>The day of the month.</summary>
+        public int Day
+        {
+            get { return Date.Day; }
+        }
     }
 }

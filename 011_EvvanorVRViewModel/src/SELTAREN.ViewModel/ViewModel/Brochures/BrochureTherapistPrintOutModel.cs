@@ -1779,13 +1779,13 @@ namespace Evvanor.VR.ViewModel
     {
      Date = DateTime.Today,
      Type = Shared.Agreements.AgreementTypes.PROTECTION_DATA,
-     Version = DateTime.Today
+     Version = DateTime.Today.ToShortDateString()
     },
     new AgreementAcceptance()
     {
      Date = DateTime.Today,
      Type = Shared.Agreements.AgreementTypes.TERMS_AND_CONDITIONS,
-     Version = DateTime.Today
+     Version = DateTime.Today.ToShortDateString()
     }
    };
    vm.SelectedPatient = patient;
@@ -1828,13 +1828,13 @@ namespace Evvanor.VR.ViewModel
     {
      Date = DateTime.Today,
      Type = Shared.Agreements.AgreementTypes.PROTECTION_DATA,
-     Version = DateTime.Today
+     Version = DateTime.Today.ToShortDateString()
     },
     new AgreementAcceptance()
     {
      Date = DateTime.Today,
      Type = Shared.Agreements.AgreementTypes.TERMS_AND_CONDITIONS,
-     Version = DateTime.Today
+     Version = DateTime.Today.ToShortDateString()
     }
    };
    vm.SelectedPatient = patient;
@@ -2265,7 +2265,7 @@ namespace Evvanor.VR.ViewModel
    reportTime = reportTime.AddDays(-1);
    var report = new WorkoutReport(reportTime.Ticks);
     report.AddStatistics(WorkoutResultsGenerator.Generate(resultsFileIndex, DateTime.Now.AddMinutes(minutes), targetAccuracy), DateTime.Now);
-   report.Workout.ChangeXWorkoutTemplate(CommonResources.sampleWorkoutTemplate2);
+   report.Workout.ChangeXWorkoutTemplate(CommonResources.sampleWorkoutTemplate3);
    return report;
   }
 

@@ -21,15 +21,15 @@ namespace Evvanor.VR.ViewModel
 
         public ScreenShotPage(string className, string xamlPath, IViewModel viewModel, 
                               string visualState = "", bool isSettingPopupVisible = false,
-                              bool isErrorTriangleVisible = false, string subscriptionInfoMessage = "")
+                              bool showTriangleErrors = false, string hasTimeLeftFreeSubscription = "")
         {
             ClassName = className;
             XamlPath = xamlPath;
             ViewModel = viewModel;
             VisualState = visualState;
             IsSettingPopupVisible = isSettingPopupVisible;
-            IsErrorTriangleVisible = isErrorTriangleVisible;
-            SubscriptionInfoMessage = subscriptionInfoMessage;
+            IsErrorTriangleVisible = showTriangleErrors;
+            SubscriptionInfoMessage = hasTimeLeftFreeSubscription;
         }
     }
 }

@@ -1,3 +1,10 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml.Linq;
+using Evvanor.Common;
+using Evvanor.Common.Services;
+using Evvanor.VR.Shared;
+
 namespace Evvanor.VR.WebServicesClient.Server
 {
     /// <summary>
@@ -36,6 +43,34 @@ namespace Evvanor.VR.WebServicesClient.Server
         public static Brochure GetDistributorBrochure()
         {
             return new Brochure("DistributorGuide", BrochureTypes.DistributorGuide, 0);
+        }
+
+        public static Brochure GetTherapistBrochure()
+        {
+            return new Brochure("TherapistGuide", BrochureTypes.TherapistGuide, 0);
+        }
+
+        /// <summary>
+        /// The user guides and a brochure of each module of the modules database.
+        /// </summary>
+        public static ObservableCollection<Brochure> GetAllBrochures()
+        {
+            var brochures = new ObservableCollection<Brochure>
+            {
+                GetPatientBrochure(), GetLocalServerManagerBrochure(), GetTherapistBrochure(), GetAdminBrochure(), GetDistributorBrochure()
+            };
+            var xModules = InstanceFactory.GetInstance<XElement>(InstanceFactoryElements.AllModulesFromDB.ToString()).Elements("Module");
+            foreach (var id in xModules.Select(xModule => (int)xModule.Attribute("id")))
+                brochures.Add(new Brochure("product" + id + "Name", BrochureTypes.Module, id));
+            return brochures;
+        }
+
+        /// <summary>
+        /// The name in the language, from the dictionary.
+        /// </summary>
+        public string GetName(string language)
+        {
+            return InstanceFactory.GetInstance<IDialogService>().GetText(Name, language);
         }
     }
 }

@@ -35,6 +35,14 @@ namespace Evvanor.VR.WebServicesClient.Server {
 
         /// <remarks/>
         MULTIPLE_TASKS_SCREENSHOOTS,
+
+        // The names the brochures screen gives the guides.
+        AllBrochures = All,
+        Patient = PatientGuide,
+        LSManager = LocalServerManagerGuide,
+        Therapist = TherapistGuide,
+        Admin = AdminGuide,
+        Distributor = DistributorGuide,
     }
     
     /// <remarks/>

@@ -4,7 +4,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
 {
     public class OrdersModel
     {
-        public OrdersModel(string clientId, UserType clientType, string vendorId, UserType vendorType, OrderStatus orderStatus, bool isAllowedToConfirmOrders)
+        public OrdersModel(string clientId, UserType clientType, string vendorId, UserType vendorType, OrderStatus orderStatus, bool isAllowedToConfirmOrders = false)
         {
             this.ClientId = clientId;
             this.ClientType = clientType;
