@@ -113,6 +113,49 @@ namespace Evvanor.VR.OfflineServerLibrary
             }
         }
 
+        /// <summary>
+        /// The exclusivities of the module in the country; an empty country or module stands for any.
+        /// </summary>
+        private List<Exclusivity> getExclusivities(string country, string module)
+        {
+            var exclusivities = new List<Exclusivity>();
+            using (var connection = new SQLiteConnection(ConnectionString))
+            using (var command = new SQLiteCommand("SELECT Country, Module, DistributorId FROM Exclusivities WHERE (@Country IS NULL OR Country = @Country) " +
+                "AND (@Module IS NULL OR Module = @Module) ORDER BY Country, Module", connection))
+            {
+                connection.Open();
+                command.Parameters.Add(new SQLiteParameter("@Country", string.IsNullOrEmpty(country) ? null : country));
+                command.Parameters.Add(new SQLiteParameter("@Module", string.IsNullOrEmpty(module) ? null : module));
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        exclusivities.Add(new Exclusivity { Country = reader.GetString(0), Module = reader.GetString(1), DistributorId = reader.GetString(2) });
+                    }
+                }
+            }
+
+            return exclusivities;
+        }
+
+        /// <summary>
+        /// Removes the exclusivity of the module in the country; an unknown one is refused.
+        /// </summary>
+        private void removeExclusivity(Exclusivity e)
+        {
+            using (var connection = new SQLiteConnection(ConnectionString))
+            using (var command = new SQLiteCommand("DELETE FROM Exclusivities WHERE Country = @Country AND Module = @Module", connection))
+            {
+                connection.Open();
+                command.Parameters.Add(new SQLiteParameter("@Country", e.Country));
+                command.Parameters.Add(new SQLiteParameter("@Module", e.Module));
+                if (command.ExecuteNonQuery() == 0)
+                {
+                    throw new EvvanorException(EvvanorExceptionType.EntityDoesntExist);
+                }
+            }
+        }
+
         public ObservableCollection<Supplier> GetSuppliers(SessionInfo sessionInfo)
         {
             throwFaultIfStandardSessionCheckFails(sessionInfo);
@@ -451,16 +494,32 @@ namespace Evvanor.VR.OfflineServerLibrary
         }
 
         /// <summary>
-        /// Marks the order as paid now; an unknown order is refused.
+        /// Marks the order as paid now, awaiting its delivery as the orders screen then shows it; an unknown order is refused.
         /// </summary>
         private void markOrderAsPaid(Order order)
         {
+            changeOrder(order, "MarkedAsPaid = @Now, Status = @Status, LastStatusChanged = @Now", OrderStatus.PENDING_DELIVERY);
+        }
+
+        /// <summary>
+        /// Sets the order's columns: assignments is an SQL SET list over @Now, @Status (the status given) and the order's
+        /// editable columns (xOrderBody, PONumber, InvoiceNumber, ProformaNumber, Comments); an unknown order is refused.
+        /// </summary>
+        private void changeOrder(Order order, string assignments, OrderStatus status)
+        {
+            var entity = new OrderEntity(order);
             using (var connection = new SQLiteConnection(ConnectionString))
             {
                 connection.Open();
-                using (var command = new SQLiteCommand("UPDATE Orders SET MarkedAsPaid = @MarkedAsPaid WHERE OrderId = @OrderId", connection))
+                using (var command = new SQLiteCommand($"UPDATE Orders SET {assignments} WHERE OrderId = @OrderId", connection))
                 {
-                    command.Parameters.Add(new SQLiteParameter("@MarkedAsPaid", DateTime.UtcNow));
+                    command.Parameters.Add(new SQLiteParameter("@Now", DateTime.UtcNow));
+                    command.Parameters.Add(new SQLiteParameter("@Status", status.ToString()));
+                    command.Parameters.Add(new SQLiteParameter("@xOrderBody", entity.xOrderBody));
+                    command.Parameters.Add(new SQLiteParameter("@PONumber", entity.PONumber));
+                    command.Parameters.Add(new SQLiteParameter("@InvoiceNumber", entity.InvoiceNumber));
+                    command.Parameters.Add(new SQLiteParameter("@ProformaNumber", entity.ProformaNumber));
+                    command.Parameters.Add(new SQLiteParameter("@Comments", entity.Comments));
                     command.Parameters.Add(new SQLiteParameter("@OrderId", order.OrderId));
                     if (command.ExecuteNonQuery() == 0)
                     {

@@ -40,6 +40,15 @@ namespace Evvanor.Tests.Business
         }
 
         [Fact]
+        public async Task TheProducersWorkoutTemplatesReachTheClient()
+        {
+            var templates = await service.GetWorkoutTemplates("", "");
+
+            Assert.Equal(9, templates.Count);
+            Assert.Equal(new[] { 11, 12 }, templates.Single(t => t.Name == "Global workout template 3").Segments.Single().Tasks.Select(t => t.Id));
+        }
+
+        [Fact]
         public async Task PatientsAreCreatedAndListedTheReadGuardedByTheKeyIsRefused()
         {
             await service.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId);

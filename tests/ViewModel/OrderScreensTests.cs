@@ -87,6 +87,51 @@ namespace Evvanor.Tests.ViewModel
         }
 
         [Fact]
+        public async Task TheSupplierEditsInvoicesAndRejectsOrdersOnTheOrdersScreen()
+        {
+            await new SupplierService(InstanceFactory.GetInstance<IServer>(), Dialogs).Login("supplier1", "SupplierPass1");
+            var tradeService = InstanceFactory.GetInstance<ITradeService>();
+            foreach (int quantity in new[] { 1, 2 })
+            {
+                await tradeService.CreateOrder(new Order { ClientId = "distributor1", ClientType = UserType.Distributor, VendorId = "supplier1", VendorType = UserType.Supplier,
+                    Status = OrderStatus.PENDING_PAYMENT, Products = new System.Collections.ObjectModel.ObservableCollection<Product> { new DistributorProduct(3, quantity, LicenceType.Local, false) } });
+            }
+            var pages = new ScreenNavigationService();
+            pages.SubPages["SharedViews/OrderDetailsView.xaml"] = model =>
+            {
+                var details = new OrderDetailsViewModel(pages, Dialogs);
+                details.Initialize(model);
+                details.OrderElements.Single().UnitPrice = "10";
+                details.PONumber = "PO-7";
+                details.FinishCommand.Execute(null);
+            };
+            var orders = new OrdersViewModel(pages, Dialogs, tradeService, InstanceFactory.GetInstance<ISharedService>());
+            orders.Initialize(new OrdersModel("distributor1", UserType.Distributor, "supplier1", UserType.Supplier, OrderStatus.All, true));
+            await WaitUntil(() => orders.SelectedOrder != null);
+            Order second = orders.SelectedOrder, first = orders.Orders.Single(o => o != second);
+
+            orders.GetOrderDetailsCommand.Execute(null);
+            await WaitUntil(() => !orders.IsBusy);
+            orders.CancelOrderCommand.Execute(null);
+            await WaitUntil(() => second.Status == OrderStatus.REJECTED && !orders.IsBusy);
+            orders.SelectedOrder = first;
+            orders.MarkOrderAsPaidCommand.Execute(null);
+            await WaitUntil(() => first.Status == OrderStatus.PENDING_DELIVERY && !orders.IsBusy);
+            orders.SendInvoiceCommand.Execute(null);
+            await WaitUntil(() => first.Status == OrderStatus.AWAITING_DELIVERY && !orders.IsBusy);
+
+            var stored = await tradeService.GetOrders("supplier1", UserType.Supplier, "distributor1", UserType.Distributor, OrderStatus.None);
+            Assert.Equal(new[] { (OrderStatus.AWAITING_DELIVERY, (string)null), (OrderStatus.REJECTED, "PO-7") }, stored.Select(o => (o.Status, o.PONumber)));
+            Assert.Equal(10, Product.FromXml(XElement.Parse(stored.Last().xOrderBody).Element("Product")).UnitPrice);
+
+            // An order no longer on the server (an unknown id) is refused, and the screen keeps its status.
+            orders.SelectedOrder = new Order { OrderId = 999, Status = OrderStatus.PENDING_DELIVERY };
+            orders.SendInvoiceCommand.Execute(null);
+            await WaitUntil(() => Dialogs.Shown.Contains("operationFailedDoYouWantToTryAgain") && !orders.IsBusy);
+            Assert.Equal(OrderStatus.PENDING_DELIVERY, orders.SelectedOrder.Status);
+        }
+
+        [Fact]
         public void AnOrderWithAPriceThatIsNoNumberOrAnUnknownCurrencyHasErrors()
         {
             var order = new Order { ClientId = "distributor1", Products = new System.Collections.ObjectModel.ObservableCollection<Product> { new DistributorProduct(3, 1, LicenceType.Online, false) } };

@@ -165,6 +165,91 @@ namespace Evvanor.Tests.ViewModel
             Assert.Equal(0, inventory.InventoryProducts.Single(p => p.Id == 3).ProductLocalFull.Quantity);
         }
 
+        [Fact]
+        public void TheAdminEditsItsInstitution()
+        {
+            SignIn(UserType.Admin, AdminId, AdminPassword);
+            var adminService = InstanceFactory.GetInstance<IAdminService>();
+            pages.SubPages["SharedViews/AdminManagerView.xaml"] = model =>
+            {
+                var manager = new AdminManagerViewModel(pages, Dialogs, null, null, InstanceFactory.GetInstance<ISharedService>(), adminService);
+                manager.Initialize(model, "Edit");
+                var admin = ((AdminManagerModel)model).AdminToManage;
+                admin.InstitutionName = "";
+                manager.CommitAdminCommand.Execute(null);
+                Assert.Equal("institutionNameCannotBeEmpty", Dialogs.Shown.Last());
+                admin.InstitutionName = "Clinic Two";
+                manager.CommitAdminCommand.Execute(null);
+            };
+            var dashboard = new AdminDashboardViewModel(pages, Dialogs, adminService, null);
+            dashboard.EditInstitutionInfoCommand.Execute(null);
+            WaitUntil(() => !dashboard.IsBusy);
+
+            Assert.Equal("Clinic Two", base.Server.GetAdmin(AdminId, SessionOf(base.Server.LoginAdmin(AdminId, AdminPassword))).InstitutionName);
+        }
+
+        [Fact]
+        public void TheDistributorAddsAClientInstitutionWithItsTherapist()
+        {
+            SignIn(UserType.Distributor, "distributor1", "DistributorPass1");
+            var distributorService = InstanceFactory.GetInstance<IDistributorService>();
+            string adminId = AdminId, adminPassword = null, therapistPassword = null;
+            pages.SubPages["SharedViews/AdminManagerView.xaml"] = model =>
+            {
+                var manager = new AdminManagerViewModel(pages, Dialogs, distributorService, null, InstanceFactory.GetInstance<ISharedService>(), InstanceFactory.GetInstance<IAdminService>());
+                manager.Initialize(model, "Create");
+                var admin = ((AdminManagerModel)model).AdminToManage;
+                admin.ID = adminId;
+                admin.InstitutionName = "Rehab";
+                manager.SelectedLanguage = manager.AvailableLanguages.Single();
+                (adminPassword, therapistPassword) = (manager.Password, ((AdminManagerModel)model).TherapistPassword);
+                manager.CommitAdminCommand.Execute(null);
+            };
+            var clients = new ClientsViewModel(pages, Dialogs, distributorService, InstanceFactory.GetInstance<ITradeService>());
+            clients.Initialize(null);
+            WaitUntil(() => clients.Admins.Any());
+
+            // A login that is taken is refused; a new one is added with its therapist, who can sign in.
+            clients.AddAdminCommand.Execute(null);
+            WaitUntil(() => !clients.IsBusy);
+            Assert.Equal("loginInUse", Dialogs.Shown.Last());
+            adminId = "admin2";
+            clients.AddAdminCommand.Execute(null);
+            WaitUntil(() => !clients.IsBusy);
+            Assert.Equal("Views/PrintOutView.xaml", pages.Pages.Last());
+
+            var allClients = new ClientsViewModel(pages, Dialogs, distributorService, null) { Country = "" };
+            allClients.Initialize(null);
+            WaitUntil(() => allClients.Admins.Count == 2);
+            Assert.Equal("Rehab", allClients.Admins.Single(a => a.ID == "admin2").InstitutionName);
+            Assert.Equal("admin2", base.Server.LoginAdmin("admin2", adminPassword).ID);
+            Assert.Equal("therapist@admin2", base.Server.loginTherapist("therapist@admin2", therapistPassword).ID);
+            Assert.Equal(HardwareId.ToString(), Scalar("SELECT OfflineServerHardwareId FROM Admins ORDER BY OfflineServerHardwareId"));
+        }
+
+        [Fact]
+        public void TheSupplierListsAndRemovesTheExclusivitiesOfItsModules()
+        {
+            SignIn(UserType.Supplier, "supplier1", "SupplierPass1");
+            var supplierService = InstanceFactory.GetInstance<ISupplierService>();
+            var exclusivity = new Exclusivity { Country = "CZ", Module = "3", DistributorId = "distributor1" };
+            supplierService.CreateOrUpdateExclusivity(exclusivity).Wait();
+            var exclusivities = new ExclusivitiesViewModel(pages, Dialogs, supplierService);
+            exclusivities.Initialize(null);
+            WaitUntil(() => !exclusivities.IsBusy);
+            exclusivities.SelectedExclusivity = Assert.Single(exclusivities.Exclusivities);
+            Assert.Equal("Dist", exclusivities.SelectedExclusivity.DistributorName);
+
+            exclusivities.RemoveExclusivityCommand.Execute(null);
+            exclusivities.FinishCommand.Execute(null);
+            WaitUntil(() => !exclusivities.IsBusy);
+            Assert.Empty(supplierService.CheckExclusivity("", "3").Result);
+
+            // One already removed, and an unknown distributor, are refused.
+            Assert.Throws<AggregateException>(() => supplierService.RemoveExclusivity(exclusivity).Wait());
+            Assert.Throws<AggregateException>(() => supplierService.GetDistributor("nobody").Wait());
+        }
+
         public override void Dispose()
         {
             base.Dispose();

@@ -128,6 +128,38 @@ namespace Evvanor.Tests.ViewModel
         }
 
         [Fact]
+        public async Task APatientOfNoTherapistIsConnectedToTheInstitutionOnce()
+        {
+            await therapistService.CreatePatient(new Patient { ID = "patient2", Password = "PatientPass1", FirstName = "Eva", LastName = "Mala" }, ServerTypes.Local, null);
+            var model = new AddPatientConnectionModel();
+            var screen = new AddPatientConnectionViewModel(navigation, Dialogs, therapistService);
+            screen.Initialize(model);
+            WaitUntil(() => screen.SelectedTherapist != null);
+            screen.PatientLogin = "patient2";
+            screen.Password = SymmetricEncryptor.Encrypt("PatientPass1");
+
+            screen.FinishCommand.Execute(null);
+            WaitUntil(() => !screen.IsBusy);
+            Assert.Equal(("patient2", TherapistId), (model.PatientLightToConnect.ID, model.PatientLightToConnect.AssignedTherapistId));
+
+            screen.FinishCommand.Execute(null);
+            WaitUntil(() => !screen.IsBusy);
+            Assert.Equal(new[] { "connectionExists" }, Dialogs.Shown);
+        }
+
+        [Fact]
+        public void TheHomeSubscriptionScreenAsksForTheDaysTheAdminHasLeft()
+        {
+            var therapist = therapistService.LoggedInTherapist;
+            therapist.Superior.HomeSubscriptionDaysLeft = 30;
+            var screen = new TransferHomeSubscriptionViewModel(navigation, Dialogs, therapistService, InstanceFactory.GetInstance<ITradeService>(), null);
+            screen.Initialize(new TransferHomeSubscriptionModel(new Patient { ID = "patient1" }, therapist));
+            WaitUntil(() => therapist.Superior.HomeSubscriptionDaysLeft == 0);
+
+            Assert.ThrowsAny<System.ServiceModel.FaultException>(() => InstanceFactory.GetInstance<IServer>().GetAdminHomeSubscriptionDaysLeft("nobody", InstanceFactory.GetInstance<SessionInfo>()));
+        }
+
+        [Fact]
         public async Task AGeneratedWorkoutIsSavedAsTheTherapistsTemplate()
         {
             navigation.SubPages["Views/TemplateNameChangeView.xaml"] = p => ((TemplateNameChangeModel)p).Name = "Balance";

@@ -600,12 +600,32 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         public void UpdateOrder(Order order, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                changeOrder(order, "xOrderBody = @xOrderBody, PONumber = @PONumber, InvoiceNumber = @InvoiceNumber, ProformaNumber = @ProformaNumber, Comments = @Comments", order.Status);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(UpdateOrder), order.OrderId.ToString());
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public void OrderMarkAsCompleted(Order order, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                changeOrder(order, "Status = @Status, LastStatusChanged = @Now", OrderStatus.AWAITING_DELIVERY);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(OrderMarkAsCompleted), order.OrderId.ToString());
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public void OrderMarkAsPaid(Order order, SessionInfo sessionInfo)
@@ -625,7 +645,17 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         public void CancelOrder(Order order, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                changeOrder(order, "Status = @Status, LastStatusChanged = @Now", OrderStatus.REJECTED);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(CancelOrder), order.OrderId.ToString());
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
     }
 }

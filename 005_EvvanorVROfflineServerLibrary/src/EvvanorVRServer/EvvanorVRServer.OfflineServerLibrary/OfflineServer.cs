@@ -504,9 +504,9 @@ namespace Evvanor.VR.OfflineServerLibrary
 
             try
             {
-                var result = new Distributor();
-                result.ID = "1";
-                return result;
+                var result = getVendorEntity<DistributorEntity>("Distributors", distributorID);
+                if (result == null) throw new EvvanorException(EvvanorExceptionType.NonExistingUser);
+                return (Distributor)result.ConvertToUser();
             }
             catch (Exception e)
             {

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -32,25 +32,87 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         public List<Exclusivity> CheckExclusivity(string country, string module, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                return getExclusivities(country, module);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(CheckExclusivity), country, module);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public void RemoveExclusivity(Exclusivity e, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                removeExclusivity(e);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(RemoveExclusivity), e.Country, e.Module, e.DistributorId);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
         public void CreateAdmin(Admin admin, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                createAdmin(admin);
+            }
+            catch (EvvanorException ex)
+            {
+                commitErrorMessage(ex, nameof(CreateAdmin), admin.ID);
+                throw convertEvvanorExceptionToFaultException(ex);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(CreateAdmin), admin.ID);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
         public void CreateAdminWithData(Admin a, string therapistPassword, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                // The institution comes with its first therapist, whose login the distributor's print-out gives.
+                createAdmin(a);
+                createTherapist(new Therapist { AdminID = a.ID, ID = "therapist@" + a.ID, Password = therapistPassword, FirstName = a.FirstName ?? "", LastName = a.LastName ?? "", Language = a.Language });
+            }
+            catch (EvvanorException ex)
+            {
+                commitErrorMessage(ex, nameof(CreateAdminWithData), a.ID);
+                throw convertEvvanorExceptionToFaultException(ex);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(CreateAdminWithData), a.ID);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public void UpdateAdmin(Admin admin, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                updateAdmin(admin);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(UpdateAdmin), admin.ID);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public Admin GetAdmin(string adminID, SessionInfo sessionInfo)
@@ -91,19 +153,58 @@ namespace Evvanor.VR.OfflineServerLibrary
             }
         }
 
+        /// <summary>
+        /// The admins of the country: the distributor's clients screen asks with the country it shows.
+        /// </summary>
         public ObservableCollection<Admin> GetAdmins(string distributorID, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                return getAdmins(distributorID);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(GetAdmins), distributorID);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public ObservableCollection<Admin> GetAllAdmins(SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                return getAdmins(null);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(GetAllAdmins));
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
+        /// <summary>
+        /// The days of home subscription the admin kept here has left; the local server sells none, so they are those
+        /// an admin starts with (AdminEntity), as in the sandbox.
+        /// </summary>
         public int GetAdminHomeSubscriptionDaysLeft(string adminID, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                AdminEntity admin = getAdminEntity(adminID);
+                if (admin == null) throw new EvvanorException(EvvanorExceptionType.NonExistingUser);
+                return admin.HomeSubscriptionDaysLeft;
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(GetAdminHomeSubscriptionDaysLeft), adminID);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public bool CheckTherapistPassword(string login, string password, SessionInfo sessionInfo)
@@ -277,9 +378,41 @@ namespace Evvanor.VR.OfflineServerLibrary
             }
         }
 
+        /// <summary>
+        /// Connects the patient who gave the login and password to the institution: the local server keeps one, so the
+        /// patient's row is the connection, made once a therapist is assigned to it.
+        /// </summary>
         public void InsertConnectionAdminToPatientEntity(string adminID, string patientLogin, string assignedTherapistId, string patientPassword, SessionInfo sessionInfo)
         {
-            throw new NotImplementedException();
+            throwFaultIfStandardSessionCheckFails(sessionInfo);
+
+            try
+            {
+                getUserEntityWithPasswordChecked(UserType.Patient, patientLogin, patientPassword);
+                if (!string.IsNullOrEmpty(getPatientAssignedTherapistID(patientLogin)))
+                {
+                    throw new EvvanorException(EvvanorExceptionType.ConnectionAlreadyExists);
+                }
+
+                using (var connection = new SQLiteConnection(ConnectionString))
+                using (var command = new SQLiteCommand("UPDATE Patients SET AssignedTherapistStringID = @AssignedTherapistStringID WHERE PatientStringID = @PatientStringID", connection))
+                {
+                    connection.Open();
+                    command.Parameters.Add(new SQLiteParameter("@AssignedTherapistStringID", assignedTherapistId));
+                    command.Parameters.Add(new SQLiteParameter("@PatientStringID", patientLogin));
+                    command.ExecuteNonQuery();
+                }
+            }
+            catch (EvvanorException ex)
+            {
+                commitErrorMessage(ex, nameof(InsertConnectionAdminToPatientEntity), adminID, patientLogin, assignedTherapistId);
+                throw convertEvvanorExceptionToFaultException(ex);
+            }
+            catch (Exception ex)
+            {
+                commitErrorMessage(ex, nameof(InsertConnectionAdminToPatientEntity), adminID, patientLogin, assignedTherapistId);
+                throw new FaultException((string)null, new FaultCode(ex.Message));
+            }
         }
 
         public string GetAdminEntity(SessionInfo sessionInfo)

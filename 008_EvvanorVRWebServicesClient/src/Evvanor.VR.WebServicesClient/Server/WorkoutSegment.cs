@@ -41,7 +41,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         public WorkoutSegment(WorkoutTemplate parent, XElement xSegment)
             : this(parent,
                   new Device(StaticHelpers.ParseEnum<HardwareType>((string)xSegment.Attribute("HardwareType"))),
-                  (Guid)xSegment.Attribute("Id"))
+                  (Guid?)xSegment.Attribute("Id") ?? Guid.NewGuid())
         {
             Duration = (int?)xSegment.Attribute("Duration") ?? 0;
             Type = StaticHelpers.ParseEnum((string)xSegment.Attribute("Type"), SegmentTypes.Normal);

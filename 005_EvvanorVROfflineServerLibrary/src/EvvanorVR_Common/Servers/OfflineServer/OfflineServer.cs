@@ -76,6 +76,89 @@ namespace Evvanor.VR.OfflineServerLibrary
             }
         }
 
+        /// <summary>
+        /// Adds an institution's admin with a clear subscription; a login already taken is refused. The admin's key
+        /// hardware id sorts after any other, so that what the licence check reads (the first in that order) stays.
+        /// </summary>
+        private void createAdmin(Admin a)
+        {
+            if (getAdminEntity(a.ID) != null)
+            {
+                throw new EvvanorException(EvvanorExceptionType.LoginInUse);
+            }
+
+            var admin = new AdminEntity(a);
+            using (var connection = new SQLiteConnection(ConnectionString))
+            using (var command = new SQLiteCommand("INSERT INTO Admins (AdminStringID, PasswordHash, PasswordSalt, FirstName, LastName, InstitutionName, Language, Mobile, Phone, Email, " +
+                "xSubscription, OfflineServerHardwareId, Country) VALUES (@AdminStringID, @PasswordHash, @PasswordSalt, @FirstName, @LastName, @InstitutionName, @Language, " +
+                "@Mobile, @Phone, @Email, @xSubscription, @OfflineServerHardwareId, @Country)", connection))
+            {
+                connection.Open();
+                addAdminParameters(command, admin);
+                command.Parameters.Add(new SQLiteParameter("@xSubscription", admin.xSubscription));
+                command.Parameters.Add(new SQLiteParameter("@OfflineServerHardwareId", long.MaxValue));
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// Updates the admin's institution and contacts, and its password if one is given; an unknown admin is refused.
+        /// </summary>
+        private void updateAdmin(Admin a)
+        {
+            var admin = new AdminEntity(a);
+            string passwordColumns = admin.PasswordHash == null ? "" : ", PasswordHash = @PasswordHash, PasswordSalt = @PasswordSalt";
+            using (var connection = new SQLiteConnection(ConnectionString))
+            using (var command = new SQLiteCommand("UPDATE Admins SET FirstName = @FirstName, LastName = @LastName, InstitutionName = @InstitutionName, Language = @Language, " +
+                $"Mobile = @Mobile, Phone = @Phone, Email = @Email, Country = @Country{passwordColumns} WHERE AdminStringID = @AdminStringID", connection))
+            {
+                connection.Open();
+                addAdminParameters(command, admin);
+                if (command.ExecuteNonQuery() == 0)
+                {
+                    throw new EvvanorException(EvvanorExceptionType.NonExistingUser);
+                }
+            }
+        }
+
+        private static void addAdminParameters(SQLiteCommand command, AdminEntity admin)
+        {
+            command.Parameters.Add(new SQLiteParameter("@AdminStringID", admin.ID));
+            command.Parameters.Add(new SQLiteParameter("@PasswordHash", admin.PasswordHash));
+            command.Parameters.Add(new SQLiteParameter("@PasswordSalt", admin.PasswordSalt));
+            command.Parameters.Add(new SQLiteParameter("@FirstName", admin.FirstName ?? string.Empty));
+            command.Parameters.Add(new SQLiteParameter("@LastName", admin.LastName ?? string.Empty));
+            command.Parameters.Add(new SQLiteParameter("@InstitutionName", admin.InstitutionName));
+            command.Parameters.Add(new SQLiteParameter("@Language", admin.Language));
+            command.Parameters.Add(new SQLiteParameter("@Mobile", admin.Mobile));
+            command.Parameters.Add(new SQLiteParameter("@Phone", admin.Phone));
+            command.Parameters.Add(new SQLiteParameter("@Email", admin.Email));
+            command.Parameters.Add(new SQLiteParameter("@Country", admin.Country));
+        }
+
+        /// <summary>
+        /// The admins of the country (all if none is given), in the order they were added.
+        /// </summary>
+        private System.Collections.ObjectModel.ObservableCollection<Admin> getAdmins(string country)
+        {
+            var adminIDs = new List<string>();
+            using (var connection = new SQLiteConnection(ConnectionString))
+            using (var command = new SQLiteCommand("SELECT AdminStringID FROM Admins WHERE @Country IS NULL OR Country = @Country ORDER BY AdminID", connection))
+            {
+                connection.Open();
+                command.Parameters.Add(new SQLiteParameter("@Country", string.IsNullOrEmpty(country) ? null : country));
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        adminIDs.Add(reader.GetString(0));
+                    }
+                }
+            }
+
+            return new System.Collections.ObjectModel.ObservableCollection<Admin>(adminIDs.ConvertAll(id => getAdminEntity(id).ConvertToAdmin()));
+        }
+
         private string getAdminStringID()
         {
             SQLiteConnection conn = new SQLiteConnection(ConnectionString);
