@@ -109,7 +109,9 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         public Producer LoginProducer(string password)
         {
-            return loginUser(UserType.Producer, ProducerLogin, password, "LoginProducer") as Producer;
+            var producer = loginUser(UserType.Producer, ProducerLogin, password, "LoginProducer") as Producer;
+            producer.xModulesDatabase = getModulesDatabase();
+            return producer;
         }
 
         /// <summary>

@@ -247,6 +247,17 @@ namespace Evvanor.VR.OfflineServerLibrary
                             throw new EvvanorException(EvvanorExceptionType.NonExistingUser);
                         }
                     }
+                    if (p.xModulesDatabase != null)
+                    {
+                        // The modules database the producer keeps, which the clients and patient panels get (GetModulesDatabase).
+                        using (var command = new SQLiteCommand("DELETE FROM DBValues WHERE Key = 'xModulesDatabase'; " +
+                            "INSERT INTO DBValues (Value, Key, Date) VALUES (@Value, 'xModulesDatabase', @Date)", connection))
+                        {
+                            command.Parameters.Add(new SQLiteParameter("@Value", p.xModulesDatabase));
+                            command.Parameters.Add(new SQLiteParameter("@Date", DateTime.UtcNow));
+                            command.ExecuteNonQuery();
+                        }
+                    }
                 }
             }
             catch (Exception ex)

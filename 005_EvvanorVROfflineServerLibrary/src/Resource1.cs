@@ -3,8 +3,8 @@ using System.IO;
 namespace Evvanor.VR.OfflineServerLibrary
 {
     /// <summary>
-    /// The producer's built-in workout templates (XML), embedded in this assembly from the Resources folder, one file
-    /// per name.
+    /// The producer's built-in workout templates and modules database (XML), embedded in this assembly from the
+    /// Resources folder, one file per name.
     /// </summary>
     public static class Resource1
     {
@@ -17,6 +17,7 @@ namespace Evvanor.VR.OfflineServerLibrary
         public static string workoutTemplate_global_07 => Read(nameof(workoutTemplate_global_07));
         public static string workoutTemplate_global_08 => Read(nameof(workoutTemplate_global_08));
         public static string workoutTemplate_global_09 => Read(nameof(workoutTemplate_global_09));
+        public static string modulesDatabase => Read(nameof(modulesDatabase));
 
         private static string Read(string name)
         {

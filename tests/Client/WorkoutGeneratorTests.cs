@@ -11,7 +11,11 @@ using Xunit;
 
 namespace Evvanor.Tests.Client
 {
-    public class WorkoutGeneratorTests
+    /// <summary>
+    /// The generator and the converter over the modules database the program registers from the hosted server (modules 3
+    /// and 4 of the producer's built-in one).
+    /// </summary>
+    public class WorkoutGeneratorTests : Evvanor.Tests.Business.ClientTestBase
     {
         public WorkoutGeneratorTests()
         {
@@ -25,9 +29,6 @@ namespace Evvanor.Tests.Client
                 "<ControlModes><ControlMode id=\"1\"><Info><Friendliness>10</Friendliness><Difficulty>1</Difficulty><CognitiveDifficulty>1</CognitiveDifficulty></Info>" +
                 "<CompatibleDevices><Touch /><Kinect4A /><WebcamPose /></CompatibleDevices></ControlMode></ControlModes>"), InstanceFactoryElements.ControlMode.ToString());
             InstanceFactory.RegisterInstance(XDocument.Parse("<Devices><Device id=\"Touch\" /></Devices>"), InstanceFactoryElements.Devices.ToString());
-            InstanceFactory.RegisterInstance(XElement.Parse(
-                "<Modules><Module id=\"3\"><Hardware><Touch /></Hardware><TherapeuticTasks><TT id=\"10\" /><TT id=\"11\" /></TherapeuticTasks></Module>" +
-                "<Module id=\"4\"><Hardware><WebcamPose /></Hardware><TherapeuticTasks><TT id=\"10\" /></TherapeuticTasks></Module></Modules>"), InstanceFactoryElements.AllModulesFromDB.ToString());
         }
 
         [Fact]

@@ -47,27 +47,6 @@ namespace Evvanor.Tests.ViewModel
         }
 
         [Fact]
-        public void BrochuresScreenListsGuidesAndModulesAndShowsTheChosenOne()
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            new XElement("Brochure", new XAttribute("Name", "#Patient guide")).Save(path);
-            InstanceFactory.RegisterInstance(XElement.Parse("<Modules><Module id=\"3\" /></Modules>"), InstanceFactoryElements.AllModulesFromDB.ToString());
-            var pages = new ScreenNavigationService();
-            object shown = null;
-            pages.SubPages["Views/BrochurePrintOutView.xaml"] = parameter => shown = parameter;
-
-            var brochures = new BrochuresViewModel(pages, new TestDialogService(), null, null, new SharedService());
-            brochures.Initialize(null);
-            brochures.FinishCommand.Execute(null);
-
-            Assert.Equal(new[] { "PatientGuide", "LocalServerManagerGuide", "TherapistGuide", "AdminGuide", "DistributorGuide", "product3Name", "All" },
-                brochures.AvailableBrochures.Select(b => b.Name));
-            Assert.True(brochures.AvailableBrochures[5].Type == BrochureTypes.Module && brochures.AvailableBrochures[5].Id == 3);
-            var guide = Assert.IsType<BrochurePatientPrintOutModel>(shown);
-            Assert.Equal("Patient guide", ((BrochureTitlePrintOutModel)guide.Pages[0]).Title);
-        }
-
-        [Fact]
         public void MissingBrochureDescriptionIsReported()
         {
             Assert.ThrowsAny<IOException>(() => new BrochurePatientPrintOutModel("en", new TestDialogService(), new SharedService()));

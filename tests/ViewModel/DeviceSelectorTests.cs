@@ -13,18 +13,17 @@ namespace Evvanor.Tests.ViewModel
 {
     /// <summary>
     /// The device selector over a devices database whose devices carry tags: legacy devices are listed only once
-    /// their tag is chosen, and a chosen tag keeps the devices that carry it.
+    /// their tag is chosen, and a chosen tag keeps the devices that carry it. The devices of the modules come from the
+    /// modules database the program registers from the hosted server.
     /// </summary>
-    public class DeviceSelectorTests
+    public class DeviceSelectorTests : ClientTestBase
     {
         [Fact]
         public void LegacyDevicesAreListedOnlyWhenTheirTagIsChosen()
         {
             InstanceFactory.RegisterInstance(XDocument.Parse("<Devices><Device id=\"Touch\" tags=\"Hands\" /><Device id=\"Kinect4A\" tags=\"Body,Legacy\" /><Device id=\"WebcamPose\" tags=\"Body\" /></Devices>"),
                 InstanceFactoryElements.Devices.ToString());
-            InstanceFactory.RegisterInstance(XElement.Parse("<Modules><Module id=\"3\"><Hardware><Touch /><Kinect4A /><WebcamPose /></Hardware></Module></Modules>"),
-                InstanceFactoryElements.IgeUserLicences.ToString());
-            var screen = new DeviceSelectorViewModel(new ScreenNavigationService(), new TestDialogService(), null);
+            var screen = new DeviceSelectorViewModel(new ScreenNavigationService(), Dialogs, null);
 
             screen.Initialize(new DeviceSelectorModel(PatientPanelInstance.UnspecifiedOfflineInstance));
             WaitUntil(() => !screen.IsBusy && screen.DevicesToShow.Any());

@@ -32,7 +32,6 @@ namespace Evvanor.Tests.ViewModel
             var session = SessionOf(base.Server.LoginAdmin(AdminId, AdminPassword));
             base.Server.CreateSupplier(new Entities.Supplier { ID = "supplier1", Password = "SupplierPass1", InstitutionName = "Supplies", xAllowedModules = "<Modules><int>3</int></Modules>" }, session);
             base.Server.CreateDistributor(new Entities.Distributor { ID = "distributor1", Password = "DistributorPass1", InstitutionName = "Dist", Country = "CZ", xInventory = "<xInventory />" }, session);
-            InstanceFactory.RegisterInstance(XElement.Parse("<Modules><Module id=\"3\"><Hardware /><TherapeuticTasks /></Module></Modules>"), InstanceFactoryElements.AllModulesFromDB.ToString());
             InstanceFactory.RegisterType<ITradeService, TradeService>();
         }
 

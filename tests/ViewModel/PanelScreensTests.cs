@@ -24,6 +24,7 @@ using Evvanor.VR.ViewModel.AppProducer;
 using Evvanor.VR.ViewModel.AppSupplier;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.ViewModel.ViewModels;
+using Evvanor.VR.ViewModel;
 using Evvanor.VR.WebServicesClient.Server;
 using Xunit;
 using static Evvanor.Tests.ViewModel.ScreenTestHelpers;
@@ -40,6 +41,7 @@ namespace Evvanor.Tests.ViewModel
         private readonly string settingsFolder = Path.Combine(Path.GetTempPath(), "evvanor-panels-" + Guid.NewGuid().ToString("N"));
         private readonly ScreenNavigationService pages = new ScreenNavigationService();
         private readonly LoginViewModel login;
+        private readonly string moduleBrochurePath = Evvanor.Common.Utility.PathProvider.GetXmlBrochurePath(Path.Combine("Modules", "3.xml"));
 
         public PanelScreensTests()
         {
@@ -48,7 +50,6 @@ namespace Evvanor.Tests.ViewModel
             base.Server.CommitProducer(new Entities.Producer { Password = "ProducerPass1", FirstName = "Pro" }, session);
             base.Server.CreateSupplier(new Entities.Supplier { ID = "supplier1", Password = "SupplierPass1", InstitutionName = "Supplies", xAllowedModules = "<Modules><int>3</int></Modules>" }, session);
             base.Server.CreateDistributor(new Entities.Distributor { ID = "distributor1", Password = "DistributorPass1", InstitutionName = "Dist", Country = "CZ" }, session);
-            InstanceFactory.RegisterInstance(XElement.Parse("<Modules><Module id=\"3\"><Hardware /><TherapeuticTasks /></Module></Modules>"), InstanceFactoryElements.AllModulesFromDB.ToString());
 
             var sharedService = InstanceFactory.GetInstance<ISharedService>();
             var settingsService = SettingsService.GetSettingsServiceForTests(sharedService, settingsFolder);
@@ -139,6 +140,37 @@ namespace Evvanor.Tests.ViewModel
             suppliers.Initialize(null);
             WaitUntil(() => suppliers.Suppliers.Any());
             Assert.Equal("supplier1", suppliers.Suppliers.Single().ID);
+        }
+
+        [Fact]
+        public void TheProducerShowsAModuleBrochureAndChangesTheModulesDatabaseTheClientsGet()
+        {
+            SignIn(UserType.Producer, "producer", "ProducerPass1");
+            Directory.CreateDirectory(Path.GetDirectoryName(moduleBrochurePath));
+            new XElement("Brochure").Save(moduleBrochurePath);
+            object shown = null;
+            pages.SubPages["Views/BrochurePrintOutView.xaml"] = parameter => shown = parameter;
+            // A shared service of its own: the registered one retitles the main window (WPF) when the screen switches panels.
+            var brochures = new BrochuresViewModel(pages, Dialogs, null, null, new SharedService());
+            brochures.Initialize(null);
+            Assert.Equal(new[] { "product3Name", "product4Name" }, brochures.AvailableBrochures.Where(b => b.Type == BrochureTypes.Module).Select(b => b.Name));
+
+            brochures.SelectedBrochure = brochures.AvailableBrochures.First(b => b.Type == BrochureTypes.Module);
+            brochures.FinishCommand.Execute(null);
+            WaitUntil(() => shown != null);
+            Assert.Equal("product3Name", ((BrochureTitlePrintOutModel)Assert.IsType<BrochureModulePrintOutModel>(shown).Pages[0]).Title);
+
+            string edited = null;
+            pages.SubPages["ProducerViews/ProductsView.xaml"] = model =>
+            {
+                edited = ((ProductsModel)model).XString;
+                ((ProductsModel)model).XString = "<Modules><Module id=\"7\"><Hardware><Touch /></Hardware><TherapeuticTasks /></Module></Modules>";
+            };
+            new ProducerDashboardViewModel(pages, Dialogs, InstanceFactory.GetInstance<IProducerService>()).ManageProductsDatabaseCommand.Execute(null);
+            WaitUntil(() => base.Server.GetModulesDatabase(VRConsts.ProtocolVersion).Contains("id=\"7\""));
+            Assert.Contains("<Module id=\"4\">", edited);
+            InstanceFactory.GetInstance<ISharedService>().RegisterServerInstance(Evvanor.Common.Server.ServerOptions.LocalServer, 10).Wait();
+            Assert.Equal("7", (string)InstanceFactory.GetInstance<XElement>(InstanceFactoryElements.AllModulesFromDB.ToString()).Element("Module").Attribute("id"));
         }
 
         [Fact]
@@ -253,6 +285,7 @@ namespace Evvanor.Tests.ViewModel
         public override void Dispose()
         {
             base.Dispose();
+            File.Delete(moduleBrochurePath);
             if (Directory.Exists(settingsFolder))
             {
                 Directory.Delete(settingsFolder, true);

@@ -100,6 +100,7 @@ namespace Evvanor.Tests.ViewModel
             await sandbox.RegisterRealServers();
             await sandbox.InitializeSandbox(AdminId);
             InstanceFactory.RegisterInstance(new AgreementsPresenter());
+            string language = null;
             navigation.SubPages["Views/PatientManagerView.xaml"] = p =>
             {
                 var manager = new PatientManagerViewModel(navigation, Dialogs, sandbox, InstanceFactory.GetInstance<ITradeService>(), InstanceFactory.GetInstance<ISharedService>());
@@ -110,6 +111,7 @@ namespace Evvanor.Tests.ViewModel
                 ((PatientManagerModel)p).PatientToManage.Country = "CZ";
                 ((PatientManagerModel)p).PatientAgreementsAcceptanceModel.AcceptanceWay = PatientAcceptanceWays.Later;
                 manager.CommitPatientCommand.Execute(null);
+                language = ((PatientManagerModel)p).PatientToManage.Language;
             };
             navigation.SubPages["SharedViews/AddNoteView.xaml"] = p => ((AddNoteModel)p).Note = new Note { Created = DateTime.Now, LastUpdate = DateTime.Now, Text = "Knee better" };
             var screen = new PatientsViewModel(navigation, Dialogs, InstanceFactory.GetInstance<ISharedService>(), InstanceFactory.GetInstance<ISettingsService>(),
@@ -119,7 +121,7 @@ namespace Evvanor.Tests.ViewModel
 
             screen.AddPatientCommand.Execute(null);
             WaitUntil(() => screen.Patients.Any() && screen.SelectedPatient != null);
-            Assert.Equal(("Petr", "Svoboda"), (screen.Patients.Single().FirstName, screen.SelectedPatient.LastName));
+            Assert.Equal(("Petr", "Svoboda", "en"), (screen.Patients.Single().FirstName, screen.SelectedPatient.LastName, language));
 
             screen.AddNoteCommand.Execute(null);
             WaitUntil(() => !screen.IsLoadingNotes && screen.NotesAboutSelectedPatient.Any());

@@ -90,6 +90,8 @@ namespace Evvanor.VR.Business.Shared
             }
             InstanceFactory.RegisterInstance(server);
             InstanceFactory.RegisterInstance(serverType);
+            // The modules database the producer keeps on the server, which the screens read as AllModulesFromDB.
+            InstanceFactory.RegisterInstance(XElement.Parse(await server.GetModulesDatabaseAsync(VRConsts.ProtocolVersion)), InstanceFactoryElements.AllModulesFromDB.ToString());
             return true;
         }
 

@@ -109,7 +109,7 @@ namespace Evvanor.VR.Business.AppTherapist
                 async () =>
                 {
                     string xSubscription = await MainServer.GetAdminSubscriptionAsync(adminId, VRConsts.ProtocolVersion);
-                    await Task.Run(() => TherapistSandbox = new TherapistSandbox(adminId, xSubscription));
+                    await Task.Run(() => TherapistSandbox = new TherapistSandbox(adminId, xSubscription, dialogService.LanguageId));
                     LoggedInTherapist = TherapistSandbox.LoggedInTherapist;
 
                     await RegisterSandboxForRealServers();

@@ -776,7 +776,8 @@ namespace Evvanor.VR.OfflineServerLibrary
                 conn.Close();
             }
 
-            return xmlDatabase;
+            // Until the producer keeps one (CommitProducer), the producer's built-in modules database.
+            return string.IsNullOrEmpty(xmlDatabase) ? Resource1.modulesDatabase : xmlDatabase;
         }
         #endregion
     }

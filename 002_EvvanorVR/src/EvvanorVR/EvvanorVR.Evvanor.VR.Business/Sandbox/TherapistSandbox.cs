@@ -28,10 +28,11 @@ namespace Evvanor.VR.Business.Sandbox
         private readonly List<SandboxResearch> researches = new List<SandboxResearch>();
         private readonly List<SandboxTherapistTask> therapistTasks = new List<SandboxTherapistTask>();
 
-        public TherapistSandbox(string adminId, string xSubscription)
+        /// <param name="language">The sandbox therapist's language: the one the sandbox was opened in.</param>
+        public TherapistSandbox(string adminId, string xSubscription, string language)
         {
             admin = new SandboxAdmin(new Admin { ID = adminId, xSubscription = xSubscription });
-            therapist = new SandboxTherapist(new Therapist(admin.GetContent()) { ID = "sandbox@" + adminId });
+            therapist = new SandboxTherapist(new Therapist(admin.GetContent()) { ID = "sandbox@" + adminId, Language = language });
         }
 
         #region Admin and therapist
