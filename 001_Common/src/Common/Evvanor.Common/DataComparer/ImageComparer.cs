@@ -35,7 +35,7 @@ namespace Evvanor.Common.DataComparer
         {
             var script = PowerShell.Create()
                 .AddCommand("Invoke-Expression")
-                .AddArgument($"{app} {arguments}");
+                .AddArgument($"& {QuoteArgument(app)} {arguments}");
 
             script.Invoke();
 
