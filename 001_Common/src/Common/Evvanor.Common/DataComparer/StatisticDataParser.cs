@@ -29,7 +29,7 @@ namespace Evvanor.Common.DataComparer
             {
                 var elementsAndFloats = ele.Elements("i").ToList();
                 var timeStamps = elementsAndFloats.Select(s => (TimeSpan.FromTicks(Convert.ToInt64(s.Attribute("t").Value)) - timeStarted).TotalMilliseconds).ToList();
-                var values = elementsAndFloats.Select(s => Convert.ToDouble(s.Attribute("v").Value)).ToList();
+                var values = elementsAndFloats.Select(s => Convert.ToDouble(s.Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture)).ToList();
                 
                 var sequence = new StatisticSequence()
                 {
