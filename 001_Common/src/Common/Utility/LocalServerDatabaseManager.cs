@@ -207,7 +207,7 @@ namespace Evvanor.Common.Utility
 				}
 				var directoryTask = Path.GetDirectoryName(sourceFile);
 				var destinationFolder = Path.GetDirectoryName(destinationFile);
-				var tempFolder = Path.Combine(destinationFolder, "Temp");
+				var tempFolder = Path.Combine(destinationFolder, "Temp_" + Guid.NewGuid().ToString("N"));
 				var targetFileName = destinationFile;
 
 				await Task.Run(async () =>
