@@ -138,7 +138,7 @@ namespace Evvanor.Common.Utility
         }
         private double[] ResizeXAxis(double[] x, double periodLength)
         {
-            var ratio = periodLength / x.Max();
+            var ratio = (x.Max() - x.Min()) / periodLength;
             return Normalize(x, ratio).ToArray();
         }
 
