@@ -786,7 +786,7 @@ namespace Evvanor.VR.Business.AppDistributor
 
 
                         var userChoice = await dialogService.ShowYesNoMessage($"{admin.InstitutionName} ({admin.Login})\n{dialogService.GetText("continue")}", "inUse", false);
-                        if ( userChoice  == DialogResponse.Yes)
+                        if ( userChoice  != DialogResponse.Yes)
                     {
                         return;
                     }
