@@ -343,7 +343,7 @@ namespace Evvanor
                         return null;
                     }
 
-                    int length = 0;
+                    int length = Math.Max(0, Math.Min(Guid.Empty.ToByteArray().Length - writeIndex, res.Length - 2));
                     for (; length < res.Length - 2 && res[length] != 0x00; length++) ;
                     Array.Copy(res, 0, res1, writeIndex, length);
                     writeIndex += length;
