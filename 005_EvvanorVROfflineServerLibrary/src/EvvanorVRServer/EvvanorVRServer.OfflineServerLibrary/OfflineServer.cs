@@ -191,7 +191,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                     cmd.Parameters.Add(new SQLiteParameter("@LastMessageRecivedTimeByPatient", defaultDateTime));
                     cmd.Parameters.Add(new SQLiteParameter("@LastTimeMessageReadByPatient", defaultDateTime));
                     cmd.Parameters.Add(new SQLiteParameter("@FlagDismissedTime", defaultDateTime));
-                    cmd.Parameters.Add(new SQLiteParameter("@LastWorkoutTime", DateTime.SpecifyKind(patientLight.CreationTime, DateTimeKind.Local)));
+                    cmd.Parameters.Add(new SQLiteParameter("@LastWorkoutTime", DateTime.SpecifyKind(patientLight.LastWorkoutTime, DateTimeKind.Local)));
                     cmd.Parameters.Add(new SQLiteParameter("@xActiveTherapistTasks", Evvanor.Common.Utility.ActiveTherapistTasks.DatabaseHelpers.GetInitialValue()));
 
 
