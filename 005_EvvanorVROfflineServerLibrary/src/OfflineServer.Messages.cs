@@ -359,7 +359,7 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         public XElement SendFeedBackViaMailDebug(string log, string errorsList, string userComment, string mail)
         {
-            return sendFeedBack(mail, log, errorsList, userComment, string.Empty);
+            return sendFeedBack(ConfigurationManager.AppSettings["Mail.FeedbackTo"], log, errorsList, userComment, mail);
         }
 
         public XElement SendEmailFromPatientPanel(string email, string subject, string content, SessionInfo sessionInfo)
