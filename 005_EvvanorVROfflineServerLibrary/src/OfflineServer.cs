@@ -163,6 +163,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                         command.Parameters.Add(new SQLite.SQLiteParameter("@ID", sessionInfo.UserId));
                         using (SQLite.SQLiteDataReader reader = command.ExecuteReader())
                         {
+                            result = reader.HasRows;
                             while (reader.Read())
                             {
                                 if (reader.GetString(0) != sessionInfo.SessionToken ||
