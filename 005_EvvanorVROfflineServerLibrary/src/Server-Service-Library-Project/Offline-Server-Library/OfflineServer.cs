@@ -324,6 +324,15 @@ namespace Evvanor.VR.OfflineServerLibrary
       }
       #endregion
 
+      if (ownerTypeId == 3)
+      {
+        foreach (WorkoutTemplateEntity producerTemplate in getProducerWorkoutTemplates())
+        {
+          if (producerTemplate.Id == workoutTemplateID)
+            return producerTemplate;
+        }
+      }
+
       try
       {
         conn.Open();
@@ -529,8 +538,9 @@ WHERE WorkoutTemplateID = @WorkoutTemplateID", conn);
 
             // remove workout
             using (SQLiteCommand cmd = new SQLiteCommand(@"DELETE FROM Workouts 
-                                              WHERE TimePlanned = @TimePlanned", dbConn))
+                                              WHERE PatientStringID = @PatientStringID AND TimePlanned = @TimePlanned", dbConn))
             {
+              cmd.Parameters.Add(new SQLiteParameter("@PatientStringID", patientStringID));
               cmd.Parameters.Add(new SQLiteParameter("@TimePlanned", workoutID));
               cmd.ExecuteNonQuery();
             }
