@@ -90,6 +90,9 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
                 case "log_therapist_":
                     return UserType.Therapist;
 
+                case "log_web_":
+                    return UserType.TopAdmin;
+
                 default:
                     return UserType.NotSpecified;
             }
