@@ -41,12 +41,12 @@ namespace Evvanor.VR.WebServicesClient.Server {
                 }
                 int GetWorkoutTemplateSize()
                 {
-                    int size = xWorkoutTemplate.Length;
+                    int size = xWorkoutTemplate?.Length ?? 0;
                     return size;
                 }
                 int GetTotalStringLength()
                 {
-                    int size = xResults.Length + xResultsSummary.Length + AdminID.Length;
+                    int size = (xResults?.Length ?? 0) + (xResultsSummary?.Length ?? 0) + (AdminID?.Length ?? 0);
                     return size;
                 }
                 int size = 2*GetTotalStringLength() + GetTimePlannedSize() + GetWorkoutTemplateSize();
