@@ -67,7 +67,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get
             {
-                return XElement.Parse(xAllowedModules).Elements("int").Select(moduleID => int.Parse(moduleID.Value)).ToList() ?? new List<int>();
+                return xAllowedModules == null ? new List<int>() : XElement.Parse(xAllowedModules).Elements("int").Select(moduleID => int.Parse(moduleID.Value)).ToList();
             }
         }
 
@@ -75,7 +75,7 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             get
             {
-                return XElement.Parse(xAllowedModules).
+                return xAllowedModules == null ? new List<int>() : XElement.Parse(xAllowedModules).
                     Elements("int").Where(moduleID => moduleID.Attribute("CanGrantExclusivity") != null &&
                     moduleID.Attribute("CanGrantExclusivity").Value == "true").Select(moduleID => int.Parse(moduleID.Value)).ToList();
             }
