@@ -2,6 +2,7 @@ using Evvanor.VR.WebServicesClient.Server;
 using Evvanor.VR.WebServicesClient.SharedLocal.Params.Helpers;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
@@ -161,8 +162,8 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             var maxString = xElement.Element(nameof(Max)).Value;
 
             MeasureInRuntime = string.IsNullOrEmpty(minString) || string.IsNullOrEmpty(maxString);
-            Min = MeasureInRuntime ? DeviceMin : Convert.ToDouble(minString);
-            Max = MeasureInRuntime ? DeviceMax : Convert.ToDouble(maxString);
+            Min = MeasureInRuntime ? DeviceMin : Convert.ToDouble(minString, CultureInfo.InvariantCulture);
+            Max = MeasureInRuntime ? DeviceMax : Convert.ToDouble(maxString, CultureInfo.InvariantCulture);
 
             MeasureInRuntimeOption = MeasureInRuntimeHelpers.ExtractMeasureInRuntimeOption(xElement);
         }
