@@ -221,6 +221,12 @@ namespace Evvanor.VR.WebServicesClient.Server
             OnSerialize();
         }
 
+        [OnSerialized]
+        private void OnSerializedRestore(StreamingContext c)
+        {
+            OnDeserialize();
+        }
+
         public void OnDeserialize()
         {
             DecryptPatientOnlyData();
