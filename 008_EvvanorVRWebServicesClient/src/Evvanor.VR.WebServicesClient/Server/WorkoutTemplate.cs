@@ -115,6 +115,8 @@ namespace Evvanor.VR.WebServicesClient.Server
         private void OnDeserializing(StreamingContext context)
         {
             _segments = new List<WorkoutSegment>();
+            RuntimeTemplateGuid = Guid.NewGuid();
+            IsAvailable = true;
         }
 
         public WorkoutTemplate(string xWorkoutTemplate)
