@@ -169,8 +169,8 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             }
             else
             {
-                LeftLegConfiguration = paramT.LeftLegConfiguration;
-                RightLegConfiguration = paramT.RightLegConfiguration;
+                LeftLegConfiguration = new TelkoLegConfiguration(paramT.LeftLegConfiguration);
+                RightLegConfiguration = new TelkoLegConfiguration(paramT.RightLegConfiguration);
                 SeatPosition = paramT.SeatPosition;
             }
             ConfigurationOption = paramT.ConfigurationOption;
@@ -226,11 +226,18 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                 _allowAnyPosition = false;
                 _configurationOption = ConfigurationOptions.Custom;
             }
-            RightLegConfiguration.FootAngle = int.Parse(xElement.Element("RightLegConfiguration").Element("FootAngle").Value);
-            RightLegConfiguration.FootPosition = int.Parse(xElement.Element("RightLegConfiguration").Element("FootPosition").Value);
-            LeftLegConfiguration.FootAngle = int.Parse(xElement.Element("LeftLegConfiguration").Element("FootAngle").Value);
-            LeftLegConfiguration.FootPosition = int.Parse(xElement.Element("LeftLegConfiguration").Element("FootPosition").Value);
-            SeatPosition = int.Parse(xElement.Element("SeatPosition").Value);
+            RightLegConfiguration.FootAngle = ParseNullableInt(xElement.Element("RightLegConfiguration").Element("FootAngle").Value);
+            RightLegConfiguration.FootPosition = ParseNullableInt(xElement.Element("RightLegConfiguration").Element("FootPosition").Value);
+            LeftLegConfiguration.FootAngle = ParseNullableInt(xElement.Element("LeftLegConfiguration").Element("FootAngle").Value);
+            LeftLegConfiguration.FootPosition = ParseNullableInt(xElement.Element("LeftLegConfiguration").Element("FootPosition").Value);
+            SeatPosition = ParseNullableInt(xElement.Element("SeatPosition").Value);
+        }
+
+        private static int? ParseNullableInt(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return null;
+            return int.Parse(value);
         }
 
         public override bool IsParamEqual(IParam param)
@@ -241,7 +248,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             {
                 if (IsCustomSetting && paramT.IsCustomSetting)
                 {
-                    if (this.LeftLegConfiguration.CompareTo(paramT.LeftLegConfiguration) == 0 && this.RightLegConfiguration.CompareTo(paramT.RightLegConfiguration) == 0)
+                    if (this.LeftLegConfiguration.CompareTo(paramT.LeftLegConfiguration) == 0 && this.RightLegConfiguration.CompareTo(paramT.RightLegConfiguration) == 0 && this.SeatPosition == paramT.SeatPosition)
                         return true;
                 }
                 else
