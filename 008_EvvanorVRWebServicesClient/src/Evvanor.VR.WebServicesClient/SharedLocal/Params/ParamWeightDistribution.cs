@@ -126,8 +126,8 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override void Initialize(XElement xElement)
     {
-      RightLegLoad = Convert.ToSingle(xElement.Element((XName) "RightLegLoad").Value);
-      LeftLegLoad = Convert.ToSingle(xElement.Element((XName) "LeftLegLoad").Value);
+      RightLegLoad = (float) xElement.Element((XName) "RightLegLoad");
+      LeftLegLoad = (float) xElement.Element((XName) "LeftLegLoad");
     }
 
     public override XElement Serialize()
