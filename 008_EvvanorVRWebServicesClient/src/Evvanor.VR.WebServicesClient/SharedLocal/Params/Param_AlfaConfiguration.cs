@@ -162,8 +162,8 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             }
             else
             {
-                LeftLegConfiguration = paramAlfaConfiguration.LeftLegConfiguration;
-                RightLegConfiguration = paramAlfaConfiguration.RightLegConfiguration;
+                LeftLegConfiguration = new AlfaLegConfiguration(paramAlfaConfiguration.LeftLegConfiguration);
+                RightLegConfiguration = new AlfaLegConfiguration(paramAlfaConfiguration.RightLegConfiguration);
             }
 
             ConfigurationOption = paramAlfaConfiguration.ConfigurationOption;
