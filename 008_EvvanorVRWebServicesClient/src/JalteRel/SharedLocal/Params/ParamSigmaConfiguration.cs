@@ -219,15 +219,20 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                 _setPositionInRuntime = false;
                 _allowAnyPosition = false;
                 _configurationOption = ConfigurationOptions.Custom;
-                RightLegConfiguration.NumberFront = int.Parse(xElement.Element("RightLegConfiguration").Element("NumberFront").Value);
+                RightLegConfiguration.NumberFront = ParseNullableInt(xElement.Element("RightLegConfiguration").Element("NumberFront").Value);
                 RightLegConfiguration.LetterFront = xElement.Element("RightLegConfiguration").Element("LetterFront").Value;
-                RightLegConfiguration.NumberBack = int.Parse(xElement.Element("RightLegConfiguration").Element("NumberBack").Value);
+                RightLegConfiguration.NumberBack = ParseNullableInt(xElement.Element("RightLegConfiguration").Element("NumberBack").Value);
                 RightLegConfiguration.LetterBack = xElement.Element("RightLegConfiguration").Element("LetterBack").Value;
-                LeftLegConfiguration.NumberFront = int.Parse(xElement.Element("LeftLegConfiguration").Element("NumberFront").Value);
+                LeftLegConfiguration.NumberFront = ParseNullableInt(xElement.Element("LeftLegConfiguration").Element("NumberFront").Value);
                 LeftLegConfiguration.LetterFront = xElement.Element("LeftLegConfiguration").Element("LetterFront").Value;
-                LeftLegConfiguration.NumberBack = int.Parse(xElement.Element("LeftLegConfiguration").Element("NumberBack").Value);
+                LeftLegConfiguration.NumberBack = ParseNullableInt(xElement.Element("LeftLegConfiguration").Element("NumberBack").Value);
                 LeftLegConfiguration.LetterBack = xElement.Element("LeftLegConfiguration").Element("LetterBack").Value;
             }
+        }
+
+        private static int? ParseNullableInt(string value)
+        {
+            return string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value);
         }
 
         public override bool IsParamEqual(IParam param)
