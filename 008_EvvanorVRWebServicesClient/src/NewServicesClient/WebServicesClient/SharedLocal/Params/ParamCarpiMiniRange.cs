@@ -35,8 +35,8 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
         public string ImgPath => System.IO.Path.GetFullPath("../../Img/Others/ParamsIcons/CarpiMiniRange.png");
 
-        public bool ShowVerticalRange => Parent.TaskType != TherapeuticTaskTypes.TREBasket ? Parent?.ControlMode == null ? true : (!Parent.ControlMode.IsVertical && !Parent.ControlMode.IsHorizontal) ? IsVertical : Parent.ControlMode.IsVertical : IsVertical;
-        public bool ShowHorizontalRange => Parent.TaskType != TherapeuticTaskTypes.TREBasket ? Parent?.ControlMode == null ? true : (!Parent.ControlMode.IsVertical && !Parent.ControlMode.IsHorizontal) ? IsHorizontal : Parent.ControlMode.IsHorizontal : IsHorizontal;
+        public bool ShowVerticalRange => Parent?.TaskType != TherapeuticTaskTypes.TREBasket ? Parent?.ControlMode == null ? true : (!Parent.ControlMode.IsVertical && !Parent.ControlMode.IsHorizontal) ? IsVertical : Parent.ControlMode.IsVertical : IsVertical;
+        public bool ShowHorizontalRange => Parent?.TaskType != TherapeuticTaskTypes.TREBasket ? Parent?.ControlMode == null ? true : (!Parent.ControlMode.IsVertical && !Parent.ControlMode.IsHorizontal) ? IsHorizontal : Parent.ControlMode.IsHorizontal : IsHorizontal;
 
         public bool IsHorizontal
         {
