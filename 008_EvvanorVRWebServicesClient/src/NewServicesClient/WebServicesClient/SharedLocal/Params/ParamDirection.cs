@@ -90,6 +90,10 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         public override XElement Serialize()
         {
             var serializedValue = new XElement(SerializationParamName, Value);
+            if (!string.IsNullOrEmpty(_nameId))
+            {
+                serializedValue.Add(new XAttribute("type", _nameId));
+            }
             if(IsShared)
             {
                 serializedValue.Add(new XAttribute("IsShared", true));
