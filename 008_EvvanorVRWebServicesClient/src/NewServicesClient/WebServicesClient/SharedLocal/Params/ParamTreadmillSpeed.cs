@@ -69,7 +69,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         }
         public override void Initialize(XElement xElement)
         {
-            ValueKmh = Convert.ToInt16(xElement.Value);
+            ValueKmh = (double)xElement;
             IsAnyValue = xElement.Attribute(IsAnyValueAttributeName) != null && (bool)xElement.Attribute(IsAnyValueAttributeName);
         }
 
