@@ -32,7 +32,7 @@ namespace Evvanor.Tests.Client
         }
 
         [Fact]
-        public void The_generator_fills_a_segment_with_the_evaluation_then_alternating_games_within_the_target_difficulty()
+        public void The_generator_fills_a_segment_with_the_evaluation_then_the_games_friendly_enough_within_the_target_difficulty()
         {
             var device = new Device(HardwareType.Touch);
             var taskPresenters = new[] { 10, 11, 12, 20 }.Select(id => new TherapeuticTaskPresenter(id, device)).ToList();
@@ -44,7 +44,7 @@ namespace Evvanor.Tests.Client
             var segment = Assert.Single(template.Segments);
             Assert.Equal(HardwareType.Touch, segment.DeviceRequired.Id);
             Assert.Equal(2, segment.Duration);
-            Assert.Equal(new[] { 20, 10, 11, 10 }, segment.Tasks.Select(t => t.Id));
+            Assert.Equal(new[] { 20, 10 }, segment.Tasks.Select(t => t.Id));
             Assert.All(segment.Tasks.Skip(1), t => Assert.Equal(30, t.Parameters.OfType<ParamDuration>().Single().DurationInSeconds));
         }
 

@@ -55,7 +55,7 @@ namespace Evvanor.Tests.ViewModel
         private static XElement Task(int id, string type)
         {
             return new XElement("TherapeuticTask", new XAttribute("id", id), new XAttribute("type", type), new XAttribute("playerMode", "SinglePlayer"),
-                new XAttribute("cognitiveDifficulty", 1), new XAttribute("physicalDifficulty", 1), new XAttribute("friendliness", 50),
+                new XAttribute("cognitiveDifficulty", 1), new XAttribute("physicalDifficulty", 1), new XAttribute("friendliness", 60),
                 new XElement("Categories", new XElement("Category", new XAttribute("id", 1))),
                 new XElement("ControlModes", new XElement("ControlMode", new XAttribute("id", 1), new XElement("Hardware", new XElement("Touch", new XAttribute("friendliness", 50))))),
                 new XElement("LevelsCollection", new XElement("Levels", new XAttribute("id", "default"), new XElement("Level", new XElement("Duration", 60)))));

@@ -299,7 +299,7 @@ namespace Evvanor.VR.WorkoutGeneratorCode {
 
         private List<TherapeuticTaskElement> GetCompatibleTasks(ControlMode controlMode, int minimalFriendlinessRequired = 0) {
             //little bit artificial ordering which is used as secondary order when the rest is the same on second/third level
-            return _therapeuticTaskPresenters.Where(tp => tp.IsActive && tp.TherapeuticTask.TaskType == TherapeuticTaskTypes.Game && tp.TherapeuticTask.ControlModesSelectedForGenerator.Any(cm => (cm.Key.Id == controlMode.Id))).
+            return _therapeuticTaskPresenters.Where(tp => tp.IsActive && tp.TherapeuticTask.TaskType == TherapeuticTaskTypes.Game && tp.TherapeuticTask.Friendliness >= minimalFriendlinessRequired && tp.TherapeuticTask.ControlModesSelectedForGenerator.Any(cm => (cm.Key.Id == controlMode.Id))).
                 ToList().Select(tp => tp.TherapeuticTask).OrderByDescending(t => t.Friendliness).ToList();
         }
 
