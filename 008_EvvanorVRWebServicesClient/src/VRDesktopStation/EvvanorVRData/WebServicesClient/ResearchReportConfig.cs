@@ -40,7 +40,7 @@ namespace Evvanor.VR.WebServicesClient
 			List<double> allExecutionValues = new List<double>();
 			foreach (var statisticValue in xConfig.Elements("v"))
 			{
-				allExecutionValues.Add(Convert.ToDouble(statisticValue.Value));
+				allExecutionValues.Add(Convert.ToDouble(statisticValue.Value, System.Globalization.CultureInfo.InvariantCulture));
 			}
 
 			ResearchReportExecution execution = _executions.FirstOrDefault(e => e.ExecutionIndex == executionIndex);
