@@ -66,7 +66,8 @@ namespace Evvanor.VR.WebServicesClient
 
 		public double AvgResultInExececutionRelativelyTo(int indexOfFirstExecution)
         {
-			return Groups.Average(e => e.AvgResultInGroupRelativelyTo(indexOfFirstExecution));
+			var results = Groups.Select(e => e.AvgResultInGroupRelativelyTo(indexOfFirstExecution)).Where(r => r != int.MinValue).ToList();
+			return results.Count > 0 ? results.Average() : int.MinValue;
         }
 
 		#endregion
