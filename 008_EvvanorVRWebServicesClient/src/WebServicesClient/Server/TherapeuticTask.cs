@@ -149,6 +149,8 @@ namespace Evvanor.VR.WebServicesClient.Server
         public void ChangeDevice(HardwareType newHardwareType)
         {
             hardwareType = newHardwareType;
+            availableControlModes = null;
+            cachedControlMode = null;
         }
 
         public Guid InstanceId
