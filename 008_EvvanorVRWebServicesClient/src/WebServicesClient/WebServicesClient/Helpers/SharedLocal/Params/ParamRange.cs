@@ -238,7 +238,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         {
             get
             {
-                if (Parent.HardwareType is HardwareType.XCogni &&
+                if (Parent?.HardwareType is HardwareType.XCogni &&
                     XCogniKgCms.Contains(Parent.ControlModeId))
                 {
                     return "kg";
@@ -676,7 +676,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         {
             List<IParam> returnList = new List<IParam>();
 
-            ControlMode controlMode = Parent.ControlMode;
+            ControlMode controlMode = Parent?.ControlMode;
             if (Parent?.HardwareType is HardwareType.TreadmillWebcam &&
                 Parent?.ControlModeId is (int) ControlModes.BalancePoolStabilometry)
             {
