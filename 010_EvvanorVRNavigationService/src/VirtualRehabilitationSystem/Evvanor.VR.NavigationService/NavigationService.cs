@@ -135,8 +135,8 @@ namespace Evvanor.VR.Services
         /// </summary>
         public void ClearBackStack()
         {
-            ParametersStack.Clear();
-            ViewStatesStack.Clear();
+            if (ParametersStack.Count > 1) ParametersStack = new Stack<object>(new[] { ParametersStack.Peek() });
+            if (ViewStatesStack.Count > 1) ViewStatesStack = new Stack<string>(new[] { ViewStatesStack.Peek() });
             if (!Frame.CanGoBack && !Frame.CanGoForward)
             {
                 return;
@@ -275,9 +275,9 @@ namespace Evvanor.VR.Services
             string backState = "";
             try
             {
-                isNavigating = true;
                 if (Frame.CanGoBack)
                 {
+                    isNavigating = true;
                     navigatedBack = true;
                     backParameter = ParametersStack.Pop();
                     backState = ViewStatesStack.Pop();
