@@ -121,8 +121,8 @@ namespace Evvanor.VR.ViewModel
             if (xIValues.Count != yIValues.Count) return new PlotModel();
             for (int i = 0; i < xIValues.Count; i++)
             {
-                double x = Convert.ToDouble(xIValues[i].Attribute("v").Value);
-                double y = Convert.ToDouble(yIValues[i].Attribute("v").Value);
+                double x = Convert.ToDouble(xIValues[i].Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
+                double y = Convert.ToDouble(yIValues[i].Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
                 pathSerie.Points.Add(new DataPoint(x, y));
             }
 
