@@ -88,6 +88,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                             await navigationService.AwaitableNavigate("Views/ServerSelectorView.xaml", ssm, Key);
                             if (ssm.IsCanceled)
                             {
+                                IsBusy = false;
                                 repeat= true;
                                 continue;
                             }
