@@ -379,6 +379,11 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         return;
                     }
                     //Check if Internet is enabled in the event the training plan is assigned to cloud
+                    if(TrainingPlanAssigner.SelectedServer == null)
+                    {
+                        await dialogService.ShowMessage("couldNotConnectToTheInternet.PleaseCheckYourInternetConnection", "info", isTextKey: true);
+                        return;
+                    }
                     switch(TrainingPlanAssigner.SelectedServer.Type)
                     {
                         case ServerTypes.CloudServer:
