@@ -528,9 +528,9 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 					base.Friendliness = value;
 					foreach (var sibling in GetSiblingsFromParent())
 					{
-						if (sibling.Friendliness != value)
+						if (sibling.Friendliness != Friendliness)
 						{
-							sibling.Friendliness = value;
+							sibling.Friendliness = Friendliness;
 						}
 					}
 				}
