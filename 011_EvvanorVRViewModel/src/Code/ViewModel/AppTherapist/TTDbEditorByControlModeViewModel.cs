@@ -528,17 +528,17 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             });
             AssignSettingsCommand = new RelayCommand(async () =>
             {
-                TTDbEditor.AssignSettings();
+                TTDbEditor?.AssignSettings();
                 await SaveTTDbAndRefresh();
             });
             AssignControlModeSettingsOnlyCommand = new RelayCommand(async () =>
             {
-                TTDbEditor.AssignControlModeSettings();
+                TTDbEditor?.AssignControlModeSettings();
                 await SaveTTDbAndRefresh();
             });
             AssignDeviceSettingsOnlyCommand = new RelayCommand(async () =>
             {
-                TTDbEditor.AssignDeviceSettings();
+                TTDbEditor?.AssignDeviceSettings();
                 await SaveTTDbAndRefresh();
             });
             ClearDebugOnlyFlagsForDeviceCommand = new RelayCommand(async () =>
@@ -609,10 +609,12 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             });
             CopySelectedCommand = new RelayCommand(() =>
             {
+                if (!IsAnyControlModeSelected) { return; }
                 CopiesModel.Copy(TTDbEditor.HardwarePresenters.Select(acm => (HardwareInTTDbPresenter)acm).ToList());
             });
             PasteCopiesCommand = new RelayCommand(() =>
             {
+                if (!IsAnyControlModeSelected) { return; }
                 CopiesModel.PasteTo(TTDbEditor.HardwarePresenters.Select(acm => (HardwareInTTDbPresenter)acm).ToList());
             });
             DeselectAllCopiesCommand = new RelayCommand(() =>
@@ -630,6 +632,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         }
         private async Task SaveTTDbAndRefresh()
         {
+            if (!IsAnyControlModeSelected) { return; }
             IsBusy = true;
             try
             {
