@@ -122,7 +122,7 @@ namespace Evvanor.VR.ViewModel.Helpers
                             $"{dialogService.GetText($"therapeuticTaskCategory{xCategory.Attribute("id").Value}Name")}, ";
                     }
 
-                    return str.Substring(0, str.Length - 2);
+                    return str.Length >= 2 ? str.Substring(0, str.Length - 2) : str;
                 }
 
                 return "";
@@ -299,7 +299,7 @@ namespace Evvanor.VR.ViewModel.Helpers
                          .OrderByDescending(e => e.Attribute("friendliness") != null ? (int)e.Attribute("friendliness") : 0))
             {
                 var ttId = (int)xtt.Attribute("id");
-                if (_ppiToBeUsed.CanRun(ttId, _therapeuticTask.HardwareType))
+                if (_ppiToBeUsed == null || _ppiToBeUsed.CanRun(ttId, _therapeuticTask.HardwareType))
                 {
                     var tTTE = new TherapeuticTaskElement(ttId, TherapeuticTask.Device);
 
