@@ -9,7 +9,7 @@ namespace Evvanor.VR.ViewModel.Models
         private Patient _patientToManage;
         public PatientManagerModel(Patient patientToManage)
         {
-            _patientToManage = patientToManage;
+            PatientToManage = patientToManage;
             PatientAgreementsAcceptanceModel = new PatientAgreementsAcceptanceModel { User = patientToManage };
         }
 
