@@ -173,6 +173,11 @@ namespace Evvanor.VR.ViewModel.Helpers
                 copy.Model = model;
 
                 SwapPlots(plot.Parent as UIElement, plot, copy);
+                if (copy.Parent == null)
+                {
+                    copy.Model = null;
+                    plot.Model = model;
+                }
                 plot = copy;
             }
         }
