@@ -268,7 +268,17 @@ namespace Evvanor.VR.ViewModel.AppSupplier
                     var distributor = alreadyDownloadedDistributors.FirstOrDefault(d => d.ID == exc.DistributorId);
                     if (distributor == null)
                     {
-                        distributor = await supplierService.GetDistributor(exc.DistributorId);
+                        try
+                        {
+                            distributor = await supplierService.GetDistributor(exc.DistributorId);
+                        }
+                        catch
+                        {
+                            Exclusivities.Clear();
+                            IsBusy = false;
+                            BackCommand.Execute(null);
+                            return;
+                        }
                         alreadyDownloadedDistributors.Add(distributor);
                     }
 
