@@ -99,6 +99,11 @@ namespace Evvanor.Common.Utility
             {
                 Data.AddRange(CreateEmptyColumns(colIndex + 1 - Data.Count, rowIndex + 1));
             }
+            // if the row doesnt exist, create it
+            if (Data[colIndex].Count < rowIndex)
+            {
+                Data[colIndex].AddRange(CreateEmptyColumn(rowIndex - Data[colIndex].Count));
+            }
             Data[colIndex].InsertRange(rowIndex, dataCol);
         }
 
