@@ -76,7 +76,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                             ServerSelectorModel ssm = new ServerSelectorModel();
                             await navigationService.AwaitableNavigate(@"Views/ServerSelectorView.xaml", ssm, Key);
                             if (ssm.IsCanceled)
+                            {
+                                IsBusy = false;
                                 continue;
+                            }
                             serverType = ssm.ServerType;
                         }
                         await therapistService.CreateProtocol(ppcm.GetXPtorocol(), serverType);
