@@ -524,7 +524,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                             if (presentationMode == PresentationModes.Relative)
                             {
                                 if (execution.ExecutionIndex != firstSelectedExecution.ExecutionIndex)
-                                    series1.Items.Add(new ColumnItem(average, execution.ExecutionIndex));
+                                    series1.Items.Add(new ColumnItem(average, Executions.Where(e => e.IsSelected == true).ToList().IndexOf(execution)));
                             }
                             else
                                 series1.Items.Add(new ColumnItem(average, -1));
