@@ -1083,7 +1083,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         {
                             var ssm = new ServerSelectorModel();
                             await navigationService.AwaitableNavigate("Views/ServerSelectorView.xaml", ssm, Key);
-                            if (ssm.IsCanceled) continue;
+                            if (ssm.IsCanceled) { IsBusy = false; continue; }
 
                             serverType = ssm.ServerType;
                         }
@@ -1129,7 +1129,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         {
                             var ssm = new ServerSelectorModel();
                             await navigationService.AwaitableNavigate("Views/ServerSelectorView.xaml", ssm, Key);
-                            if (ssm.IsCanceled) continue;
+                            if (ssm.IsCanceled) { IsBusy = false; continue; }
 
                             serverType = ssm.ServerType;
                         }
@@ -1175,7 +1175,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         {
                             var ssm = new ServerSelectorModel();
                             await navigationService.AwaitableNavigate("Views/ServerSelectorView.xaml", ssm, Key);
-                            if (ssm.IsCanceled) continue;
+                            if (ssm.IsCanceled) { IsBusy = false; continue; }
 
                             serverType = ssm.ServerType;
                         }
