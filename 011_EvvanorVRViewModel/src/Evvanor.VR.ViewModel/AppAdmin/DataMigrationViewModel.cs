@@ -118,7 +118,15 @@ namespace Evvanor.VR.ViewModel.AppAdmin
             {
                 if (!string.IsNullOrEmpty(FilePath) && !string.IsNullOrEmpty(Model.DataToSave))
                 {
-                    System.IO.File.WriteAllText(FilePath, Model.DataToSave);
+                    try
+                    {
+                        System.IO.File.WriteAllText(FilePath, Model.DataToSave);
+                    }
+                    catch (System.Exception ex) when (ex is System.IO.IOException || ex is System.UnauthorizedAccessException || ex is System.Security.SecurityException)
+                    {
+                        await dialogService.ShowMessage("operationFailed", "info", true);
+                        return;
+                    }
                 }
                 await navigationService.GoBack(Key);
             });
