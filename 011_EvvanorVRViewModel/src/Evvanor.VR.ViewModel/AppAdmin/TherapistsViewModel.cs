@@ -255,6 +255,7 @@ namespace Evvanor.VR.ViewModel.AppAdmin
                 if (!IsConnectedToMatchingServer)
                 {
                     await dialogService.ShowMessage("youAreNotConnectedToInternetServer", string.Empty, true);
+                    return;
                 }
                 IsBusy = true;
                 await Helpers.SharedMethods.EditUser(SelectedTherapist, Key);
