@@ -5,6 +5,7 @@ using Evvanor.VR.ViewModel.Helpers.Utility;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Threading.Tasks;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Evvanor.VR.ViewModel.AppProducer
@@ -127,14 +128,22 @@ namespace Evvanor.VR.ViewModel.AppProducer
             {
                 IsBusy = true;
 
-                string newxmlData = await editXData(Model.XString);
-                if (newxmlData != "")
+                try
                 {
-                    Model.XString = newxmlData;
-                    await navigationService.GoBack(Key);
+                    string newxmlData = await editXData(Model.XString);
+                    if (newxmlData != "")
+                    {
+                        Model.XString = newxmlData;
+                        await navigationService.GoBack(Key);
+                    }
                 }
-
-                IsBusy = false;
+                catch (XmlException)
+                {
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
             });
         }
         #endregion
