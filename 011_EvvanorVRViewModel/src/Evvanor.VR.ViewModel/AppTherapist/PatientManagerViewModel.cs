@@ -402,7 +402,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     if (Model.XSettings != null && Model.XSettings != Model.PatientToManage.xSettings)
                     {
                         if (await dialogService.ShowYesNoMessage("areYouSureToGoBackChangesWillNotBeSaved",
-                                "heartRateZonesAreModified") == DialogResponse.YES)
+                                "heartRateZonesAreModified") != DialogResponse.YES)
                         {
                             return;
                         }
