@@ -156,6 +156,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 }
                 catch
                 {
+                    await dialogService.ShowMessage("operationFailed", "info", true);
                 }
             });
         }
