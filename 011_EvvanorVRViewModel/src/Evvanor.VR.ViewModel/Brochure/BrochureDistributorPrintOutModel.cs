@@ -405,7 +405,6 @@ namespace Evvanor.VR.ViewModel
                 new List<ScreenshotAnnotation> { new ScreenshotAnnotation(1050, 260, 90, "1", _dialogService.GetText("setPricingDistributor12", language)) },
                 new List<IText> { new TextParagraph(_dialogService.GetText("setPricingDistributor11", language)) },
                 new List<IText>(), new List<IText>(), panelName));
-            pageNumber++;
         }
 
         private void MarkOrderCompletedDistributor(string language, List<IBrochurePagePrintOutModel> pages, TableOfContent tableOfContent, ref int pageNumber, string panelName)
