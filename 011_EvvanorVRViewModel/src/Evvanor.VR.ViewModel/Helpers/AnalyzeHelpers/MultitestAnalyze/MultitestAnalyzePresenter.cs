@@ -288,7 +288,7 @@ namespace Evvanor.VR.ViewModel.Helpers.AnalyzeHelpers
 					var anotationPhase = new List<Annotation>();
 					var phasesCount = Model.Protocol.PhasesCount;
 					List<Annotation> phaseWithRightClickedAnotation = null;
-					foreach (var anotation in _plotModel.Annotations)
+					foreach (var anotation in _plotModel.Annotations.Where(a => (string)a.Tag == "data").OrderBy(a => ((LineAnnotation)a).X).ToList())
 					{
 						anotationPhase.Add(anotation);
 						if (anotation == s as Annotation)
