@@ -169,7 +169,7 @@ namespace Evvanor.VR.ViewModel.Helpers
                 }
                 else
                 {
-                    patientLight = await therapistService.GetPatientLight(patientId);
+                    patientLight = therapistService != null ? await therapistService.GetPatientLight(patientId) : null;
                     patients.Add(patientId, patientLight);
                 }
                 XElement xWorkout = await getXWorkout(workout, patientLight);
