@@ -95,6 +95,9 @@ namespace Evvanor.VR.ViewModel.Helpers.TestAutomation.Actions
 
             while (true)
             {
+                wr = GetWorkoutReport();
+                tt = GetLastActiveTask(wr);
+
                 if (IsTaskCompleted(tt, referenceDuration))
                 {
                     break;
