@@ -70,7 +70,7 @@ namespace Evvanor.VR.ViewModel.Helpers.TestAutomation.Actions
         protected ActionRequestWorkout GetActionWorkoutRequest()
         {
             ActionRequestWorkout actionWorkout = null;
-            var actionContext = Parent.Actions.Single(e => e.xAction == xAction);
+            var actionContext = Parent.Actions.First(e => ReferenceEquals(e, this));
             for (var i = Parent.Actions.IndexOf(actionContext); i >= 0; i--)
             {
                 if (Parent.Actions[i].Type == ActionTypes.RequestWorkout)
