@@ -550,6 +550,7 @@ namespace Evvanor.VR.ViewModel.Helpers.TestAutomation
 
         static bool CheckFile(FileInfo file)
         {
+            file.Refresh();
             if (!file.Exists)
                 return false;
             return !StaticHelpers.IsFileLocked(file);
