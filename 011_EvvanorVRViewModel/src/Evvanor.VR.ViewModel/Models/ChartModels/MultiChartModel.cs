@@ -104,7 +104,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
         {
             get
             {
-                return AllStatistics.Min(s => s.DataPoints.Any() ? s.DataPoints.Min(dp => dp.Y) : double.NaN);
+                return AllStatistics.Where(s => s.DataPoints.Any()).Select(s => s.DataPoints.Min(dp => dp.Y)).DefaultIfEmpty(double.NaN).Min();
             }
         }
         protected override void addDatapoints(PlotModel plotmodel)
