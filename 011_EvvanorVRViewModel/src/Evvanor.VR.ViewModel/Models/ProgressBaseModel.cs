@@ -303,7 +303,7 @@ namespace Evvanor.VR.ViewModel
         /// </summary>
         private void calculateValues()
         {
-            _lastTimeValue = _rightLegData[0].X.Ticks;
+            _lastTimeValue = _rightLegData.Count > 0 ? _rightLegData[0].X.Ticks : _lastTimeValue;
 
             if (_rightLegData.Count != _leftLegData.Count)
             {
