@@ -476,6 +476,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
 
 				if (!await InitializeSandbox(sandboxService))
 				{
+					InstanceFactory.RegisterType<ITherapistService, TherapistService>();
 					IsBusy = false;
 					return;
 				}
@@ -496,6 +497,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
 			}
 			catch (Exception ex)
 			{
+				InstanceFactory.RegisterType<ITherapistService, TherapistService>();
 				ex.Handle();
 			}
 			finally
