@@ -428,7 +428,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
         #region User Specific Logic
         public void InitializeAfterUserLogin(User user)
         {
-            WindowScale = float.Parse(settingsService.GetUserSettingByName(user.ID, "WindowScale", "0.9"));
+            WindowScale = float.Parse(settingsService.GetUserSettingByName(user.ID, "WindowScale", 0.9f.ToString()));
             IsOptimizedForTouch = bool.Parse(settingsService.GetUserSettingByName(user.ID, "OptimizeForTouch", "true"));
             IsUsingImperialUnits = bool.Parse(settingsService.GetUserSettingByName(user.ID, "UseImperialUnits", "false"));
             IsUsingAutoLogout = bool.Parse(settingsService.GetUserSettingByName(user.ID, "UseAutoLogout", "false"));
