@@ -441,7 +441,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 			FilterElementsByNameCommand = new RelayCommand(async () => await FilterTasks(ByNameFilter));
 		}
 
-        private void ResetFilter() =>  ByNameFilter = string.Empty;
+        private void ResetFilter() { ByNameFilter = string.Empty; FilterElementsByNameCommand.Execute(null); }
 
         private async Task getTherapistTasks()
 		{
@@ -467,6 +467,8 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 		}
 		private async Task FilterTasks(string search)
 		{
+			if (allDownloadedTasks == null)
+				return;
 			search = search.ToLower();
 			_anyTimeTasks = new ObservableCollection<TherapistTask>();
 			_overdueTasks = new ObservableCollection<TherapistTask>();
