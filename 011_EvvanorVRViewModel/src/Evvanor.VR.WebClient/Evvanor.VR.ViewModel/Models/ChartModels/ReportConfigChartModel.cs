@@ -106,7 +106,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
             else
             {
                 DateTime minimumPosition = DateTimeAxis.ToDateTime(ReportDateTimeAxis.Minimum);
-                if (position2 > minimumPosition)
+                if (position2 < minimumPosition)
                 {
                     ReportDateTimeAxis.Minimum = DateTimeAxis.ToDouble(position2);
                 }
