@@ -79,15 +79,15 @@ namespace Evvanor.VR.ViewModel.Helpers.AnalyzeHelpers
             ObservableCollection<ObservableCollection<string>> steptestResultsObservableCollection = new ObservableCollection<ObservableCollection<string>>
             {
                 new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxImpactLeftLeg).ToString(), parts.LeftLegSteps.Max(x => x.MaxWeight).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
-                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxImpactRightLeg).ToString(), parts.RightLegSteps.Max(x => x.MaxWeight).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
+                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxImpactRightLeg).ToString(), parts.RightLegSteps.Max(x => x.MaxWeight).ToString("0.00"), parts.RightLegSteps.Count.ToString() },
                 new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxStanceTimeLeftLeg).ToString(), parts.LeftLegSteps.Max(x => x.StancePhaseTime).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
-                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxStanceTimeRightLeg).ToString(), parts.RightLegSteps.Max(x => x.StancePhaseTime).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
+                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxStanceTimeRightLeg).ToString(), parts.RightLegSteps.Max(x => x.StancePhaseTime).ToString("0.00"), parts.RightLegSteps.Count.ToString() },
                 new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxDurationLeftLeg).ToString(), parts.LeftLegSteps.Max(x => x.Duration).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
-                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxDurationRightLeg).ToString(), parts.RightLegSteps.Max(x => x.Duration).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
+                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxDurationRightLeg).ToString(), parts.RightLegSteps.Max(x => x.Duration).ToString("0.00"), parts.RightLegSteps.Count.ToString() },
                 new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxSwingTimeLeftLeg).ToString(), parts.LeftLegSteps.Max(x => x.SwingPhaseTime).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
-                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxSwingTimeRightLeg).ToString(), parts.RightLegSteps.Max(x => x.SwingPhaseTime).ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
+                new ObservableCollection<string> { ((int)SteptestStatisticTypes.maxSwingTimeRightLeg).ToString(), parts.RightLegSteps.Max(x => x.SwingPhaseTime).ToString("0.00"), parts.RightLegSteps.Count.ToString() },
                 new ObservableCollection<string> { ((int)SteptestStatisticTypes.cadenceLeftLeg).ToString(), parts.CadenceLeftLeg.ToString("0.00"), parts.LeftLegSteps.Count.ToString() },
-                new ObservableCollection<string> { ((int)SteptestStatisticTypes.cadenceRightLeg).ToString(), parts.CadenceRightLeg.ToString("0.00"), parts.LeftLegSteps.Count.ToString() }
+                new ObservableCollection<string> { ((int)SteptestStatisticTypes.cadenceRightLeg).ToString(), parts.CadenceRightLeg.ToString("0.00"), parts.RightLegSteps.Count.ToString() }
             };
             return steptestResultsObservableCollection;
         }
