@@ -189,7 +189,7 @@ namespace Evvanor.VR.ViewModel
                             List<BasePrintOutModel> taskReports = new List<BasePrintOutModel>();
                             taskReports.AddRange(await getTaskReports(ttInBrochure, hardwareID));
 
-                            XElement objectives = ttInBrochure.Element("Objectives");
+                            XElement objectives = ttInBrochure?.Element("Objectives");
 
                             try
                             {
@@ -583,7 +583,7 @@ namespace Evvanor.VR.ViewModel
                 }
             }
 
-            return smallCharts;
+            return orderedCharts;
         }
 
         private ScreenShotPage FakeResearchExecutionsSelector(string visualState = "")
