@@ -509,6 +509,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             Statistic avlStatistic = Statistic.CreateOrGetStatistic(tTResults, StatisticCategories.MarkersAndMisc, (Int32)MarkerTypes.augmentedVectorLeft);
             Statistic avfStatistic = Statistic.CreateOrGetStatistic(tTResults, StatisticCategories.MarkersAndMisc, (Int32)MarkerTypes.augmentedVectorFoot);
 
+            lock (locker)
             for (int i = avrStatistic.DataPoints.Count; i < Math.Min(l.Count, r.Count); i++)
             {
                 DataPointEx de10 = l.ElementAt(i);
