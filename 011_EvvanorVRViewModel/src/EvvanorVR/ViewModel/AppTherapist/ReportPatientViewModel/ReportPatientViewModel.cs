@@ -294,27 +294,35 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         public async void Initialize(object param, string visualStateName = null)
         {
-            IsBusy = true;
+            try
+            {
+                IsBusy = true;
 
-            Model = (ReportPatientModel)param;
+                Model = (ReportPatientModel)param;
 
-            Patient = await therapistService.GetPatient(Model.PatientID);
+                Patient = await therapistService.GetPatient(Model.PatientID);
 
-            navigationService.RequestMenuRefresh();
+                navigationService.RequestMenuRefresh();
 
-            var m_timeRangeInfo = ReportPatientTimeRange.CreateAllPossibleTimeRanges();
-            TimeRangeInfoCircList = new LinkedList<ReportPatientTimeRange>(m_timeRangeInfo);
-            TimeRangeInfo = TimeRangeInfoCircList.First(l => l.TrendTimeRange == StatisticTypeResults.TrendTimeRange);
+                var m_timeRangeInfo = ReportPatientTimeRange.CreateAllPossibleTimeRanges();
+                TimeRangeInfoCircList = new LinkedList<ReportPatientTimeRange>(m_timeRangeInfo);
+                TimeRangeInfo = TimeRangeInfoCircList.First(l => l.TrendTimeRange == StatisticTypeResults.TrendTimeRange);
 
-            var m_threshold = ReportPatientThresholdSelectorModel.CreateAllDefinedThresholds();
-            ThresholdCircList = new LinkedList<RoundedValueWithUnit>(m_threshold);
-            Threshold = ThresholdCircList.ElementAt(1);
+                var m_threshold = ReportPatientThresholdSelectorModel.CreateAllDefinedThresholds();
+                ThresholdCircList = new LinkedList<RoundedValueWithUnit>(m_threshold);
+                Threshold = ThresholdCircList.ElementAt(1);
 
-            await UpdatePatientReport();
+                await UpdatePatientReport();
 
-            RaisePropertyChanged(nameof(PatientDisplayedName));
+                RaisePropertyChanged(nameof(PatientDisplayedName));
 
-            IsBusy = false;
+                IsBusy = false;
+            }
+            catch (Exception ex)
+            {
+                IsBusy = false;
+                ExceptionHandler.Handle(ex, "Initialize");
+            }
         }
 
         public void InitializeCommands()
