@@ -406,6 +406,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
             PrintReportCommand = new RelayCommand(async () =>
             {
+                if (executions.Count == 0)
+                {
+                    return;
+                }
                 IsBusy = true;
                 var printOut =
                     new PrintOutModel(
