@@ -291,6 +291,11 @@ namespace Evvanor.VR.ViewModel.ViewModels
                     this.SelectedDays = new ObservableCollection<DateTime>(this.Model.Note.DaysAssignedTo);
                     this.NoteWithSelectedDaysLoaded?.Invoke();
                 }
+                else
+                {
+                    this.SelectedDays = new ObservableCollection<DateTime>();
+                    this.IsMoreOptionsExpanded = false;
+                }
 
                 this._title = this.dialogService.GetText("editNote");
             }
