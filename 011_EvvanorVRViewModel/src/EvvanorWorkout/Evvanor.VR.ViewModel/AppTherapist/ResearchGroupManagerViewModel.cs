@@ -226,7 +226,9 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
             StartFirstWorkoutCommand = new RelayCommand(async () =>
             {
-
+              try
+              {
+                IsBusy = true;
                 // Get the first task id from the xtask xml
                 var xtask = XElement.Parse(SelectedMember.xTasks);
                 var taskid = Convert.ToInt64(xtask.Elements("Task").First().Value);
@@ -248,6 +250,12 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     SelectedMember.IsNewlyAdded = false;
 
                 RaisePropertyChanged(nameof(IsSelectedMemberNewlyAdded));
+                IsBusy = false;
+              }
+              catch (Exception ex)
+              {
+                IsBusy = false;
+              }
             });
         }
 
