@@ -714,7 +714,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
                         if (SelectedCategory.Subcategories.Any())
                         {
-                            subset.AddRange(SelectedCategory.Subcategories.Select(c => c.Tests.FirstOrDefault()));
+                            subset.AddRange(SelectedCategory.Subcategories.Select(c => c.Tests.FirstOrDefault()).Where(t => t != null));
                         }
                         else if (SelectedCategory.Tests.Any())
                         {
