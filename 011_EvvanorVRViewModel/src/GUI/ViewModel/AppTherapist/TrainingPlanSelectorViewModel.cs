@@ -302,8 +302,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist {
                             if(copiedTrainingPlan.ID == 0 && therapistService.CompanionServer != null) {
                                 var ssm = new ServerSelectorModel();
                                 await navigationService.AwaitableNavigate("Views/ServerSelectorView.xaml", ssm, Key);
-                                if(ssm.IsCanceled)
+                                if(ssm.IsCanceled) {
+                                    IsBusy = false;
                                     continue;
+                                }
                                 selectedServerType = ssm.ServerType;
                             }
                             copiedTrainingPlanId = await therapistService.CommitTrainingPlan(copiedTrainingPlan, therapistService.LoggedInTherapist.AdminID, "", selectedServerType);
@@ -349,8 +351,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist {
                         if(copiedTrainingPlan.ID == 0 && therapistService.CompanionServer != null) {
                             var ssm = new ServerSelectorModel();
                             await navigationService.AwaitableNavigate("Views/ServerSelectorView.xaml", ssm, Key);
-                            if(ssm.IsCanceled)
+                            if(ssm.IsCanceled) {
+                                IsBusy = false;
                                 continue;
+                            }
                             selectedServerType = ssm.ServerType;
                         }
                         copiedTrainingPlanId = await therapistService.CommitTrainingPlan(copiedTrainingPlan, therapistService.LoggedInTherapist.AdminID, therapistService.LoggedInTherapist.ID, selectedServerType);
@@ -482,6 +486,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist {
                     }
                 }
                 foreach(var fileBytes in bytesList) {
+                    try {
                     var trainingPlan = TrainingPlan.ParseEncryptedBytes(fileBytes);
                     if(trainingPlan != null) {
                         if(SelectedTab == UserType.Institutional) {
@@ -498,6 +503,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist {
                             selectedServerType = ssm.ServerType;
                         }
                         await therapistService.CommitTrainingPlan(trainingPlan, therapistService.LoggedInTherapist.AdminID, SelectedTab == UserType.Institutional ? string.Empty : therapistService.LoggedInTherapist.ID, selectedServerType);
+                    }
+                    } catch {
+                        await dialogService.ShowMessage("unableToUseSelectedFile", "", true);
+                        return;
                     }
                 }
                 await RefreshFilteredTrainingPlans.RunTask();
