@@ -208,6 +208,8 @@ namespace Evvanor.VR.ViewModel.AppTherapist{
 			try{
 				patient = await therapistService.GetPatientLight(Model.PatientID);
 			}catch(Exception e) { dialogService.ShowException("Fail to get patient. " + e, DialogImage.Error); return; }
+			if(_instances == null)
+				_instances = new ObservableCollection<Instance>();
 			if(therapistService.IsServerOnline && !patient.IsLocalOnly)
 				_instances.Add(new Instance(PatientPanelInstance.HomeInstance));
 			foreach(var x in trainingRoomService.TrainingRoom.PatientPanelInstances.OrderByDescending(e => e.PatientPanelInstance.ActiveHardwareId))
