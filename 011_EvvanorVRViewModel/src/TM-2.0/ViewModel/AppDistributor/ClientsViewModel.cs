@@ -575,6 +575,9 @@ namespace Evvanor.VR.ViewModel.AppDistributor
                     UpdateSelectedAdminSubscription(await distributorService.GetAdmin(SelectedAdmin.ID));
                     await UploadDataToSentinel();
                 }
+                catch (EvvanorException)
+                {
+                }
                 finally
                 {
                     IsBusy = false;
@@ -678,19 +681,21 @@ namespace Evvanor.VR.ViewModel.AppDistributor
             IsLoadingAdmins = true;
             try
             {
+                ObservableCollection<Admin> admins;
                 if (IsAllCountriesOptionSelected)
                 {
-                    Admins = await distributorService.GetAllAdmins();
+                    admins = await distributorService.GetAllAdmins();
                 }
                 else
                 {
-                    Admins = await distributorService.GetAdmins(Country);
+                    admins = await distributorService.GetAdmins(Country);
                 }
 
                 if (cancellationToken.IsCancellationRequested)
                 {
                     return;
                 }
+                Admins = admins;
                 SelectSentAdmin();
             }
             finally
@@ -721,6 +726,9 @@ namespace Evvanor.VR.ViewModel.AppDistributor
 
         private ObservableCollection<Admin> SortAdminsByChosenSorting(ObservableCollection<Admin> admins)
         {
+            if (IsAdminsSortedByLastName)
+                return SortPatientsByLastName(admins);
+
             return SortPatientsByInstitutionName(admins);
         }
 
