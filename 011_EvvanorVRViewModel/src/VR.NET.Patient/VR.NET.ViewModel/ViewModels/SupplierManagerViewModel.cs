@@ -162,9 +162,12 @@ namespace Evvanor.VR.ViewModel.ViewModels
             ChangeSupplierPasswordCommand = new RelayCommand(async () =>
             {
                 IsBusy = true;
+                string previousPassword = null;
+                bool passwordStored = false;
 
                 try
                 {
+                    previousPassword = this._model.SupplierToManage.Password;
                     var upcm = new UserPasswordChangeModel() { User = this._model.SupplierToManage };
 
                     await navigationService.AwaitableNavigate("SharedViews/UserPasswordChangeView.xaml", upcm, this.Key);
@@ -173,12 +176,18 @@ namespace Evvanor.VR.ViewModel.ViewModels
                     {
                         // update distributor's password on the server
                         await supplierService.ChangeSupplierPassword(Model.SupplierToManage.ID, Model.SupplierToManage.Password);
+                        passwordStored = true;
 
                         await printSupplierDetails();
                     }
                 }
                 catch (EvvanorException)
                 {
+                    if (!passwordStored && Model?.SupplierToManage != null)
+                    {
+                        Model.SupplierToManage.Password = previousPassword;
+                    }
+
                     IsBusy = false;
                 }
 
