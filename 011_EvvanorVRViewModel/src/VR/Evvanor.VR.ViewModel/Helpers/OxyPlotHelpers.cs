@@ -105,6 +105,7 @@ namespace Evvanor.VR.ViewModel.Helpers
                     Height = current.Height,
                     ImageSource = current.ImageSource,
                     X = current.X,
+                    Y = current.Y,
                     OffsetX = current.OffsetX,
                     OffsetY = current.OffsetY,
                 };
