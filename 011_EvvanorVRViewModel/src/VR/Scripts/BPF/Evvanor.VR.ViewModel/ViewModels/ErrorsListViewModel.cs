@@ -179,7 +179,7 @@ namespace Evvanor.VR.ViewModel.ViewModels
                 catch (Exception)
                 {
                     IsBusy = false;
-                    return;
+                    throw;
                 }
 
                 _comment = string.Empty;
@@ -197,7 +197,10 @@ namespace Evvanor.VR.ViewModel.ViewModels
             {
                 string logFilename = "VRlog-" + System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + ".bplog";
 
-                File.Copy(logPath, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), logFilename), true);
+                if (File.Exists(logPath))
+                {
+                    File.Copy(logPath, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), logFilename), true);
+                }
 
                 await dialogService.ShowMessage("sendLog", "", true);
 
