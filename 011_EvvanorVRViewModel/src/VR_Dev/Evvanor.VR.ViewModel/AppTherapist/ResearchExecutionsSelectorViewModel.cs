@@ -574,7 +574,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                           if (workoutSummary != null)
                           {
                               await therapistService.RemovePatientFromResearchGroup(Model.Research.ID, patient.PatientId);
-                              Model.InputList.Remove(workoutSummary);
+                              foreach (var summary in Model.InputList.Where(e => e.PatientId == patient.PatientId).ToList())
+                              {
+                                  Model.InputList.Remove(summary);
+                              }
                               fillPlaceHolders(Model.InputList);
                               IsBusy = false;
 
