@@ -326,8 +326,16 @@ namespace Evvanor.VR.ViewModel.AppProducer
 
                 if (modifiedXData != "")
                 {
+                    string previousXData = SelectedSupplier.xAllowedModules;
                     SelectedSupplier.xAllowedModules = modifiedXData;
-                    await producerService.UpdateSupplier(SelectedSupplier);
+                    try
+                    {
+                        await producerService.UpdateSupplier(SelectedSupplier);
+                    }
+                    catch (EvvanorException)
+                    {
+                        SelectedSupplier.xAllowedModules = previousXData;
+                    }
                 }
 
                 RaisePropertyChanged(nameof(AllowedModulesForSelectedSupplier));
@@ -493,7 +501,11 @@ namespace Evvanor.VR.ViewModel.AppProducer
 
             if(idOfSelectedSupplier != "")
             {
-                selectSupplier(Suppliers.FirstOrDefault(x => x.ID == idOfSelectedSupplier));
+                Supplier previouslySelected = Suppliers.FirstOrDefault(x => x.ID == idOfSelectedSupplier);
+                if (previouslySelected != null)
+                {
+                    selectSupplier(previouslySelected);
+                }
             }
         }
 
