@@ -250,7 +250,15 @@ namespace Evvanor.VR.ViewModel.AppSupplier
 
             ManageDistributorInventoryCommand = new RelayCommand(async () =>
             {
-                var supplierFromDb = await supplierService.GetDistributor(SelectedDistributor.ID);
+                Distributor supplierFromDb;
+                try
+                {
+                    supplierFromDb = await supplierService.GetDistributor(SelectedDistributor.ID);
+                }
+                catch (EvvanorException)
+                {
+                    return;
+                }
                 var model = new DistributorInventoryModel(supplierFromDb);
 
                 await navigationService.Navigate("DistributorViews/DistributorInventoryView.xaml", Key, model);
@@ -375,7 +383,12 @@ namespace Evvanor.VR.ViewModel.AppSupplier
                     try
                     {
                         if (supplierService != null)
-                            NotesAboutSelectedDistributor = await supplierService.GetDistributorNotes(selectedDistributor.ID);
+                        {
+                            var notes = await supplierService.GetDistributorNotes(selectedDistributor.ID);
+                            if (selectedDistributor != SelectedDistributor)
+                                return;
+                            NotesAboutSelectedDistributor = notes;
+                        }
                     }
                     catch (EvvanorException)
                     {
