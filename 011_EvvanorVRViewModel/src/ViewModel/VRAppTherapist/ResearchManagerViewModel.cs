@@ -351,6 +351,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 {
                     IsBusy = true;
                     summaries = await therapistService.GetResearchWorkoutsSummaries(this.Model.Research.ID);
+                    IsBusy = false;
                 }
                 catch
                 {
@@ -411,7 +412,8 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 catch(EvvanorException)
                 {
                     IsBusy = false;
-                    //do nothing
+                    //stay on the screen so the research is kept
+                    return;
                 }
                 await navigationService.GoBack(this.Key);
             });//validate research and commit research
