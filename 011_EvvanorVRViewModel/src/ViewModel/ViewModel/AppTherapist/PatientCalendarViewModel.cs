@@ -507,6 +507,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         IsBusy = false;
         await refreshWorkoutDays();
+        refreshWorkoutsInSelectedDays();
       });
 
       ScheduleWorkoutToSelectedDaysCommand = new RelayCommand(async () =>
