@@ -57,12 +57,12 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
                 bL1.MinimumX = minX;
                 bL1.MaximumX = maxX;
                 bL1.MinimumY = barBottom;
-                bL1.MaximumY = barTop;
+                bL1.MaximumY = 0;
                 var bL2 = new RectangleAnnotation { Layer = AnnotationLayer.BelowSeries };
                 bL2.Fill = ColorTwoBackground;
                 bL2.MinimumX = minX;
                 bL2.MaximumX = maxX;
-                bL2.MinimumY = barBottom;
+                bL2.MinimumY = 0;
                 bL2.MaximumY = barTop;
                 plotmodel.Annotations.Add(bL1);
                 plotmodel.Annotations.Add(bL2);
