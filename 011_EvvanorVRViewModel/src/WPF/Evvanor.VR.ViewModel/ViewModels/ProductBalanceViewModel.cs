@@ -371,12 +371,14 @@ namespace Evvanor.VR.ViewModel.ViewModels
             {
                 try
                 {
-                    Product matchingProduct = GetMatchingProduct(givebacks[i]);
-                    if (matchingProduct != null)
+                    if (GetMatchingProduct(givebacks[i]) != null)
                     {
                         await UpdateGivebackAdminName(givebacks[i]);
-                        var newBalanceItem = new GivebackBalanceItem(givebacks[i], matchingProduct);
-                        givebackBalanceItems.Add(newBalanceItem);
+                        foreach (Product matchingProduct in givebacks[i].Products.Where(p => p.Id == Model.SelectedInventoryProduct.Id))   // Giveback can contain multiple matching product versions
+                        {
+                            var newBalanceItem = new GivebackBalanceItem(givebacks[i], matchingProduct);
+                            givebackBalanceItems.Add(newBalanceItem);
+                        }
                     }
                 }
                 catch (Exception e)
