@@ -297,8 +297,8 @@ namespace Evvanor.VR.ViewModel
 
             for (int i = 0; i < xPoints.Count; i++)
             {
-                double x = Convert.ToDouble(xPoints[i].Attribute("v").Value);
-                double y = Convert.ToDouble(yPoints[i].Attribute("v").Value);
+                double x = Convert.ToDouble(xPoints[i].Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
+                double y = Convert.ToDouble(yPoints[i].Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
                 result.Add(new Point(x, y));
             }
 
@@ -408,7 +408,7 @@ namespace Evvanor.VR.ViewModel
             {
                 DateTime time2 = new DateTime(Convert.ToInt64(xPointsOpened[i].Attribute("t").Value));
                 double val1 = (time2.TimeOfDay - currentTime.TimeOfDay).TotalSeconds;
-                double val2 = Convert.ToDouble(xPointsOpened[i].Attribute("v").Value);
+                double val2 = Convert.ToDouble(xPointsOpened[i].Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
                 pathEyeOpenedSeries.Points.Add(new DataPoint(val1, val2));
             }
             currentTime = new DateTime(Convert.ToInt64(xPointsClosed[0].Attribute("t").Value));
@@ -416,7 +416,7 @@ namespace Evvanor.VR.ViewModel
             {
                 DateTime time2 = new DateTime(Convert.ToInt64(xPointsClosed[i].Attribute("t").Value));
                 var val1 = (time2.TimeOfDay - currentTime.TimeOfDay).TotalSeconds;
-                var val2 = Convert.ToDouble(xPointsClosed[i].Attribute("v").Value);
+                var val2 = Convert.ToDouble(xPointsClosed[i].Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
                 pathEyeClosedSeries.Points.Add(new DataPoint(val1, val2));
             }
             tempPlot.Series.Add(pathEyeOpenedSeries);
@@ -628,7 +628,7 @@ namespace Evvanor.VR.ViewModel
                 column.Add(FormatValueHeader(unit));
                 foreach (var item in xStatistic.Elements())
                 {
-                    double value = double.Parse(item.Attribute("v").Value);
+                    double value = double.Parse(item.Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
                     column.Add(FormatValue(value, unit, (StatisticCategories)category, type));
                 }
                 return column;

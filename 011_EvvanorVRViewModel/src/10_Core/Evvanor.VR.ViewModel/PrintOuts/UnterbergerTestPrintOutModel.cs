@@ -218,7 +218,7 @@ namespace Evvanor.VR.ViewModel
                 textColumn.Add(FormatValueHeader(unit));
                 foreach (XElement xElement in xStatistic.Elements())
                 {
-                    double v = Double.Parse(xElement.Attribute("v").Value);
+                    double v = Double.Parse(xElement.Attribute("v").Value, System.Globalization.CultureInfo.InvariantCulture);
                     textColumn.Add(FormatValue(v, unit, (StatisticCategories)categoryId, type));
                 }
                 return textColumn;
