@@ -153,8 +153,8 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             }
             else
             {
-                LeftLegConfiguration = sigmaParam.LeftLegConfiguration;
-                RightLegConfiguration = sigmaParam.RightLegConfiguration;
+                LeftLegConfiguration = new SigmaLegConfiguration(sigmaParam.LeftLegConfiguration);
+                RightLegConfiguration = new SigmaLegConfiguration(sigmaParam.RightLegConfiguration);
             }
             
             ConfigurationOption = sigmaParam.ConfigurationOption;
