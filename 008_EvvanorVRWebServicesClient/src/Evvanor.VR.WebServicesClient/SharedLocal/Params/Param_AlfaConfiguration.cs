@@ -262,12 +262,17 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             _configurationOption = ConfigurationOptions.Custom;
 
 
-            RightLegConfiguration.Angle = int.Parse(xElement.Element("RightLegConfiguration").Element("Angle").Value);
-            RightLegConfiguration.AnkleNum = int.Parse(xElement.Element("RightLegConfiguration").Element("AnkleNum").Value);
+            RightLegConfiguration.Angle = ParseNullableInt(xElement.Element("RightLegConfiguration").Element("Angle").Value);
+            RightLegConfiguration.AnkleNum = ParseNullableInt(xElement.Element("RightLegConfiguration").Element("AnkleNum").Value);
             RightLegConfiguration.AnkleLetter = xElement.Element("RightLegConfiguration").Element("AnkleLetter").Value;
-            LeftLegConfiguration.Angle = int.Parse(xElement.Element("LeftLegConfiguration").Element("Angle").Value);
-            LeftLegConfiguration.AnkleNum = int.Parse(xElement.Element("LeftLegConfiguration").Element("AnkleNum").Value);
+            LeftLegConfiguration.Angle = ParseNullableInt(xElement.Element("LeftLegConfiguration").Element("Angle").Value);
+            LeftLegConfiguration.AnkleNum = ParseNullableInt(xElement.Element("LeftLegConfiguration").Element("AnkleNum").Value);
             LeftLegConfiguration.AnkleLetter = xElement.Element("LeftLegConfiguration").Element("AnkleLetter").Value;
+        }
+
+        private static int? ParseNullableInt(string value)
+        {
+            return string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value);
         }
 
         public override bool IsParamEqual(IParam param)
