@@ -139,7 +139,8 @@ namespace Evvanor.VR.WebServicesClient
 
         public double AvgResultInStatisticTypeRelativelyTo(int indexOfFirstExecution)
         {
-            return Configs.Average(e => e.AvgResultInConfigRelativelyTo(indexOfFirstExecution));
+            var results = Configs.Select(e => e.AvgResultInConfigRelativelyTo(indexOfFirstExecution)).Where(r => r != int.MinValue).ToList();
+            return results.Count > 0 ? results.Average() : int.MinValue;
         }
     }
 }
