@@ -577,7 +577,16 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                             }
                             foreach (byte[] bytes in bytesList)
                             {
-                                var wt = new WorkoutTemplate(WorkoutTemplate.ParseEncryptedBytes(bytes).ToString());
+                                WorkoutTemplate wt;
+                                try
+                                {
+                                    wt = new WorkoutTemplate(WorkoutTemplate.ParseEncryptedBytes(bytes).ToString());
+                                }
+                                catch
+                                {
+                                    await dialogService.ShowMessage("unableToUseSelectedFile", "");
+                                    return;
+                                }
                                 if (wt == null)
                                 {
                                     continue;
