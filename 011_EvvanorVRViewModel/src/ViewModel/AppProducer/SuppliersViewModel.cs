@@ -13,6 +13,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Evvanor.VR.ViewModel.AppProducer
@@ -322,7 +323,16 @@ namespace Evvanor.VR.ViewModel.AppProducer
                     xData = new XElement("AllowedModules").ToString();
                 }
 
-                string modifiedXData = await editXData(xData);
+                string modifiedXData;
+                try
+                {
+                    modifiedXData = await editXData(xData);
+                }
+                catch (XmlException)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 if (modifiedXData != "")
                 {
@@ -552,7 +562,11 @@ namespace Evvanor.VR.ViewModel.AppProducer
                 {
                     try
                     {
-                        NotesAboutSelectedSupplier = await producerService.GetSupplierNotes(SelectedSupplier.ID);
+                        var supplier = SelectedSupplier;
+                        var notes = await producerService.GetSupplierNotes(supplier.ID);
+                        if (supplier != SelectedSupplier)
+                            return;
+                        NotesAboutSelectedSupplier = notes;
                     }
                     catch (EvvanorException)
                     {
