@@ -778,7 +778,11 @@ namespace Evvanor.VR.ViewModel.AppDistributor
                 {
                     try
                     {
-                        NotesAboutSelectedClient = await distributorService.GetAdminNotes(SelectedAdmin.ID);
+                        var admin = SelectedAdmin;
+                        var notes = await distributorService.GetAdminNotes(admin.ID);
+                        if (admin != SelectedAdmin)
+                            return;
+                        NotesAboutSelectedClient = notes;
                     }
                     catch (EvvanorException)
                     {
