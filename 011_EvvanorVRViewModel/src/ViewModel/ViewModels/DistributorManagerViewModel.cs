@@ -211,6 +211,8 @@ namespace Evvanor.VR.ViewModel.ViewModels
             ChangeDistributorPasswordCommand = new RelayCommand(async () =>
             {
                 IsBusy = true;
+                string previousPassword = _model.DistributorToManage.Password;
+                bool passwordStored = false;
                 try
                 {
                     UserPasswordChangeModel upcm = new UserPasswordChangeModel() { User = _model.DistributorToManage };
@@ -218,11 +220,14 @@ namespace Evvanor.VR.ViewModel.ViewModels
                     if (upcm.PasswordChanged)
                     {
                         await distributorService.ChangeDistributorPassword(Model.DistributorToManage.ID, Model.DistributorToManage.Password);
+                        passwordStored = true;
                         await printDistributorDetails();
                     }
                 }
                 catch (EvvanorException)
                 {
+                    if (!passwordStored)
+                        Model.DistributorToManage.Password = previousPassword;
                     IsBusy = false;
                 }
                 IsBusy = false;
