@@ -22,6 +22,14 @@ namespace Evvanor.Tests.Client
         }
 
         [Fact]
+        public void A_treadmill_speed_with_a_fraction_is_read_back_from_its_xml()
+        {
+            var param = BaseParam.CreateParamInstance(new ParamTreadmillSpeed { ValueKmh = 5.5 }.Serialize(), null);
+
+            Assert.Equal(5.5, Assert.IsType<ParamTreadmillSpeed>(param).ValueKmh);
+        }
+
+        [Fact]
         public void The_client_session_info_crosses_the_wire_into_the_server_twin()
         {
             var sent = new ClientServer.SessionInfo(ClientServer.UserType.Therapist, "therapist@1", "admin1", "token", 7, "extra");
@@ -49,6 +57,19 @@ namespace Evvanor.Tests.Client
             Assert.Equal(ClientServer.WorkoutSegment.SegmentTypes.Evaluation, segment.Type);
             Assert.Equal(ClientServer.HardwareType.KinectOne, segment.DeviceRequired.Id);
             Assert.Equal(5, segment.Duration);
+            Assert.NotEqual(Guid.Empty, received.RuntimeTemplateGuid);
+            Assert.True(received.IsAvailable);
+        }
+
+        [Fact]
+        public void A_patient_sent_to_the_server_keeps_its_data_on_the_client()
+        {
+            var patient = new ClientServer.Patient { ID = "patient1", FirstName = "Anna", LastName = "Novak", Email = "anna@example.org" };
+
+            var received = RoundTrip<ClientServer.Patient, ClientServer.Patient>(patient);
+
+            Assert.Equal(("Anna", "Novak", "anna@example.org"), (patient.FirstName, patient.LastName, patient.Email));
+            Assert.Equal(("Anna", "Novak", "anna@example.org"), (received.FirstName, received.LastName, received.Email));
         }
 
         internal static TTo RoundTrip<TFrom, TTo>(TFrom value)

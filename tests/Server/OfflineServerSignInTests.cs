@@ -44,6 +44,7 @@ namespace Evvanor.Tests.Server
         {
             Assert.True(Server.CheckSession(TherapistSession));
             Assert.False(Server.CheckSession(new SessionInfo { Type = UserType.Therapist, UserId = TherapistId, SessionToken = "forged", ProtocolVer = VRConsts.ProtocolVersion }));
+            Assert.False(Server.CheckSession(new SessionInfo { Type = UserType.Therapist, UserId = "nobody", SessionToken = "forged", ProtocolVer = VRConsts.ProtocolVersion }));
 
             Server.LogError("Mobile app", "crashed on start");
             Assert.Contains("crashed on start", Scalar("SELECT ErrorMessage FROM Errors WHERE Method = 'LogError' AND Param1 = 'Mobile app'"));

@@ -9,8 +9,10 @@ using Evvanor.Common;
 using Evvanor.Common.Server;
 using Evvanor.Common.Utility;
 using Evvanor.Tests.Business;
+using Evvanor.VR.Business.AppAdmin;
 using Evvanor.VR.Business.AppTherapist;
 using Evvanor.VR.Contracts;
+using Evvanor.VR.Contracts.AppAdmin;
 using Evvanor.VR.Contracts.AppTherapist;
 using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.Helpers;
@@ -59,6 +61,14 @@ namespace Evvanor.Tests.ViewModel
             var task = Assert.Single(workout.Elements("task"));
             Assert.Equal("10", (string)task.Attribute("id"));
             Assert.Equal("6", Assert.Single(task.Element("statistics").Elements("statistic")).Value);
+
+            // The admin panel's export: the same workout, without the patient's names, which only the therapist service looks up.
+            var adminService = new AdminService(InstanceFactory.GetInstance<IServer>(), Dialogs);
+            await adminService.LoginAdmin(AdminId, AdminPassword);
+            InstanceFactory.RegisterInstance<IAdminService>(adminService);
+            InstanceFactory.GetInstance<ISharedService>().PanelType = UserType.Admin;
+            var adminWorkout = Assert.Single((await new ExportDataHelper(DateTime.Today, DateTime.Today).GetWorkoutsAsXElement()).Element("OfflineServer").Elements("workout"));
+            Assert.Equal("patient1", (string)adminWorkout.Attribute("patientId"));
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using Evvanor.VR.Business.Shared;
 using Evvanor.VR.Contracts;
 using Evvanor.VR.Contracts.AppAdmin;
 using Evvanor.VR.Contracts.AppTherapist;
+using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.ViewModel.ViewModels;
 using Evvanor.VR.WebServicesClient.Server;
 using Xunit;
@@ -82,6 +83,19 @@ namespace Evvanor.Tests.ViewModel
             Assert.Equal(AdminId, InstanceFactory.GetInstance<User>().ID);
             Assert.True(InstanceFactory.HasRegistered<ITradeService>());
             Assert.Equal("AdminViews/AdminDashboardView.xaml", pages.Pages.Last());
+        }
+
+        [Fact]
+        public void AfterASandboxLeftWithoutAnInstitutionTheTherapistSignsInToTheServer()
+        {
+            pages.SubPages["SharedViews/SandboxInfoView.xaml"] = p => ((SandboxInfoModel)p).AdminLogin = "";
+            login.PanelType = UserType.Therapist;
+            login.GoToSandboxCommand.Execute(null);
+            WaitUntil(() => !login.IsBusy);
+            Assert.IsType<TherapistService>(InstanceFactory.GetInstance<ITherapistService>());
+
+            SignIn(UserType.Therapist, TherapistId, TherapistPassword);
+            Assert.Contains("operationFailedDoYouWantToTryAgain", Dialogs.Shown);
         }
 
         public override void Dispose()
