@@ -320,12 +320,12 @@ namespace Evvanor.VR.Business.AppTherapist
 
             var reorderedWeekDays = new List<bool>();
 
-            var fatherStart = ((int)startDate.DayOfWeek + 6) % 7;
+            var startDayOfWeek = ((int)startDate.DayOfWeek + 6) % 7;
 
             // Reorder weekdays list according to the starting day
             for (int day = 0; day < 7; day++)
             {
-                reorderedWeekDays.Add(weekDays[(fatherStart + day) % 7]);
+                reorderedWeekDays.Add(weekDays[(startDayOfWeek + day) % 7]);
             }
 
             int minuteCounter = 0;
