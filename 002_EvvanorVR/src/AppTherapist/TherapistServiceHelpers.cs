@@ -288,7 +288,7 @@ namespace Evvanor.VR.Business.AppTherapist
                             {
                                 if (!result.ContainsKey(categoryId))
                                 {
-                                    result.Add(Convert.ToInt32(categoryId), new List<int>());
+                                    result.Add(categoryId, new List<int>());
                                 }
                                 // Add the task-id into dictionary with the number of category
                                 if (!result[categoryId].Contains(taskId))
