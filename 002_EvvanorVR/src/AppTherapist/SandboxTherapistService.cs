@@ -1473,10 +1473,10 @@ namespace Evvanor.VR.Business.AppTherapist
             {
                 try
                 {
-                    Admin localAdmin3 = TherapistSandbox.Admin;
-                    localAdmin3.xSubscription = await CompanionServer.GetAdminSubscriptionAsync(localAdmin3.ID, VRConsts.ProtocolVersion);
+                    Admin companionAdmin = TherapistSandbox.Admin;
+                    companionAdmin.xSubscription = await CompanionServer.GetAdminSubscriptionAsync(companionAdmin.ID, VRConsts.ProtocolVersion);
                     InstanceFactory.RegisterInstance(sessionInfo, "WS");
-                    InstanceFactory.RegisterInstance(localAdmin3, "WS");
+                    InstanceFactory.RegisterInstance(companionAdmin, "WS");
                 }
                 catch
                 { }
