@@ -40,8 +40,7 @@ namespace Evvanor.VR.Business.AppTherapist
 
         public static Task NotAvailableInSandboxModeInfo(IDialogService dialogService, string caption = "")
         {
-            string msg = "operationIsNotPossibleInSandboxMode";
-            return dialogService.ShowMessage(msg, caption, true);
+            return dialogService.ShowMessage("operationIsNotPossibleInSandboxMode", caption, true);
         }
         #endregion
 
@@ -128,8 +127,7 @@ namespace Evvanor.VR.Business.AppTherapist
                     await HandleStandardServerCheckFaults(type);
                     if (type == EvvanorExceptionType.UserDoesntExist)
                     {
-                        string msg = "InvalidLoginOrPassword";
-                        await dialogService.ShowMessage(msg, "", true);
+                        await dialogService.ShowMessage("InvalidLoginOrPassword", "", true);
                         throw new EvvanorException(EvvanorExceptionType.UserDoesntExist);
                     }
                     return false;
@@ -157,8 +155,7 @@ namespace Evvanor.VR.Business.AppTherapist
                     await HandleStandardServerCheckFaults(type);
                     if (type == EvvanorExceptionType.LoginOrPasswordIncorrect)
                     {
-                        string msg = "InvalidLoginOrPassword";
-                        await dialogService.ShowMessage(msg, "", true);
+                        await dialogService.ShowMessage("InvalidLoginOrPassword", "", true);
                         throw new EvvanorException(EvvanorExceptionType.LoginOrPasswordIncorrect);
                     }
                     return false;
@@ -290,8 +287,7 @@ namespace Evvanor.VR.Business.AppTherapist
                 {
                     if (type == EvvanorExceptionType.NewPasswordMatchesOldPassword)
                     {
-                        string msg = "newPasswordMatchesOldPassword";
-                        await dialogService.ShowMessage(msg, "", true);
+                        await dialogService.ShowMessage("newPasswordMatchesOldPassword", "", true);
                         throw new EvvanorException(EvvanorExceptionType.NewPasswordMatchesOldPassword);
                     }
                     return false;
@@ -346,8 +342,7 @@ namespace Evvanor.VR.Business.AppTherapist
                 {
                     if (type == EvvanorExceptionType.LoginAlreadyInUse)
                     {
-                        string msg = "loginInUse";
-                        await dialog.ShowMessage(msg, "", true);
+                        await dialog.ShowMessage("loginInUse", "", true);
                         throw new EvvanorException(EvvanorExceptionType.LoginAlreadyInUse);
                     }
                     return false;
@@ -372,8 +367,7 @@ namespace Evvanor.VR.Business.AppTherapist
                 {
                     if (type == EvvanorExceptionType.LoginAlreadyInUse)
                     {
-                        string msg = "loginInUse";
-                        await dialog.ShowMessage(msg, "", true);
+                        await dialog.ShowMessage("loginInUse", "", true);
                         throw new EvvanorException(EvvanorExceptionType.LoginAlreadyInUse);
                     }
                     return false;
@@ -577,8 +571,7 @@ namespace Evvanor.VR.Business.AppTherapist
                 {
                     if (type == EvvanorExceptionType.NewPasswordMatchesOldPassword)
                     {
-                        string msg = "newPasswordMatchesOldPassword";
-                        await dialogService.ShowMessage(msg, "", true);
+                        await dialogService.ShowMessage("newPasswordMatchesOldPassword", "", true);
                         throw new EvvanorException(EvvanorExceptionType.NewPasswordMatchesOldPassword);
                     }
                     return false;
@@ -630,8 +623,7 @@ namespace Evvanor.VR.Business.AppTherapist
         {
             if (string.IsNullOrEmpty(workout.xResults))
             {
-                var wo = await GetPatientWorkout(patientID, workout.TimePlanned);
-                workout = wo;
+                workout = await GetPatientWorkout(patientID, workout.TimePlanned);
             }
 
             if (workout.IsResearchWorkout)
@@ -766,8 +758,7 @@ namespace Evvanor.VR.Business.AppTherapist
                 {
                     if (type == EvvanorExceptionType.WorkoutDoesntExist)
                     {
-                        string msg = "workoutDoesntExist";
-                        await dialogService.ShowMessage(msg, "", true);
+                        await dialogService.ShowMessage("workoutDoesntExist", "", true);
                         return true;
                     }
                     return false;
@@ -1298,8 +1289,7 @@ namespace Evvanor.VR.Business.AppTherapist
                 {
                     if (type == EvvanorExceptionType.PatientIsAlreadyAdded)
                     {
-                        string msg = "patientIsAlreadyAdded";
-                        await dialogService.ShowMessage(msg, "", true);
+                        await dialogService.ShowMessage("patientIsAlreadyAdded", "", true);
                         return true;
                     }
                     return false;
@@ -1445,12 +1435,10 @@ namespace Evvanor.VR.Business.AppTherapist
             switch (type)
             {
                 case EvvanorExceptionType.ServerProtocolVersionTooLow:
-                    string msg1 = "serverProtocolVersionTooLow";
-                    await dialogService.ShowMessage(msg1, "", true);
+                    await dialogService.ShowMessage("serverProtocolVersionTooLow", "", true);
                     throw new EvvanorException(EvvanorExceptionType.ServerProtocolVersionTooLow);
                 case EvvanorExceptionType.ClientProtocolVersionTooLow:
-                    string msg2 = "clientProtocolVersionTooLow";
-                    await dialogService.ShowMessage(msg2, "", true);
+                    await dialogService.ShowMessage("clientProtocolVersionTooLow", "", true);
                     throw new EvvanorException(EvvanorExceptionType.ClientProtocolVersionTooLow);
             }
         }
