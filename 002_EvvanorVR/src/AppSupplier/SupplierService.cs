@@ -41,9 +41,9 @@ namespace Evvanor.VR.Business.AppSupplier
                 try
                 {
                     ISharedService sharedService = InstanceFactory.GetInstance<ISharedService>();
-                    var x = await server.CheckAppVersionExAsync(StaticHelpers.ConvertTagToVersion("2025.1"), VRConsts.ProtocolVersion,
+                    var versionCheckResult = await server.CheckAppVersionExAsync(StaticHelpers.ConvertTagToVersion("2025.1"), VRConsts.ProtocolVersion,
                                                                        UserType.Supplier.ToString(), "2025.1");
-                    await sharedService.AnnounceVersionCheckResult(x);
+                    await sharedService.AnnounceVersionCheckResult(versionCheckResult);
 
                     _loggedInSupplier = await server.LoginSupplierAsync(login, password);
                     InstanceFactory.RegisterInstance(new SessionInfo(UserType.Supplier, _loggedInSupplier.ID, String.Empty, _loggedInSupplier.SessionToken, VRConsts.ProtocolVersion, ""));
