@@ -172,9 +172,9 @@ namespace Evvanor.VR.Business.AppAdmin
             {
                 try
                 {
-                    var SharedService = InstanceFactory.GetInstance<ISharedService>();
+                    var sharedService = InstanceFactory.GetInstance<ISharedService>();
                     var resp = await server.CheckAppVersionExAsync(Common.Utility.StaticHelpers.ConvertTagToVersion("2025.1"), VRConsts.ProtocolVersion, UserType.Admin.ToString(), "2025.1");
-                    await SharedService.AnnounceVersionCheckResult(resp);
+                    await sharedService.AnnounceVersionCheckResult(resp);
 
                     _loggedInAdmin = await server.LoginAdminAsync(login, password);
                     var mainSessionInfo = new SessionInfo(UserType.Admin, _loggedInAdmin.ID, "", _loggedInAdmin.SessionToken, VRConsts.ProtocolVersion, "");
@@ -182,7 +182,7 @@ namespace Evvanor.VR.Business.AppAdmin
                     InstanceFactory.RegisterInstance(_loggedInAdmin);
                     
                     var mainServerType = InstanceFactory.GetInstance<ServerTypes>();
-                    var windowsService = (mainServerType == ServerTypes.LocalAsService) ? await SharedService.GetLocalhostLocalServer(15) : await SharedService.GetWindowsServiceServer(15);
+                    var windowsService = (mainServerType == ServerTypes.LocalAsService) ? await sharedService.GetLocalhostLocalServer(15) : await sharedService.GetWindowsServiceServer(15);
 
                     if (windowsService != null)
                     {
