@@ -14,8 +14,7 @@ namespace Evvanor.VR.Business.Sandbox
 
         public void SetContent(T newContent)
         {
-            var copyObject = CopyObject(newContent);
-            _content = copyObject;
+            _content = CopyObject(newContent);
         }
 
         public T GetOriginObject() => _content;
