@@ -710,7 +710,7 @@ namespace Evvanor
                                 return false;
                             }
 
-                            offset += 16;
+                            offset += BlockSize;
 
                             if (offset >= data.Length)
                             {
