@@ -252,8 +252,8 @@ namespace Evvanor.VR.Services
                 if(oldPath == GetNavigationPathKey() && frame != null && frame.CurrentSource != null)
                 {
                     var currentSource = frame.CurrentSource.ToString();
-                    var sourceSource = frame.Source.ToString();
-                    if(currentSource == oldUri && sourceSource == oldUri)
+                    var source = frame.Source.ToString();
+                    if(currentSource == oldUri && source == oldUri)
                     {
                         break;
                     }
