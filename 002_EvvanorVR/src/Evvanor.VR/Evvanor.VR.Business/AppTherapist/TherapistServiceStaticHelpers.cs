@@ -242,9 +242,8 @@ namespace Evvanor.VR.Business.AppTherapist
                 int plusDayIndex = GetDayIndex(rotatedWeekList, element.InWeekIndex);
 
                 var dayDate = stDate_wk.AddDays(plusDayIndex);
-                var serverData = dayDate;
 
-                var dt = serverData.Ticks;
+                var dt = dayDate.Ticks;
                 dt += timeOfDayTicks;
                 dt += hourMin.Ticks;
 
