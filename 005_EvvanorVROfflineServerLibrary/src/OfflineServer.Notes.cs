@@ -389,10 +389,10 @@ namespace Evvanor.VR.OfflineServerLibrary
                 dbConnection.Open();
                 try
                 {
-                    SQLiteCommand removeCommand = new SQLiteCommand("UPDATE Protocols SET xProtocol = @xProtocol WHERE ProtocolID = @ProtocolID", dbConnection);
-                    removeCommand.Parameters.Add(new SQLiteParameter("@ProtocolID", protocolID));
-                    removeCommand.Parameters.Add(new SQLiteParameter("@xProtocol", xProtocol));
-                    removeCommand.ExecuteNonQuery();
+                    SQLiteCommand updateCommand = new SQLiteCommand("UPDATE Protocols SET xProtocol = @xProtocol WHERE ProtocolID = @ProtocolID", dbConnection);
+                    updateCommand.Parameters.Add(new SQLiteParameter("@ProtocolID", protocolID));
+                    updateCommand.Parameters.Add(new SQLiteParameter("@xProtocol", xProtocol));
+                    updateCommand.ExecuteNonQuery();
                 }
                 finally
                 {

@@ -317,7 +317,7 @@ namespace Evvanor.VR.OfflineServerLibrary
             {
                 connection.Open();
 
-                var msgEntityID = string.Empty;
+                var assignedTherapistID = string.Empty;
 
                 using (var cmd = new SQLiteCommand("SELECT AssignedTherapistStringID FROM Patients WHERE PatientStringID = @PatientStringID", connection))
                 {
@@ -327,9 +327,9 @@ namespace Evvanor.VR.OfflineServerLibrary
                     {
                         while (rdr.Read())
                         {
-                            msgEntityID = rdr.IsDBNull(0) ? null : rdr.GetString(0);
+                            assignedTherapistID = rdr.IsDBNull(0) ? null : rdr.GetString(0);
                         }
-                        return msgEntityID;
+                        return assignedTherapistID;
                     }
                 }
             }

@@ -758,8 +758,8 @@ namespace Evvanor.VR.OfflineServerLibrary
             try
             {
                 conn.Open();
-                SQLiteCommand test = new SQLiteCommand("SELECT Value FROM DBValues WHERE Key = 'xModulesDatabase'", conn);
-                SQLiteDataReader reader = test.ExecuteReader();
+                SQLiteCommand command = new SQLiteCommand("SELECT Value FROM DBValues WHERE Key = 'xModulesDatabase'", conn);
+                SQLiteDataReader reader = command.ExecuteReader();
 
                 while (reader.Read())
                 {

@@ -240,9 +240,9 @@ namespace Evvanor.VR.OfflineServerLibrary
 
                 string GetAdminID(SQLite.SQLiteConnection dbConnection)
                 {
-                    var query2 = new SQLite.SQLiteCommand($"SELECT AdminStringID FROM Admins", dbConnection);
-                    var result2 = query2.ExecuteScalar();
-                    return (string)result2;
+                    var query = new SQLite.SQLiteCommand($"SELECT AdminStringID FROM Admins", dbConnection);
+                    var result = query.ExecuteScalar();
+                    return (string)result;
                 }
 
                 List<WorkoutDataForAnalytics> GetWorkouts(SQLite.SQLiteConnection dbConnection)
