@@ -230,9 +230,9 @@ namespace Evvanor.VR.OfflineServerLibrary
             {
                 throwIfBadProtocolVersion(protocolVersion);
             }
-            catch (EvvanorException bte)
+            catch (EvvanorException evvanorException)
             {
-                return convertEvvanorExceptionToXElementException(bte).ToString();
+                return convertEvvanorExceptionToXElementException(evvanorException).ToString();
             }
 
             try
@@ -274,9 +274,9 @@ namespace Evvanor.VR.OfflineServerLibrary
             {
                 throwIfBadProtocolVersion(protocolVersion);
             }
-            catch (EvvanorException fe)
+            catch (EvvanorException evvanorException)
             {
-                return convertEvvanorExceptionToXElementException(fe).ToString();
+                return convertEvvanorExceptionToXElementException(evvanorException).ToString();
             }
 
             try
@@ -352,9 +352,9 @@ namespace Evvanor.VR.OfflineServerLibrary
             {
                 throwIfBadProtocolVersion(protocolVersion);
             }
-            catch (EvvanorException fe)
+            catch (EvvanorException evvanorException)
             {
-                return convertEvvanorExceptionToXElementException(fe);
+                return convertEvvanorExceptionToXElementException(evvanorException);
             }
 
             try

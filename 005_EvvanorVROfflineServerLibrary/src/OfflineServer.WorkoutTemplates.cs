@@ -243,9 +243,9 @@ namespace Evvanor.VR.OfflineServerLibrary
       {
         throwIfBadProtocolVersion(protocolVersion);
       }
-      catch (EvvanorException bex)
+      catch (EvvanorException evvanorException)
       {
-        return convertEvvanorExceptionToXElementException(bex);
+        return convertEvvanorExceptionToXElementException(evvanorException);
       }
       #endregion
 
@@ -595,9 +595,9 @@ WHERE WorkoutTemplateID = @WorkoutTemplateID", conn);
         var patientEntity = getPatientEntity(stringId);
         return Serialization.ToXElement<Patient>(finalizeLoginUser(patientEntity) as Patient);
       }
-      catch (EvvanorException bex)
+      catch (EvvanorException evvanorException)
       {
-        return convertEvvanorExceptionToXElementException(bex);
+        return convertEvvanorExceptionToXElementException(evvanorException);
       }
       catch (Exception excep)
       {
@@ -619,9 +619,9 @@ WHERE WorkoutTemplateID = @WorkoutTemplateID", conn);
         throwIfBadUserSession(sessionInfo);
         throwIfBadProtocolVersion(sessionInfo.ProtocolVer);
       }
-      catch (EvvanorException badex)
+      catch (EvvanorException evvanorException)
       {
-        return convertEvvanorExceptionToXElementException(badex);
+        return convertEvvanorExceptionToXElementException(evvanorException);
       }
 
       try
