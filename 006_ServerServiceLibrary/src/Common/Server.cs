@@ -516,28 +516,28 @@ namespace Evvanor.VR.ServerServiceLibrary.Common
                 elementName = "Settings";
             }
 
-            XElement wSettingsToUpload = XElement.Parse(xNewSettings);
-            if (wSettingsToUpload.Name != elementName)
+            XElement settingsToUpload = XElement.Parse(xNewSettings);
+            if (settingsToUpload.Name != elementName)
             {
                 throw new ArgumentException("Wrongly defined settings object, must be " + elementName + " xElement");
             }
 
             if (elementName != "Settings")
             {
-                var scSettings = GetPatientSettingsMethod(patientId);
-                var setting = scSettings.Element(elementName);
+                var patientSettings = GetPatientSettingsMethod(patientId);
+                var setting = patientSettings.Element(elementName);
                 if (setting != null)
                 {
-                    setting.ReplaceWith(wSettingsToUpload);
+                    setting.ReplaceWith(settingsToUpload);
                 }
                 else
                 {
-                    scSettings.Add(wSettingsToUpload);
+                    patientSettings.Add(settingsToUpload);
                 }
-                wSettingsToUpload = scSettings;
+                settingsToUpload = patientSettings;
             }
 
-            UpdatePatientSettingsMethod(patientId, wSettingsToUpload);
+            UpdatePatientSettingsMethod(patientId, settingsToUpload);
         }
 
         protected XElement GetSpecifiedPatientSetting(string patientId, string elementName)

@@ -13,13 +13,13 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         { }
 
         public TherapistTaskEntity(string adminID, string therapistID, long taskId, string xData, 
-            TaskTypes taskType, bool isAnyDateTask, long ProcesseDate = 0) 
+            TaskTypes taskType, bool isAnyDateTask, long timeFinished = 0) 
             : base(adminID, string.Format("therapistTask_{0}", taskId))
         {
             this.xData = xData;
             this.TaskType = taskType.ToString();
             IsAnyDateTask = isAnyDateTask;
-            TimeFinished = ProcesseDate;
+            TimeFinished = timeFinished;
             this.ID = taskId;
             this.TherapistId = therapistID;
         }
