@@ -15,7 +15,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         { }
 
         public DistributorEntity(Distributor d)
-            : base(((User)d).ID, "distributor")
+            : base(d.ID, "distributor")
         {
             AssignProperties(d);
             hasJustBeenCreated = true;
@@ -25,26 +25,26 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
 
         public void AssignProperties(Distributor d)
         {
-            if (!String.IsNullOrEmpty(((User)d).Password))
+            if (!String.IsNullOrEmpty(d.Password))
             {
                 PasswordSalt = PasswordManager.CreateSalt();
-                PasswordHash = PasswordManager.CreateHash(((User)d).Password, PasswordSalt);
+                PasswordHash = PasswordManager.CreateHash(d.Password, PasswordSalt);
             }
-            Address = ((Facility)d).Address;
-            City = ((Facility)d).City;
-            Country = ((User)d).Country;
-            Department = ((Facility)d).Department;
-            Email = ((User)d).Email;
-            FirstName = ((User)d).FirstName;
-            InstitutionName = ((Facility)d).InstitutionName;
-            Language = ((User)d).Language;
-            LastName = ((User)d).LastName;
-            LogoPath = ((Facility)d).LogoPath;
-            Mobile = ((User)d).Mobile;
-            Phone = ((User)d).Phone;
-            PostalCode = ((Facility)d).PostalCode;
-            IsPasswordChangeReminderEnabled = ((User)d).IsPasswordChangeReminderEnabled;
-            PasswordChangeReminderTimeSpanInDays = ((User)d).PasswordChangeReminderTimeSpanInDays;
+            Address = d.Address;
+            City = d.City;
+            Country = d.Country;
+            Department = d.Department;
+            Email = d.Email;
+            FirstName = d.FirstName;
+            InstitutionName = d.InstitutionName;
+            Language = d.Language;
+            LastName = d.LastName;
+            LogoPath = d.LogoPath;
+            Mobile = d.Mobile;
+            Phone = d.Phone;
+            PostalCode = d.PostalCode;
+            IsPasswordChangeReminderEnabled = d.IsPasswordChangeReminderEnabled;
+            PasswordChangeReminderTimeSpanInDays = d.PasswordChangeReminderTimeSpanInDays;
         }
 
         public string Address { get; set; }
@@ -75,26 +75,26 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         public Distributor ConvertToDistributor()
         {
             var d = new Distributor();
-            ((Facility)d).Address = Address;
-            ((Facility)d).City = City;
-            ((User)d).Country = Country;
-            ((Facility)d).Department = Department;
-            ((User)d).Email = Email;
-            ((User)d).FirstName = FirstName;
-            ((User)d).ID = ID;
-            ((Facility)d).InstitutionName = InstitutionName;
-            ((User)d).Language = Language;
-            ((User)d).LastName = LastName;
-            ((Facility)d).LogoPath = LogoPath;
-            ((User)d).Mobile = Mobile;
-            ((User)d).Phone = Phone;
-            ((Facility)d).PostalCode = PostalCode;
-            ((User)d).IsPasswordChangeReminderEnabled = IsPasswordChangeReminderEnabled;
-            ((User)d).PasswordChangeReminderTimeSpanInDays = PasswordChangeReminderTimeSpanInDays;
-            ((User)d).LastTimePasswordChanged = LastTimePasswordChanged;
-            ((User)d).Agreements = AgreementAcceptance.DatabaseHelper.ExtractAgreements(Agreements);
+            d.Address = Address;
+            d.City = City;
+            d.Country = Country;
+            d.Department = Department;
+            d.Email = Email;
+            d.FirstName = FirstName;
+            d.ID = ID;
+            d.InstitutionName = InstitutionName;
+            d.Language = Language;
+            d.LastName = LastName;
+            d.LogoPath = LogoPath;
+            d.Mobile = Mobile;
+            d.Phone = Phone;
+            d.PostalCode = PostalCode;
+            d.IsPasswordChangeReminderEnabled = IsPasswordChangeReminderEnabled;
+            d.PasswordChangeReminderTimeSpanInDays = PasswordChangeReminderTimeSpanInDays;
+            d.LastTimePasswordChanged = LastTimePasswordChanged;
+            d.Agreements = AgreementAcceptance.DatabaseHelper.ExtractAgreements(Agreements);
             d.xInventory = xInventory;
-            ((User)d).SessionToken = SessionToken;
+            d.SessionToken = SessionToken;
             return d;
         }
 

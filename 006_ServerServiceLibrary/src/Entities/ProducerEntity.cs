@@ -53,7 +53,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             p.LastName = this.LastName;
             p.Language = this.Language;
             p.xSubscriptionPlansDatabase = this.xSubscriptionPlansDatabase;
-            ((User)p).SessionToken = this.SessionToken;
+            p.SessionToken = this.SessionToken;
             return p;
         }
 

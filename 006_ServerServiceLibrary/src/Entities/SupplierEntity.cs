@@ -17,7 +17,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             : base()
         { }
         public SupplierEntity(Supplier s)
-            : base(((User)s).ID, "supplier")
+            : base(s.ID, "supplier")
         {
             hasJustBeenCreated = true;
             AssignProperties(s);
@@ -25,27 +25,27 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         }
         public void AssignProperties(Supplier s)
         {
-            if (!String.IsNullOrEmpty(((User)s).Password))
+            if (!String.IsNullOrEmpty(s.Password))
             {
                 PasswordSalt = PasswordManager.CreateSalt();
-                PasswordHash = PasswordManager.CreateHash(((User)s).Password, PasswordSalt);
+                PasswordHash = PasswordManager.CreateHash(s.Password, PasswordSalt);
             }
-            Address = ((Facility)s).Address;
-            City = ((Facility)s).City;
-            Country = ((User)s).Country;
-            Department = ((Facility)s).Department;
-            Email = ((User)s).Email;
-            FirstName = ((User)s).FirstName;
-            InstitutionName = ((Facility)s).InstitutionName;
-            Language = ((User)s).Language;
-            LastName = ((User)s).LastName;
-            LogoPath = ((Facility)s).LogoPath;
-            Mobile = ((User)s).Mobile;
-            Phone = ((User)s).Phone;
-            PostalCode = ((Facility)s).PostalCode;
+            Address = s.Address;
+            City = s.City;
+            Country = s.Country;
+            Department = s.Department;
+            Email = s.Email;
+            FirstName = s.FirstName;
+            InstitutionName = s.InstitutionName;
+            Language = s.Language;
+            LastName = s.LastName;
+            LogoPath = s.LogoPath;
+            Mobile = s.Mobile;
+            Phone = s.Phone;
+            PostalCode = s.PostalCode;
             xAllowedModules = s.xAllowedModules;
-            IsPasswordChangeReminderEnabled = ((User)s).IsPasswordChangeReminderEnabled;
-            PasswordChangeReminderTimeSpanInDays = ((User)s).PasswordChangeReminderTimeSpanInDays;
+            IsPasswordChangeReminderEnabled = s.IsPasswordChangeReminderEnabled;
+            PasswordChangeReminderTimeSpanInDays = s.PasswordChangeReminderTimeSpanInDays;
         }
         public string Address { get; set; }
         public string City { get; set; }
@@ -76,26 +76,26 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         public Supplier ConvertToSupplier()
         {
             var s = new Supplier();
-            ((Facility)s).Address = Address;
-            ((Facility)s).City = City;
-            ((User)s).Country = Country;
-            ((Facility)s).Department = Department;
-            ((User)s).Email = Email;
-            ((User)s).FirstName = FirstName;
-            ((User)s).ID = ID;
-            ((Facility)s).InstitutionName = InstitutionName;
-            ((User)s).Language = Language;
-            ((User)s).LastName = LastName;
-            ((Facility)s).LogoPath = LogoPath;
-            ((User)s).Mobile = Mobile;
-            ((User)s).Phone = Phone;
-            ((Facility)s).PostalCode = PostalCode;
+            s.Address = Address;
+            s.City = City;
+            s.Country = Country;
+            s.Department = Department;
+            s.Email = Email;
+            s.FirstName = FirstName;
+            s.ID = ID;
+            s.InstitutionName = InstitutionName;
+            s.Language = Language;
+            s.LastName = LastName;
+            s.LogoPath = LogoPath;
+            s.Mobile = Mobile;
+            s.Phone = Phone;
+            s.PostalCode = PostalCode;
             s.xAllowedModules = xAllowedModules;
-            ((User)s).IsPasswordChangeReminderEnabled = IsPasswordChangeReminderEnabled;
-            ((User)s).PasswordChangeReminderTimeSpanInDays = PasswordChangeReminderTimeSpanInDays;
-            ((User)s).LastTimePasswordChanged = LastTimePasswordChanged;
-            ((User)s).Agreements = AgreementAcceptance.DatabaseHelper.ExtractAgreements(Agreements);
-            ((User)s).SessionToken = SessionToken;
+            s.IsPasswordChangeReminderEnabled = IsPasswordChangeReminderEnabled;
+            s.PasswordChangeReminderTimeSpanInDays = PasswordChangeReminderTimeSpanInDays;
+            s.LastTimePasswordChanged = LastTimePasswordChanged;
+            s.Agreements = AgreementAcceptance.DatabaseHelper.ExtractAgreements(Agreements);
+            s.SessionToken = SessionToken;
             return s;
         }
 
