@@ -666,7 +666,7 @@ namespace Evvanor.VR.OfflineServerLibrary
         private IBaseUserEntity getUserEntityWithPasswordChecked(UserType userType, string login, string password)
         {
             IBaseUserEntity userEntity = getUserEntity(MinimalDataToIdentifyUserInDatabase.GetMinimalUserData(userType, login));
-            if (userEntity == null || (userEntity as IUserEntityPassword).IsThisPasswordMine(password) == false)
+            if (userEntity == null || userEntity.IsThisPasswordMine(password) == false)
             {
                 throw new EvvanorException(EvvanorExceptionType.LoginPasswordMissmatch);
             }

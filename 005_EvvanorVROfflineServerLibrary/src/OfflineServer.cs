@@ -97,7 +97,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                 }
             }
 
-            ((IUserEntitySession)userEntity).SessionToken = token;
+            userEntity.SessionToken = token;
         }
 
         private string getSessionToken(string userId, UserType userType)
