@@ -182,8 +182,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                         List<NoteEntity> noteEntities = new List<NoteEntity>();
                         while (dataReader.Read())
                         {
-                            NoteEntity noteEntity = new NoteEntity(dataReader.GetString(0), dataReader.GetInt64(1), patientStringId, string.Empty);
-                            noteEntities.Add(noteEntity);
+                            noteEntities.Add(new NoteEntity(dataReader.GetString(0), dataReader.GetInt64(1), patientStringId, string.Empty));
                         }
                         return noteEntities;
                     }

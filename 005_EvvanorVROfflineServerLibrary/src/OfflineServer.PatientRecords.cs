@@ -22,9 +22,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                 {
                     cmd.Parameters.Add(new SQLiteParameter("@OfflinePatientStringID", offlinePatientId));
 
-                    var result = cmd.ExecuteScalar();
-
-                    return (string)result;
+                    return (string)cmd.ExecuteScalar();
                 }
             }
         }
@@ -342,9 +340,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                 using (var cmd = new SQLiteCommand("SELECT xSettings FROM Patients WHERE PatientStringID = @PatientStringID", connection))
                 {
                     cmd.Parameters.Add(new SQLiteParameter("@PatientStringID", patientId));
-                    var result = cmd.ExecuteScalar();
-
-                    return (string) result;
+                    return (string)cmd.ExecuteScalar();
                 } 
             }
         }

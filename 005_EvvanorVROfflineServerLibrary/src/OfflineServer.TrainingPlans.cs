@@ -212,8 +212,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                 SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
-                    TrainingPlan trainingPlan = new TrainingPlan(reader.GetInt32(0), reader.GetString(1), reader.GetString(2));
-                    trainingPlans.Add(trainingPlan);
+                    trainingPlans.Add(new TrainingPlan(reader.GetInt32(0), reader.GetString(1), reader.GetString(2)));
                 }
             }
             finally

@@ -121,8 +121,7 @@ namespace Evvanor.VR.OfflineServerLibrary
 
             try
             {
-                AdminEntity result = getAdminEntity(adminID);
-                return result.ConvertToAdmin();
+                return getAdminEntity(adminID).ConvertToAdmin();
             }
             catch (Exception ex)
             {
@@ -525,8 +524,7 @@ namespace Evvanor.VR.OfflineServerLibrary
 
             try
             {
-                TherapistEntity result = getTherapistEntity(therapistID);
-                return result.ConvertToTherapist();
+                return getTherapistEntity(therapistID).ConvertToTherapist();
             }
             catch (Exception ex)
             {

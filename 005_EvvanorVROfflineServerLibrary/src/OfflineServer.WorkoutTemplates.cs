@@ -74,8 +74,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                 workout.xMetadata = rdr.IsDBNull(7) ? string.Empty : rdr.GetString(7);
                 string patientId = rdr.IsDBNull(8) ? string.Empty : rdr.GetString(8);
                 workout.PreplayDurationString = rdr.IsDBNull(9) ? null : rdr.GetString(9);
-                WorkoutExportData workoutData = new WorkoutExportData(workout, patientId);
-                toReturn.Add(workoutData);
+                toReturn.Add(new WorkoutExportData(workout, patientId));
               }
             }
             return toReturn;
@@ -256,10 +255,7 @@ namespace Evvanor.VR.OfflineServerLibrary
 
         foreach (WorkoutTemplateEntity thisWorkoutTemplate in workoutTemplates)
         {
-          XElement thisWorkoutTemplateNode =
-          new XElement("WT", new XAttribute("Id", thisWorkoutTemplate.Id), thisWorkoutTemplate.xBody);
-
-          toReturn.Add(thisWorkoutTemplateNode);
+          toReturn.Add(new XElement("WT", new XAttribute("Id", thisWorkoutTemplate.Id), thisWorkoutTemplate.xBody));
         }
 
         return toReturn;
@@ -477,8 +473,7 @@ VALUES (@OwnerTypeID, @TherapistStringID, @xBody); SELECT last_insert_rowid();",
         var result = cmd.ExecuteScalar();
         if (result != null)
         {
-          long id = (long)result;
-          workoutTemplate.Id = (int)id;
+          workoutTemplate.Id = (int)(long)result;
         }
       }
       finally

@@ -241,8 +241,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                 string GetAdminID(SQLite.SQLiteConnection dbConnection)
                 {
                     var query = new SQLite.SQLiteCommand($"SELECT AdminStringID FROM Admins", dbConnection);
-                    var result = query.ExecuteScalar();
-                    return (string)result;
+                    return (string)query.ExecuteScalar();
                 }
 
                 List<WorkoutDataForAnalytics> GetWorkouts(SQLite.SQLiteConnection dbConnection)
@@ -553,8 +552,7 @@ namespace Evvanor.VR.OfflineServerLibrary
                 var responseXml = new XElement("Workouts");
                 foreach (var wo in workouts)
                 {
-                    var wo_ = new XElement("Item", wo.Serialize());
-                    responseXml.Add(wo_);
+                    responseXml.Add(new XElement("Item", wo.Serialize()));
                 }
                 responseXml.Add(GetPuzzleAnswerAttribute(sessionInfo));
 
