@@ -57,8 +57,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Common
 
         protected bool TryInsertActivityLogMessage(UserType performer, string userID, ActivityLogMessageType type, string parameters = "")
         {
-            ActivityLogMessage alm = new ActivityLogMessage(performer, userID, type, parameters);
-            return TryInsertActivityLogMessage(alm);
+            return TryInsertActivityLogMessage(new ActivityLogMessage(performer, userID, type, parameters));
         }
 
         protected bool TryInsertActivityLogMessage(ActivityLogMessage alm)

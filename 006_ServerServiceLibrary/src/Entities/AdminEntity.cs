@@ -92,7 +92,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
 
         public Admin ConvertToAdmin()
         {
-            Admin admin = new Admin
+            return new Admin
             {
                 Address = Address,
                 City = City,
@@ -127,8 +127,6 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
                 SessionToken = SessionToken,
                 OfflineServerHardwareId = OfflineServerHardwareId
             };
-
-            return admin;
         }
 
         public override User ConvertToUser()

@@ -48,7 +48,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
 
         public PatientLight ConvertToPatientLight()
         {
-            PatientLight pl = new PatientLight
+            return new PatientLight
             {
                 FirstName = FirstName,
                 LastName = LastName,
@@ -65,7 +65,6 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
                 EncryptedSharedData = EncryptedSharedData,
                 ActiveTherapistTasks = DatabaseHelpers.ParseFromDatabase(xActiveTherapistTasks)
             };
-            return pl;
         }
 
         public override IDictionary<string, EntityProperty> WriteEntity(OperationContext operationContext)
