@@ -1,3 +1,4 @@
+using Evvanor.Common.Utility;
 using Evvanor.VR.Entities;
 using Microsoft.WindowsAzure.Storage.Table;
 
@@ -131,7 +132,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             {
                 if (_date == DateTime.MinValue)
                 {
-                    _date = new DateTime(1900, 1, 1);
+                    _date = StaticHelpers.VeryOldDate;
                 }
                 return _date;
             }

@@ -6,6 +6,7 @@ using Evvanor.VR.Shared.Utility;
 using System.Security;
 using System.Runtime.ConstrainedExecution;
 using Evvanor.Common;
+using Evvanor.Common.Utility;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Text;
@@ -35,7 +36,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         {
             get
             {
-                if (_lastTimePasswordChanged == DateTime.MinValue) { _lastTimePasswordChanged = new DateTime(1900, 1, 1); }
+                if (_lastTimePasswordChanged == DateTime.MinValue) { _lastTimePasswordChanged = StaticHelpers.VeryOldDate; }
                 return _lastTimePasswordChanged;
             }
             set
@@ -51,7 +52,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         {
             get
             {
-                if (_sessionValidTo == DateTime.MinValue) { _sessionValidTo = new DateTime(1900, 1, 1); }
+                if (_sessionValidTo == DateTime.MinValue) { _sessionValidTo = StaticHelpers.VeryOldDate; }
                 return _sessionValidTo;
             }
             set

@@ -1,3 +1,4 @@
+using Evvanor.Common.Utility;
 using Evvanor.VR.Entities;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Table;
@@ -43,7 +44,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         public DateTime TimeCreated {
             get
             {
-                if (_timeCreated == DateTime.MinValue) { _timeCreated = new DateTime(1900, 1, 1); }
+                if (_timeCreated == DateTime.MinValue) { _timeCreated = StaticHelpers.VeryOldDate; }
                 return _timeCreated;
             }
             set
@@ -54,7 +55,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         public DateTime TimeLastModified {
             get
             {
-                if (_timeLastModified == DateTime.MinValue) { _timeLastModified = new DateTime(1900, 1, 1); }
+                if (_timeLastModified == DateTime.MinValue) { _timeLastModified = StaticHelpers.VeryOldDate; }
                 return _timeLastModified;
             }
             set

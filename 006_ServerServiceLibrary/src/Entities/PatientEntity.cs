@@ -25,8 +25,8 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             AssignProperties(p);
             hasJustBeenCreated = true;
             xInventory = p.xInventory;
-            LastTimeMessageRead = new DateTime(1900, 01, 01); 
-            LastTimeMessageRecived = new DateTime(1900, 01, 01);
+            LastTimeMessageRead = StaticHelpers.VeryOldDate; 
+            LastTimeMessageRecived = StaticHelpers.VeryOldDate;
             LastTimePasswordChanged = DateTime.UtcNow;
             GDPRConfirmationTime = DateTime.UtcNow;
         }
@@ -48,7 +48,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             new XElement("xInventory", 
                 new XElement("HomeTherapy", 
                     new XAttribute("AdminId", adminId),
-                    new XAttribute("ActiveTo", new DateTime(1900, 1, 1))))
+                    new XAttribute("ActiveTo", StaticHelpers.VeryOldDate)))
             .ToString();
         }
 
@@ -206,7 +206,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             {
                 if (_lastTimeMessageRead == DateTime.MinValue)
                 {
-                    _lastTimeMessageRead = new DateTime(1900, 01, 01);
+                    _lastTimeMessageRead = StaticHelpers.VeryOldDate;
                 }
                 return _lastTimeMessageRead;
             }
@@ -222,7 +222,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             {
                 if (_lastTimeMessageRecived == DateTime.MinValue)
                 {
-                    _lastTimeMessageRecived = new DateTime(1900, 01, 01);
+                    _lastTimeMessageRecived = StaticHelpers.VeryOldDate;
                 }
                 return _lastTimeMessageRecived;
             }
@@ -238,7 +238,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             {
                 if (_GDPRConfirmationTime == DateTime.MinValue)
                 {
-                    _GDPRConfirmationTime = new DateTime(1900, 1, 1);
+                    _GDPRConfirmationTime = StaticHelpers.VeryOldDate;
                 }
                 return _GDPRConfirmationTime;
             }

@@ -1,3 +1,4 @@
+using Evvanor.Common.Utility;
 using Evvanor.VR.Entities;
 using Evvanor.VR.Shared.Utility;
 using Microsoft.WindowsAzure.Storage;
@@ -103,7 +104,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             {
                 if (_sessionValidTo == DateTime.MinValue)
                 {
-                    _sessionValidTo = new DateTime(1900, 1, 1);
+                    _sessionValidTo = StaticHelpers.VeryOldDate;
                 }
                 return _sessionValidTo;
             }
@@ -117,7 +118,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
         {
             get
             {
-                return new DateTime(1900, 1, 1);
+                return StaticHelpers.VeryOldDate;
             }
         }
 

@@ -1,3 +1,4 @@
+using Evvanor.Common.Utility;
 using Evvanor.VR.Entities;
 using Evvanor.VR.Shared.Utility;
 using Microsoft.WindowsAzure.Storage;
@@ -116,7 +117,7 @@ namespace Evvanor.VR.ServerServiceLibrary.Entities
             {
                 if (_GDPRConfirmationTime == DateTime.MinValue)
                 {
-                    _GDPRConfirmationTime = new DateTime(1900, 1, 1);
+                    _GDPRConfirmationTime = StaticHelpers.VeryOldDate;
                 }
                 return _GDPRConfirmationTime;
             }
