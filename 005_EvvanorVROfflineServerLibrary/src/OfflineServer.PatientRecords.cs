@@ -130,7 +130,7 @@ namespace Evvanor.VR.OfflineServerLibrary
 
             var additionalInfo = getUserAdditionalInfo(patient.AdditionalInfo);
 
-            var defaultDateTime = new DateTime(1900, 1, 1);
+            var defaultDateTime = Evvanor.Common.Utility.StaticHelpers.VeryOldDate;
 
             using (var connection = new SQLiteConnection(ConnectionString))
             {

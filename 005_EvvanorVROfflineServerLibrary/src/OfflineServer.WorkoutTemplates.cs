@@ -585,7 +585,7 @@ WHERE WorkoutTemplateID = @WorkoutTemplateID", conn);
         // find the patient
         var stringId = findPatientWithGivenPersonID(personID);
         if (stringId == null)
-          throw new EvvanorException(EvvanorExceptionType.FailedToDownloadWorkout);
+          throw new EvvanorException(faceNotFound);
 
         var patientEntity = getPatientEntity(stringId);
         return Serialization.ToXElement<Patient>(finalizeLoginUser(patientEntity) as Patient);
