@@ -481,8 +481,7 @@ namespace Evvanor.VR.OfflineServerLibrary
             {
                 var result = new ObservableCollection<Workout>();
 
-                var tmpWorkouts = getWorkoutsFromTo(patientID, dtFrom.Ticks, dtTo.Ticks);
-                foreach (var workoutEntity in tmpWorkouts)
+                foreach (var workoutEntity in getWorkoutsFromTo(patientID, dtFrom.Ticks, dtTo.Ticks))
                 {
                     result.Add(workoutEntity.ConvertToWorkout());
                 }
