@@ -442,13 +442,13 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 			tmpSerias.XAxisKey = "x";
 			tmpSerias.YAxisKey = "y";
 
-			float choptota = 1 / Param.SinusoidPeriod;
+			float frequency = 1 / Param.SinusoidPeriod;
 			float amplitude = 100;
 			float verticalOffset = amplitude / 2;
 
 					
 			for (double x = 0; x < Param.SinusoidPeriod * 2 + 2; x += 0.1)
-				tmpSerias.Points.Add(new DataPoint(x, ((amplitude / 2) * Math.Sin(x * choptota * Math.PI) + verticalOffset)));
+				tmpSerias.Points.Add(new DataPoint(x, ((amplitude / 2) * Math.Sin(x * frequency * Math.PI) + verticalOffset)));
 
 			return tmpSerias;
 		}

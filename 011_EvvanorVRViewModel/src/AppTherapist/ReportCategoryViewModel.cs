@@ -799,14 +799,14 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         {
             var imageAnnotation = sender as ImageAnnotation;
             var forCurrentWeek = (DateTime) imageAnnotation.Tag;
-            var danotes = Model.ReportCategory.Notes.Where(e =>
+            var notesToShow = Model.ReportCategory.Notes.Where(e =>
                 e.DaysAssignedTo.Any(d => d >= forCurrentWeek && d < forCurrentWeek.AddDays(7))).ToList();
 
             string message = "";
-            for (int i = 0; i < danotes.Count; i++)
+            for (int i = 0; i < notesToShow.Count; i++)
             {
-                message += danotes[i].Text;
-                if (i != danotes.Count - 1)
+                message += notesToShow[i].Text;
+                if (i != notesToShow.Count - 1)
                 {
                     message += "\n" + "---------------------" + "\n";
                 }

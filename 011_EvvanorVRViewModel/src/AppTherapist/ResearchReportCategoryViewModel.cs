@@ -45,7 +45,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
 			int i = 0;
 
-			List<string> freedomsNames = new List<string>()
+			List<string> patientNames = new List<string>()
 			{
 				"ann",
 				"john",
@@ -65,7 +65,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
 			List<int> levels = new List<int>() { 30, 29, 19, 25, 35, 39, 32, 33, 29, 38, 32, 39, 28, 27 };
 
-			int numberOfFreedomsPerGroup = freedomsNames.Count / research.GroupsCount;
+			int numberOfPatientsPerGroup = patientNames.Count / research.GroupsCount;
 
 			DateTime nextExecTime = DateTime.Today.AddMonths(-1);
 
@@ -75,16 +75,16 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 			{
 				for (int g = 0; g < research.GroupsCount; g++)
 				{
-					for (int f = 0; f < numberOfFreedomsPerGroup; f++)
+					for (int f = 0; f < numberOfPatientsPerGroup; f++)
 					{
 						string groupId = research.ResearchGroups[g].Name;
-						string freedomId = freedomsNames[f + numberOfFreedomsPerGroup * g];
-						int level = levels[f + numberOfFreedomsPerGroup * g];
+						string patientId = patientNames[f + numberOfPatientsPerGroup * g];
+						int level = levels[f + numberOfPatientsPerGroup * g];
 						int value = level + e * (level * g) + e * (f * 3) + r.Next(-5, 5);
 
 						string resultXml = FakeResearchReportCategoryResults(nextExecTime, value);
 
-						cat.AddResults(XElement.Parse(resultXml), groupId, freedomId, e, i);
+						cat.AddResults(XElement.Parse(resultXml), groupId, patientId, e, i);
 					}
 				}
 

@@ -1478,20 +1478,20 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 if (!added.Contains(segment.Id))
                 {
-                    var didi = new List<WorkoutSegment> { segment };
+                    var groupSegments = new List<WorkoutSegment> { segment };
                     added.Add(segment.Id);
 
                     if (segment.ConnectedSegmentId != Guid.Empty)
                     {
-                        didi.Add(Model.WorkoutTemplate.Segments.FirstOrDefault(x =>
+                        groupSegments.Add(Model.WorkoutTemplate.Segments.FirstOrDefault(x =>
                             x.ConnectedSegmentId == segment.Id));
-                        added.Add(didi.Last().Id);
+                        added.Add(groupSegments.Last().Id);
                     }
 
                     groupedList.Add(new SegmentGroup
                     {
-                        Segments = didi,
-                        IsGroupSelected = didi.Any(x => x.Id == selectedSegmentId)
+                        Segments = groupSegments,
+                        IsGroupSelected = groupSegments.Any(x => x.Id == selectedSegmentId)
                     });
                 }
             }
