@@ -262,9 +262,9 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
             ShowInfoCommand = new RelayCommand<CMDbControlModePresenter>(async (cmp) =>
             {
-                var task = DbEditorsHelpers.GetAllTherapeuticTasksForThisControlMode(cmp.ControlMode.Id, Model.Device, dialogService);
+                var tasksForThisCM = DbEditorsHelpers.GetAllTherapeuticTasksForThisControlMode(cmp.ControlMode.Id, Model.Device, dialogService);
                 var relevantDevice = DeviceDatabaseHelper.GetDevice(Model.Device.Id);
-                var info = $"Control mode:\n{cmp.Info}\n\n Device:\n{relevantDevice}\n\nTasks for this control mode:\n{task}";
+                var info = $"Control mode:\n{cmp.Info}\n\n Device:\n{relevantDevice}\n\nTasks for this control mode:\n{tasksForThisCM}";
 
                 await dialogService.ShowMessage(info, "info", translateMessage: false);
             });

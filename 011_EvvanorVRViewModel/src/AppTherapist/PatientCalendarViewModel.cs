@@ -471,8 +471,8 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         IsBusy = true;
 
-        var wt = trainingRoomService.TrainingRoom.FindInstance(workout.PatientPanelInstanceId);
-        var wbm = new WorkoutTemplateModel(workout.WorkoutTemplate.Clone(), wt, UserType.Therapist, Model.Patient.ID, workout.PreplayDuration, null);
+        var ppi = trainingRoomService.TrainingRoom.FindInstance(workout.PatientPanelInstanceId);
+        var wbm = new WorkoutTemplateModel(workout.WorkoutTemplate.Clone(), ppi, UserType.Therapist, Model.Patient.ID, workout.PreplayDuration, null);
         await navigationService.AwaitableNavigate(
             "Views/WorkoutTemplateView.xaml",
             wbm,
@@ -752,8 +752,8 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         workoutToSend))
         return;
 
-      var therapistModel = new WorkoutReportModel(currentPatient, new WorkoutReport(workoutToSend), 0);
-      await navigationService.AwaitableNavigate("Views/WorkoutReportView.xaml", therapistModel, nameof(WorkoutReportVisualStates.LivePreview), Key);
+      var workoutReportModel = new WorkoutReportModel(currentPatient, new WorkoutReport(workoutToSend), 0);
+      await navigationService.AwaitableNavigate("Views/WorkoutReportView.xaml", workoutReportModel, nameof(WorkoutReportVisualStates.LivePreview), Key);
       await refreshWorkoutDays();
     }
 

@@ -1815,8 +1815,8 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 ResearchMember member = null;
                 try
                 {
-                    var groupsOrdered = await ResearchesHelpers.GetAllResearchMembers(research, therapistService);
-                    member = groupsOrdered.FirstOrDefault(m => m.PatientId == patientLight.ID);
+                    var allMembers = await ResearchesHelpers.GetAllResearchMembers(research, therapistService);
+                    member = allMembers.FirstOrDefault(m => m.PatientId == patientLight.ID);
 
                     if (member == null)
                     {

@@ -35,11 +35,11 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         new Device(HardwareType.Triune));
       selectedTask.IsSelected = true;
       avaiableTherapeuticTasks.Add(selectedTask);
-      var squatTask = new TherapeuticTaskElement(
+      var oneLegStandingTask = new TherapeuticTaskElement(
         (int)TherapeuticTaskKeys.OneLegStanding,
         new Device(HardwareType.Triune));
-      avaiableTherapeuticTasks.Add(squatTask);
-      TherapeuticTaskSelectorModel model = new TherapeuticTaskSelectorModel(avaiableTherapeuticTasks, squatTask);
+      avaiableTherapeuticTasks.Add(oneLegStandingTask);
+      TherapeuticTaskSelectorModel model = new TherapeuticTaskSelectorModel(avaiableTherapeuticTasks, oneLegStandingTask);
       Model = model;
     }
 

@@ -278,8 +278,8 @@ namespace Evvanor.VR.ViewModel.AppTherapist {
             });
 
             CopyAsInstitutionalTrainingPlanCommand = new RelayCommand(async () => {
-                var actionResult = await checkTherapistPassword();
-                if(actionResult == null)
+                var actionPassword = await checkTherapistPassword();
+                if(actionPassword == null)
                     return;
 
                 var selectedTrainingPlanFull = await loadTrainingPlanFull(SelectedTrainingPlan.ID);

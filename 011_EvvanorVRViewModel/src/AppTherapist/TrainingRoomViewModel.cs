@@ -360,9 +360,9 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         {
             foreach (var ppip in PatientPanelInstancePresenters)
             {
-                var tTempTrainingRoom = trainingRoom.PatientPanelInstances.FirstOrDefault(e => e.PatientPanelInstance.GlobalId == ppip.GlobalId);
-                if(tTempTrainingRoom != null)
-                    ppip.UpdatePatientPanelInstance(tTempTrainingRoom);
+                var ppil = trainingRoom.PatientPanelInstances.FirstOrDefault(e => e.PatientPanelInstance.GlobalId == ppip.GlobalId);
+                if(ppil != null)
+                    ppip.UpdatePatientPanelInstance(ppil);
             }
 
             var newList = new ObservableCollection<PatientPanelInstancePresenter>();

@@ -76,11 +76,11 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         public static WorkoutGeneratorViewModel FakeWorkoutGeneratorViewModel(Device device)
         {
-            var orthoPatient = new WorkoutGeneratorViewModel(device.Id);
-            var task = orthoPatient.Model.TherapeuticTasks.FirstOrDefault(e => e.TherapeuticTask.TaskType == TherapeuticTaskTypes.Physiotherapist);
+            var viewModel = new WorkoutGeneratorViewModel(device.Id);
+            var task = viewModel.Model.TherapeuticTasks.FirstOrDefault(e => e.TherapeuticTask.TaskType == TherapeuticTaskTypes.Physiotherapist);
             if (task != null)
                 task.Weight = 1;
-            return orthoPatient;
+            return viewModel;
         }
 
         public WorkoutGeneratorModel Model

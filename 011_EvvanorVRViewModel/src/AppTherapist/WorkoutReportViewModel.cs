@@ -2217,12 +2217,12 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
 			ECGChartSizeChangedCommand = new RelayCommand<double>((actualWidth) =>
 			{
-				var tvts = SmallECGChartModel.GetChartTimeSpan(actualWidth);
+				var timeSpan = SmallECGChartModel.GetChartTimeSpan(actualWidth);
 
-				if (Math.Abs(tvts - ECGTimeSpanToShow) < 0.5)
+				if (Math.Abs(timeSpan - ECGTimeSpanToShow) < 0.5)
 					return;
 
-				ECGTimeSpanToShow = tvts;
+				ECGTimeSpanToShow = timeSpan;
 
 				adjustECGTimeSpan();
 			});
@@ -2386,26 +2386,26 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 		private async Task<FullSessionWorkoutSummaryModel> TryCreateFullSessionReportModel()
 		{
 
-			var medMetrics = await therapistService.GetPatient(Model.Patient.ID);
-			var notes = await therapistService.GetReportCategories(Model.Patient.ID, new ObservableCollection<Note>());
+			var patient = await therapistService.GetPatient(Model.Patient.ID);
+			var reportCategories = await therapistService.GetReportCategories(Model.Patient.ID, new ObservableCollection<Note>());
 			var report = Model.WorkoutReport;
 			try
 			{
-				return new FullSessionWorkoutSummaryModel(report, notes, medMetrics);
+				return new FullSessionWorkoutSummaryModel(report, reportCategories, patient);
 			}
 			catch (DataException ex)
 			{
 				if (!therapistService.LoggedInTherapist.IsSandbox)
 				{
 					ExceptionHandler.Handle(ex, "TryCreateFullSessionReportModel(l wid, p i)",
-						report.WorkoutId, medMetrics.ID);
+						report.WorkoutId, patient.ID);
 				}
 				throw new EvvanorException("reportIsNotAvailableForThisWorkout");
 			}
 			catch (Exception ex)
 			{
 				ExceptionHandler.Handle(ex, "TryCreateFullSessionReportModel(l wid, p i)",
-						report.WorkoutId, medMetrics.ID);
+						report.WorkoutId, patient.ID);
 				throw new EvvanorException("reportIsNotAvailableForThisWorkout");
 			}
 		}

@@ -1567,12 +1567,12 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
             if (ttf.TherapeuticTask.Id == TherapeuticTasks.StartRecording)
             {
-                var instructionSegment = Model.WorkoutTemplate.Segments.FirstOrDefault(e => e.Id == SelectedWorkoutSegment.ConnectedSegmentId)
+                var instructionTasks = Model.WorkoutTemplate.Segments.FirstOrDefault(e => e.Id == SelectedWorkoutSegment.ConnectedSegmentId)
                     ?.Tasks;
-                if (instructionSegment != null)
+                if (instructionTasks != null)
                 {
                     var gtpIdParam = ttf.TherapeuticTask.Parameters.FirstOrDefault(x => x.Type == ParamTypes.GalileoTherapyPlanId);
-                    foreach (var thTask in instructionSegment)
+                    foreach (var thTask in instructionTasks)
                     {
                         thTask.RemoveParameter(gtpIdParam);
                     }

@@ -556,9 +556,9 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         private void UpdateThresholdInCategories()
         {
-            foreach (var categoryPresenters in CategoryPresenters)
+            foreach (var categoryPresenter in CategoryPresenters)
             {
-                categoryPresenters.StatisticTrendThreshold = Threshold.Value;
+                categoryPresenter.StatisticTrendThreshold = Threshold.Value;
             }
 
             HideEmptyCategory();

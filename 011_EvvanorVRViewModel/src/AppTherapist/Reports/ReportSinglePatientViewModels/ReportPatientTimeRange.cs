@@ -13,10 +13,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         
         public static ReportPatientTimeRange Fake()
         {
-            var config = new ReportPatientTimeRange();
-            config.TrendTimeRange = TrendTimeRanges.One;
+            var timeRange = new ReportPatientTimeRange();
+            timeRange.TrendTimeRange = TrendTimeRanges.One;
 
-            return config;
+            return timeRange;
         }
 
         private bool _isSelected;
