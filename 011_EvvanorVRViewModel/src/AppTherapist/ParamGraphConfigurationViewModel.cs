@@ -698,29 +698,29 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             float P = Param.RestTime;
             float yM = 100;
             float yL = 0;
-            float Ti = Param.ReturnTime;
-            float Tr = Param.TransitionTime;
+            float Ti = Param.TransitionTime;
+            float Tr = Param.ReturnTime;
             area.Points.Add(new DataPoint(0, yL + thicknes));
             area.Points.Add(new DataPoint(P, yL + thicknes));
-            area.Points.Add(new DataPoint(P + Tr, yM + thicknes));
-            area.Points.Add(new DataPoint(P + Tr + T, yM + thicknes));
-            area.Points.Add(new DataPoint(P + Tr + T + Ti, yL + thicknes));
-            area.Points.Add(new DataPoint(2 * P + T + Tr + Ti, yL + thicknes));
-            area.Points.Add(new DataPoint(2 * P + T + 2 * Tr + Ti, yM + thicknes));
-            area.Points.Add(new DataPoint(2 * (P + T + Tr) + Ti, yM + thicknes));
-            area.Points.Add(new DataPoint(2 * (P + T + Ti + Tr), yL + thicknes));
-            area.Points.Add(new DataPoint(2 * (P + T + Ti + Tr) + 10, yL + thicknes));
+            area.Points.Add(new DataPoint(P + Ti, yM + thicknes));
+            area.Points.Add(new DataPoint(P + Ti + T, yM + thicknes));
+            area.Points.Add(new DataPoint(P + Ti + T + Tr, yL + thicknes));
+            area.Points.Add(new DataPoint(2 * P + T + Ti + Tr, yL + thicknes));
+            area.Points.Add(new DataPoint(2 * P + T + 2 * Ti + Tr, yM + thicknes));
+            area.Points.Add(new DataPoint(2 * (P + T + Ti) + Tr, yM + thicknes));
+            area.Points.Add(new DataPoint(2 * (P + T + Tr + Ti), yL + thicknes));
+            area.Points.Add(new DataPoint(2 * (P + T + Tr + Ti) + 10, yL + thicknes));
 
             area.Points2.Add(new DataPoint(0, yL - thicknes));
             area.Points2.Add(new DataPoint(P, yL - thicknes));
-            area.Points2.Add(new DataPoint(P + Tr, yM - thicknes));
-            area.Points2.Add(new DataPoint(P + Tr + T, yM - thicknes));
-            area.Points2.Add(new DataPoint(P + Tr + T + Ti, yL - thicknes));
-            area.Points2.Add(new DataPoint(2 * P + T + Tr + Ti, yL - thicknes));
-            area.Points2.Add(new DataPoint(2 * P + T + 2 * Tr + Ti, yM - thicknes));
-            area.Points2.Add(new DataPoint(2 * (P + T + Tr) + Ti, yM - thicknes));
-            area.Points2.Add(new DataPoint(2 * (P + T + Ti + Tr), yL - thicknes));
-            area.Points2.Add(new DataPoint(2 * (P + T + Ti + Tr) + 10, yL - thicknes));
+            area.Points2.Add(new DataPoint(P + Ti, yM - thicknes));
+            area.Points2.Add(new DataPoint(P + Ti + T, yM - thicknes));
+            area.Points2.Add(new DataPoint(P + Ti + T + Tr, yL - thicknes));
+            area.Points2.Add(new DataPoint(2 * P + T + Ti + Tr, yL - thicknes));
+            area.Points2.Add(new DataPoint(2 * P + T + 2 * Ti + Tr, yM - thicknes));
+            area.Points2.Add(new DataPoint(2 * (P + T + Ti) + Tr, yM - thicknes));
+            area.Points2.Add(new DataPoint(2 * (P + T + Tr + Ti), yL - thicknes));
+            area.Points2.Add(new DataPoint(2 * (P + T + Tr + Ti) + 10, yL - thicknes));
 
             return area;
         }
