@@ -86,13 +86,13 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             }
         }
 
-        private ReportPatientThresholdButton _selectionThreshold;
+        private ReportPatientThresholdButton _selectedThreshold;
         public ReportPatientThresholdButton SelectedThreshold
         {
-            get => _selectionThreshold;
+            get => _selectedThreshold;
             set
             {
-                _selectionThreshold = value;
+                _selectedThreshold = value;
                 RaisePropertyChanged("SelectedThreshold");
             }
         }
