@@ -20,10 +20,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 Parent = new TherapeuticTask(new WorkoutSegment(null, new Device(HardwareType.Other), new Guid()), 100, 0, -1, -1, null) { ControlModeId = 7 } // to avoid error asignment from SWIP UI control mode is nedeed on parens as it serach inside static catalog list instance
             };
-            fakeParam.Range.Min = (double)0;
-            fakeParam.Range.Max = (double)360;
-            fakeParam.Range.Min = (double)0;
-            fakeParam.Range.Min = (double)360;
+            fakeParam.Range.Min = 0;
+            fakeParam.Range.Max = 360;
+            fakeParam.Range.Min = 0;
+            fakeParam.Range.Min = 360;
 
             var model = new ParamAngularRangeViewModel()
             {

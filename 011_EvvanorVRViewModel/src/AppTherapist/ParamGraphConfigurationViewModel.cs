@@ -460,7 +460,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         IsAxisVisible = false
                     };
                     model.Series.Add(generateSin());
-                    model.Series.Add(generateAreaForSin((LineSeries)model.Series[0], (float)Param.BorderWidth));
+                    model.Series.Add(generateAreaForSin((LineSeries)model.Series[0], Param.BorderWidth));
                     model.Axes.Add(x);
                     model.Axes.Add(yAxis);
                     break;
@@ -492,7 +492,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         IsAxisVisible = false
                     };
                     model.Series.Add(generateTrapezoid());
-                    model.Series.Add(generateAreaForTrapezoid((float)Param.BorderWidth));
+                    model.Series.Add(generateAreaForTrapezoid(Param.BorderWidth));
                     model.Axes.Add(xT);
                     model.Axes.Add(yAxisT);
                     break;
@@ -525,7 +525,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         IsAxisVisible = false
                     };
                     model.Series.Add(generateSquer());
-                    model.Series.Add(generateAreaForSquer((float)Param.BorderWidth));
+                    model.Series.Add(generateAreaForSquer(Param.BorderWidth));
                     model.Axes.Add(xSq);
                     model.Axes.Add(yAxisSq);
                     break;

@@ -96,7 +96,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             EditProtocolCommand = new RelayCommand(async () =>
             {
                 ParamProtocol selectedProtocol = SelectedPresetOption as ParamProtocol;
-                var ppcm = new ParamProtocolConfiguratorModel((selectedProtocol as BaseParam).Clone() as ParamProtocol);
+                var ppcm = new ParamProtocolConfiguratorModel(selectedProtocol.Clone() as ParamProtocol);
                 try
                 {
                     IsBusy = true;

@@ -46,12 +46,12 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         {
              AddToSecondaryCommand = new RelayCommand(() =>
                 {
-    	            ((Model.Parameter as ParamRangeRobot).InnerParam as IParamRangeRobot).AddToSecondary();
+    	            (Model.Parameter as ParamRangeRobot).InnerParam.AddToSecondary();
     	        });
     	        
             SubstractFromSecondaryCommand = new RelayCommand(() =>
                 {
-                    ((Model.Parameter as ParamRangeRobot).InnerParam as IParamRangeRobot).SubtractFromSecondary();
+                    (Model.Parameter as ParamRangeRobot).InnerParam.SubtractFromSecondary();
                 });
         }
 

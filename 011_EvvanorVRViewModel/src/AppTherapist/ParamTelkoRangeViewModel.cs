@@ -35,7 +35,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 Min = 500,
                 Max = 1500,
             };
-            ((BaseParam)parameter).Parent = null;
+            parameter.Parent = null;
             model.Parameter = parameter;
             Model = model;
         }

@@ -357,7 +357,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         {
             get
             {
-                if ((object)SelectedPatient != null && SelectedPatient.AnyAcceptanceNeedsUpdating)
+                if (SelectedPatient != null && SelectedPatient.AnyAcceptanceNeedsUpdating)
                     return true;
                 else
                     return false;

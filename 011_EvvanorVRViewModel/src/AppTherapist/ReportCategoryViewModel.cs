@@ -755,7 +755,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 if (i > maxWeekWithData)
                     maxWeekWithData = i;
 
-                double averageScore = (double)weeklyReports.Average(e => e.Trend).Value;
+                double averageScore = weeklyReports.Average(e => e.Trend).Value;
                 columnSeries.Items.Add(new ColumnItem(averageScore));
                 maxValue = Math.Max(maxValue, averageScore);
                 minValue = Math.Min(minValue, averageScore);

@@ -201,7 +201,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
     public string LogoPath => Category.LogoPath;
 
-    public IRoundedValueWithUnit Trend => (IRoundedValueWithUnit)new RoundedValueWithUnit(Category.TotalTrend, "%");
+    public IRoundedValueWithUnit Trend => new RoundedValueWithUnit(Category.TotalTrend, "%");
 
 
     // Methods

@@ -1226,7 +1226,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     if (!_timerAddMinutes.IsEnabled)
                     {
                         addMinuteToSegment(1);
-                        _timerAddMinutes.Start((Int32)SelectedWorkoutSegment.Duration);
+                        _timerAddMinutes.Start(SelectedWorkoutSegment.Duration);
                     }
                 }
                 else
@@ -1242,7 +1242,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     if (!_timerSubstractMinutes.IsEnabled)
                     {
                         substractMinuteFromSegment(1);
-                        _timerSubstractMinutes.Start((Int32)SelectedWorkoutSegment.Duration);
+                        _timerSubstractMinutes.Start(SelectedWorkoutSegment.Duration);
                     }
                 }
                 else

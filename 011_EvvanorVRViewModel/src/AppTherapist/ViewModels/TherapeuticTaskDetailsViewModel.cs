@@ -91,7 +91,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 if(Model != null && Model.TherapeuticTask != null && Model.TherapeuticTask.Id != default(int))
                 {
-                    string strRes = dialogService.GetText("tt_" + ((int)Model.TherapeuticTask.Id).ToString() + "descA");
+                    string strRes = dialogService.GetText("tt_" + Model.TherapeuticTask.Id.ToString() + "descA");
                     if (strRes.StartsWith("toAdd"))
                         return null;
                     else
@@ -108,7 +108,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 if (Model != null && Model.TherapeuticTask != null && Model.TherapeuticTask.Id != default(int))
                 {
-                    string strRes = dialogService.GetText("tt_" + ((int)Model.TherapeuticTask.Id).ToString() + "descB");
+                    string strRes = dialogService.GetText("tt_" + Model.TherapeuticTask.Id.ToString() + "descB");
                     if (strRes.StartsWith("toAdd"))
                         return null;
                     else
@@ -125,7 +125,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 if (Model != null && Model.TherapeuticTask != null && Model.TherapeuticTask.Id != default(int))
                 {
-                    string strRes = dialogService.GetText("tt_" + ((int)Model.TherapeuticTask.Id).ToString() + "descC");
+                    string strRes = dialogService.GetText("tt_" + Model.TherapeuticTask.Id.ToString() + "descC");
                     if (strRes.StartsWith("toAdd"))
                         return null;
                     else
@@ -141,7 +141,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 if (Model != null && Model.TherapeuticTask != null && Model.TherapeuticTask.Id != default(int))
                 {
-                    string strRes = dialogService.GetText("tt_" + ((int)Model.TherapeuticTask.Id).ToString() + "descD");
+                    string strRes = dialogService.GetText("tt_" + Model.TherapeuticTask.Id.ToString() + "descD");
                     if (strRes.StartsWith("toAdd"))
                         return null;
                     else
@@ -158,7 +158,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             {
                 if (Model != null && Model.TherapeuticTask != null && Model.TherapeuticTask.Id != default(int))
                 {
-                    string strRes = dialogService.GetText("tt_" + ((int)Model.TherapeuticTask.Id).ToString() + "descE");
+                    string strRes = dialogService.GetText("tt_" + Model.TherapeuticTask.Id.ToString() + "descE");
                     if (strRes.StartsWith("toAdd"))
                         return null;
                     else
