@@ -590,16 +590,13 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         private double GetResultValue(WeeklyConfigResult selectedConfResult)
         {
-            double resultValue = selectedConfResult.Score;
-            return resultValue;
+            return selectedConfResult.Score;
         }
 
         private string CreateAnnotationText(double value, Config config)
         {
-            var annotationValue =
-                StatisticTypeResults.ConvertAndFormatValueWithUnit(value, config.StatisticType.Unit, Model.ReportCategory.Type,
+            return StatisticTypeResults.ConvertAndFormatValueWithUnit(value, config.StatisticType.Unit, Model.ReportCategory.Type,
                     config.StatisticTypeId);
-            return annotationValue;
         }
 
         private void DrawNoteAnnotations(PlotModel plotModel)

@@ -219,9 +219,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         #region (Methods)
         public void OnNavigatingOut()
         {
-            var plotModel = generateNewPlotModel();
-
-            _plotModel = plotModel;
+            _plotModel = generateNewPlotModel();
         }
 
         public void Initialize(object param, string visualStateName = null)

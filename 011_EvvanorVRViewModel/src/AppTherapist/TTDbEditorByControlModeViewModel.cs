@@ -380,8 +380,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
             }
             private List<HardwareInTTDbPresenterByTT> GetSelectedPresenters()
             {
-                List<HardwareInTTDbPresenterByTT> presenters = HardwarePresenters.Where(h => h.IsSelected).ToList();
-                return presenters;
+                return HardwarePresenters.Where(h => h.IsSelected).ToList();
             }
             #endregion
             #region Local

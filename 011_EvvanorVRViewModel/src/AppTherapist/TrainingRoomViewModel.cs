@@ -312,9 +312,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         private void refreshInstances(WebServicesClient._TrainingRoom.TrainingRoom trainingRoom)
         {
-            var presenter = TrainingRoomPresenter.GetOrUpdatePresenter(trainingRoom, Presenter, trainingRoomService);
-
-            Presenter = presenter;
+            Presenter = TrainingRoomPresenter.GetOrUpdatePresenter(trainingRoom, Presenter, trainingRoomService);
         }
 
         #endregion
@@ -333,8 +331,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
         public static TrainingRoomPresenter FakeAndWithoutCommands(List<WebServicesClient._TrainingRoom.PatientPanelInstanceLive> ppilList)
         {
-            var pres = new TrainingRoomPresenter(ppilList, null);
-            return pres;
+            return new TrainingRoomPresenter(ppilList, null);
         }
         #endregion
 

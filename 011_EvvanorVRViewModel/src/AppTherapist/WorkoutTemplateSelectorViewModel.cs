@@ -615,8 +615,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
 
                                     savedServerType = modalObject.ServerType;
                                 }
-                                int selectedWtId = await therapistService.CommitWorkoutTemplate(wt, therapistService.LoggedInTherapist.AdminID, selectedTab == UserType.ThisInstitution ? string.Empty : therapistService.LoggedInTherapist.ID, savedServerType);
-                                _selectedWtId = selectedWtId;
+                                _selectedWtId = await therapistService.CommitWorkoutTemplate(wt, therapistService.LoggedInTherapist.AdminID, selectedTab == UserType.ThisInstitution ? string.Empty : therapistService.LoggedInTherapist.ID, savedServerType);
                             }
 
                             await refreshFilteredWorkoutTemplates.RunTask();
