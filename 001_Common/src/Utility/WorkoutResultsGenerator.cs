@@ -129,8 +129,8 @@ namespace Evvanor.Common.Utility
         /// <param name="accuracy">in range 0-100</param>
         public static XElement Generate(XElement xWorkoutResults, DateTime newTimeFinished, int accuracy, bool changeToUnfinishedState = false)
         {
-            var timeStarted = new DateTime((long)xWorkoutResults.Attribute("TimeFinished"));
-            var delta = newTimeFinished.Subtract(timeStarted);
+            var originalTimeFinished = new DateTime((long)xWorkoutResults.Attribute("TimeFinished"));
+            var delta = newTimeFinished.Subtract(originalTimeFinished);
 
             var tick_shift = delta.Ticks;
             StatisticResultsGenerator.Params result_params = new StatisticResultsGenerator.Params();
