@@ -163,7 +163,7 @@ namespace Evvanor.Common.Utility
                                 try
                                 {
                                     var value = (float)attribute;
-                                    var newValue = StatisticResultsGenerator.GenerateValue((float)value, result_params);
+                                    var newValue = StatisticResultsGenerator.GenerateValue(value, result_params);
                                     attribute.SetValue(newValue.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
                                 }
                                 catch
@@ -430,7 +430,7 @@ namespace Evvanor.Common.Utility
                         var value_v = (float) attrValue_v;
                         attrTime_t.SetValue(time_t + tick_shift);
 
-                        var newValue_v = StatisticResultsGenerator.GenerateValue((float) value_v, parameters);
+                        var newValue_v = StatisticResultsGenerator.GenerateValue(value_v, parameters);
                         attrValue_v.SetValue(newValue_v.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
                         resultValues[i] = newValue_v;
                     });
