@@ -41,8 +41,7 @@ namespace Evvanor.Common.Utility
 
         public static XElement GenerateResults(XElement xWorkoutResults, XElement xWorkoutTemplate, DateTime newTimeFinished, int accuracy, string patientId, List<Resource> resources = null, bool changeToUnfinishedState = true)
         {
-            var (r, _) = GenerateResultsForSandbox(xWorkoutResults, xWorkoutTemplate, newTimeFinished, accuracy, patientId, resources, changeToUnfinishedState);
-            return r;
+            return GenerateResultsForSandbox(xWorkoutResults, xWorkoutTemplate, newTimeFinished, accuracy, patientId, resources, changeToUnfinishedState).results;
         }
 
         public static (XElement results, XElement summary) GenerateResultsForSandbox(XElement xWorkoutResults, XElement xWorkoutTemplate, DateTime newTimeFinished, int accuracy, string patientId, List<Resource> resources = null, bool changeToUnfinishedState = true)
@@ -56,8 +55,7 @@ namespace Evvanor.Common.Utility
             var originalTimeFinished = new DateTime((long)xWorkoutResults.Attribute("TimeFinished"));
 
             var xWorkoutResultsClone = Generate(xResultsClone, newTimeFinished, accuracy, changeToUnfinishedState);
-            var results = FillResultsStatistics(xWorkoutResultsClone, xTemplateClone, resources, patientId, newTimeFinished, originalTimeFinished, accuracy);
-            return results;
+            return FillResultsStatistics(xWorkoutResultsClone, xTemplateClone, resources, patientId, newTimeFinished, originalTimeFinished, accuracy);
         }
 
         public static XElement GetWorkoutFromResources(int workoutIndex)
