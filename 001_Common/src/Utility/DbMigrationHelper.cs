@@ -199,8 +199,8 @@ namespace Evvanor.Common.Utility
                 case 7:
                     return (dbconnection) =>
                     {
-                        SQLiteCommand addSockinfoColumn = new SQLiteCommand("ALTER TABLE Patients ADD COLUMN SmartcardToken TEXT;", dbConnection);
-                        addSockinfoColumn.ExecuteNonQuery();
+                        SQLiteCommand addSmartcardTokenColumn = new SQLiteCommand("ALTER TABLE Patients ADD COLUMN SmartcardToken TEXT;", dbConnection);
+                        addSmartcardTokenColumn.ExecuteNonQuery();
                     };
                 case 8:
                     return (dbconnection) =>
@@ -752,7 +752,7 @@ namespace Evvanor.Common.Utility
                                                     xTasks
                                                 FROM ResearchMemberTemp", dbConnection);
 
-            SQLiteCommand dropTempPatientTable = new SQLiteCommand("DROP TABLE ResearchMemberTemp", dbConnection);
+            SQLiteCommand dropTempResearchMemberTable = new SQLiteCommand("DROP TABLE ResearchMemberTemp", dbConnection);
 
             createTempResearchMemberTable.ExecuteNonQuery();
             copyResearchMemberTable.ExecuteNonQuery();
@@ -760,7 +760,7 @@ namespace Evvanor.Common.Utility
 
             createNewResearchMemberTable.ExecuteNonQuery();
             copyfromTempTableToNewTable.ExecuteNonQuery();
-            dropTempPatientTable.ExecuteNonQuery();
+            dropTempResearchMemberTable.ExecuteNonQuery();
         }
     }
 }
