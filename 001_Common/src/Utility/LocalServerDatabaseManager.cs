@@ -205,7 +205,7 @@ namespace Evvanor.Common.Utility
 				{
 					sourceFile = Path.GetDirectoryName(Path.Combine(SettingsDbManager.DatabasePath, $@"{_databaseName}"));
 				}
-				var directoryTask = Path.GetDirectoryName(sourceFile);
+				var sourceFolder = Path.GetDirectoryName(sourceFile);
 				var destinationFolder = Path.GetDirectoryName(destinationFile);
 				var tempFolder = Path.Combine(destinationFolder, "Temp_" + Guid.NewGuid().ToString("N"));
 				var targetFileName = destinationFile;
@@ -240,9 +240,9 @@ namespace Evvanor.Common.Utility
 						}
 					}
 
-					if (Directory.Exists(Path.Combine(directoryTask, "Resources")))
+					if (Directory.Exists(Path.Combine(sourceFolder, "Resources")))
 					{
-						StaticHelpers.CopyFolder(Path.Combine(directoryTask, "Resources"), Path.Combine(tempFolder, "Resources"));
+						StaticHelpers.CopyFolder(Path.Combine(sourceFolder, "Resources"), Path.Combine(tempFolder, "Resources"));
 					}
 
 					ZipFile.CreateFromDirectory(tempFolder, destinationFile, CompressionLevel.NoCompression, false);
