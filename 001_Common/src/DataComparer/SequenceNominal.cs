@@ -31,19 +31,19 @@ namespace Evvanor.Common.DataComparer
         /// </summary>
         public override bool AreValuesSimilar(Sequence<int> sequence)
         {
-            var _helperTruncated = Comparer.CutTail(Points, sequence.Points); 
+            var truncatedChecked = Comparer.CutTail(Points, sequence.Points); 
             
-            if (_helperTruncated.Count < sequence.Points.Count)
+            if (truncatedChecked.Count < sequence.Points.Count)
             {
-                Report.AddLine($"Sequence nominal truncated by last {sequence.Points.Count - _helperTruncated.Count} points");
+                Report.AddLine($"Sequence nominal truncated by last {sequence.Points.Count - truncatedChecked.Count} points");
             }
 
-            var reference1 = CompareOneToOne(Points, _helperTruncated);
-            Report.AddLine($"Equal reference to checked: {reference1}", reference1);
+            var equalReferenceToChecked = CompareOneToOne(Points, truncatedChecked);
+            Report.AddLine($"Equal reference to checked: {equalReferenceToChecked}", equalReferenceToChecked);
             
-            var reference2 = CompareOneToOne(_helperTruncated, Points);
-            Report.AddLine($"Equal checked to reference: {reference2}", reference2); 
-            return reference1 && reference2;
+            var equalCheckedToReference = CompareOneToOne(truncatedChecked, Points);
+            Report.AddLine($"Equal checked to reference: {equalCheckedToReference}", equalCheckedToReference); 
+            return equalReferenceToChecked && equalCheckedToReference;
         }
         
         
