@@ -61,7 +61,7 @@ namespace Evvanor.Common.DataComparer
         /// </summary>
         public bool CompareOneToOne(List<SequencePoint<int>> reference, List<SequencePoint<int>> @checked)
         {
-            var result = reference.Select((refSample, i) =>
+            return reference.Select((refSample, i) =>
             {
                 var window = Comparer.GetWindow(@checked, refSample.TimeStamp);
                 var comparasion = window.Any(w => SimilarOneToOne(refSample, w)); 
@@ -69,7 +69,6 @@ namespace Evvanor.Common.DataComparer
                     AddWindowReport($"by one by one", comparasion, i, refSample, window, SimilarOneToOne);
                 return comparasion;
             }).All(equal => equal);
-            return result;
         }
 
         /// <summary>

@@ -81,8 +81,7 @@ namespace Evvanor.Common.DataComparer
             var refData = TestRunData.Parse(referenceScenePath);
             var checkedData = TestRunData.Parse(checkedScenePath);
 
-            var report = new Report("Report for scene:");
-            Report.Add(report);
+            Report.Add(new Report("Report for scene:"));
             return CompareSequences(refData.AsSequences.Select(s => s.Sequence).ToList(), checkedData.AsSequences.Select(s => s.Sequence).ToList());
         }
 
