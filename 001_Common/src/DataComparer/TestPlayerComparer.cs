@@ -88,18 +88,18 @@ namespace Evvanor.Common.DataComparer
         public bool CompareSequences(IEnumerable<ISequence> referenceSequences,
             IEnumerable<ISequence> checkedSequences)
         {
-            var ref2 = referenceSequences.ToList();
-            var checked2 = checkedSequences.ToList();
+            var referenceList = referenceSequences.ToList();
+            var checkedList = checkedSequences.ToList();
 
-            if (ref2.Count() != checked2.Count())
+            if (referenceList.Count() != checkedList.Count())
             {
                 Report.AddFailedLine("Number of types in reference list doesn't match number of types in checked list");
                 return false;
             }
 
-            return ref2.AsParallel().AsOrdered().All(rs =>
+            return referenceList.AsParallel().AsOrdered().All(rs =>
             {
-                var checkedSequence = checked2.FirstOrDefault(s => s.DescriptiveHash == rs.DescriptiveHash);
+                var checkedSequence = checkedList.FirstOrDefault(s => s.DescriptiveHash == rs.DescriptiveHash);
                 var ret = checkedSequence != null && rs.IsSimilar(checkedSequence);
                 lock (locker)
                 {
