@@ -16,9 +16,7 @@ namespace Evvanor.Common.Utility
             /// </summary>
             public static string GetInitialValue()
             {
-                var root = new XElement(RootNode);
-                var initialValue = root.ToString();
-                return initialValue;
+                return new XElement(RootNode).ToString();
             }
 
             public static string UpdateList(string xActiveTherapistTasks, List<long> tasksToAdd = null, List<long> tasksToRemove = null)
@@ -101,22 +99,18 @@ namespace Evvanor.Common.Utility
                 XElement xActiveTherapistTasks;
                 if (string.IsNullOrEmpty(activeTherapistTasks))
                 {
-                    var root = new XElement(RootNode);
-                    xActiveTherapistTasks = root;
+                    xActiveTherapistTasks = new XElement(RootNode);
                 }
                 else
                 {
                     xActiveTherapistTasks = XElement.Parse(activeTherapistTasks);
                 }
-                var tasks = ExtractTasks(xActiveTherapistTasks);
-                return tasks;
+                return ExtractTasks(xActiveTherapistTasks);
             }
 
             public static string SerializeToDatabase(IEnumerable<long> activeTherapistTasks)
             {
-                var root = new XElement(RootNode, activeTherapistTasks.Select(id => new XElement(ElementNode, id)));
-                var str = root.ToString();
-                return str;
+                return new XElement(RootNode, activeTherapistTasks.Select(id => new XElement(ElementNode, id))).ToString();
             }
 
             private static List<long> ExtractTasks(XElement xActiveTherapistTasks)
