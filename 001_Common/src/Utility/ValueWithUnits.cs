@@ -216,7 +216,7 @@ namespace Evvanor.Common.Utility
 
         public static bool IsMetricalUnit(string unit)
         {
-            return ((IEnumerable<string>)new[] { Metrical_cm, Metrical_cm_s, Metrical_m_s, Metrical_cm_s2, Metrical_m_s2, Metrical_cm2, Metrical_kg }).Contains<string>(unit);
+            return new[] { Metrical_cm, Metrical_cm_s, Metrical_m_s, Metrical_cm_s2, Metrical_m_s2, Metrical_cm2, Metrical_kg }.Contains(unit);
         }
     }
 
