@@ -352,7 +352,7 @@ namespace Evvanor.VR.ViewModel.AppAdmin
         {
             var models = new List<BasePrintOutModel>();
 
-            var logInDetails = new UserPasswordPrintOutModel(therapist, ((Facility)therapist.Superior).InstitutionName, ((Facility)therapist.Superior).InstitutionName, therapist.Superior.FullName);
+            var logInDetails = new UserPasswordPrintOutModel(therapist, therapist.Superior.InstitutionName, therapist.Superior.InstitutionName, therapist.Superior.FullName);
             models.Add(logInDetails);
 
             var printOut = new PrintOutModel(models, ReportType.None);

@@ -68,7 +68,7 @@ namespace Evvanor.VR.ViewModel.AppDistributor
             {
                 OrdersModel model = new OrdersModel
                     (
-                    ((User)distributorService.LoggedInDistributor).ID,
+                    distributorService.LoggedInDistributor.ID,
                     UserType.Distributor,
                     "",
                     UserType.MainSupplier,
@@ -85,7 +85,7 @@ namespace Evvanor.VR.ViewModel.AppDistributor
                     (
                     "",
                     UserType.Admin,
-                    ((User)distributorService.LoggedInDistributor).ID,
+                    distributorService.LoggedInDistributor.ID,
                     UserType.Distributor,
                      OrderStatus.None,
                      true

@@ -1790,7 +1790,7 @@ namespace Evvanor.VR.ViewModel
    };
    vm.SelectedPatient = patient;
    vm.AlertsAboutSelectedPatient = "• " + dialogService.GetText("noActivityRecently") + "\n• " + dialogService.GetText("unreadMail");
-   vm.NotesAboutSelectedPatient = new ObservableCollection<Note> {Note.FakeNote(((ILanguageService)dialogService).GetText("noActivityRecently", _language))};
+   vm.NotesAboutSelectedPatient = new ObservableCollection<Note> {Note.FakeNote(dialogService.GetText("noActivityRecently", _language))};
    var days = new ObservableCollection<WorkoutDay>();
    for (int i = -30; i <= 7; i++)
    {

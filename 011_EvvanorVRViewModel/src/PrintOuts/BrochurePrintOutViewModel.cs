@@ -33,14 +33,14 @@ namespace Evvanor.VR.ViewModel
             strList2.Add("• Multi purpose task");
             strList2.Add("• Graph shape (sinus or square, amplitude, border, etc.)");
             XElement xelement = XElement.Parse("\r\n        <workout Id='635864590888371358' TimeFinished='635864605501707838' AvgAccuracy='70'>\r\n          <workoutSegment HardwareType='KinectOne' Id='2c554b5e-9f82-45aa-8803-63305d2b7b4e'>\r\n            <therapeuticTask TimeStarted='635864604752974537' TherapeuticTaskId='101' InstanceId='5899c02a-a987-4d5d-a09c-fcac5b810a85' Config='f671a70d' ControlModeId='11'>\r\n              <statistics Config='f671a70d' ControlModeId='11' TimeStarted='635864604752974537' TimeFinished='635864605501337572'>\r\n                <parameters Level='68145564'>\r\n                  <Duration>360</Duration>\r\n                </parameters>\r\n                <statistic CategoryId='110' Type='3'>\r\n                  <i t='635864604763068129' v='123' />\r\n                  <i t='635864604773003173' v='119' />\r\n                  <i t='635864604783113678' v='105' />\r\n                </statistic>\r\n                <statistic CategoryId='110' Type='4'>\r\n                  <i t='635864604763068129' v='103' />\r\n                  <i t='635864604773003173' v='119' />\r\n                  <i t='635864604783113678' v='105' />\r\n                </statistic>\r\n              </statistics>\r\n            </therapeuticTask>\r\n          </workoutSegment>\r\n        </workout>\r\n");
-            pages.Add((IBrochurePagePrintOutModel)new BrochureTaskPrintOutModel("Sorter", 101, "Divided attention", "Measure and train individual's skills to successfully execute more than one action at a time, while paying attention to two or more channels of information.", "Romberg test. Try to stand as steadily as you can. First with eyes open, then with eyes closed", new List<ControlMode>()
+            pages.Add(new BrochureTaskPrintOutModel("Sorter", 101, "Divided attention", "Measure and train individual's skills to successfully execute more than one action at a time, while paying attention to two or more channels of information.", "Romberg test. Try to stand as steadily as you can. First with eyes open, then with eyes closed", new List<ControlMode>()
       {
-        new ControlMode(1, (TherapeuticTask) null, (Variants) 2, ""),
-        new ControlMode(2, (TherapeuticTask) null, (Variants) 2, ""),
-        new ControlMode(3, (TherapeuticTask) null, (Variants) 2, ""),
-        new ControlMode(4, (TherapeuticTask) null, (Variants) 2, "")
-      }, HardwareType.Kinect.ToString(), strList1, strList2, (int?)0, new string[0]));
-            this.Model = new BrochurePrintOutModel(pages, new Brochure("Manual", BrochureTypes.MULTIPLE_TASKS_SCREENSHOOTS, 0), "en", (XElement)null);
+        new ControlMode(1, null, (Variants) 2, ""),
+        new ControlMode(2, null, (Variants) 2, ""),
+        new ControlMode(3, null, (Variants) 2, ""),
+        new ControlMode(4, null, (Variants) 2, "")
+      }, HardwareType.Kinect.ToString(), strList1, strList2, 0, new string[0]));
+            this.Model = new BrochurePrintOutModel(pages, new Brochure("Manual", BrochureTypes.MULTIPLE_TASKS_SCREENSHOOTS, 0), "en", null);
         }
 
         public BrochurePrintOutViewModel(INavigationService navigationService, IDialogService dialogService)
@@ -82,7 +82,7 @@ namespace Evvanor.VR.ViewModel
                 this._isBrochureConverted = value;
                 if (!this._isBrochureConverted)
                     return;
-                this.BackCommand.Execute((object)null);
+                this.BackCommand.Execute(null);
             }
         }
 
@@ -138,13 +138,13 @@ namespace Evvanor.VR.ViewModel
 
         private void InitializeCommands()
         {
-            this.BackCommand = new RelayCommand((Action)(async () =>
+            this.BackCommand = new RelayCommand(async () =>
             {
                 Messenger.Default.Send<BrochureMessengerInfos>(BrochureMessengerInfos.BrochureGenerationNavigatingBack);
                 _model.Pages.Clear();
                 await navigationService.GoBack(Key);
-            }));
-            this.FinishCommnad = new RelayCommand((Action)(async () => await navigationService.GoBack(Key)));
+            });
+            this.FinishCommnad = new RelayCommand(async () => await navigationService.GoBack(Key));
         }
 
         void IViewModel.OnNavigatedBack()

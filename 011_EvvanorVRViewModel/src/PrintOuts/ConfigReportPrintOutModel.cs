@@ -51,7 +51,7 @@ namespace Evvanor.VR.ViewModel
             this._executionDate = string.Format("{0} - {1}", StaticHelpers.DateToShortFormat(new DateTime?(dtFrom)), StaticHelpers.DateToShortFormat(new DateTime?(dtTo)));
             this._device = device;
             this._therapeuticTaskName = taskName;
-            this._statisticTypesForSeries.Values.ToList<StatisticTypeResults>().ForEach((Action<StatisticTypeResults>)(x => x.IsSelected = false));
+            this._statisticTypesForSeries.Values.ToList<StatisticTypeResults>().ForEach(x => x.IsSelected = false);
             this._statisticTypes = this._statisticTypesForSeries.Values.ToList<StatisticTypeResults>();
         }
         #endregion
@@ -158,8 +158,8 @@ namespace Evvanor.VR.ViewModel
             taskDetails.TaskDate = this.ExecutionDate;
             taskDetails.TaskName = this.TherapeuticTaskName;
             taskDetails.TTFImage = this.TherapeuticTaskFactory.Image;
-            IDialogService service = InstanceFactory.GetInstance<IDialogService>((string)null);
-            return (IExcelSheet)new ConfigReportPrintOutModel.ExcelSheetProvider(this.StatisticTypesForSeries, this.PlotModel, service, (PatientDataReportedPrintOutModel)this, taskDetails);
+            IDialogService service = InstanceFactory.GetInstance<IDialogService>(null);
+            return new ConfigReportPrintOutModel.ExcelSheetProvider(this.StatisticTypesForSeries, this.PlotModel, service, this, taskDetails);
         }
 
         #endregion
@@ -190,7 +190,7 @@ namespace Evvanor.VR.ViewModel
             {
                 List<List<string>> stringListList = new List<List<string>>();
                 foreach (LineSeries series in this._series)
-                    stringListList.AddRange((IEnumerable<List<string>>)this.CreateColumnGroup(series));
+                    stringListList.AddRange(this.CreateColumnGroup(series));
                 return stringListList;
             }
 
@@ -207,13 +207,13 @@ namespace Evvanor.VR.ViewModel
 
             private List<string> GetTimeColumn(LineSeries series)
             {
-                return base.GetTimeColumn(series.Points.Select<DataPoint, DateTime>((Func<DataPoint, DateTime>)(p => DateTimeAxis.ToDateTime(p.X))).ToList<DateTime>());
+                return base.GetTimeColumn(series.Points.Select<DataPoint, DateTime>(p => DateTimeAxis.ToDateTime(p.X)).ToList<DateTime>());
             }
 
             private List<string> GetValueColumn(LineSeries series)
             {
                 StatisticTypeResults statisticType = this._statisticTypesForSeries[series];
-                return this.GetValueColumn(series.Points.Select<DataPoint, double>((Func<DataPoint, double>)(p => p.Y)).ToList<double>(), this._statisticTypesForSeries[series].Unit, statisticType.ParentType, statisticType.Id);
+                return this.GetValueColumn(series.Points.Select<DataPoint, double>(p => p.Y).ToList<double>(), this._statisticTypesForSeries[series].Unit, statisticType.ParentType, statisticType.Id);
             }
 
             private List<string> CreateLogoHeaders()

@@ -9,7 +9,7 @@ namespace Evvanor.VR.ViewModel
 
         public override string InstitutionName 
         {
-            get {return ((Facility)_therapistToPrint.Superior).InstitutionName; }
+            get {return _therapistToPrint.Superior.InstitutionName; }
         }
 
         public override string PrintOutOwner

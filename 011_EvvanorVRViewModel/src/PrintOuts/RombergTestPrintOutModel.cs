@@ -133,10 +133,10 @@ namespace Evvanor.VR.ViewModel
         public static RombergTestPrintOutModel CreateUsingAdapterToOldConstructor(TherapeuticTaskResults therapeuticTaskResults, Patient patient, Therapist therapist)
         {
             var statistics = new List<XElement>();
-            var xStatistics = therapeuticTaskResults.Statistics.Where(x => (int)x.StatisticCategory == (int)StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.xEyesOpened ||
-                                                                           (int)x.StatisticCategory == (int)StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.xEyesClosed ||
-                                                                           (int)x.StatisticCategory == (int)StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.yEyesOpened ||
-                                                                           (int)x.StatisticCategory == (int)StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.yEyesClosed);
+            var xStatistics = therapeuticTaskResults.Statistics.Where(x => x.StatisticCategory == StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.xEyesOpened ||
+                                                                           x.StatisticCategory == StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.xEyesClosed ||
+                                                                           x.StatisticCategory == StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.yEyesOpened ||
+                                                                           x.StatisticCategory == StatisticCategories.DevicesStatistics && x.StatisticType == (int)StatisticTypes.yEyesClosed);
 
             foreach (var statistic in xStatistics)
             {
@@ -716,7 +716,7 @@ namespace Evvanor.VR.ViewModel
 
             private List<string> GetValueColumn(Statistic statistic)
             {
-                if ((int)statistic.StatisticCategory == (int)StatisticCategories.supplementaryAdditionalTestStatistics && statistic.StatisticType == (int)StatisticTypes.ADDTTestResult)
+                if (statistic.StatisticCategory == StatisticCategories.supplementaryAdditionalTestStatistics && statistic.StatisticType == (int)StatisticTypes.ADDTTestResult)
                     return GetAdditionalTestColumn(statistic);
 
                 return GetStandardValueColumn(statistic);

@@ -255,7 +255,7 @@ namespace Evvanor.VR.ViewModel
             List<string> GetValueColumn(Statistic statistic)
             {
                 // ADITIONAL
-                if (statistic.StatisticCategory == StatisticCategories.Supportive && (int)statistic.StatisticType == (int)SupportiveOnlyTypes.IsAditionalTestRequired)
+                if (statistic.StatisticCategory == StatisticCategories.Supportive && statistic.StatisticType == (int)SupportiveOnlyTypes.IsAditionalTestRequired)
                     return GetAdditionalTestColumn(statistic);
 
                 // ELSE

@@ -91,7 +91,7 @@ namespace Evvanor.VR.ViewModel.Helpers.TestAutomation
         status &= expectedStatistics.All(
           expStat =>
           {
-            var s = receivedStatistics.Any(sq => sq.CategoryId == ((int) expStat.Category).ToString() && sq.Type == expStat.Type.ToString());
+            var s = receivedStatistics.Any(sq => sq.CategoryId == expStat.Category.ToString() && sq.Type == expStat.Type.ToString());
 
             if (!s)
             {

@@ -25,7 +25,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
             MinimumX = DateTimeAxis.ToDouble(endTime.AddMilliseconds(-durationInMiliseconds));
             MaximumX = DateTimeAxis.ToDouble(endTime);
             MinimumY = 0;
-            MaximumY = (double)durationInMiliseconds;
+            MaximumY = durationInMiliseconds;
             Text = GetText(eventType);
             Fill = OxyColors.Transparent;
             TextColor = OxyColor.FromAColor(255, GetTextColor(eventType));

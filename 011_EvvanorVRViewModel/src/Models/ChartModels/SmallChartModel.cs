@@ -512,7 +512,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
 		{
 			get
 			{
-				return (int)Statistic.StatisticType;
+				return Statistic.StatisticType;
 			}
 		}
 
@@ -648,7 +648,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
 		{
 			if (AreaSeries != null)
 			{
-				AreaSeries.Fill = OxyColor.FromAColor((byte)10, AreaSeries.Fill);
+				AreaSeries.Fill = OxyColor.FromAColor(10, AreaSeries.Fill);
 				AreaSeries.Color = OxyColors.Transparent;
 			}
 

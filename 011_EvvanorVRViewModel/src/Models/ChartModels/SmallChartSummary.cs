@@ -92,7 +92,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
             get
             {
                 if (NOSamples == 0)
-                    return new DataPointEx(DateTime.MinValue, Double.NaN, (XElement)null, (XElement)null, 0, 0);
+                    return new DataPointEx(DateTime.MinValue, Double.NaN, null, null, 0, 0);
 
                 return DataPoints.Aggregate((i1, i2) => i1.Y <= i2.Y ? i1 : i2);
             }
@@ -103,7 +103,7 @@ namespace Evvanor.VR.ViewModel.Models.ChartModels
             get
             {
                 if (NOSamples == 0)
-                    return new DataPointEx(DateTime.MinValue, Double.NaN, (XElement)null, (XElement)null, 0, 0);
+                    return new DataPointEx(DateTime.MinValue, Double.NaN, null, null, 0, 0);
 
                 return DataPoints.Aggregate((i1, i2) => i1.Y >= i2.Y ? i1 : i2);
             }

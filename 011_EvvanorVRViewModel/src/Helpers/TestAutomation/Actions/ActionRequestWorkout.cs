@@ -105,7 +105,7 @@ namespace Evvanor.VR.ViewModel.Helpers.TestAutomation.Actions
             var xWorkout = new XElement(xActionDetails.Element("workout"));
 
             xWorkout.SetAttributeValue("AdminID", therapistService.LoggedInTherapist.AdminID);
-            xWorkout.SetAttributeValue("TherapistID", ((User)therapistService.LoggedInTherapist).ID);
+            xWorkout.SetAttributeValue("TherapistID", therapistService.LoggedInTherapist.ID);
 
             xWorkout.SetAttributeValue("Id", DateTime.Now.Ticks);
 

@@ -189,7 +189,7 @@ namespace Evvanor.Common.Utility
 
         private object ConvertToCell<T>(T item)
         {
-            return (object)item;
+            return item;
         }
     }
 }
