@@ -19,8 +19,8 @@ namespace Evvanor.VR.ViewModel.Helpers.AnalyzeHelpers
 
         public static BaseAnalyzeModel CreateUsingAdapterToOldConstructor(Evvanor.VR.WebServicesClient._TrainingRoom.TherapeuticTaskResults therapeuticTaskResults, Patient patient)
         {
-            var qx = therapeuticTaskResults.Statistics.Single(x => (int)x.StatisticCategory == 950 && x.StatisticType == 14);
-            var qy = therapeuticTaskResults.Statistics.Single(x => (int)x.StatisticCategory == 950 && x.StatisticType == 15);
+            var qx = therapeuticTaskResults.Statistics.Single(x => x.StatisticCategory == StatisticCategories._950_TherapeuticTask && x.StatisticType == 14);
+            var qy = therapeuticTaskResults.Statistics.Single(x => x.StatisticCategory == StatisticCategories._950_TherapeuticTask && x.StatisticType == 15);
             var moviePath = therapeuticTaskResults.Statistics.SingleOrDefault(stat => stat.IsMovie)?.MoviePath;
 
             switch (therapeuticTaskResults.TherapeuticTask.Id)

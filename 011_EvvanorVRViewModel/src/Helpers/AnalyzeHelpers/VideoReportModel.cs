@@ -14,12 +14,12 @@ namespace Evvanor.VR.ViewModel.Helpers.AnalyzeHelpers
 
         public static VideoReportModel CreateUsingAdapterToOldConstructor(TherapeuticTaskResults therapeuticTaskResults, string patientId)
         {
-            var speed = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 950 && stat.StatisticType == 11);
-            var maxSpeed = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 950 && stat.StatisticType == 12);
-            var distance = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 950 && stat.StatisticType == 14);
-            var maxDistance = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 950 && stat.StatisticType == 15);
-            var impulsion = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 950 && stat.StatisticType == 19);
-            var meanSpeed = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 950 && stat.StatisticType == 20);
+            var speed = therapeuticTaskResults.Statistics.FirstOrDefault(stat => stat.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && stat.StatisticType == 11);
+            var maxSpeed = therapeuticTaskResults.Statistics.FirstOrDefault(stat => stat.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && stat.StatisticType == 12);
+            var distance = therapeuticTaskResults.Statistics.FirstOrDefault(stat => stat.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && stat.StatisticType == 14);
+            var maxDistance = therapeuticTaskResults.Statistics.FirstOrDefault(stat => stat.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && stat.StatisticType == 15);
+            var impulsion = therapeuticTaskResults.Statistics.FirstOrDefault(stat => stat.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && stat.StatisticType == 19);
+            var meanSpeed = therapeuticTaskResults.Statistics.FirstOrDefault(stat => stat.StatisticCategory == VR.Shared.StatisticCategories._950_TherapeuticTask && stat.StatisticType == 20);
             var startPositionsXStatistic = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 10002 && stat.StatisticType == 1);
             var startPositionsYStatistic = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 10002 && stat.StatisticType == 2);
             var endPositionsXStatistic = therapeuticTaskResults.Statistics.FirstOrDefault(stat => (int)stat.StatisticCategory == 10002 && stat.StatisticType == 3);
