@@ -368,8 +368,8 @@ namespace Evvanor.VR.ViewModel.AppSupplier
                         message.AppendLine("\t• " + item.ProductName + " - " + item.Country + " - " + Exclusivities.First(ex => ex.Exclusivity.Country == item.Exclusivity.Country && ex.Exclusivity.Module == item.Exclusivity.Module).DistributorName);
                     }
 
-                    var resposta = await dialogService.ShowMetroDialogAsync(message.ToString(), "skipConflictingItems",false, DialogButton.YesNo);
-                    switch (resposta)
+                    var response = await dialogService.ShowMetroDialogAsync(message.ToString(), "skipConflictingItems",false, DialogButton.YesNo);
+                    switch (response)
                     {
                         case DialogResponse.Yes:
                             exclusivitiesToIterate.AddRange(conflictingExclusivities);
