@@ -758,13 +758,13 @@ namespace Evvanor.VR.ViewModel.AppDistributor
 
         private async Task PrintAdminDetails(Admin admin, Distributor distributor, string therapistPassword)
         {
-            var adminApertures = new List<BasePrintOutModel>();
+            var toPrint = new List<BasePrintOutModel>();
 
             var adminDetails = new NewAdminPrintOutModel(admin, admin.InstitutionName, distributor.InstitutionName,
                                                                     therapistPassword, distributor.FullName);
-            adminApertures.Add(adminDetails);
+            toPrint.Add(adminDetails);
 
-            var printModel = new PrintOutModel(adminApertures, ReportType.None);
+            var printModel = new PrintOutModel(toPrint, ReportType.None);
 
             await navigationService.AwaitableNavigate(@"Views/PrintOutView.xaml", printModel, Key);
         }
