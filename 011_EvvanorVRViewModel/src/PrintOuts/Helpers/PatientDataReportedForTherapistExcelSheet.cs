@@ -20,15 +20,15 @@ namespace Evvanor.VR.ViewModel.PrintOuts.Helpers
         {
             get
             {
-                var visitedBlock = new List<string>();
-                visitedBlock.Add(_dialogService.GetText("patient") + ":");
+                var labelBlock = new List<string>();
+                labelBlock.Add(_dialogService.GetText("patient") + ":");
                 if (!string.IsNullOrEmpty(Model.SubjectExtId))
                 {
-                    visitedBlock.Add(_dialogService.GetText("externalId") + ":");
+                    labelBlock.Add(_dialogService.GetText("externalId") + ":");
                 }
                 if (!string.IsNullOrEmpty(Model.SubjectExtId2))
                 {
-                    visitedBlock.Add(_dialogService.GetText("externalId2") + ":");
+                    labelBlock.Add(_dialogService.GetText("externalId2") + ":");
                 }
                 var valueBlock = new List<string>();
                 valueBlock.Add(Model.PrintOutSubject);
@@ -40,7 +40,7 @@ namespace Evvanor.VR.ViewModel.PrintOuts.Helpers
                 {
                     valueBlock.Add(Model.SubjectExtId2);
                 }
-                return new List<List<string>>() { visitedBlock, valueBlock };
+                return new List<List<string>>() { labelBlock, valueBlock };
             }
         }
     }

@@ -20,13 +20,13 @@ namespace Evvanor.VR.ViewModel.PrintOuts.Helpers
         {
             get
             {
-                var visitedBlock = new List<string>();
-                visitedBlock.Add(_dialogService.GetText("research") + ":");
+                var labelBlock = new List<string>();
+                labelBlock.Add(_dialogService.GetText("research") + ":");
 
                 var valueBlock = new List<string>();
                 valueBlock.Add(Model.ResearchName);
 
-                return new List<List<string>>() { visitedBlock, valueBlock };
+                return new List<List<string>>() { labelBlock, valueBlock };
             }
         }
     }
