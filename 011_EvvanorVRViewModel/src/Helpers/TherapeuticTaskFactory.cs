@@ -316,32 +316,32 @@ namespace Evvanor.VR.ViewModel.Helpers
             
             var tempSelectedTT = possibleTTs.FirstOrDefault(e => e.Id == TherapeuticTask.Id);
 
-            var cmsm = new TherapeuticTaskSelectorModel(possibleTTs, tempSelectedTT);
+            var therapeuticTaskSelectorModel = new TherapeuticTaskSelectorModel(possibleTTs, tempSelectedTT);
             var navigationService = InstanceFactory.GetInstance<INavigationService>();
             Messenger.Default.Send("TherapeuticTaskFactoryIsNavigatingOut");
 
             await navigationService.AwaitableNavigate(
                 "Views/TherapeuticTaskSelectorView.xaml",
-                cmsm,
+                therapeuticTaskSelectorModel,
                 Key);
 
             Messenger.Default.Send("TherapeuticTaskFactoryIsNavigatingBack");
 
-            if (cmsm.SelectedTherapeuticTask == null)
+            if (therapeuticTaskSelectorModel.SelectedTherapeuticTask == null)
                 return false;
 
             /* If selecting another TT does not allow to conserve the current ControlMode, a compatible ControlMode is selected:
             * standing ControlModes first, then the one with the highest friendliness with TT and device */
             var targetControlModeId = _therapeuticTask.ControlModeId;
-            if (cmsm.SelectedTherapeuticTask.ControlModesSelectedForGenerator.All(e => e.Key.Id != targetControlModeId))
+            if (therapeuticTaskSelectorModel.SelectedTherapeuticTask.ControlModesSelectedForGenerator.All(e => e.Key.Id != targetControlModeId))
             {
-                targetControlModeId = cmsm.SelectedTherapeuticTask.ControlModesSelectedForGenerator.Select(e => e.Key) // controlModes
+                targetControlModeId = therapeuticTaskSelectorModel.SelectedTherapeuticTask.ControlModesSelectedForGenerator.Select(e => e.Key) // controlModes
                     .OrderByDescending(e => e.IsStanding) // standing controlModes
                     .ThenByDescending(e => e.FriendlinessWithTTAndDevice)
                     .First().Id;
             }
 
-            _therapeuticTask.ReplaceTask(cmsm.SelectedTherapeuticTask.Id, targetControlModeId);
+            _therapeuticTask.ReplaceTask(therapeuticTaskSelectorModel.SelectedTherapeuticTask.Id, targetControlModeId);
         
             _availableLevels = _therapeuticTask.GetAvailableLevels(_therapeuticTask.ControlModeId);
             _availableControlModes = _therapeuticTask.GetAvailableControlModes();
