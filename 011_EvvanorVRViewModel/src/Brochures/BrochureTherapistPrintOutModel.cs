@@ -1230,7 +1230,7 @@ namespace Evvanor.VR.ViewModel
   private ScreenShotPage FakeTherapistDashboardWithTrialInfo(string visualState = "")
   {
    return new ScreenShotPage("Evvanor.VR.AppTherapist.AdminViews.TherapistDashboardView", "Views/TherapistDashboardView.xaml",
-    FakeTherapistDashboardViewModel(), hasTimeLeftFreeSubscription : "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
+    FakeTherapistDashboardViewModel(), subscriptionInfoMessage : "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
   }
 
   private ScreenShotPage FakeTherapistDashboardTriangleOn(string visualState = "")
@@ -1671,25 +1671,25 @@ namespace Evvanor.VR.ViewModel
   private ScreenShotPage FakeSubscription(string visualState = "")
   {
    return new ScreenShotPage("Evvanor.VR.AppTherapist.SharedViews.SubscriptionView", "SharedViews/SubscriptionView.xaml", SubscriptionViewModel.Fake(true, false), visualState,
-    hasTimeLeftFreeSubscription: "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
+    subscriptionInfoMessage: "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
   }
 
   private ScreenShotPage FakeSubscriptionModified(string visualState = "")
   {
    return new ScreenShotPage("Evvanor.VR.AppTherapist.SharedViews.SubscriptionView", "SharedViews/SubscriptionView.xaml", SubscriptionViewModel.Fake(true, true), visualState,
-    hasTimeLeftFreeSubscription: "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
+    subscriptionInfoMessage: "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
   }
 
   private ScreenShotPage FakeSubscriptionFreshTrial(string visualState = "")
   {
    return new ScreenShotPage("Evvanor.VR.AppTherapist.SharedViews.SubscriptionView", "SharedViews/SubscriptionView.xaml", SubscriptionViewModel.Fake(false, false), visualState,
-    hasTimeLeftFreeSubscription: "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
+    subscriptionInfoMessage: "14 " + dialogService.GetText("trialDaysLeft").ToUpper());
   }
 
   private ScreenShotPage FakeSubscriptionCancel(string visualState = "")
   {
    return new ScreenShotPage("Evvanor.VR.AppTherapist.SharedViews.SubscriptionView", "SharedViews/SubscriptionView.xaml", SubscriptionViewModel.Fake(true, false), visualState,
-    hasTimeLeftFreeSubscription: dialogService.GetText("subscriptionIsActive"));
+    subscriptionInfoMessage: dialogService.GetText("subscriptionIsActive"));
   }
 
   private ScreenShotPage FakePatientsSimpleSandbox(string visualState = "")

@@ -21,7 +21,7 @@ namespace Evvanor.VR.ViewModel
 
         public ScreenShotPage(string className, string xamlPath, IViewModel viewModel, 
                               string visualState = "", bool isSettingPopupVisible = false,
-                              bool showTriangleErrors = false, string hasTimeLeftFreeSubscription = "")
+                              bool showTriangleErrors = false, string subscriptionInfoMessage = "")
         {
             ClassName = className;
             XamlPath = xamlPath;
@@ -29,7 +29,7 @@ namespace Evvanor.VR.ViewModel
             VisualState = visualState;
             IsSettingPopupVisible = isSettingPopupVisible;
             IsErrorTriangleVisible = showTriangleErrors;
-            SubscriptionInfoMessage = hasTimeLeftFreeSubscription;
+            SubscriptionInfoMessage = subscriptionInfoMessage;
         }
     }
 }
