@@ -26,12 +26,12 @@ namespace Evvanor.VR.ViewModel
         public BrochurePrintOutViewModel()
         {
             List<IBrochurePagePrintOutModel> pages = new List<IBrochurePagePrintOutModel>();
-            List<string> strList1 = new List<string>();
-            List<string> strList2 = new List<string>();
-            strList1.Add("• Graph shape (sinus or square, amplitude, border, etc.)");
-            strList1.Add("• Force to stay in place (on or off)");
-            strList2.Add("• Multi purpose task");
-            strList2.Add("• Graph shape (sinus or square, amplitude, border, etc.)");
+            List<string> parameters = new List<string>();
+            List<string> objectives = new List<string>();
+            parameters.Add("• Graph shape (sinus or square, amplitude, border, etc.)");
+            parameters.Add("• Force to stay in place (on or off)");
+            objectives.Add("• Multi purpose task");
+            objectives.Add("• Graph shape (sinus or square, amplitude, border, etc.)");
             XElement xelement = XElement.Parse("\r\n        <workout Id='635864590888371358' TimeFinished='635864605501707838' AvgAccuracy='70'>\r\n          <workoutSegment HardwareType='KinectOne' Id='2c554b5e-9f82-45aa-8803-63305d2b7b4e'>\r\n            <therapeuticTask TimeStarted='635864604752974537' TherapeuticTaskId='101' InstanceId='5899c02a-a987-4d5d-a09c-fcac5b810a85' Config='f671a70d' ControlModeId='11'>\r\n              <statistics Config='f671a70d' ControlModeId='11' TimeStarted='635864604752974537' TimeFinished='635864605501337572'>\r\n                <parameters Level='68145564'>\r\n                  <Duration>360</Duration>\r\n                </parameters>\r\n                <statistic CategoryId='110' Type='3'>\r\n                  <i t='635864604763068129' v='123' />\r\n                  <i t='635864604773003173' v='119' />\r\n                  <i t='635864604783113678' v='105' />\r\n                </statistic>\r\n                <statistic CategoryId='110' Type='4'>\r\n                  <i t='635864604763068129' v='103' />\r\n                  <i t='635864604773003173' v='119' />\r\n                  <i t='635864604783113678' v='105' />\r\n                </statistic>\r\n              </statistics>\r\n            </therapeuticTask>\r\n          </workoutSegment>\r\n        </workout>\r\n");
             pages.Add(new BrochureTaskPrintOutModel("Sorter", 101, "Divided attention", "Measure and train individual's skills to successfully execute more than one action at a time, while paying attention to two or more channels of information.", "Romberg test. Try to stand as steadily as you can. First with eyes open, then with eyes closed", new List<ControlMode>()
       {
@@ -39,7 +39,7 @@ namespace Evvanor.VR.ViewModel
         new ControlMode(2, null, (Variants) 2, ""),
         new ControlMode(3, null, (Variants) 2, ""),
         new ControlMode(4, null, (Variants) 2, "")
-      }, HardwareType.Kinect.ToString(), strList1, strList2, 0, new string[0]));
+      }, HardwareType.Kinect.ToString(), parameters, objectives, 0, new string[0]));
             this.Model = new BrochurePrintOutModel(pages, new Brochure("Manual", BrochureTypes.MULTIPLE_TASKS_SCREENSHOOTS, 0), "en", null);
         }
 

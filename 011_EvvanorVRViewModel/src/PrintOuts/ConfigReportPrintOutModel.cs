@@ -188,10 +188,10 @@ namespace Evvanor.VR.ViewModel
 
             private List<List<string>> CreateSeriesInfo()
             {
-                List<List<string>> stringListList = new List<List<string>>();
+                List<List<string>> columnGroups = new List<List<string>>();
                 foreach (LineSeries series in this._series)
-                    stringListList.AddRange(this.CreateColumnGroup(series));
-                return stringListList;
+                    columnGroups.AddRange(this.CreateColumnGroup(series));
+                return columnGroups;
             }
 
             private List<List<string>> CreateColumnGroup(LineSeries series)
