@@ -272,8 +272,7 @@ emptyDistributor.xInventory = "<xInventory>\r\n    <Product id=\"3\" days=\"1150
             }
             else if (IsSupplierPanelRunning && supplierService != null)
             {
-                Distributor distributor = await supplierService.GetDistributor(Model.Distributor.ID);
-                return distributor;
+                return await supplierService.GetDistributor(Model.Distributor.ID);
             }
             else
                 throw new InvalidOperationException(); // Should not even happen.

@@ -240,8 +240,7 @@ namespace Evvanor.VR.ViewModel.Helpers
         {
             List<PlotView> plots = new List<PlotView>();
 
-            IEnumerable<PlotView> temp = FindVisualChildren<PlotView>(visual);
-            plots.AddRange(temp);
+            plots.AddRange(FindVisualChildren<PlotView>(visual));
 
             return plots;
         }
