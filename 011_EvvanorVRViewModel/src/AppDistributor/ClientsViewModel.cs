@@ -706,7 +706,7 @@ namespace Evvanor.VR.ViewModel.AppDistributor
 
         private ObservableCollection<Admin> FilterAdmins(ObservableCollection<Admin> admins)
         {
-            var filteredPatients = new ObservableCollection<Admin>();
+            var filteredAdmins = new ObservableCollection<Admin>();
 
             var loweredFilter = Filter.ToLower();
 
@@ -717,22 +717,22 @@ namespace Evvanor.VR.ViewModel.AppDistributor
 
                 if (firstLastIns.Contains(loweredFilter) || lastFirstIns.Contains(loweredFilter) || admin.ID.Contains(loweredFilter))
                 {
-                    filteredPatients.Add(admin);
+                    filteredAdmins.Add(admin);
                 }
             }
 
-            return filteredPatients;
+            return filteredAdmins;
         }
 
         private ObservableCollection<Admin> SortAdminsByChosenSorting(ObservableCollection<Admin> admins)
         {
             if (IsAdminsSortedByLastName)
-                return SortPatientsByLastName(admins);
+                return SortAdminsByLastName(admins);
 
-            return SortPatientsByInstitutionName(admins);
+            return SortAdminsByInstitutionName(admins);
         }
 
-        private ObservableCollection<Admin> SortPatientsByLastName(ObservableCollection<Admin> admins)
+        private ObservableCollection<Admin> SortAdminsByLastName(ObservableCollection<Admin> admins)
         {
             if (_isAdminsSortedByLastNameAscending)
             {
@@ -746,7 +746,7 @@ namespace Evvanor.VR.ViewModel.AppDistributor
                 .ThenBy(x => x.FirstName));
         }
 
-        private ObservableCollection<Admin> SortPatientsByInstitutionName(ObservableCollection<Admin> admins)
+        private ObservableCollection<Admin> SortAdminsByInstitutionName(ObservableCollection<Admin> admins)
         {
             if (_isAdminsSortedByInstitutionNameAscending)
             {
@@ -859,11 +859,11 @@ namespace Evvanor.VR.ViewModel.AppDistributor
             if (Model.AdminToSelect == null)
                 return;
 
-            var patientToSelect = Admins.FirstOrDefault(a => a.Login == Model.AdminToSelect.Login);
+            var adminToSelect = Admins.FirstOrDefault(a => a.Login == Model.AdminToSelect.Login);
 
-            if (patientToSelect != null)
+            if (adminToSelect != null)
             {
-                SelectedAdmin = patientToSelect;
+                SelectedAdmin = adminToSelect;
                 Model.AdminToSelect = null;
             }
             else if (Country != Model.AdminToSelect.Country)
