@@ -393,9 +393,9 @@ namespace Evvanor.VR.ViewModel
 
             List<BasePrintOutModel> pages = new List<BasePrintOutModel>();
 
-            var distrubitor = new Admin();
-            distrubitor.InstitutionName = "VAST.Rehab Hospital";
-            Therapist therapist = new Therapist(distrubitor) { FirstName = "John", LastName = "Doe" };
+            var admin = new Admin();
+            admin.InstitutionName = "VAST.Rehab Hospital";
+            Therapist therapist = new Therapist(admin) { FirstName = "John", LastName = "Doe" };
 
             switch (task.TherapeuticTask.Id)
             {
