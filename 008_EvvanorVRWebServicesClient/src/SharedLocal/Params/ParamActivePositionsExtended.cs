@@ -554,7 +554,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 		public override List<IParam> GetPresetOptions()
 		{
 			int controlModeId = Parent != null ? Parent.ControlModeId : 0;
-			HardwareType currentHardware = Parent != null && Parent.Parent != null ? (HardwareType)Parent.Parent.DeviceRequired.Id : HardwareType.Unknown;
+			HardwareType currentHardware = Parent != null && Parent.Parent != null ? Parent.Parent.DeviceRequired.Id : HardwareType.Unknown;
 
 			switch (controlModeId)
 			{

@@ -194,18 +194,18 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override void Initialize(XElement xElement)
     {
-      CenterX = int.Parse(xElement.Element((XName) "CenterX").Value) / 9;
-      CenterY = -int.Parse(xElement.Element((XName) "CenterY").Value) / 9;
-      ObjectSize = int.Parse(xElement.Element((XName) "ObjectSize").Value) / 9;
+      CenterX = int.Parse(xElement.Element("CenterX").Value) / 9;
+      CenterY = -int.Parse(xElement.Element("CenterY").Value) / 9;
+      ObjectSize = int.Parse(xElement.Element("ObjectSize").Value) / 9;
     }
 
     public override XElement Serialize()
     {
       return new XElement(SerializationParamName, new object[3]
       {
-        (object) new XElement((XName) "CenterX", (object) (CenterX * 9)),
-        (object) new XElement((XName) "CenterY", (object) (-CenterY * 9)),
-        (object) new XElement((XName) "ObjectSize", (object) (ObjectSize * 9))
+        new XElement("CenterX", CenterX * 9),
+        new XElement("CenterY", -CenterY * 9),
+        new XElement("ObjectSize", ObjectSize * 9)
       });
     }
 
@@ -213,31 +213,31 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     {
       return new List<IParam>()
       {
-        (IParam) new ParamArea()
+        new ParamArea()
         {
           CenterX = 0,
           CenterY = 0,
           ObjectSize = 10
         },
-        (IParam) new ParamArea()
+        new ParamArea()
         {
           CenterX = 3,
           CenterY = 3,
           ObjectSize = 10
         },
-        (IParam) new ParamArea()
+        new ParamArea()
         {
           CenterX = -3,
           CenterY = -3,
           ObjectSize = 10
         },
-        (IParam) new ParamArea()
+        new ParamArea()
         {
           CenterX = 3,
           CenterY = -3,
           ObjectSize = 10
         },
-        (IParam) new ParamArea()
+        new ParamArea()
         {
           CenterX = -3,
           CenterY = 3,

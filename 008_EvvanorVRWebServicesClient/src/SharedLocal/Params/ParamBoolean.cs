@@ -96,24 +96,24 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     public override void Initialize(XElement xElement)
     {
       Value = Convert.ToBoolean(xElement.Value);
-      _nameId = (string) xElement.Attribute((XName) "type");
+      _nameId = (string) xElement.Attribute("type");
     }
 
     public override XElement Serialize()
     {
-      return new XElement(SerializationParamName, Value ? (object) "true" : (object) "false", string.IsNullOrEmpty(_nameId) ? (object) null : (object) new XAttribute("type", _nameId));
+      return new XElement(SerializationParamName, Value ? "true" : "false", string.IsNullOrEmpty(_nameId) ? null : new XAttribute("type", _nameId));
     }
 
     public override List<IParam> GetPresetOptions()
     {
       return new List<IParam>()
       {
-        (IParam) new ParamBoolean()
+        new ParamBoolean()
         {
           Value = true,
           _nameId = NameId
         },
-        (IParam) new ParamBoolean()
+        new ParamBoolean()
         {
           Value = false,
           _nameId = NameId

@@ -67,7 +67,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     {
       get
       {
-        return (double) DurationInSeconds / 60.0;
+        return DurationInSeconds / 60.0;
       }
     }
 
@@ -78,30 +78,30 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override XElement Serialize()
     {
-      return new XElement(SerializationParamName, (object) DurationInSeconds);
+      return new XElement(SerializationParamName, DurationInSeconds);
     }
 
     public override List<IParam> GetPresetOptions()
     {
       return new List<IParam>()
       {
-        (IParam) new ParamMinitaskDuration()
+        new ParamMinitaskDuration()
         {
           DurationInSeconds = 15
         },
-        (IParam) new ParamMinitaskDuration()
+        new ParamMinitaskDuration()
         {
           DurationInSeconds = 20
         },
-        (IParam) new ParamMinitaskDuration()
+        new ParamMinitaskDuration()
         {
           DurationInSeconds = 30
         },
-        (IParam) new ParamMinitaskDuration()
+        new ParamMinitaskDuration()
         {
           DurationInSeconds = 45
         },
-        (IParam) new ParamMinitaskDuration()
+        new ParamMinitaskDuration()
         {
           DurationInSeconds = 60
         }

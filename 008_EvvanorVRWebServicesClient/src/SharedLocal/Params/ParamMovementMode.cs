@@ -74,26 +74,26 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override XElement Serialize()
     {
-      return new XElement(SerializationParamName, (object) MovementMode);
+      return new XElement(SerializationParamName, MovementMode);
     }
 
     public override List<IParam> GetPresetOptions()
     {
       return new List<IParam>()
       {
-        (IParam) new ParamMovementMode()
+        new ParamMovementMode()
         {
           MovementMode = "left"
         },
-        (IParam) new ParamMovementMode()
+        new ParamMovementMode()
         {
           MovementMode = "right"
         },
-        (IParam) new ParamMovementMode()
+        new ParamMovementMode()
         {
           MovementMode = "mirror"
         },
-        (IParam) new ParamMovementMode()
+        new ParamMovementMode()
         {
           MovementMode = "random"
         }

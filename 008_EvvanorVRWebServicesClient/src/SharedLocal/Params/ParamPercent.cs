@@ -85,12 +85,12 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     public override void Initialize(XElement xElement)
     {
       Value = Convert.ToInt16(xElement.Value);
-      _nameId = (string) xElement.Attribute((XName) "type");
+      _nameId = (string) xElement.Attribute("type");
     }
 
     public override XElement Serialize()
     {
-      return new XElement(SerializationParamName, Value, string.IsNullOrEmpty(_nameId) ? (object) null : (object) new XAttribute("type", _nameId));
+      return new XElement(SerializationParamName, Value, string.IsNullOrEmpty(_nameId) ? null : new XAttribute("type", _nameId));
     }
 
     public override List<IParam> GetPresetOptions()
@@ -102,29 +102,29 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         case "distanceToTargets":
           if (num == 141)
           {
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 75
             });
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 100
             });
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 125
             });
             break;
           }
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
@@ -133,55 +133,55 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
           switch (num)
           {
             case 122:
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 25
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 100
               });
               break;
             case 126:
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 100
               });
               break;
             default:
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 125
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 150
               });
@@ -189,57 +189,57 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
           }
           break;
         case "distanceBetweenCoins":
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 175
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 200
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 250
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 300
           });
           break;
         case "targetRadius":
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 25
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
@@ -247,123 +247,123 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         case "reticleSize":
           if (num == 162)
           {
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 75
             });
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 100
             });
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 125
             });
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 150
             });
             break;
           }
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 150
           });
           break;
         case "radialVelocity":
         case "requiredForce":
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 150
           });
           break;
         case "neededTilt":
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 30
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 90
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
           break;
         case "pendulumHeight":
         case "pendulumWidth":
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 25
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
           break;
         case "enemiesSpeed":
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 200
           });
@@ -371,63 +371,63 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         case "gravityForce":
           if (num == 167)
           {
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 0
             });
-            iparamList.Add((IParam) new ParamPercent()
+            iparamList.Add(new ParamPercent()
             {
               Value = 100
             });
             break;
           }
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 175
           });
           break;
         case "weightOfTargets":
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 10
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 25
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 200
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 250
           });
@@ -436,117 +436,117 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
           switch (num)
           {
             case 140:
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 90
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 110
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 120
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 130
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 140
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 150
               });
               break;
             case 163:
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 120
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 140
               });
               break;
             case 190:
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 150
               });
               break;
             default:
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 20
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 30
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 40
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 90
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 110
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 125
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 150
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 175
               });
-              iparamList.Add((IParam) new ParamPercent()
+              iparamList.Add(new ParamPercent()
               {
                 Value = 200
               });
@@ -554,39 +554,39 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
           }
           break;
         default:
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 90
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 110
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 175
           });
-          iparamList.Add((IParam) new ParamPercent()
+          iparamList.Add(new ParamPercent()
           {
             Value = 200
           });

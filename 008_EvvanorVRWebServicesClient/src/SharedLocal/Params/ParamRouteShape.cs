@@ -75,7 +75,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override XElement Serialize()
     {
-      return new XElement(SerializationParamName, (object) RouteShapeID);
+      return new XElement(SerializationParamName, RouteShapeID);
     }
 
     public override List<IParam> GetPresetOptions()
@@ -84,33 +84,33 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
       switch (Parent != null ? Parent.Id : 0)
       {
         case 114:
-          iparamList.Add((IParam) new ParamRouteShape()
+          iparamList.Add(new ParamRouteShape()
           {
             RouteShapeID = "1"
           });
-          iparamList.Add((IParam) new ParamRouteShape()
+          iparamList.Add(new ParamRouteShape()
           {
             RouteShapeID = "2"
           });
-          iparamList.Add((IParam) new ParamRouteShape()
+          iparamList.Add(new ParamRouteShape()
           {
             RouteShapeID = "3"
           });
-          iparamList.Add((IParam) new ParamRouteShape()
+          iparamList.Add(new ParamRouteShape()
           {
             RouteShapeID = "4"
           });
           break;
         case 165:
-          iparamList.Add((IParam) new ParamRouteShape()
+          iparamList.Add(new ParamRouteShape()
           {
             RouteShapeID = "5"
           });
-          iparamList.Add((IParam) new ParamRouteShape()
+          iparamList.Add(new ParamRouteShape()
           {
             RouteShapeID = "6"
           });
-          iparamList.Add((IParam) new ParamRouteShape()
+          iparamList.Add(new ParamRouteShape()
           {
             RouteShapeID = "7"
           });

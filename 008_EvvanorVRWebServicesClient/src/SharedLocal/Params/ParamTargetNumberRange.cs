@@ -79,16 +79,16 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override void Initialize(XElement xElement)
     {
-      Min = Convert.ToInt32(xElement.Element((XName) "Min").Value);
-      Max = Convert.ToInt32(xElement.Element((XName) "Max").Value);
+      Min = Convert.ToInt32(xElement.Element("Min").Value);
+      Max = Convert.ToInt32(xElement.Element("Max").Value);
     }
 
     public override XElement Serialize()
     {
       return new XElement(SerializationParamName, new object[2]
       {
-        (object) new XElement((XName) "Min", (object) Min),
-        (object) new XElement((XName) "Max", (object) Max)
+        new XElement("Min", Min),
+        new XElement("Max", Max)
       });
     }
 
@@ -96,17 +96,17 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     {
       return new List<IParam>()
       {
-        (IParam) new ParamTargetNumberRange()
+        new ParamTargetNumberRange()
         {
           Min = 5,
           Max = 10
         },
-        (IParam) new ParamTargetNumberRange()
+        new ParamTargetNumberRange()
         {
           Min = 10,
           Max = 20
         },
-        (IParam) new ParamTargetNumberRange()
+        new ParamTargetNumberRange()
         {
           Min = 20,
           Max = 99

@@ -22,7 +22,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     public override bool IsParamEqual(IParam param)
     {
       ParamWeightDistribution weightDistribution = param as ParamWeightDistribution;
-      if ((double) weightDistribution.RightLegLoad == (double) RightLegLoad && (double) weightDistribution.LeftLegLoad == (double) LeftLegLoad && weightDistribution.NameId == NameId)
+      if (weightDistribution.RightLegLoad == RightLegLoad && weightDistribution.LeftLegLoad == LeftLegLoad && weightDistribution.NameId == NameId)
         return true;
       return false;
     }
@@ -126,16 +126,16 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override void Initialize(XElement xElement)
     {
-      RightLegLoad = (float) xElement.Element((XName) "RightLegLoad");
-      LeftLegLoad = (float) xElement.Element((XName) "LeftLegLoad");
+      RightLegLoad = (float) xElement.Element("RightLegLoad");
+      LeftLegLoad = (float) xElement.Element("LeftLegLoad");
     }
 
     public override XElement Serialize()
     {
       return new XElement(SerializationParamName, new object[2]
       {
-        (object) new XElement((XName) "RightLegLoad", (object) RightLegLoad),
-        (object) new XElement((XName) "LeftLegLoad", (object) LeftLegLoad)
+        new XElement("RightLegLoad", RightLegLoad),
+        new XElement("LeftLegLoad", LeftLegLoad)
       });
     }
 
@@ -143,12 +143,12 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
     {
       return new List<IParam>()
       {
-        (IParam) new ParamWeightDistribution()
+        new ParamWeightDistribution()
         {
           RightLegLoad = 50f,
           LeftLegLoad = 50f
         },
-        (IParam) new ParamWeightDistribution()
+        new ParamWeightDistribution()
         {
           RightLegLoad = 100f,
           LeftLegLoad = 100f
