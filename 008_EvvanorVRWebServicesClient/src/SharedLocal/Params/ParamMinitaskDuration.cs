@@ -55,10 +55,10 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
       }
       set
       {
-        int num = value;
-        if (num < 0)
-          num = 15;
-        _durationInSeconds = num;
+        int durationInSeconds = value;
+        if (durationInSeconds < 0)
+          durationInSeconds = 15;
+        _durationInSeconds = durationInSeconds;
         RaisePropertyChanged("DurationInSeconds");
       }
     }

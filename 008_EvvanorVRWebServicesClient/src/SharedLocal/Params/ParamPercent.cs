@@ -95,93 +95,93 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override List<IParam> GetPresetOptions()
     {
-      List<IParam> iparamList = new List<IParam>();
-      int num = Parent != null ? Parent.Id : 0;
+      List<IParam> presets = new List<IParam>();
+      int taskId = Parent != null ? Parent.Id : 0;
       switch (NameId)
       {
         case "distanceToTargets":
-          if (num == 141)
+          if (taskId == 141)
           {
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 75
             });
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 100
             });
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 125
             });
             break;
           }
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
           break;
         case "radius":
-          switch (num)
+          switch (taskId)
           {
             case 122:
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 25
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 100
               });
               break;
             case 126:
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 100
               });
               break;
             default:
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 125
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 150
               });
@@ -189,364 +189,364 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
           }
           break;
         case "distanceBetweenCoins":
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 175
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 200
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 250
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 300
           });
           break;
         case "targetRadius":
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 25
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
           break;
         case "reticleSize":
-          if (num == 162)
+          if (taskId == 162)
           {
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 75
             });
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 100
             });
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 125
             });
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 150
             });
             break;
           }
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 150
           });
           break;
         case "radialVelocity":
         case "requiredForce":
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 150
           });
           break;
         case "neededTilt":
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 30
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 90
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
           break;
         case "pendulumHeight":
         case "pendulumWidth":
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 25
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
           break;
         case "enemiesSpeed":
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 200
           });
           break;
         case "gravityForce":
-          if (num == 167)
+          if (taskId == 167)
           {
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 0
             });
-            iparamList.Add(new ParamPercent()
+            presets.Add(new ParamPercent()
             {
               Value = 100
             });
             break;
           }
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 175
           });
           break;
         case "weightOfTargets":
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 10
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 25
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 200
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 250
           });
           break;
         case "speedOfObjects":
-          switch (num)
+          switch (taskId)
           {
             case 140:
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 90
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 110
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 120
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 130
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 140
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 150
               });
               break;
             case 163:
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 120
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 140
               });
               break;
             case 190:
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 150
               });
               break;
             default:
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 20
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 30
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 40
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 50
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 75
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 90
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 100
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 110
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 125
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 150
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 175
               });
-              iparamList.Add(new ParamPercent()
+              presets.Add(new ParamPercent()
               {
                 Value = 200
               });
@@ -554,47 +554,47 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
           }
           break;
         default:
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 50
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 75
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 90
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 100
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 110
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 125
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 150
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 175
           });
-          iparamList.Add(new ParamPercent()
+          presets.Add(new ParamPercent()
           {
             Value = 200
           });
           break;
       }
-      foreach (ParamPercent paramPercent in iparamList)
+      foreach (ParamPercent paramPercent in presets)
         paramPercent._nameId = _nameId;
-      return iparamList;
+      return presets;
     }
   }
 }

@@ -80,43 +80,43 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
     public override List<IParam> GetPresetOptions()
     {
-      List<IParam> iparamList = new List<IParam>();
+      List<IParam> presets = new List<IParam>();
       switch (Parent != null ? Parent.Id : 0)
       {
         case 114:
-          iparamList.Add(new ParamRouteShape()
+          presets.Add(new ParamRouteShape()
           {
             RouteShapeID = "1"
           });
-          iparamList.Add(new ParamRouteShape()
+          presets.Add(new ParamRouteShape()
           {
             RouteShapeID = "2"
           });
-          iparamList.Add(new ParamRouteShape()
+          presets.Add(new ParamRouteShape()
           {
             RouteShapeID = "3"
           });
-          iparamList.Add(new ParamRouteShape()
+          presets.Add(new ParamRouteShape()
           {
             RouteShapeID = "4"
           });
           break;
         case 165:
-          iparamList.Add(new ParamRouteShape()
+          presets.Add(new ParamRouteShape()
           {
             RouteShapeID = "5"
           });
-          iparamList.Add(new ParamRouteShape()
+          presets.Add(new ParamRouteShape()
           {
             RouteShapeID = "6"
           });
-          iparamList.Add(new ParamRouteShape()
+          presets.Add(new ParamRouteShape()
           {
             RouteShapeID = "7"
           });
           break;
       }
-      return iparamList;
+      return presets;
     }
   }
 }
