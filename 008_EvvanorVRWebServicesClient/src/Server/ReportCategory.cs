@@ -394,15 +394,15 @@ namespace Evvanor.VR.WebServicesClient.Server
                         }
 
                         #region For configs inside statistic type
-                        foreach (XElement weekDayXElement in statisticTypeXElement.Elements())
+                        foreach (XElement configXElement in statisticTypeXElement.Elements())
                         {
-                            var configId = weekDayXElement.Name.LocalName.Replace("CFG_", "");
-                            int tt = (int)weekDayXElement.Attribute("ttId");
-                            int measureId = (int)weekDayXElement.Attribute("cmId");
-                            string localizationId = (string)weekDayXElement.Attribute("lId");
+                            var configId = configXElement.Name.LocalName.Replace("CFG_", "");
+                            int therapeuticTaskId = (int)configXElement.Attribute("ttId");
+                            int controlModeId = (int)configXElement.Attribute("cmId");
+                            string levelId = (string)configXElement.Attribute("lId");
 
-                            var hardwareType = StaticHelpers.ParseEnum<HardwareType>((string)weekDayXElement.Attribute("htId"), HardwareType.Unknown);
-                            var weeklyConfigResult = new WeeklyConfigResult(weeklyReport, weekDayXElement);
+                            var hardwareType = StaticHelpers.ParseEnum<HardwareType>((string)configXElement.Attribute("htId"), HardwareType.Unknown);
+                            var weeklyConfigResult = new WeeklyConfigResult(weeklyReport, configXElement);
                             weeklyReport.ConfigResults.Add(weeklyConfigResult);
 
 							if (!category.AllConfigs.Any(
@@ -413,10 +413,10 @@ namespace Evvanor.VR.WebServicesClient.Server
 									category, 
 									configId, 
 									statisticTypeId, 
-									tt, 
-									measureId, 
+									therapeuticTaskId, 
+									controlModeId, 
 									hardwareType, 
-									localizationId);
+									levelId);
 								category.AllConfigs.Add(config);
 							}
                         }
