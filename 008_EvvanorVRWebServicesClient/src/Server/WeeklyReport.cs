@@ -47,15 +47,15 @@ namespace Evvanor.VR.WebServicesClient.Server
                 long workoutId = (long)xWorkoutReport.Attribute("workoutId");
                 int weekNumber = 0;
 
-                var xStatisticTypes = xWorkoutReport.Descendants("v");
-                foreach (var xStatisticType in xStatisticTypes)
+                var xRecords = xWorkoutReport.Descendants("v");
+                foreach (var xRecord in xRecords)
                 {
                     // add the workoutId attribute to all records
-                    xStatisticType.SetAttributeValue("workoutId", workoutId);
+                    xRecord.SetAttributeValue("workoutId", workoutId);
                 }
-                if (xStatisticTypes != null)
+                if (xRecords != null)
                 {
-                    var xFirstRecord = xStatisticTypes.FirstOrDefault();
+                    var xFirstRecord = xRecords.FirstOrDefault();
                     if (xFirstRecord != null)
                     {
                         long firstTimeTicks = (long)xFirstRecord.Attribute("t");
