@@ -211,11 +211,11 @@ namespace Evvanor.VR.WebServicesClient._TrainingRoom
         {
             get
             {
-                XElement xWorkoutTemplate = WorkoutReport.Workout.XMetadata;
-                if (xWorkoutTemplate == null) { return null; }
-                IEnumerable<XElement> segments = xWorkoutTemplate.Elements("therapeuticTask");
-                if (segments == null) { return null; }
-                return segments.FirstOrDefault<XElement>(e => (Int64)e.Attribute("TimeStarted") == TimeStarted.Ticks);
+                XElement xMetadata = WorkoutReport.Workout.XMetadata;
+                if (xMetadata == null) { return null; }
+                IEnumerable<XElement> xTasks = xMetadata.Elements("therapeuticTask");
+                if (xTasks == null) { return null; }
+                return xTasks.FirstOrDefault<XElement>(e => (Int64)e.Attribute("TimeStarted") == TimeStarted.Ticks);
             }
         }
 
