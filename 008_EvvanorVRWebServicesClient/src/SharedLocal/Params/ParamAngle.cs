@@ -118,13 +118,13 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                 if (this.Parent.Parent == null)
                     return false;
 
-                int idTaskId = this.Parent.Parent.DeviceRequired.GetConfigTaskId();
+                int configTaskId = this.Parent.Parent.DeviceRequired.GetConfigTaskId();
 
-                if (idTaskId == 0)
+                if (configTaskId == 0)
                     return false;
 
-                var name = new WebServicesClient.Server.TherapeuticTask(this.Parent.Parent, idTaskId);
-                return name.Parameters.Any(e => e.Id == Id);
+                var configTask = new WebServicesClient.Server.TherapeuticTask(this.Parent.Parent, configTaskId);
+                return configTask.Parameters.Any(e => e.Id == Id);
             }
         }
         public override void Initialize(XElement xElement)
@@ -151,9 +151,9 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         public override List<IParam> GetPresetOptions()
         {
             List<IParam> options = new List<IParam>();
-            int activityId = 0;
+            int controlModeId = 0;
             if (Parent != null)
-                activityId = Parent.ControlModeId;
+                controlModeId = Parent.ControlModeId;
             switch (this._typeAttribute)
             {
                 case "1":
@@ -177,7 +177,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                     break;
                 case "3":
                 case "4":
-                    if (activityId == 11 || activityId == 66)
+                    if (controlModeId == 11 || controlModeId == 66)
                     {
                         options.Add(new ParamAngle()
                         {
