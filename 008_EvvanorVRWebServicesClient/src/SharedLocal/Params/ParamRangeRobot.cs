@@ -35,15 +35,15 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
         public override List<IParam> GetPresetOptions()
         {
-            List<IParam> cm = new List<IParam>();
+            List<IParam> presets = new List<IParam>();
             if (this.Parent != null)
             {
-                cm.Add(new ParamRangeRobot()
+                presets.Add(new ParamRangeRobot()
                 {
                     Parent = Parent,
                     InnerParam = new ParamRangeRobotForce(0, 5, 0, Parent.ControlModeId),
                 });
-                cm.Add(new ParamRangeRobot()
+                presets.Add(new ParamRangeRobot()
                 {
                     Parent = Parent,
                     InnerParam = new ParamRangeRobotForce(0, 10, 0, Parent.ControlModeId),
@@ -54,12 +54,12 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                     case 55:
                     case 53:
                     case 56:
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(-10, 10, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(-20, 20, 5, Parent.ControlModeId)
@@ -67,17 +67,17 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                         break;
                     case 73:
                     case 74:
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(0, 30, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(0, 60, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(0, 95, 5, Parent.ControlModeId)
@@ -85,17 +85,17 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                         break;
                     case 75:
                     case 76:
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(0, 60, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(0, 120, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(-30, 180, 5, Parent.ControlModeId)
@@ -103,12 +103,12 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                         break;
                     case 99:
                     case 102:
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(-60, 60, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(-90, 90, 5, Parent.ControlModeId)
@@ -116,12 +116,12 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                         break;
                     case 111:
                     case 112:
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(-30, 30, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(-60, 60, 5, Parent.ControlModeId)
@@ -129,12 +129,12 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                         break;
                     case 212:
                     case 213:
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(0, 60, 5, Parent.ControlModeId)
                         });
-                        cm.Add(new ParamRangeRobot()
+                        presets.Add(new ParamRangeRobot()
                         {
                             Parent = this.Parent,
                             InnerParam = new ParamRangeRobotMove(0, 90, 5, Parent.ControlModeId)
@@ -143,7 +143,7 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
                 }
             }
-            return cm;
+            return presets;
         }
         public override void Initialize(XElement xElement)
         {
