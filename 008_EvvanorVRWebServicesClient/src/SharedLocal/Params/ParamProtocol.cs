@@ -186,11 +186,11 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
             _protocolId = Convert.ToInt32(xElement.Attribute("Id").Value);
             _phases.Clear();
-            int attributeId = 0;
+            int phaseId = 0;
 
-            foreach (var protocol in xElement.Elements("Phase"))
+            foreach (var xPhase in xElement.Elements("Phase"))
             {
-                _phases.Add(new Phase(protocol.Attribute("Name").Value, ++attributeId, this));
+                _phases.Add(new Phase(xPhase.Attribute("Name").Value, ++phaseId, this));
             }
 
             if (IsProducerDefinedProtocol)
