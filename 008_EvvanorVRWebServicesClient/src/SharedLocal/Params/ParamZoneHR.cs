@@ -122,17 +122,17 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
         public override XElement Serialize()
         {
-            var xTask = new XElement(SerializationParamName);
+            var xParam = new XElement(SerializationParamName);
 
             if (_selectedZone != Zones.custom)
             {
-                xTask.Add(new XElement("Target", SelectedZone.ToString()));
+                xParam.Add(new XElement("Target", SelectedZone.ToString()));
             }
 
-            xTask.Add(new XElement("Min", MinHR));
-            xTask.Add(new XElement("Max", MaxHR));
+            xParam.Add(new XElement("Min", MinHR));
+            xParam.Add(new XElement("Max", MaxHR));
 
-            return xTask;
+            return xParam;
         }
 
         public enum Zones

@@ -309,14 +309,14 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                 return (int)Math.Round(value);
             }
 
-            var xTask = new XElement(SerializationParamName);
-            if (IsHorizontal) { xTask.Add(new XElement("DistanceToBottom", GetValue(DistanceToBottom.Value))); }
+            var xParam = new XElement(SerializationParamName);
+            if (IsHorizontal) { xParam.Add(new XElement("DistanceToBottom", GetValue(DistanceToBottom.Value))); }
 
-            if (IsVertical) { xTask.Add(new XElement("DistanceToLeft", GetValue(DistanceToLeft.Value))); }
+            if (IsVertical) { xParam.Add(new XElement("DistanceToLeft", GetValue(DistanceToLeft.Value))); }
 
-            if (IsDoubleVertical) { xTask.Add(new XElement("DistanceToRight", GetValue(DistanceToRight.Value))); }
+            if (IsDoubleVertical) { xParam.Add(new XElement("DistanceToRight", GetValue(DistanceToRight.Value))); }
 
-            return xTask;
+            return xParam;
         }
     }
 }
