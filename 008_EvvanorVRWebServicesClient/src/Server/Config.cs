@@ -227,25 +227,25 @@ namespace Evvanor.VR.WebServicesClient.Server
       }
 
       var xLevels = TherapeuticTasksDatabaseHelper.GetLevelsFromTask(xTT, xLevelsId);
-      var iangleElement = -1;
+      var selectedLevelNumber = -1;
       var levelCount = xLevels.Elements().Count();
       var crc = new Crc32();
       for (int i = 0; i < levelCount; i++)
       {
         var xParam = xLevels.Elements().ElementAt(i);
-        var cmSetting = crc.ComputeParamsHash(SharedLocal.Params.BaseParam.GetStringForHashEvaluation(xParam));
+        var levelId = crc.ComputeParamsHash(SharedLocal.Params.BaseParam.GetStringForHashEvaluation(xParam));
 
-        if (selectedLevelId == cmSetting)
+        if (selectedLevelId == levelId)
         {
-          iangleElement = i + 1;
+          selectedLevelNumber = i + 1;
 
           break;
         }
       }
 
-      if (iangleElement != -1)
+      if (selectedLevelNumber != -1)
       {
-        return iangleElement + "/" + levelCount;
+        return selectedLevelNumber + "/" + levelCount;
       }
 
       return dialogService.GetText("custom");
