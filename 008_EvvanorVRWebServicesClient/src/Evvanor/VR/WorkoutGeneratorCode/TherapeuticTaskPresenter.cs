@@ -28,9 +28,9 @@ namespace Evvanor.VR.WorkoutGeneratorCode
         public static List<TherapeuticTaskPresenter> Get(Device device , int cognitiveDifficulty, int physicalDifficulty, Func<int, HardwareType, bool> canRun, 
             IEnumerable<string> filters = null, TherapeuticTaskPlayerModes playerMode = TherapeuticTaskPlayerModes.Exercise)
         {
-            var listOfMarkers = Get(device, cognitiveDifficulty, physicalDifficulty, canRun, filters);
-            listOfMarkers.RemoveAll(x => x.TherapeuticTask.PlayerMode != playerMode);
-            return listOfMarkers;
+            var presenters = Get(device, cognitiveDifficulty, physicalDifficulty, canRun, filters);
+            presenters.RemoveAll(x => x.TherapeuticTask.PlayerMode != playerMode);
+            return presenters;
         }
 
         public static List<TherapeuticTaskPresenter> Get(Device device, int cognitiveDifficulty, int physicalDifficulty, 
@@ -112,16 +112,16 @@ namespace Evvanor.VR.WorkoutGeneratorCode
         {
             if (filters == null) filters = new List<string>();
             List<TherapeuticTaskPresenter> therapeuticTaskPresenterList = new List<TherapeuticTaskPresenter>();
-            foreach (var allTherapeuticTask in xTherapeuticTasks.ToList())
+            foreach (var xTherapeuticTask in xTherapeuticTasks.ToList())
             {
                 if(!StaticHelpers.IsInternalBuild)
                 {
-                    var debugAttr = allTherapeuticTask.Attribute("debugOnly");
+                    var debugAttr = xTherapeuticTask.Attribute("debugOnly");
                     if (debugAttr != null && (bool) debugAttr)
                         continue;
                 }
 
-                int id = (int) allTherapeuticTask.Attribute("id");
+                int id = (int) xTherapeuticTask.Attribute("id");
                 if (canRun(id, device.Id))
                 {
                     TherapeuticTaskPresenter newTherapeuticTaskPresenter = new TherapeuticTaskPresenter(id, device);
@@ -188,9 +188,9 @@ namespace Evvanor.VR.WorkoutGeneratorCode
         {
             var therapeuticTasks = WebServicesClient.Server.TherapeuticTask.GetAllTasksFromDatabase().Where(task => therapeuticTaskIds.Contains((int) task.Attribute("id"))).ToList();
 
-            var listOfMarkers = CreateTherapeuticTaskPresenterList(therapeuticTasks, device, cognitiveDifficulty, physicalDifficulty, canRun, filters);
-            listOfMarkers.RemoveAll(x => x.TherapeuticTask.PlayerMode != playerMode);
-            return listOfMarkers;
+            var presenters = CreateTherapeuticTaskPresenterList(therapeuticTasks, device, cognitiveDifficulty, physicalDifficulty, canRun, filters);
+            presenters.RemoveAll(x => x.TherapeuticTask.PlayerMode != playerMode);
+            return presenters;
         }
 
         public static List<int> GetModuleIds(int ttId,HardwareType deviceId)
