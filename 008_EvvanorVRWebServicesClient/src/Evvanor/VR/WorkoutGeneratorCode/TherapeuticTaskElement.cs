@@ -98,16 +98,16 @@ namespace Evvanor.VR.WorkoutGeneratorCode
 
                 if (xControlMode is not null)
                 {
-                    var element = xControlMode.Element("Hardware");
+                    var xHardware = xControlMode.Element("Hardware");
 
-                    if (element is not null)
+                    if (xHardware is not null)
                     {
-                        var element1 = element.Element(correspondingDevice.Id.ToString());
-                        if (element1 is not null)
+                        var xDevice = xHardware.Element(correspondingDevice.Id.ToString());
+                        if (xDevice is not null)
                         {
-                            var attribute = element1.Attribute("friendliness");
-                            if (attribute is not null)
-                                return (int)attribute;
+                            var xFriendliness = xDevice.Attribute("friendliness");
+                            if (xFriendliness is not null)
+                                return (int)xFriendliness;
                         }
                     }
                 }
