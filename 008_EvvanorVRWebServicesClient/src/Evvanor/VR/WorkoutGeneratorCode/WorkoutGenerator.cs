@@ -131,8 +131,8 @@ namespace Evvanor.VR.WorkoutGeneratorCode {
 
             var workoutTemplate = new WorkoutTemplate {Name = _targetWorkoutName};
 
-            var earlyMachineGroups = _tasksToInclude.GroupBy(t => t.Device.Id).OrderBy(g => g.Key).ToList(); //we are grouping together tasks for each hardware type, to put all VectisMini tasks in one segment instead of having separate segments for each control mode
-            foreach (var deviceGroup in earlyMachineGroups) {
+            var deviceGroups = _tasksToInclude.GroupBy(t => t.Device.Id).OrderBy(g => g.Key).ToList(); //we are grouping together tasks for each hardware type, to put all VectisMini tasks in one segment instead of having separate segments for each control mode
+            foreach (var deviceGroup in deviceGroups) {
                 var variantGroups = deviceGroup.GroupBy(t => t.ControlModeElement.ControlMode.Variant).ToList(); //we are grouping together tasks for each hardware variant (left, right)
                 foreach (var variantGroup in variantGroups) {
                     var segment = new WorkoutSegment(workoutTemplate, new Device(deviceGroup.Key));
@@ -407,9 +407,9 @@ namespace Evvanor.VR.WorkoutGeneratorCode {
         }
 
         private void GenerateEvaluations() {
-            foreach (var etherapeuticTaskPresenter in _therapeuticTaskPresenters.Where(tp => tp.IsActive && tp.TherapeuticTask.TaskType == TherapeuticTaskTypes.Evaluation)) {
-                var evaluation = new TherapeuticTaskElement(etherapeuticTaskPresenter.TherapeuticTask.Id, _deviceToUse);
-                foreach (var pair in etherapeuticTaskPresenter.TherapeuticTask.ControlModesSelectedForGenerator) {
+            foreach (var evaluationPresenter in _therapeuticTaskPresenters.Where(tp => tp.IsActive && tp.TherapeuticTask.TaskType == TherapeuticTaskTypes.Evaluation)) {
+                var evaluation = new TherapeuticTaskElement(evaluationPresenter.TherapeuticTask.Id, _deviceToUse);
+                foreach (var pair in evaluationPresenter.TherapeuticTask.ControlModesSelectedForGenerator) {
                     var controlMode = pair.Key;
                     if (_controlModePresenters.Where(c => c.IsActive).Any(c => (c.ControlMode.Id == controlMode.Id && c.ControlMode.Variant == controlMode.Variant))) {
                         _tasksToInclude.Add(new TaskToInclude(this, new ControlModeElement(this, controlMode, GetCompatibleTasks(controlMode), 0, 0), evaluation));
