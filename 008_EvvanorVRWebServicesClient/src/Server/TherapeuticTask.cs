@@ -397,9 +397,9 @@ namespace Evvanor.VR.WebServicesClient.Server
         /// <returns>Type of this TT</returns>
         public static TherapeuticTaskTypes GetTaskType(int taskId)
         {
-            XElement xmlTemplateTemp = GetXTherapeuticTaskFromDatabase(taskId);
-            if (xmlTemplateTemp != null)
-                return StaticHelpers.ParseEnum<TherapeuticTaskTypes>((string)xmlTemplateTemp.Attribute("type"),
+            XElement xTask = GetXTherapeuticTaskFromDatabase(taskId);
+            if (xTask != null)
+                return StaticHelpers.ParseEnum<TherapeuticTaskTypes>((string)xTask.Attribute("type"),
                     TherapeuticTaskTypes.Unknown);
             else
                 return TherapeuticTaskTypes.Unknown;
@@ -518,13 +518,13 @@ namespace Evvanor.VR.WebServicesClient.Server
                 List<ControlMode> livedAddedModes = new List<ControlMode>();
                 foreach (XElement xControlMode in availableControlModesXML)
                 {
-                    int xControlModeId = (int)xControlMode.Attribute("id");
+                    int controlModeId = (int)xControlMode.Attribute("id");
                     string compatibleLevelIds = null;
                     XAttribute xLevelsId = xControlMode.Element("Hardware").Element(HardwareType.ToString()).Attribute("LevelsId");
                     if (xLevelsId != null)
                         compatibleLevelIds = (string)xLevelsId;
 
-                    var cm = new ControlMode(xControlModeId, this, Variants.Therapeutic, compatibleLevelIds);
+                    var cm = new ControlMode(controlModeId, this, Variants.Therapeutic, compatibleLevelIds);
                     if (cm.CompatibleHardwareTypes.Any(e => e == HardwareType))
                         livedAddedModes.Add(cm);
                 }
@@ -663,10 +663,10 @@ namespace Evvanor.VR.WebServicesClient.Server
         {
             List<StatisticInfoEx> result = new List<StatisticInfoEx>();
             //retrieve statistics info from task level statistics
-            XElement xi = GetAllTasksFromDatabase().Single(x => int.Parse(x.Attribute("id").Value) == Id);
-            if (xi.Element("Statistics") != null)
+            XElement xTask = GetAllTasksFromDatabase().Single(x => int.Parse(x.Attribute("id").Value) == Id);
+            if (xTask.Element("Statistics") != null)
             {
-                foreach (XElement xStatTask in xi.Element("Statistics").Elements("Statistic"))
+                foreach (XElement xStatTask in xTask.Element("Statistics").Elements("Statistic"))
                 {
                     int category = (int)xStatTask.Attribute("category");
                     int type = (int)xStatTask.Attribute("type");
