@@ -460,10 +460,10 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
       if (_parent?.xTT != null)
       {
-        var xFriendlinessForDeviceAndControlModeInTht = GetFriendlinessForDeviceAndControlModeInTherapeuticTask(this.Id, _parent);
-        if (xFriendlinessForDeviceAndControlModeInTht != null)
+        var friendlinessForDeviceAndControlMode = GetFriendlinessForDeviceAndControlModeInTherapeuticTask(this.Id, _parent);
+        if (friendlinessForDeviceAndControlMode != null)
         {
-          _friendlinessFor_CM_TT_Device = xFriendlinessForDeviceAndControlModeInTht.Value;
+          _friendlinessFor_CM_TT_Device = friendlinessForDeviceAndControlMode.Value;
         }
 
         var cmSettings = GetControlModeSettingsForTherapeuticTask(_parent, xControlMode);
