@@ -73,8 +73,7 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
       get
       {
-        var comonLogoPath = new ControlMode(ControlModeId).LogoPath;
-        return comonLogoPath;
+        return new ControlMode(ControlModeId).LogoPath;
       }
     }
 
@@ -103,8 +102,7 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
       get
       {
-        var comonLogoPath = new Device(this._device).IconPath;
-        return comonLogoPath;
+        return new Device(this._device).IconPath;
       }
     }
 
@@ -112,8 +110,7 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
       get
       {
-        var comonLogoPath = PathProvider.GetTherapeuticTaskLogoPath(this.TherapeuticTaskId);
-        return comonLogoPath;
+        return PathProvider.GetTherapeuticTaskLogoPath(this.TherapeuticTaskId);
       }
     }
 

@@ -67,9 +67,8 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         {
             List<IParam> presets = new List<IParam>();
             if (Parent == null) return presets;
-            var id = this.NameId;
 
-            switch (id)
+            switch (this.NameId)
             {
                 case "hitIf":
                     presets.Add(new ParamString { String = "colorIsGreen" });

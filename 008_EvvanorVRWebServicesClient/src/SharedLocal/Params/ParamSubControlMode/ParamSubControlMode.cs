@@ -53,7 +53,6 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
         public override List<IParam> GetPresetOptions()
         {
             List<IParam> presets = new List<IParam>();
-            _ = this.Parent?.Id;
             if (Parent == null) return presets;
             switch (Parent.ControlModeId)
             {
