@@ -107,7 +107,7 @@ namespace Evvanor.VR.WebServicesClient
                     (XElement xScore) => (string)xScore.Attribute(ScoreNameAttributeName), 
                     (XElement xScore) => (double)xScore));
 
-            Skills = new SkillsAssessment(xReport.Element("skillsAssessment"));
+            Skills = new SkillsAssessment(xReport.Element(SkillsAssessment.XName));
         }
 
         public DementiaReport(long timeStampTicks, Dictionary<string,double> scores, SkillsAssessment skills)

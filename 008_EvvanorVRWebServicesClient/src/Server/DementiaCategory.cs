@@ -17,7 +17,7 @@ namespace Evvanor.VR.WebServicesClient.Server
     {
       this._reports = workoutReportsCompressed
           .Select(xW => XElement.Parse(CompressionUtility.UnzipToString(xW)))
-          .Where(xReport => xReport.Name.LocalName == "DementiaScore")
+          .Where(xReport => xReport.Name.LocalName == DementiaReport.XName)
           .Select(xReport => new DementiaReport(xReport))
           .ToList();
     }
