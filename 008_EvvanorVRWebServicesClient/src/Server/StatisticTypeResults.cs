@@ -196,11 +196,11 @@ namespace Evvanor.VR.WebServicesClient.Server
             {
                 var scoreComponents = pair.Value;
 
-                var storeComponentsInPeriod = FindScoreComponentsInPeriod(scoreComponents, startDate, endDate);
+                var scoreComponentsInPeriod = FindScoreComponentsInPeriod(scoreComponents, startDate, endDate);
 
-                if(storeComponentsInPeriod.Any())
+                if(scoreComponentsInPeriod.Any())
                 {
-                    var orderedScoreComponentsInPeriod = storeComponentsInPeriod.OrderBy(e => e.X).ToList();
+                    var orderedScoreComponentsInPeriod = scoreComponentsInPeriod.OrderBy(e => e.X).ToList();
                     scoreComponentsBoundedToPeriod.Add(pair.Key, orderedScoreComponentsInPeriod);
                 }
             }
@@ -210,8 +210,8 @@ namespace Evvanor.VR.WebServicesClient.Server
 
         private List<DataPointEx> FindScoreComponentsInPeriod(List<DataPointEx> scoreComponents, DateTime startDate, DateTime endDate)
         {
-            var storeComponentsInPeriod = scoreComponents.Where(s => s.X >= startDate && s.X <= endDate).ToList();
-            return storeComponentsInPeriod;
+            var scoreComponentsInPeriod = scoreComponents.Where(s => s.X >= startDate && s.X <= endDate).ToList();
+            return scoreComponentsInPeriod;
         }
         #endregion
 
