@@ -515,7 +515,7 @@ namespace Evvanor.VR.WebServicesClient.Server
                               (StaticHelpers.IsInternalBuild || 
                               xControlMode.Element("Hardware")?.Element(HardwareType.ToString())?.Attribute("debugOnly") == null));
 
-                List<ControlMode> livedAddedModes = new List<ControlMode>();
+                List<ControlMode> compatibleControlModes = new List<ControlMode>();
                 foreach (XElement xControlMode in availableControlModesXML)
                 {
                     int controlModeId = (int)xControlMode.Attribute("id");
@@ -526,10 +526,10 @@ namespace Evvanor.VR.WebServicesClient.Server
 
                     var cm = new ControlMode(controlModeId, this, Variants.Therapeutic, compatibleLevelIds);
                     if (cm.CompatibleHardwareTypes.Any(e => e == HardwareType))
-                        livedAddedModes.Add(cm);
+                        compatibleControlModes.Add(cm);
                 }
 
-                availableControlModes = livedAddedModes.OrderByDescending(e => e.IsStanding)
+                availableControlModes = compatibleControlModes.OrderByDescending(e => e.IsStanding)
                     .ThenByDescending(e => e.FriendlinessWithTTAndDevice)
                     .ToList();
             }
