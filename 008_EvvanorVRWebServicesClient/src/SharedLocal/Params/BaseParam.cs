@@ -434,6 +434,12 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
 
             return result;
         }
+
+        /// <summary>A leg setting left unset is written as an empty element.</summary>
+        protected static int? ParseNullableInt(string value)
+        {
+            return string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value);
+        }
         #endregion
     }
 }

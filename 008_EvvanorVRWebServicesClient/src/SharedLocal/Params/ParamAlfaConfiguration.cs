@@ -270,11 +270,6 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             LeftLegConfiguration.AnkleLetter = xElement.Element("LeftLegConfiguration").Element("AnkleLetter").Value;
         }
 
-        private static int? ParseNullableInt(string value)
-        {
-            return string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value);
-        }
-
         public override bool IsParamEqual(IParam param)
         {
             ParamAlfaConfiguration x = param as ParamAlfaConfiguration;

@@ -230,11 +230,6 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             }
         }
 
-        private static int? ParseNullableInt(string value)
-        {
-            return string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value);
-        }
-
         public override bool IsParamEqual(IParam param)
         {
             var sigmaParam = param as ParamSigmaConfiguration;

@@ -233,13 +233,6 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
             SeatPosition = ParseNullableInt(xElement.Element("SeatPosition").Value);
         }
 
-        private static int? ParseNullableInt(string value)
-        {
-            if (string.IsNullOrEmpty(value))
-                return null;
-            return int.Parse(value);
-        }
-
         public override bool IsParamEqual(IParam param)
         {
             ParamTelkoConfiguration paramT = param as ParamTelkoConfiguration;
