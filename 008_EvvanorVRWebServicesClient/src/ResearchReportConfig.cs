@@ -229,8 +229,7 @@ namespace Evvanor.VR.WebServicesClient
 		public double AvgResultInConfigRelativelyTo(int indexOfFirstExecution)
 		{
 			// Skipping first execution, as our result relarively to the first execution is always 100%
-			var results = Executions.Where(e => e.ExecutionIndex != indexOfFirstExecution).Select(e => e.AvgResultInExececutionRelativelyTo(indexOfFirstExecution)).Where(r => r != int.MinValue).ToList();
-			return results.Count > 0 ? results.Average() : int.MinValue;
+			return ResearchReportGroup.AverageOmittingMissing(Executions.Where(e => e.ExecutionIndex != indexOfFirstExecution).Select(e => e.AvgResultInExececutionRelativelyTo(indexOfFirstExecution)));
 
 		}
 		#endregion

@@ -66,8 +66,7 @@ namespace Evvanor.VR.WebServicesClient
 
 		public double AvgResultInExececutionRelativelyTo(int indexOfFirstExecution)
         {
-			var results = Groups.Select(e => e.AvgResultInGroupRelativelyTo(indexOfFirstExecution)).Where(r => r != int.MinValue).ToList();
-			return results.Count > 0 ? results.Average() : int.MinValue;
+			return ResearchReportGroup.AverageOmittingMissing(Groups.Select(e => e.AvgResultInGroupRelativelyTo(indexOfFirstExecution)));
         }
 
 		#endregion

@@ -69,16 +69,17 @@ namespace Evvanor.VR.WebServicesClient
 
 		public double AvgResultInGroupRelativelyTo(int indexOfFirstExecution)
         {
-			var results = Patients.Select(e => e.GetRelativeResult(indexOfFirstExecution)).Where(e => e != Int32.MinValue);
+			return AverageOmittingMissing(Patients.Select(e => e.GetRelativeResult(indexOfFirstExecution)));
+        }
 
-			if(results.Count() > 0)
-            {
-				return results.Average();
-            }
+		/// <summary>The average of the results that are there; MinValue, which the averages above omit, when none is.</summary>
+		internal static double AverageOmittingMissing(IEnumerable<double> results)
+		{
+			var found = results.Where(e => e != Int32.MinValue).ToList();
 
 			// This executions wasn't in main group, returning MinValue to ommit
-			return Int32.MinValue;
-        }
+			return found.Count > 0 ? found.Average() : Int32.MinValue;
+		}
 		#endregion
 	}
 }

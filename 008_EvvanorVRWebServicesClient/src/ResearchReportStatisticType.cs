@@ -139,8 +139,7 @@ namespace Evvanor.VR.WebServicesClient
 
         public double AvgResultInStatisticTypeRelativelyTo(int indexOfFirstExecution)
         {
-            var results = Configs.Select(e => e.AvgResultInConfigRelativelyTo(indexOfFirstExecution)).Where(r => r != int.MinValue).ToList();
-            return results.Count > 0 ? results.Average() : int.MinValue;
+            return ResearchReportGroup.AverageOmittingMissing(Configs.Select(e => e.AvgResultInConfigRelativelyTo(indexOfFirstExecution)));
         }
     }
 }
