@@ -12,7 +12,8 @@ namespace Evvanor.VR.Business.Shared
     /// <summary>
     /// The IServer of a ServerClient whose Task-returning calls (XAsync) are made as their synchronous twins (X) on a
     /// pool thread. Mono's WCF sends a Task-based operation under the method's own name (XAsync), which the server does
-    /// not know, and then waits for an answer that never comes; the synchronous operations work as on .NET.
+    /// not know, and then waits for an answer that never comes; the synchronous operations work as on .NET. Mono's channel
+    /// also hands an answer to whichever of two concurrent calls reads first, so the calls of one channel go one at a time.
     /// </summary>
     public class SynchronousServer : RealProxy
     {
@@ -61,7 +62,10 @@ namespace Evvanor.VR.Business.Shared
         {
             try
             {
-                return method.Invoke(server, args);
+                lock (server)
+                {
+                    return method.Invoke(server, args);
+                }
             }
             catch (TargetInvocationException exception)
             {
