@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
+using Evvanor.Common;
+using Evvanor.VR.Shared;
 using Evvanor.VR.WebServicesClient.SharedLocal.Params;
 using Xunit;
 using ClientServer = Evvanor.VR.WebServicesClient.Server;
@@ -27,6 +29,21 @@ namespace Evvanor.Tests.Client
             var param = BaseParam.CreateParamInstance(new ParamTreadmillSpeed { ValueKmh = 5.5 }.Serialize(), null);
 
             Assert.Equal(5.5, Assert.IsType<ParamTreadmillSpeed>(param).ValueKmh);
+        }
+
+        [Fact]
+        public void A_hand_force_range_is_shown_in_newtons_for_either_hand()
+        {
+            InstanceFactory.RegisterInstance(XDocument.Parse("<TherapeuticTasks><TherapeuticTask id=\"5\"><ControlModes /></TherapeuticTask></TherapeuticTasks>"),
+                InstanceFactoryElements.TherapeuticTasks.ToString());
+            Func<ClientServer.HardwareType, string> unit = hardware => new ParamForceRange
+            {
+                Parent = new ClientServer.TherapeuticTask(XElement.Parse("<statistics ControlModeId=\"1\"><parameters Level=\"1\" /></statistics>"), hardware, 5, Guid.Empty)
+            }.Unit;
+
+            Assert.Equal("N", unit(ClientServer.HardwareType.ManualexProForce_FlexionExtension_Left));
+            Assert.Equal("N", unit(ClientServer.HardwareType.ManualexProForce_FlexionExtension_Right));
+            Assert.Equal("Nm", unit(ClientServer.HardwareType.VectisForce_Right));
         }
 
         [Fact]

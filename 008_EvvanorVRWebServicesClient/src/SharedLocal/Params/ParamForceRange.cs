@@ -378,18 +378,18 @@ namespace Evvanor.VR.WebServicesClient.SharedLocal.Params
                         case HardwareType.VectisLegsAngle_Right:
                         case HardwareType.VectisMiniV2Angle_Left:
                         case HardwareType.VectisMiniV2Angle_Right:
-                        case HardwareType.ManualexProForce_FlexionExtension_Right:
-                        case HardwareType.ManualexProForce_PronationSupination_Right:
                         case HardwareType.Special:
                             return "Nm";
 
                         case HardwareType.ManualexProForce_FingerFlexionExtension:
                         case HardwareType.ManualexProForce_FlexionExtension_Left:
+                        case HardwareType.ManualexProForce_FlexionExtension_Right:
                         case HardwareType.ManualexProForce_FlexionExtensionStick:
                         case HardwareType.ManualexProForce_GripScissors:
                         case HardwareType.ManualexProForce_GripStraight:
                         case HardwareType.ManualexProForce_Jar:
                         case HardwareType.ManualexProForce_PronationSupination_Left:
+                        case HardwareType.ManualexProForce_PronationSupination_Right:
                         case HardwareType.ManualexProForce_RadialUlnarDeviation:
                         case HardwareType.ManualexProForce_Thumb:
                             return "N";
