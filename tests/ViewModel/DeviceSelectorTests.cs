@@ -33,5 +33,20 @@ namespace Evvanor.Tests.ViewModel
             screen.Tags.Single(t => t.DeviceTag.Equals(DeviceTag.Legacy)).IsSelected = true;
             Assert.Equal(new[] { "Kinect4A" }, screen.DevicesToShow.Select(d => d.DeviceHardwareID));
         }
+
+        [Fact]
+        public void TheSubdevicesOfAManualexSetAreListedInTheColumnsOfTheirHand()
+        {
+            InstanceFactory.RegisterInstance(XDocument.Parse("<Devices><Device id=\"ManualexProAngle_FlexionExtension_Left\" group=\"ManualexProAngle\" />" +
+                "<Device id=\"ManualexProAngle_Jar\" group=\"ManualexProAngle\" /><Device id=\"ManualexProAngle_FlexionExtension_Right\" group=\"ManualexProAngle\" /></Devices>"),
+                InstanceFactoryElements.Devices.ToString());
+            var screen = new SubdeviceSelectorViewModel(new ScreenNavigationService(), Dialogs);
+
+            screen.Initialize(new SubdeviceSelectorModel(new Device(HardwareType.ManualexProAngle_Jar), PatientPanelInstance.UnspecifiedOfflineInstance));
+
+            Assert.Equal(new[] { "ManualexProAngle_FlexionExtension_Left" }, screen.FirstColumn.Select(d => d.DeviceHardwareID));
+            Assert.Equal(new[] { "ManualexProAngle_Jar" }, screen.SecondColumn.Select(d => d.DeviceHardwareID));
+            Assert.Equal(new[] { "ManualexProAngle_FlexionExtension_Right" }, screen.ThirdColumn.Select(d => d.DeviceHardwareID));
+        }
     }
 }

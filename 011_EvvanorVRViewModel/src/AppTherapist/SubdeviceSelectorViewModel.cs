@@ -118,32 +118,32 @@ namespace Evvanor.VR.ViewModel.AppTherapist
         #endregion
         private ReadOnlyDictionary<HardwareType, uint> ManualexAngleIndexes = new ReadOnlyDictionary<HardwareType, uint>(new Dictionary<HardwareType, uint>()
         {
-            { HardwareType.ManualAngle, 1 },
-            { HardwareType.ManualAngleExtensors, 2 },
-            { HardwareType.ManualAngleFlexors, 2 },
-            { HardwareType.ManualAbdAdd,3 },
-            { HardwareType.ManualAbdAdd3d,3 },
-            { HardwareType.ManualAbdAddChair,4 },
-            { HardwareType.ManualHandGrip, 5 },
-            { HardwareType.ManualHandGrip2, 6 },
-            { HardwareType.ManualHandManipulationWristPronation, 7 },
-            { HardwareType.ManualWristAbductionAdduction, 8 },
-            { HardwareType.ManualFingerGrip , 9}
+            { HardwareType.ManualexProAngle_FlexionExtensionStick, 1 },
+            { HardwareType.ManualexProAngle_FlexionExtension_Left, 2 },
+            { HardwareType.ManualexProAngle_FlexionExtension_Right, 2 },
+            { HardwareType.ManualexProAngle_PronationSupination_Left,3 },
+            { HardwareType.ManualexProAngle_PronationSupination_Right,3 },
+            { HardwareType.ManualexProAngle_Thumb,4 },
+            { HardwareType.ManualexProAngle_GripStraight, 5 },
+            { HardwareType.ManualexProAngle_GripScissors, 6 },
+            { HardwareType.ManualexProAngle_Jar, 7 },
+            { HardwareType.ManualexProAngle_RadialUlnarDeviation, 8 },
+            { HardwareType.ManualexProAngle_FingerFlexionExtension , 9}
         });
 
         private ReadOnlyDictionary<HardwareType, uint> ManualexForceIndexes = new ReadOnlyDictionary<HardwareType, uint>(new Dictionary<HardwareType, uint>()
         {
-            { HardwareType.MeasureElbowExtension, 1 },
-            { HardwareType.MeasureElbowFlexors, 2 },
-            { HardwareType.MeasureElbowExtensors, 2 },
-            { HardwareType.MeasureKneeFlexors,3 },
-            { HardwareType.MeasureKneeExtensors,3 },
-            { HardwareType.MeasureKneeExtensors3d,4 },
-            { HardwareType.MeasureHandGrip, 5 },
-            { HardwareType.MeasureHandPinch, 6 },
-            { HardwareType.MeasureHandWristPronation, 7 },
-            { HardwareType.MeasureWristAbduction, 8 },
-            { HardwareType.MeasureFingerGrip, 9 }
+            { HardwareType.ManualexProForce_FlexionExtensionStick, 1 },
+            { HardwareType.ManualexProForce_FlexionExtension_Left, 2 },
+            { HardwareType.ManualexProForce_FlexionExtension_Right, 2 },
+            { HardwareType.ManualexProForce_PronationSupination_Left,3 },
+            { HardwareType.ManualexProForce_PronationSupination_Right,3 },
+            { HardwareType.ManualexProForce_Thumb,4 },
+            { HardwareType.ManualexProForce_GripStraight, 5 },
+            { HardwareType.ManualexProForce_GripScissors, 6 },
+            { HardwareType.ManualexProForce_Jar, 7 },
+            { HardwareType.ManualexProForce_RadialUlnarDeviation, 8 },
+            { HardwareType.ManualexProForce_FingerFlexionExtension, 9 }
         });
 
         #region Constructors
@@ -248,7 +248,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 this.Side = Side.Left;
                 RecalculateSides(this.Side);
             }
-            else if (Model.Devices.Any(d => d.DeviceHardwareID == "ManualexProAngle"))
+            else if (Model.Devices.Any(d => d.DeviceHardwareID.StartsWith("ManualexProAngle_")))
             {
                 Model.Devices = new ObservableCollection<Device>(Model.Devices.OrderBy(d => ManualexAngleIndexes[d.Id]));
                 this.FirstColumn = new ObservableCollection<Device>(Model.Devices.Where((device, i) =>
@@ -261,7 +261,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 this.ThirdColumn = new ObservableCollection<Device>(Model.Devices.Where((device, i) =>
                 device.Id.ToString().EndsWith("Right")));
             }
-            else if (Model.Devices.Any(d => d.DeviceHardwareID == "ManualexProForce"))
+            else if (Model.Devices.Any(d => d.DeviceHardwareID.StartsWith("ManualexProForce_")))
             {
                 Model.Devices = new ObservableCollection<Device>(Model.Devices.OrderBy(d => ManualexForceIndexes[d.Id]));
                 this.FirstColumn = new ObservableCollection<Device>(Model.Devices.Where((device, i) =>
