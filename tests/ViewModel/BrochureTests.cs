@@ -33,7 +33,7 @@ namespace Evvanor.Tests.ViewModel
             new XElement("Brochure", new XAttribute("Name", "#Patient guide"),
                 new XElement("TOC", new XAttribute("Level", "First"), new XAttribute("Title", "#Logging in"),
                     new XElement("Page", new XAttribute("Type", "Text"),
-                        new XElement("TextSection", new XElement("h1", "#Your login"), new XElement("p", "#Type your login and password."))))).Save(path);
+                        new XElement("TextSection", new XElement("h1", "#Your login"), new XElement("p", "#Type your login+#and password."))))).Save(path);
 
             var brochure = new BrochurePatientPrintOutModel("en", new TestDialogService(), new SharedService());
 

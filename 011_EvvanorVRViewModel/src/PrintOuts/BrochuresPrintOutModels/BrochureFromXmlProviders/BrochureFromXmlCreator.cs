@@ -64,11 +64,11 @@ namespace Evvanor.VR.ViewModel.PrintOuts.BrochuresPrintOutModels.BrochureFromXml
             string text = "";
             for (int i = 0; i < textSplit.Length; i++)
             {
-                text += ConvertIdToText(textSplit[i]);
                 if (i > 0)
                 {
                     text += " ";
                 }
+                text += ConvertIdToText(textSplit[i]);
             }
             return text;
         }
