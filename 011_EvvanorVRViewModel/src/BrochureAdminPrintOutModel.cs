@@ -16,16 +16,6 @@ namespace Evvanor.VR.ViewModel
 {
     public class BrochureAdminPrintOutModel : BrochurePanelUserPrintOutModel
     {
-        static private Therapist _therapist = new Therapist(_admin)
-        {
-            FirstName = _therapistName,
-            LastName = _therapistSurname,
-            Login = _therapistLogin,
-            Email = "therapist@therapist.example",
-            Country = "PL",
-            Mobile = "0098765432"
-        };
-
         private static Admin _admin = new Admin()
         {
             FirstName = _adminName,
@@ -35,6 +25,16 @@ namespace Evvanor.VR.ViewModel
             Email = "adminow@therapist.example",
             Country = "PL",
             Mobile = "0012345679"
+        };
+
+        static private Therapist _therapist = new Therapist(_admin)
+        {
+            FirstName = _therapistName,
+            LastName = _therapistSurname,
+            Login = _therapistLogin,
+            Email = "therapist@therapist.example",
+            Country = "PL",
+            Mobile = "0098765432"
         };
 
         //positions of buttons i ScreenshotAnnotation
