@@ -2,9 +2,15 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
+using Evvanor.Common;
+using Evvanor.Common.Services;
 using Evvanor.Common.Utility;
+using Evvanor.Tests.Business;
+using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.VR.Shared;
 using Evvanor.VR.WebServicesClient.Server;
+using OxyPlot.Axes;
+using OxyPlot.Series;
 using Xunit;
 
 namespace Evvanor.Tests.Client
@@ -68,13 +74,33 @@ namespace Evvanor.Tests.Client
             Assert.Equal(note.DaysAssignedTo, read.DaysAssignedTo);
         }
 
+        [Fact]
+        public void The_detailed_chart_places_each_configuration_at_one_offset_in_every_week()
+        {
+            var category = ReportCategory.CreateReportCategories(new ObservableCollection<byte[]>
+            {
+                Summary(4, OneWeekAgo, 55, "ccccdddd"), Summary(3, OneWeekAgo, 50), Summary(2, ThreeWeeksAgo, 45, "ccccdddd"), Summary(1, ThreeWeeksAgo, 40)
+            }).Single();
+            InstanceFactory.RegisterInstance<IDialogService>(new TestDialogService());
+            var screen = new ReportCategoryViewModel(null, InstanceFactory.GetInstance<IDialogService>(), null);
+
+            screen.Initialize(new ReportCategoryModel(category, new Patient { ID = "p1" }));
+            category.StatisticTypes.Single().IsSelected = true;
+            screen.UpdateSelectedStatisticTypesCommand.Execute(null);
+
+            var weekStarts = category.StatisticTypes.Single().WeeklyReports.Select(w => w.StartDate).ToList();
+            var offsets = screen.PlotModel.Series.OfType<LineSeries>()
+                .Select(s => s.Points.Select((p, i) => Math.Round((DateTimeAxis.ToDateTime(p.X) - weekStarts[i]).TotalDays, 6)).Distinct().Single()).ToList();
+            Assert.Equal(2, offsets.Distinct().Count());
+        }
+
         /// <summary>A workout's compressed results summary as the server keeps it: one value of statistic type 1 in the points category.</summary>
-        private static byte[] Summary(long workoutId, DateTime time, double value)
+        private static byte[] Summary(long workoutId, DateTime time, double value, string config = "aaaabbbb")
         {
             return CompressionUtility.Zip(new XElement("Summary", new XAttribute("workoutId", workoutId),
                 new XElement("CAT_" + (int)StatisticCategories.CAT_TT_PTS,
                     new XElement("ST_1",
-                        new XElement("CFG_aaaabbbb", new XAttribute("ttId", 12), new XAttribute("cmId", 3), new XAttribute("lId", "lvl1"), new XAttribute("htId", "KinectOne"),
+                        new XElement("CFG_" + config, new XAttribute("ttId", 12), new XAttribute("cmId", 3), new XAttribute("lId", "lvl1"), new XAttribute("htId", "KinectOne"),
                             new XElement("v", new XAttribute("t", time.Ticks), value))))).ToString());
         }
     }

@@ -517,10 +517,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                     {
                         AddDataPointToSeries(selectedConfResult, config, width,
                             offset, showAnnotations, lineSeries, reportChartModel);
-                        offset += numberOfDaysToSpreadResultsOn;
                     }
                 }
 
+                offset += numberOfDaysToSpreadResultsOn;
                 reportChartModel.AddLineSeries(lineSeries);
             }
             
