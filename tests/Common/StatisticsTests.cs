@@ -51,5 +51,12 @@ namespace Evvanor.Tests.Common
             Assert.True(double.IsNaN(StatisticHelpers.GetRepresentativeValue(Angle, HoldingDistance, new List<double>())));
             Assert.Equal(new List<double> { 6 }, StatisticHelpers.GetScoresValidForRepresentativeValueCalculations(StatisticCategories.InnerStrength, scores));
         }
+
+        [Fact]
+        public void AShorterGoNoGoReactionAndAHigherShareOfCorrectDecisionsAreBetter()
+        {
+            Assert.True(StatisticHelpers.IsLowerValueBetter(StatisticCategories.GoNoGo, (int)GoNoGoTestTypes.SimpleReaction));
+            Assert.False(StatisticHelpers.IsLowerValueBetter(StatisticCategories.GoNoGo, (int)GoNoGoTestTypes.CorrectDecision));
+        }
     }
 }

@@ -693,8 +693,8 @@ namespace Evvanor.Common.Utility
                         case GoNoGoTestTypes.ChoiceReaction:
                         case GoNoGoTestTypes.RightTrials:
                         case GoNoGoTestTypes.AdherentReaction:
-                        case GoNoGoTestTypes.CorrectDecision:
                             return true;
+                        case GoNoGoTestTypes.CorrectDecision:
                         case GoNoGoTestTypes.Repetitions:
                         default:
                             return false;
