@@ -104,7 +104,7 @@ namespace Evvanor.Tests.ViewModel
         /// <summary>
         /// Exports the print-out as the print-out screen does and reads the workbook back.
         /// </summary>
-        private static XLWorkbook Export(ConfigReportPrintOutModel printOut)
+        private static XLWorkbook Export(PatientDataReportedPrintOutModel printOut)
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
             try
@@ -163,6 +163,20 @@ namespace Evvanor.Tests.ViewModel
                 var data = workbook.Worksheet(2);
                 Assert.Equal("value [in]", data.Cell(2, 2).GetString());
                 Assert.Equal((double)summaries[0].Descendants("v").Single() / 2.54, double.Parse(data.Cell(3, 2).GetString()), 6);
+            }
+        }
+
+        [Fact]
+        public void The_Unterberger_test_print_out_of_a_task_without_statistics_is_exported_with_its_details()
+        {
+            InstanceFactory.RegisterInstance(new ModalDialogService());
+            var task = new TherapeuticTask(new WorkoutSegment(new WorkoutTemplate(), new Device(HardwareType.VRUsb), Guid.NewGuid()), 11);
+            var printOut = new UnterbergerTestPrintOutModel(Therapist.Fake(), patient, new TherapeuticTaskFactory(task, NavigationKeys.Default),
+                new List<XElement>(), new List<Statistic>(), "VR", OneWeekAgo);
+
+            using (var workbook = Export(printOut))
+            {
+                Assert.Equal("Jan Kowalski", workbook.Worksheet("details").Cell(1, 2).GetString());
             }
         }
     }

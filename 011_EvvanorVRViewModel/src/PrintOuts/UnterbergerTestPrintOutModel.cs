@@ -82,14 +82,13 @@ namespace Evvanor.VR.ViewModel
             _therapeuticTaskName = _dialogService.GetText(_therapeuticTaskFactory.TherapeuticTaskNameId);
             _device = device;
             _executionDate = timeStarted;
+            _resources = resources;
+            _statistics = statistics;
 
             if (statistics.Count == 0) return;
 
             fillResources(resources);
             fillStatistics(statistics);
-
-            _resources = resources;
-            _statistics = statistics;
 
             _deviation = drawPath(_devX, _devY, 22);
         }
