@@ -14,6 +14,7 @@ using Evvanor.VR.ViewModel.AppTherapist;
 using Evvanor.VR.Shared;
 using Evvanor.VR.ViewModel.Models;
 using Evvanor.VR.WebServicesClient.Server;
+using OxyPlot.Series;
 using Xunit;
 using static Evvanor.Tests.ViewModel.ScreenTestHelpers;
 using Entities = Evvanor.VR.Entities;
@@ -87,12 +88,40 @@ namespace Evvanor.Tests.ViewModel
         [Fact]
         public void The_report_of_the_execution_a_member_did_shows_the_category_of_its_results()
         {
+            var reports = ReportOfAMembersExecution("<statistic CategoryId='" + (int)StatisticCategories.CAT_BAL_COP_ML + "' Type='1' RepresentativeValue='45' ResourceId='cop1' />");
+
+            Assert.Equal(StatisticCategories.CAT_BAL_COP_ML, Assert.Single(reports.Categories).CategoryType);
+        }
+
+        [Fact]
+        public void The_raw_values_of_a_configuration_in_statistic_types_of_different_units_are_labelled_with_no_unit()
+        {
+            var reports = ReportOfAMembersExecution(
+                "<statistic CategoryId='" + (int)StatisticCategories.GoNoGo + "' Type='" + (int)GoNoGoTestTypes.CorrectDecision + "' RepresentativeValue='80' />" +
+                "<statistic CategoryId='" + (int)StatisticCategories.GoNoGo + "' Type='" + (int)GoNoGoTestTypes.SimpleReaction + "' RepresentativeValue='450' />");
+            var category = Assert.Single(reports.Categories);
+            var screen = new ResearchReportConfigViewModel(navigation, Dialogs, therapistService);
+            screen.Initialize(new ResearchReportConfigModel(category.Clone(), reports.Model.Research, category.ComparableStatisticTypes.First().Configs.Single()));
+
+            screen.IsRawModeSelected = true;
+
+            Assert.Equal(new[] { "%", "ms" }, screen.StatisticTypes.Select(t => t.Unit).OrderBy(u => u));
+            var labels = Assert.IsType<ColumnSeries>(Assert.Single(screen.PlotModel.Series)).LabelFormatString;
+            Assert.DoesNotContain("%", labels);
+            Assert.DoesNotContain("ms", labels);
+        }
+
+        /// <summary>
+        /// The report categories screen of a research whose member did its execution with the statistics given, opened from the research's preview.
+        /// </summary>
+        private ResearchReportCategoriesViewModel ReportOfAMembersExecution(string statistics)
+        {
             var research = new Research(0, "Balance study", "Sway after stroke", Template.ToString(),
                 "<groups><group name=\"A\" description=\"\" /></groups>", "<executions><execution workoutTemplateName=\"Balance\" nextWorkoutDay=\"0\" /></executions>", false);
             research.ID = therapistService.CommitResearch(research).Result;
             therapistService.CreatePatient(new Patient { ID = "patient1", FirstName = "Jana", LastName = "Novakova" }, ServerTypes.Local, TherapistId).Wait();
             therapistService.AddPatientToResearchGroup(research.ID, "A", new ResearchMember { PatientId = "patient1" }, therapistService.GetPatientLight("patient1").Result).Wait();
-            CommitResearchWorkout(research.ID, DateTime.Today.AddHours(-14));
+            CommitResearchWorkout(research.ID, DateTime.Today.AddHours(-14), statistics);
 
             var preview = new ResearchManagerViewModel(navigation, Dialogs, therapistService);
             preview.Initialize(new ResearchManagerModel(therapistService.GetResearch(research.ID).Result), "Preview");
@@ -105,8 +134,7 @@ namespace Evvanor.Tests.ViewModel
             WaitUntil(() => pageParameter is ResearchReportCategoriesModel);
             var reports = new ResearchReportCategoriesViewModel(navigation, Dialogs, therapistService);
             reports.Initialize(pageParameter);
-
-            Assert.Equal(StatisticCategories.CAT_BAL_COP_ML, Assert.Single(reports.Categories).CategoryType);
+            return reports;
         }
 
         /// <summary>The research's workout: one task.</summary>
@@ -114,18 +142,16 @@ namespace Evvanor.Tests.ViewModel
             "<therapeuticTask TherapeuticTaskId='11' ControlModeId='2' Config='cfg1'><parameters Level='2' /></therapeuticTask></workoutSegment></WorkoutTemplate>");
 
         /// <summary>
-        /// Plans a workout and commits what the patient panel sends for the research's first execution: one task with a
-        /// value of the balance (centre of pressure) category.
+        /// Plans a workout and commits what the patient panel sends for the research's first execution: one task with the statistics given.
         /// </summary>
-        private void CommitResearchWorkout(long researchId, DateTime finished)
+        private void CommitResearchWorkout(long researchId, DateTime finished, string statistics)
         {
             var started = finished.AddMinutes(-5);
             var xResults = XElement.Parse(
                 "<workout Id='1' TimeFinished='" + started.AddMinutes(5).Ticks + "' AvgAccuracy='80'><workoutSegment HardwareType='KinectOne'>" +
                 "<therapeuticTask TherapeuticTaskId='11' TimeStarted='" + started.Ticks + "'>" +
                 "<statistics Config='cfg1' ControlModeId='2' TimeFinished='" + started.AddMinutes(2).Ticks + "'><parameters Level='2' />" +
-                "<statistic CategoryId='" + (int)StatisticCategories.CAT_BAL_COP_ML + "' Type='1' RepresentativeValue='45' ResourceId='cop1' />" +
-                "</statistics></therapeuticTask></workoutSegment></workout>");
+                statistics + "</statistics></therapeuticTask></workoutSegment></workout>");
             Server.storeWorkouts(new List<Entities.Workout> { new Entities.Workout(finished.Ticks, Template.ToString(), Guid.NewGuid(), AdminId, TherapistId) }, "patient1");
             var sent = WorkoutResultsGenerator.GenerateAsPatientPanel(xResults, Template, finished, 90, AdminId, TherapistId, "patient1", "Jana", "Novakova", new List<Resource>());
             sent.Descendants("Workout").Single().Add(new XAttribute("ResearchId", researchId), new XAttribute("ResearchExecutionIndex", 0));

@@ -500,7 +500,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                                 switch (presentationMode)
                                 {
                                     case PresentationModes.Raw:
-                                        series1.LabelFormatString = $"{{0:0.00 '{statisticType.Unit}';0.00 '{statisticType.Unit}';''}}";
+                                        // one label format for the series: a unit only when the selected statistic types share it
+                                        var units = StatisticTypes.Where(e => e.IsSelected).Select(e => e.Unit).Distinct().ToList();
+                                        var unit = units.Count == 1 ? units[0] : "";
+                                        series1.LabelFormatString = $"{{0:0.00 '{unit}';0.00 '{unit}';''}}";
                                         var results = group.Select(e => e.AvgResultInGroup);
                                         if (results.Count() > 0)
                                             average = results.Average();

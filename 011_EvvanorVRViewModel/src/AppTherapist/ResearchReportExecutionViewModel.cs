@@ -611,7 +611,9 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         {
                             case PresentationModes.Raw:
                                 {
-                                    serie.LabelFormatString = string.Format("{{0:0.0 '{0}';0.0 '{0}';''}}", statisticType.Unit);
+                                    // one label format for the series: a unit only when the selected statistic types share it
+                                    var units = StatisticTypes.Where(e => e.IsSelected).Select(e => e.Unit).Distinct().ToList();
+                                    serie.LabelFormatString = string.Format("{{0:0.0 '{0}';0.0 '{0}';''}}", units.Count == 1 ? units[0] : "");
                                     value = patientInModel.ResultValue;
                                     break;
                                 }
