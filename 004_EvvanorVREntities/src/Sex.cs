@@ -7,5 +7,7 @@ namespace Evvanor.VR.Entities
     {
         [EnumMember]
         Male = 0,
+        [EnumMember]
+        Female = 1,
     }
 }
