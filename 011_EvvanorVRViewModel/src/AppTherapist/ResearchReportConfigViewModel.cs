@@ -467,6 +467,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 columnAxis.ActualLabels.Add(execIndex);                
             }
 
+            // one label format for a series: a unit only when the selected statistic types share it
+            var selectedUnits = StatisticTypes.Where(e => e.IsSelected).Select(e => e.Unit).Distinct().ToList();
+            var sharedUnit = selectedUnits.Count == 1 ? selectedUnits[0] : "";
+
             foreach (var researchGroupIndex in Model.SelectedConfig.Executions.SelectMany(e => e.Groups).Select(e => e.GroupIndex).Distinct().OrderBy(e => e))
             {
                 var series1 = new ColumnSeries
@@ -500,10 +504,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                                 switch (presentationMode)
                                 {
                                     case PresentationModes.Raw:
-                                        // one label format for the series: a unit only when the selected statistic types share it
-                                        var units = StatisticTypes.Where(e => e.IsSelected).Select(e => e.Unit).Distinct().ToList();
-                                        var unit = units.Count == 1 ? units[0] : "";
-                                        series1.LabelFormatString = $"{{0:0.00 '{unit}';0.00 '{unit}';''}}";
+                                        series1.LabelFormatString = $"{{0:0.00 '{sharedUnit}';0.00 '{sharedUnit}';''}}";
                                         var results = group.Select(e => e.AvgResultInGroup);
                                         if (results.Count() > 0)
                                             average = results.Average();

@@ -583,6 +583,10 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                 YAxisKey = "axis2"
             };
 
+            // one label format for the series: a unit only when the selected statistic types share it
+            var selectedUnits = StatisticTypes.Where(e => e.IsSelected).Select(e => e.Unit).Distinct().ToList();
+            var sharedUnit = selectedUnits.Count == 1 ? selectedUnits[0] : "";
+
             foreach (ResearchReportStatisticType statisticType in this.StatisticTypes)
             {
                 double value = 0;
@@ -611,9 +615,7 @@ namespace Evvanor.VR.ViewModel.AppTherapist
                         {
                             case PresentationModes.Raw:
                                 {
-                                    // one label format for the series: a unit only when the selected statistic types share it
-                                    var units = StatisticTypes.Where(e => e.IsSelected).Select(e => e.Unit).Distinct().ToList();
-                                    serie.LabelFormatString = string.Format("{{0:0.0 '{0}';0.0 '{0}';''}}", units.Count == 1 ? units[0] : "");
+                                    serie.LabelFormatString = string.Format("{{0:0.0 '{0}';0.0 '{0}';''}}", sharedUnit);
                                     value = patientInModel.ResultValue;
                                     break;
                                 }

@@ -78,8 +78,9 @@ namespace Evvanor.VR.ViewModel.PrintOuts.Helpers
             for (int i = 1; i <= rowCount; i += ColumnsInGroup)
                 for (int j = headerRow; j <= columnCount; j++)
                     ws.Column(i).Cell(j).Style.Border.LeftBorder = XLBorderStyleValues.Medium;
-            if (ws.RangeUsed() != null)
-                ws.RangeUsed().Style.Border.OutsideBorder = XLBorderStyleValues.Medium;
+            var usedRange = ws.RangeUsed();
+            if (usedRange != null)
+                usedRange.Style.Border.OutsideBorder = XLBorderStyleValues.Medium;
 
             // formatowanie logo
             if (hasLogo)
